@@ -8,6 +8,7 @@ using System.Web.Security;
 
 using ZalraRen.Utility;
 using ZalraRen.Models;
+using WorkItemModel = ZalraRen.Areas.SysModule.Models.WorkItemListModel;
 
 using ZalraRen.Data;
 using ZalraRen.Service;

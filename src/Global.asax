@@ -1,0 +1,1 @@
+<%@ Application Inherits="ZalraRen.MvcApplication" Language="C#" %>

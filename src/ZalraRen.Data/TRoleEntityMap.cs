@@ -1,0 +1,23 @@
+using System;
+
+namespace ZalraRen.Data
+{
+    public class TRoleEntityMap
+    {
+        public DateTime? CreateTime { get; set; }
+        public Guid CreateUserId { get; set; }
+        public bool? DelFlag { get; set; }
+        public string EditContent { get; set; }
+        public DateTime? EditDate { get; set; }
+        public Guid EditUserId { get; set; }
+        public bool? IsChecked { get; set; }
+        public bool? IsFlowEnd { get; set; }
+        public bool? IsTemp { get; set; }
+        public bool? IsValid { get; set; }
+        public int? OrderNo { get; set; }
+        public TEntityActivity TModule_Fk { get; set; }
+        public TRole TRole_Fk { get; set; }
+        public bool? TRoleModuleMap_Flag { get; set; }
+        public Guid TRoleModuleMapOID { get; set; }
+    }
+}

@@ -1,0 +1,24 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ZalraRen.Data;
+using ZalraRen.Utility;
+
+namespace ZalraRen.Service
+{
+    public interface ITEntityActivityBll : IBaseBll<TEntityActivity>
+    {
+        IList<TEntityActivity> GetTEntityAvtivityMenuByUserOID(Guid userOID, string entityActivityLevel);
+    }
+
+    public class TEntityActivityBll : BaseBll<TEntityActivity>, ITEntityActivityBll
+    {
+        /// <summary>The menu rows (activities with a page) that the user's roles are mapped to.</summary>
+        public IList<TEntityActivity> GetTEntityAvtivityMenuByUserOID(Guid userOID, string entityActivityLevel)
+        {
+            return Session.CreateQuery("select distinct a from TRoleEntityMap m, TRoleUserMap u, TEntityActivity a " +
+                "where m.TRole_Fk.id = u.TRole_Fk.id and u.TUser_Fk.id = :user and a.id = m.TModule_Fk.id order by a.OrderNo")
+                .SetParameter("user", userOID).List<TEntityActivity>();
+        }
+    }
+}

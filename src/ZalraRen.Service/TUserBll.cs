@@ -1,0 +1,28 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ZalraRen.Data;
+using ZalraRen.Utility;
+
+namespace ZalraRen.Service
+{
+    public interface ITUserBll : IBaseBll<TUser>
+    {
+        TUser GetUserByLoginId(string loginId);
+        IList<TUser> FindListByDomainName(ref JqGridParam jqgridparam, string domainName);
+    }
+
+    public class TUserBll : BaseBll<TUser>, ITUserBll
+    {
+        /// <summary>The user who signs in with this login name (DomainName).</summary>
+        public TUser GetUserByLoginId(string loginId)
+        {
+            return FindListByPropertyHql(new[] { "DomainName" }, new[] { loginId }, new[] { "=" }, "").FirstOrDefault();
+        }
+
+        public IList<TUser> FindListByDomainName(ref JqGridParam jqgridparam, string domainName)
+        {
+            return FindListByPropertyHql(ref jqgridparam, new[] { "DomainName" }, new[] { domainName }, new[] { "=" });
+        }
+    }
+}
