@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel.DataAnnotations;
 
 namespace ZalraRen.Data
 {
@@ -9,6 +10,7 @@ namespace ZalraRen.Data
         public string Entity { get; set; }
         public TEntityType EntityType { get; set; }
         public TEntityWorkItemStatus EntityWorkItemStatusCode { get; set; }
+        [Key]
         public Guid id { get; set; }
         public bool? IsValid { get; set; }
         public DateTime? LimitDate { get; set; }

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel.DataAnnotations;
 
 namespace ZalraRen.Data
 {
@@ -18,6 +19,7 @@ namespace ZalraRen.Data
         public TEntityActivity TModule_Fk { get; set; }
         public TRole TRole_Fk { get; set; }
         public bool? TRoleModuleMap_Flag { get; set; }
+        [Key]
         public Guid TRoleModuleMapOID { get; set; }
     }
 }

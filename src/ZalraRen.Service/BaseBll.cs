@@ -27,6 +27,7 @@ namespace ZalraRen.Service
         IList<T> FindListByPropertyHql(ref JqGridParam jqgridparam, string[] propertyNames, string[] values, string[] operators);
         IList<T> FindListByKeyWords(ref JqGridParam jqgridparam, string keywords);
         IList<T> FindListByForeignKeys(ref JqGridParam jqgridparam, string keywords);
+        IList<T> FindSelfUnstartInfo(ref JqGridParam jqgridparam, string keywords);
         IQueryable<T> FindAll();
         int FindCount();
         int FindCount(string propertyName, string value);
@@ -119,6 +120,20 @@ namespace ZalraRen.Service
         public virtual IList<T> FindListByForeignKeys(ref JqGridParam jqgridparam, string keywords)
         {
             return FindListByKeyWords(ref jqgridparam, keywords);
+        }
+
+        /// <summary>
+        /// The signed-in user's own rows (Sys_Creater, else CreateUserId) whose process has not been started
+        /// (StartFlowFlag not true), with the keywords.
+        /// </summary>
+        public virtual IList<T> FindSelfUnstartInfo(ref JqGridParam jqgridparam, string keywords)
+        {
+            var f = KeyWords(keywords);
+            var names = Session.SessionFactory.GetClassMetadata(typeof(T)).PropertyNames;
+            var creator = names.Contains("Sys_Creater") ? "Sys_Creater" : names.Contains("CreateUserId") ? "CreateUserId" : null;
+            if (creator != null) f.And("x." + creator + " = :me", "me", PublicController.LoginUserId);
+            if (names.Contains("StartFlowFlag")) f.And("(x.StartFlowFlag is null or x.StartFlowFlag = false)", null, null);
+            return Find(ref jqgridparam, true, f);
         }
 
         public virtual IQueryable<T> FindAll() { return Session.Query<T>(); }

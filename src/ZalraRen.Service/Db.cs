@@ -18,22 +18,13 @@ namespace ZalraRen.Service
     /// </summary>
     public static class Db
     {
-        /// <summary>Id property names that do not follow the &lt;Entity&gt;OID rule.</summary>
-        static readonly Dictionary<string, string> Keys = new Dictionary<string, string>
-        {
-            { "TEntityWorkItem", "id" },
-            { "TEntityWorkItemStatus", "EntityWorkItemStatusCode" },
-            { "TRoleEntityMap", "TRoleModuleMapOID" },
-        };
-
         static readonly Lazy<ISessionFactory> factory = new Lazy<ISessionFactory>(Build);
         public static ISessionFactory Factory { get { return factory.Value; } }
 
+        /// <summary>The id of an entity: its property marked [Key], else &lt;Entity&gt;OID.</summary>
         public static System.Reflection.PropertyInfo IdOf(Type t)
         {
-            string name;
-            if (!Keys.TryGetValue(t.Name, out name)) name = t.Name + "OID";
-            return t.GetProperty(name);
+            return t.GetProperties().FirstOrDefault(p => p.IsDefined(typeof(System.ComponentModel.DataAnnotations.KeyAttribute), false)) ?? t.GetProperty(t.Name + "OID");
         }
 
         static ISessionFactory Build()
@@ -71,14 +62,34 @@ namespace ZalraRen.Service
             var cfg = new Configuration();
             cfg.DataBaseIntegration(db =>
             {
-                db.Dialect<MySQL57Dialect>();
+                db.Dialect<MySqlDialect>();
                 db.Driver<MySqlConnectorDriver>();
-                db.ConnectionString = System.Configuration.ConfigurationManager.ConnectionStrings["mysql"].ConnectionString;
+                db.KeywordsAutoImport = Hbm2DDLKeyWords.AutoQuote;
+                db.ConnectionString = System.Configuration.ConfigurationManager.ConnectionStrings["mysql"].ConnectionString
+                    + (System.Environment.GetEnvironmentVariable("DB_PORT") != null ? ";Port=" + System.Environment.GetEnvironmentVariable("DB_PORT") : "");
             });
             cfg.CurrentSessionContext<WebSessionContext>();
             cfg.AddMapping(mapper.CompileMappingFor(types));
-            new SchemaUpdate(cfg).Execute(false, true);
+            var update = new SchemaUpdate(cfg);
+            update.Execute(false, true);
+            if (update.Exceptions.Count > 0) throw update.Exceptions[0];
             return cfg.BuildSessionFactory();
+        }
+
+        /// <summary>MySQL 5.7 whose schema reader skips foreign keys and indexes (MySqlConnector has no such schema collections), so SchemaUpdate can add tables and columns.</summary>
+        public class MySqlDialect : MySQL57Dialect
+        {
+            public override NHibernate.Dialect.Schema.IDataBaseSchema GetDataBaseSchema(System.Data.Common.DbConnection connection)
+            {
+                return new Schema(connection);
+            }
+
+            class Schema : NHibernate.Dialect.Schema.MySQLDataBaseSchema
+            {
+                public Schema(System.Data.Common.DbConnection connection) : base(connection) { }
+                public override System.Data.DataTable GetForeignKeys(string catalog, string schema, string table) { return new System.Data.DataTable(); }
+                public override System.Data.DataTable GetIndexInfo(string catalog, string schema, string table) { return new System.Data.DataTable(); }
+            }
         }
 
         /// <summary>The session of the current request, opened on first use.</summary>

@@ -14,13 +14,19 @@ namespace ZalraRen
     /// </summary>
     public class PublicController : Controller
     {
-        private string LoginUserKey = "LoginUserKey";
+        private static string LoginUserKey = "LoginUserKey";
 
-        string LoginProvider = ConfigHelper.AppSettings("LoginProvider");
+        static string LoginProvider { get { return ConfigHelper.AppSettings("LoginProvider"); } }
 
         public ITUserBll _ITUserBll { get; set; }
 
         public Guid CurrentUserId
+        {
+            get { return LoginUserId; }
+        }
+
+        /// <summary>The signed-in user of the current request, Guid.Empty when there is none.</summary>
+        public static Guid LoginUserId
         {
             get
             {

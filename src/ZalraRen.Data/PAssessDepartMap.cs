@@ -1,0 +1,32 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+
+namespace ZalraRen.Data
+{
+    public class PAssessDepartMap
+    {
+        [Key]
+        public Guid AssDepartMapOid { get; set; }
+        public Guid AssessGroup_Fk { get; set; }
+        public Guid Assessment_FK { get; set; }
+        public bool? DelFlag { get; set; }
+        public Guid Department_FK { get; set; }
+        public DateTime? EditDate { get; set; }
+        public Guid EditUserId { get; set; }
+        public string IDN { get; set; }
+        public bool? IsChecked { get; set; }
+        public bool? isFinish { get; set; }
+        public bool? IsFlowEnd { get; set; }
+        public bool? IsTemp { get; set; }
+        public bool? IsValid { get; set; }
+        public int? OrderNo { get; set; }
+        public bool? StartFlowFlag { get; set; }
+        public string Status { get; set; }
+        public Guid Sys_Creater { get; set; }
+        public DateTime? Sys_CreateTime { get; set; }
+        public double? TotalScore { get; set; }
+        public const string PropertyNameAssessGroup_Fk = "AssessGroup_Fk";
+        public const string PropertyNameAssessment_FK = "Assessment_FK";
+        public const string PropertyNameDepartment_FK = "Department_FK";
+    }
+}

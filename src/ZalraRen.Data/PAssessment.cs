@@ -1,0 +1,29 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+
+namespace ZalraRen.Data
+{
+    public class PAssessment
+    {
+        public Guid AssessmentGroup_FK { get; set; }
+        [Key]
+        public Guid AssessmentOid { get; set; }
+        public bool? DelFlag { get; set; }
+        public DateTime? EditDate { get; set; }
+        public Guid EditUserId { get; set; }
+        public string IDN { get; set; }
+        public bool? IsChecked { get; set; }
+        public bool? IsFlowEnd { get; set; }
+        public bool? IsTemp { get; set; }
+        public bool? IsValid { get; set; }
+        public int? OrderNo { get; set; }
+        public string StartFlowFlag { get; set; }
+        public string Status { get; set; }
+        public Guid Sys_Creater { get; set; }
+        public DateTime? Sys_CreateTime { get; set; }
+        public string Title { get; set; }
+        public const string PropertyNameAssessmentGroup_FK = "AssessmentGroup_FK";
+        public const string PropertyNameStatus = "Status";
+        public const string PropertyNameTitle = "Title";
+    }
+}

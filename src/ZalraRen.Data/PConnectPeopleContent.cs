@@ -1,0 +1,39 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+
+namespace ZalraRen.Data
+{
+    public class PConnectPeopleContent
+    {
+        public string Backup1 { get; set; }
+        public string Backup2 { get; set; }
+        public string Backup3 { get; set; }
+        public string Backup4 { get; set; }
+        public string Backup5 { get; set; }
+        public bool? DelFlag { get; set; }
+        public DateTime? EditDate { get; set; }
+        public Guid EditUserId { get; set; }
+        public string IDN { get; set; }
+        public bool? IsChecked { get; set; }
+        public bool? IsFlowEnd { get; set; }
+        public bool? IsTemp { get; set; }
+        public bool? IsValid { get; set; }
+        public string Opinion { get; set; }
+        public int? OrderNo { get; set; }
+        public string OrgID { get; set; }
+        public string OrgName { get; set; }
+        public string PConnectPeople_FK { get; set; }
+        public Guid? PConnectPeopleOID { get; set; }
+        public string PConnectPeopleTheme { get; set; }
+        public string RealScore { get; set; }
+        public string Score { get; set; }
+        public bool? StartFlowFlag { get; set; }
+        public string Status { get; set; }
+        public Guid? Sys_Creater { get; set; }
+        public DateTime? Sys_CreateTime { get; set; }
+        public string TalkedUserType { get; set; }
+        public Guid? UserID { get; set; }
+        public string UserName { get; set; }
+        public const string PropertyNamePConnectPeople_FK = "PConnectPeople_FK";
+    }
+}

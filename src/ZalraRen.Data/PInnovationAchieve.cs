@@ -1,0 +1,48 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+
+namespace ZalraRen.Data
+{
+    public class PInnovationAchieve
+    {
+        public string Achievements { get; set; }
+        public string AchieveName { get; set; }
+        public string AchieveOrg { get; set; }
+        public string AchieveOwner { get; set; }
+        public string Appraisal { get; set; }
+        public string Backup1 { get; set; }
+        public string Backup2 { get; set; }
+        public string Backup3 { get; set; }
+        public string Backup4 { get; set; }
+        public string Backup5 { get; set; }
+        public string BadHit { get; set; }
+        public string Benefit { get; set; }
+        public string CanComment { get; set; }
+        public bool? DelFlag { get; set; }
+        public DateTime? EditDate { get; set; }
+        public Guid EditUserId { get; set; }
+        public string GoodHit { get; set; }
+        public string HitRate { get; set; }
+        public string IDN { get; set; }
+        public bool? IsChecked { get; set; }
+        public bool? IsFlowEnd { get; set; }
+        public bool? IsTemp { get; set; }
+        public bool? IsValid { get; set; }
+        public string Opinion1 { get; set; }
+        public int? OrderNo { get; set; }
+        public string PatentApplicant { get; set; }
+        public DateTime? PatentApplyDate { get; set; }
+        public DateTime? patentAuthDate { get; set; }
+        public string PatentClassifyNo { get; set; }
+        public Guid PInnovationAchieveOID { get; set; }
+        public string PV { get; set; }
+        public string RealScore { get; set; }
+        public string Remark { get; set; }
+        public string Score { get; set; }
+        public bool? StartFlowFlag { get; set; }
+        public string Status { get; set; }
+        public Guid Sys_Creater { get; set; }
+        public DateTime? Sys_CreateTime { get; set; }
+        public string TechTransfer { get; set; }
+    }
+}

@@ -1,0 +1,36 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+
+namespace ZalraRen.Data
+{
+    public class PMeetingIssue
+    {
+        public string Backup1 { get; set; }
+        public string Backup2 { get; set; }
+        public string Backup3 { get; set; }
+        public string Backup4 { get; set; }
+        public string Backup5 { get; set; }
+        public bool? DelFlag { get; set; }
+        public DateTime? EditDate { get; set; }
+        public Guid EditUserId { get; set; }
+        public string IDN { get; set; }
+        public bool? IsChecked { get; set; }
+        public bool? IsFlowEnd { get; set; }
+        public bool? IsTemp { get; set; }
+        public bool? IsValid { get; set; }
+        public string MeetingIssueConclusion { get; set; }
+        public string MeetingIssueContent { get; set; }
+        public string MeetingIssueName { get; set; }
+        public int? OrderNo { get; set; }
+        public Guid OrgID { get; set; }
+        public string OrgName { get; set; }
+        public Guid PMeeting_FK { get; set; }
+        public Guid PMeetingIssueOID { get; set; }
+        public string PMeetingName { get; set; }
+        public bool? StartFlowFlag { get; set; }
+        public string Status { get; set; }
+        public Guid Sys_Creater { get; set; }
+        public DateTime? Sys_CreateTime { get; set; }
+        public const string PropertyNamePMeeting_FK = "PMeeting_FK";
+    }
+}

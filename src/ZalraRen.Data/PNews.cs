@@ -1,0 +1,55 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+
+namespace ZalraRen.Data
+{
+    public class PNews
+    {
+        public string Address { get; set; }
+        public string Backup1 { get; set; }
+        public string Backup2 { get; set; }
+        public string Backup3 { get; set; }
+        public string Backup4 { get; set; }
+        public string Backup5 { get; set; }
+        public string BadHit { get; set; }
+        public string CanComment { get; set; }
+        public Guid CompanyID { get; set; }
+        public bool? DelFlag { get; set; }
+        public DateTime? EditDate { get; set; }
+        public Guid EditUserId { get; set; }
+        public Guid Entity { get; set; }
+        public Guid EntityType { get; set; }
+        public string GoodHit { get; set; }
+        public string HitRate { get; set; }
+        public string IDN { get; set; }
+        public bool? IsChecked { get; set; }
+        public bool? IsFlowEnd { get; set; }
+        public bool? IsPublic { get; set; }
+        public bool? IsTemp { get; set; }
+        public bool? IsTop { get; set; }
+        public bool? IsValid { get; set; }
+        public string NewsContent { get; set; }
+        public DateTime? NewsTime { get; set; }
+        public string NewsType { get; set; }
+        public int? OrderNo { get; set; }
+        public string OrgID { get; set; }
+        public string OrgName { get; set; }
+        public string Participants { get; set; }
+        public Guid PNewsOID { get; set; }
+        public int? PV { get; set; }
+        public string RealScore { get; set; }
+        public string Score { get; set; }
+        public bool? StartFlowFlag { get; set; }
+        public string Status { get; set; }
+        public string SubTitle { get; set; }
+        public Guid Sys_Creater { get; set; }
+        public DateTime? Sys_CreateTime { get; set; }
+        public string Thumb { get; set; }
+        public string Title { get; set; }
+        public const string PropertyNameCompanyID = "CompanyID";
+        public const string PropertyNameIsPublic = "IsPublic";
+        public const string PropertyNameNewsTime = "NewsTime";
+        public const string PropertyNameNewsType = "NewsType";
+        public const string PropertyNameTitle = "Title";
+    }
+}

@@ -1,0 +1,35 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+
+namespace ZalraRen.Data
+{
+    public class PNotice
+    {
+        public string Backup1 { get; set; }
+        public string Backup2 { get; set; }
+        public string Backup3 { get; set; }
+        public string Backup4 { get; set; }
+        public string Backup5 { get; set; }
+        public bool? DelFlag { get; set; }
+        public DateTime? EditDate { get; set; }
+        public Guid EditUserId { get; set; }
+        public string IDN { get; set; }
+        public bool? IsChecked { get; set; }
+        public bool? IsFlowEnd { get; set; }
+        public bool? IsTemp { get; set; }
+        public bool? IsTop { get; set; }
+        public bool? IsValid { get; set; }
+        public string NoticeContent { get; set; }
+        public int? OrderNo { get; set; }
+        public Guid PNoticeOID { get; set; }
+        public int? PV { get; set; }
+        public DateTime? SendTime { get; set; }
+        public bool? StartFlowFlag { get; set; }
+        public string Status { get; set; }
+        public Guid Sys_Creater { get; set; }
+        public DateTime? Sys_CreateTime { get; set; }
+        public string Thumb { get; set; }
+        public string Title { get; set; }
+        public string Urgency { get; set; }
+    }
+}

@@ -1,0 +1,37 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+
+namespace ZalraRen.Data
+{
+    public class POrgMobilize
+    {
+        public string Approver { get; set; }
+        public string Backup1 { get; set; }
+        public string Backup2 { get; set; }
+        public string Backup3 { get; set; }
+        public string Backup4 { get; set; }
+        public string Backup5 { get; set; }
+        public Guid? CallInOrg_FK { get; set; }
+        public string CallInOrgName { get; set; }
+        public DateTime? CallInTime { get; set; }
+        public Guid? CallOutOrg_FK { get; set; }
+        public string CallOutOrgName { get; set; }
+        public bool? DelFlag { get; set; }
+        public DateTime? EditDate { get; set; }
+        public Guid? EditUserId { get; set; }
+        public string IDN { get; set; }
+        public bool? IsChecked { get; set; }
+        public bool? IsFlowEnd { get; set; }
+        public bool? IsTemp { get; set; }
+        public bool? IsValid { get; set; }
+        public int? OrderNo { get; set; }
+        public Guid POrgMobilizeOID { get; set; }
+        public bool? StartFlowFlag { get; set; }
+        public string Status { get; set; }
+        public Guid? Sys_Creater { get; set; }
+        public DateTime? Sys_CreateTime { get; set; }
+        public Guid? UserID { get; set; }
+        public string UserName { get; set; }
+        public const string PropertyNameUserID = "UserID";
+    }
+}

@@ -1,0 +1,43 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+
+namespace ZalraRen.Data
+{
+    public class PParticipant
+    {
+        public string Age { get; set; }
+        public string Backup1 { get; set; }
+        public string Backup2 { get; set; }
+        public string Backup3 { get; set; }
+        public string Backup4 { get; set; }
+        public string Backup5 { get; set; }
+        public bool? DelFlag { get; set; }
+        public DateTime? EditDate { get; set; }
+        public Guid EditUserId { get; set; }
+        public string Education { get; set; }
+        public Guid Entity { get; set; }
+        public Guid EntityType { get; set; }
+        public string IDN { get; set; }
+        public bool? IsChecked { get; set; }
+        public bool? IsFlowEnd { get; set; }
+        public bool? IsTemp { get; set; }
+        public bool? IsValid { get; set; }
+        public string Labor { get; set; }
+        public int? OrderNo { get; set; }
+        public Guid OrgID { get; set; }
+        public string OrgName { get; set; }
+        public Guid ParticipantID { get; set; }
+        public string ParticipantName { get; set; }
+        public string Post { get; set; }
+        public Guid PParticipantOID { get; set; }
+        public string RealScore { get; set; }
+        public string Score { get; set; }
+        public bool? StartFlowFlag { get; set; }
+        public string Status { get; set; }
+        public Guid Sys_Creater { get; set; }
+        public DateTime? Sys_CreateTime { get; set; }
+        public string WorkAge { get; set; }
+        public string WorkTitle { get; set; }
+        public const string PropertyNameEntity = "Entity";
+    }
+}

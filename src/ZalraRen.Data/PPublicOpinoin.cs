@@ -1,0 +1,25 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+
+namespace ZalraRen.Data
+{
+    public class PPublicOpinoin
+    {
+        public string Author { get; set; }
+        public string Backup1 { get; set; }
+        public string Backup2 { get; set; }
+        public string Backup3 { get; set; }
+        public string Backup4 { get; set; }
+        public string Backup5 { get; set; }
+        public string BadHit1 { get; set; }
+        public DateTime? CrawlingTime { get; set; }
+        public string GoodHit1 { get; set; }
+        public string OpinoinContent { get; set; }
+        public Guid PPublicOpinoinOID { get; set; }
+        public DateTime? PublicDate { get; set; }
+        public string PV { get; set; }
+        public Guid Sys_Creater { get; set; }
+        public string Title { get; set; }
+        public string URL { get; set; }
+    }
+}

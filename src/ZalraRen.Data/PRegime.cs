@@ -1,0 +1,44 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+
+namespace ZalraRen.Data
+{
+    public class PRegime
+    {
+        public string Backup1 { get; set; }
+        public string Backup2 { get; set; }
+        public string Backup3 { get; set; }
+        public string Backup4 { get; set; }
+        public string Backup5 { get; set; }
+        public string BadHit { get; set; }
+        public Guid CompanyID { get; set; }
+        public bool? DelFlag { get; set; }
+        public DateTime? EditDate { get; set; }
+        public Guid EditUserId { get; set; }
+        public string GoodHit { get; set; }
+        public string HitRate { get; set; }
+        public string IDN { get; set; }
+        public bool? IsChecked { get; set; }
+        public bool? IsFlowEnd { get; set; }
+        public bool? IsPublic { get; set; }
+        public bool? IsTemp { get; set; }
+        public bool? IsValid { get; set; }
+        public string MeetingName { get; set; }
+        public int? OrderNo { get; set; }
+        public Guid OrgID { get; set; }
+        public string OrgName { get; set; }
+        public Guid PMeeting_FK { get; set; }
+        public Guid PRegimeOID { get; set; }
+        public DateTime? PublicTime { get; set; }
+        public string PV { get; set; }
+        public string RegimeContent { get; set; }
+        public string RegimeName { get; set; }
+        public bool? StartFlowFlag { get; set; }
+        public string Status { get; set; }
+        public Guid Sys_Creater { get; set; }
+        public DateTime? Sys_CreateTime { get; set; }
+        public const string PropertyNameIsPublic = "IsPublic";
+        public const string PropertyNameOrgID = "OrgID";
+        public const string PropertyNameRegimeName = "RegimeName";
+    }
+}

@@ -1,0 +1,31 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+
+namespace ZalraRen.Data
+{
+    public class PartyJoin_UserMap
+    {
+        public string Backup1 { get; set; }
+        public string Backup2 { get; set; }
+        public string Backup3 { get; set; }
+        public string Backup4 { get; set; }
+        public string Backup5 { get; set; }
+        public string BusiEntityId { get; set; }
+        public bool? DelFlag { get; set; }
+        public DateTime? EditDate { get; set; }
+        public Guid EditUserId { get; set; }
+        public DateTime? FinishTime { get; set; }
+        public bool? IsChecked { get; set; }
+        public bool? IsTemp { get; set; }
+        public bool? IsValid { get; set; }
+        public int? OrderNo { get; set; }
+        public PartyJoin_Entity PJ_EntityId { get; set; }
+        [Key]
+        public Guid PJ_UserMapId { get; set; }
+        public int? Status { get; set; }
+        public Guid Sys_Creater { get; set; }
+        public DateTime? Sys_CreateTime { get; set; }
+        public Guid UserId { get; set; }
+        public const string PropertyNameUserId = "UserId";
+    }
+}

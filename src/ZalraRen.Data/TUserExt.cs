@@ -1,0 +1,23 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+
+namespace ZalraRen.Data
+{
+    public class TUserExt
+    {
+        public DateTime? CreateTime { get; set; }
+        public Guid CreateUserId { get; set; }
+        public bool? DelFlag { get; set; }
+        public string EditContent { get; set; }
+        public DateTime? EditDate { get; set; }
+        public Guid EditUserId { get; set; }
+        public bool? IsChecked { get; set; }
+        public bool? IsFlowEnd { get; set; }
+        public bool? IsTemp { get; set; }
+        public bool? IsValid { get; set; }
+        public int? OrderNo { get; set; }
+        public string Telephone { get; set; }
+        public Guid TUserExtOID { get; set; }
+        public string Welraro_User_Fk { get; set; }
+    }
+}

@@ -1,0 +1,28 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ZalraRen.Data;
+using ZalraRen.Utility;
+
+namespace ZalraRen.Service
+{
+    public interface ITDicCfgBll : IBaseBll<TDicCfg>
+    {
+        string getDicNamebyCode(string dicCode, string value);
+    }
+
+    public class TDicCfgBll : BaseBll<TDicCfg>, ITDicCfgBll
+    {
+        /// <summary>
+        /// The label of a code: the dictionary configured for the table field dicCode (TableFieldName),
+        /// and in it the item whose Code is value; the value itself when none is configured.
+        /// </summary>
+        public string getDicNamebyCode(string dicCode, string value)
+        {
+            var name = Session.CreateQuery("select d.FullName from TDicCfg c, TDataDictionaryDetail d " +
+                "where c.TableFieldName = :field and d.DataDictionary_Fk.id = c.TDataDictionary_Fk.id and d.Code = :code")
+                .SetParameter("field", dicCode).SetParameter("code", value).SetMaxResults(1).UniqueResult<string>();
+            return name ?? value;
+        }
+    }
+}
