@@ -6,7 +6,7 @@ namespace ZalraRen.Data
     public class MeetRoomBookInfo
     {
         public string BookMeetBookName { get; set; }
-        public string Delflag { get; set; }
+        public int? Delflag { get; set; }
         public string DepLeaderId { get; set; }
         public string DepLeaderView { get; set; }
         public string ExternalMember { get; set; }
@@ -52,6 +52,6 @@ namespace ZalraRen.Data
         public string TableSignMsg { get; set; }
         public string TransportAddr { get; set; }
         public string TransportContact { get; set; }
-        public string TransportMemCount { get; set; }
+        public int? TransportMemCount { get; set; }
     }
 }

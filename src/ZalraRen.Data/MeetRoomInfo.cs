@@ -5,7 +5,7 @@ namespace ZalraRen.Data
 {
     public class MeetRoomInfo
     {
-        public string Delfag { get; set; }
+        public int? Delfag { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? IsScreen { get; set; }
         public bool? IsSigningSeat { get; set; }
@@ -17,7 +17,7 @@ namespace ZalraRen.Data
         public string MRAddr { get; set; }
         public TUser MRCName { get; set; }
         public string MRCPhone { get; set; }
-        public string MRMemCount { get; set; }
+        public int? MRMemCount { get; set; }
         public string MRName { get; set; }
         public bool? StartFlowFlag { get; set; }
         public string Status { get; set; }

@@ -10,6 +10,7 @@ namespace ZalraRen.Service
     {
         TUser GetUserByLoginId(string loginId);
         IList<TUser> FindListByDomainName(ref JqGridParam jqgridparam, string domainName);
+        IList<TUser> FindListByKeyWords(ref JqGridParam jqgridparam, string keywords, string companyID);
     }
 
     public class TUserBll : BaseBll<TUser>, ITUserBll
@@ -23,6 +24,14 @@ namespace ZalraRen.Service
         public IList<TUser> FindListByDomainName(ref JqGridParam jqgridparam, string domainName)
         {
             return FindListByPropertyHql(ref jqgridparam, new[] { "DomainName" }, new[] { domainName }, new[] { "=" });
+        }
+
+        /// <summary>The users with the keywords, of the company companyID when given.</summary>
+        public IList<TUser> FindListByKeyWords(ref JqGridParam jqgridparam, string keywords, string companyID)
+        {
+            var f = KeyWords(keywords);
+            if (!string.IsNullOrEmpty(companyID)) f.And("x.CompanyID = :company", "company", Guid.Parse(companyID));
+            return Find(ref jqgridparam, true, f);
         }
     }
 }

@@ -10,8 +10,6 @@ using System.Linq;
 using System.Web;
 using System.Web.Mvc;
 using System.Diagnostics;
-using Spring.Context;
-using Spring.Context.Support;
 using Newtonsoft.Json;
 using ZalraRen.Data;
 using ZalraRen.Service;

@@ -1,4 +1,4 @@
-using WelraroCloudPlus.Utility;
+using WorkItemModel = ZalraRen.Areas.SysModule.Models.WorkItemListModel;
 
 using ZalraRen.Data;
 using ZalraRen.Models;
