@@ -14,40 +14,40 @@ namespace ZalraRen.Data
         public string Backup3 { get; set; }
         public string Backup4 { get; set; }
         public string Backup5 { get; set; }
-        public string BadHit { get; set; }
-        public string CanComment { get; set; }
+        public int? BadHit { get; set; }
+        public bool? CanComment { get; set; }
         public Guid CompanyID { get; set; }
         public bool? DelFlag { get; set; }
         public DateTime? EditDate { get; set; }
         public Guid EditUserId { get; set; }
         public DateTime? FinishSignUpTime { get; set; }
-        public string GoodHit { get; set; }
-        public string HitRate { get; set; }
-        public string IDN { get; set; }
+        public int? GoodHit { get; set; }
+        public int? HitRate { get; set; }
+        public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? IsPublic { get; set; }
         public bool? IsTemp { get; set; }
         public bool? IsTop { get; set; }
         public bool? IsValid { get; set; }
-        public string LimitCount { get; set; }
+        public int? LimitCount { get; set; }
         public string NewsName { get; set; }
         public int? OrderNo { get; set; }
-        public string OrgID { get; set; }
+        public Guid OrgID { get; set; }
         public string OrgName { get; set; }
         public Guid PActivityOID { get; set; }
         public DateTime? PlanFinishTime { get; set; }
         public DateTime? PlanStartTime { get; set; }
-        public string PNews_FK { get; set; }
+        public Guid? PNews_FK { get; set; }
         public string Presenter { get; set; }
         public Guid? PresenterID { get; set; }
         public int? PV { get; set; }
         public DateTime? RealFinishTime { get; set; }
-        public string RealScore { get; set; }
+        public int? RealScore { get; set; }
         public DateTime? RealStartTime { get; set; }
         public string Recorder { get; set; }
         public Guid? RecorderID { get; set; }
-        public string Score { get; set; }
+        public int? Score { get; set; }
         public bool? StartFlowFlag { get; set; }
         public DateTime? StartSignUpTime { get; set; }
         public string Status { get; set; }

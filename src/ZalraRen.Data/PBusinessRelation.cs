@@ -15,7 +15,7 @@ namespace ZalraRen.Data
         public bool? DelFlag { get; set; }
         public DateTime? EditDate { get; set; }
         public Guid EditUserId { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? IsTemp { get; set; }
@@ -24,8 +24,8 @@ namespace ZalraRen.Data
         public Guid MeetActiEntityType { get; set; }
         public int? OrderNo { get; set; }
         public Guid PBusinessRelationOID { get; set; }
-        public string RealScore { get; set; }
-        public string Score { get; set; }
+        public int? RealScore { get; set; }
+        public int? Score { get; set; }
         public bool? StartFlowFlag { get; set; }
         public string Status { get; set; }
         public Guid Sys_Creater { get; set; }

@@ -19,7 +19,7 @@ namespace ZalraRen.Data
         public Guid EditUserId { get; set; }
         public Guid Entity { get; set; }
         public Guid EntityType { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? IsJoined { get; set; }
@@ -33,8 +33,8 @@ namespace ZalraRen.Data
         public Guid OrgID { get; set; }
         public string OrgName { get; set; }
         public Guid PFeedbackOID { get; set; }
-        public string RealScore { get; set; }
-        public string Score { get; set; }
+        public int? RealScore { get; set; }
+        public int? Score { get; set; }
         public bool? StartFlowFlag { get; set; }
         public string Status { get; set; }
         public Guid Sys_Creater { get; set; }

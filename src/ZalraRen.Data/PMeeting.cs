@@ -15,7 +15,7 @@ namespace ZalraRen.Data
         public DateTime? EditDate { get; set; }
         public Guid EditUserId { get; set; }
         public Guid EntityType { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? IsJoined { get; set; }
@@ -40,11 +40,11 @@ namespace ZalraRen.Data
         public Guid PresenterID { get; set; }
         public string QRcode { get; set; }
         public DateTime? RealFinishTime { get; set; }
-        public string RealScore { get; set; }
+        public double? RealScore { get; set; }
         public DateTime? RealStartTime { get; set; }
         public string Recorder { get; set; }
         public Guid RecorderID { get; set; }
-        public string Score { get; set; }
+        public double? Score { get; set; }
         public bool? StartFlowFlag { get; set; }
         public string Status { get; set; }
         public Guid? Sys_Creater { get; set; }

@@ -10,14 +10,14 @@ namespace ZalraRen.Data
         public string Backup3 { get; set; }
         public string Backup4 { get; set; }
         public string Backup5 { get; set; }
-        public string BadHit { get; set; }
+        public int? BadHit { get; set; }
         public Guid CompanyID { get; set; }
         public bool? DelFlag { get; set; }
         public DateTime? EditDate { get; set; }
         public Guid EditUserId { get; set; }
-        public string GoodHit { get; set; }
-        public string HitRate { get; set; }
-        public string IDN { get; set; }
+        public int? GoodHit { get; set; }
+        public int? HitRate { get; set; }
+        public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? IsPublic { get; set; }
@@ -30,7 +30,7 @@ namespace ZalraRen.Data
         public Guid PMeeting_FK { get; set; }
         public Guid PRegimeOID { get; set; }
         public DateTime? PublicTime { get; set; }
-        public string PV { get; set; }
+        public int? PV { get; set; }
         public string RegimeContent { get; set; }
         public string RegimeName { get; set; }
         public bool? StartFlowFlag { get; set; }

@@ -16,20 +16,20 @@ namespace ZalraRen.Data
         public bool? DelFlag { get; set; }
         public DateTime? EditDate { get; set; }
         public Guid EditUserId { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? IsTemp { get; set; }
         public bool? IsValid { get; set; }
         public int? OrderNo { get; set; }
         public Guid PRulesOID { get; set; }
-        public string RealScore { get; set; }
+        public double? RealScore { get; set; }
         public DateTime? ReleaseDate { get; set; }
         public string ReleaseUnit { get; set; }
         public string RulesContent { get; set; }
         public string RulesName { get; set; }
-        public string RulesType { get; set; }
-        public string Score { get; set; }
+        public int? RulesType { get; set; }
+        public double? Score { get; set; }
         public bool? StartFlowFlag { get; set; }
         public string Status { get; set; }
         public Guid Sys_Creater { get; set; }

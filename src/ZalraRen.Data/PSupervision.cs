@@ -17,7 +17,7 @@ namespace ZalraRen.Data
         public DateTime? EditDate { get; set; }
         public Guid EditUserId { get; set; }
         public Guid EntityType { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? IsPublic { get; set; }
@@ -27,13 +27,13 @@ namespace ZalraRen.Data
         public int? OrderNo { get; set; }
         public Guid PSupervisionOID { get; set; }
         public string QRcode { get; set; }
-        public string RealScore { get; set; }
+        public int? RealScore { get; set; }
         public string Responsible { get; set; }
         public string Result { get; set; }
-        public string Score { get; set; }
+        public int? Score { get; set; }
         public bool? StartFlowFlag { get; set; }
         public string Status { get; set; }
-        public string SupervisionType { get; set; }
+        public int? SupervisionType { get; set; }
         public string SupervisionUnit { get; set; }
         public Guid Sys_Creater { get; set; }
         public DateTime? Sys_CreateTime { get; set; }

@@ -8,9 +8,21 @@ namespace ZalraRen.Service
 {
     public interface IPFeedbackBll : IBaseBll<PFeedback>
     {
+        IList<PFeedback> FindListByEntityTypeAndUser(ref JqGridParam jqgridparam, string entityTypeCode, string userOID, string isJoined);
     }
 
     public class PFeedbackBll : BaseBll<PFeedback>, IPFeedbackBll
     {
+        /// <summary>
+        /// The feedback rows (attendance, sign-ups) on records of the entity type whose EntityTypeCode is given
+        /// (1 meetings), of the user when given, and only the checked-in ones when isJoined is "1".
+        /// </summary>
+        public IList<PFeedback> FindListByEntityTypeAndUser(ref JqGridParam jqgridparam, string entityTypeCode, string userOID, string isJoined)
+        {
+            var f = new Filter().And("x.EntityType in (select t.TEntityTypeOID from TEntityType t where t.EntityTypeCode = :code)", "code", entityTypeCode);
+            if (!string.IsNullOrEmpty(userOID)) f.And("x.UserID = :user", "user", Guid.Parse(userOID));
+            if (isJoined == "1") f.And("x.IsJoined = true", null, null);
+            return Find(ref jqgridparam, true, f);
+        }
     }
 }

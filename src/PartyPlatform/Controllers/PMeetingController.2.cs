@@ -5,17 +5,10 @@ using System.Web;
 using System.Web.Mvc;
 using ZalraRen.Data;
 using ZalraRen.Service;
-using WelraroCloudPlus.Utility;
 using ZalraRen.Utility;
 using Newtonsoft.Json;
-using ZalraRen.Utility.EnumHelper;
 using System.Collections;
-using Npoi.Mapper;
-using NPOI.HSSF.UserModel;
-using NPOI.XSSF.UserModel;
-using NPOI.SS.UserModel;
 using System.Security.Cryptography;
-using Common;
 
 namespace ZalraRen.Areas.PartyPlatform.Controllers
 {

@@ -4,19 +4,13 @@ using System.Data;
 using System.Linq;
 using System.Web;
 using System.Web.Mvc;
-using Spring.Context;
-using Spring.Context.Support;
 using ZalraRen.Utility;
 using ZalraRen.Data;
 using ZalraRen.Service;
-using Common;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using Newtonsoft.Json;
-using ZalraRen.Utility.FlowHelper;
-using Utility.Excel.NPOI;
 using System.Globalization;
-using Npoi.Mapper;
 
 namespace ZalraRen.Areas.PartyPlatform.Controllers
 {

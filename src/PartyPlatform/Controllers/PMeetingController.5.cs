@@ -14,16 +14,11 @@ using System.Globalization;
 
 namespace ZalraRen.Areas.PartyPlatform.Controllers
 {
-    public class PMeetingController : PublicController
+    public partial class PMeetingController : PublicController
     {
         //
         // GET: /PMeeting/
-        private string _redirect;
         //实体类名称默认与属性名一致。
-        public IPMeetingBll _IPMeetingBll { get; set; }
-        public IPMeetingIssueBll _IPMeetingIssueBll { get; set; }
-        public IPFeedbackBll _IPFeedbackBll { get; set; }
-        public ITOrganizeBll _ITOrganizeBll { get; set; }
         //数据实体打印字典json格式
         public ActionResult EntityJsonForPrint(string KeyValue)
         {
@@ -460,7 +455,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                     //生成二维码位图生成路径（扫描二维码后进入会议签到验证页面）
 
                     string genQRCodeUrl = "";
-                    genQRCodeUrl = "PartyPlatform/PMeeting/ValidateCheckInMeeting?MeetingID=" + pMeeting.PMeetingOID + "&DomainName=";
+                    genQRCodeUrl = _redirect + "PartyPlatform/PMeeting/ValidateCheckInMeeting?MeetingID=" + pMeeting.PMeetingOID + "&DomainName=";
                     QRCodeImage qrcode = new QRCodeImage();
                     string genStatus = qrcode.genQRCodeImage(genQRCodeUrl, KeyValue);
                     if (!string.IsNullOrEmpty(genStatus))

@@ -1,7 +1,5 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using NPOI.SS.UserModel;
-using NPOI.XSSF.UserModel;
 using ZalraRen.Data;
 using ZalraRen.Service;
 using ZalraRen.Utility;

@@ -4,13 +4,6 @@ using System.Web.Mvc;
 using ZalraRen.Data;
 using ZalraRen.Service;
 using System.Data.Common;
-using Spring.Web.Mvc;
-using WelraroCloudPlus.Utility;
-using LitJSON;
-using Microsoft.AspNet.Identity;
-using NPOI.SS.UserModel;
-using NPOI.XSSF.UserModel;
-using Npoi.Mapper;
 using System.Net.Http;
 
 namespace ZalraRen.Areas.PartyPlatform.Controllers

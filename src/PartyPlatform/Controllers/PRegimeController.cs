@@ -8,9 +8,7 @@ using ZalraRen.Data;
 
 using ZalraRen.Utility;
 using ZalraRen.Service;
-using Common;
 using System.Dynamic;
-using Microsoft.AspNet.Identity;
 
 
 namespace ZalraRen.Areas.PartyPlatform.Controllers

@@ -9,8 +9,6 @@ using System.Web.Mvc;
 using ZalraRen.Data;
 using ZalraRen.Service;
 using ZalraRen.Utility;
-using NPOI.SS.UserModel;
-using NPOI.XSSF.UserModel;
 
 namespace ZalraRen.Areas.PartyPlatform.Controllers
 {
