@@ -13,7 +13,7 @@ namespace ZalraRen.Data
         public bool? DelFlag { get; set; }
         public DateTime? EditDate { get; set; }
         public Guid EditUserId { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? IsPublic { get; set; }
@@ -25,7 +25,7 @@ namespace ZalraRen.Data
         public DateTime? PAppraisalDate { get; set; }
         public PAppraisalItem PAppraisalItem_FK { get; set; }
         public Guid PAppraisalOID { get; set; }
-        public string PersonnelType { get; set; }
+        public int? PersonnelType { get; set; }
         public bool? StartFlowFlag { get; set; }
         public string Status { get; set; }
         public Guid Sys_Creater { get; set; }

@@ -5,9 +5,9 @@ namespace ZalraRen.Data
 {
     public class PAppraisalDetail
     {
-        public string AppraisalLevel { get; set; }
+        public int? AppraisalLevel { get; set; }
         public string AppraiserName { get; set; }
-        public string AppraiserOid { get; set; }
+        public Guid AppraiserOid { get; set; }
         public string Backup1 { get; set; }
         public string Backup2 { get; set; }
         public string Backup3 { get; set; }
@@ -16,8 +16,8 @@ namespace ZalraRen.Data
         public bool? DelFlag { get; set; }
         public DateTime? EditDate { get; set; }
         public Guid EditUserId { get; set; }
-        public int? GoodNo { get; set; }
-        public string IDN { get; set; }
+        public int GoodNo { get; set; }
+        public int? IDN { get; set; }
         public bool? IsAppraisal { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFlowEnd { get; set; }
@@ -27,12 +27,12 @@ namespace ZalraRen.Data
         public PAppraisal PAppraisal_FK { get; set; }
         public Guid PAppraisalDetailOID { get; set; }
         public string PAppraisalItemPrice { get; set; }
-        public int? PassNo { get; set; }
+        public int PassNo { get; set; }
         public bool? StartFlowFlag { get; set; }
         public string Status { get; set; }
         public Guid Sys_Creater { get; set; }
         public DateTime? Sys_CreateTime { get; set; }
-        public int? UnPassNo { get; set; }
+        public int UnPassNo { get; set; }
         public Guid UserID { get; set; }
         public string UserName { get; set; }
         public const string PropertyNameAppraiserOid = "AppraiserOid";

@@ -14,7 +14,7 @@ namespace ZalraRen.Data
         public DateTime? EditDate { get; set; }
         public Guid EditUserId { get; set; }
         public bool? Enabel { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? IsTemp { get; set; }

@@ -6,11 +6,12 @@ namespace ZalraRen.Data
     public class PAssessGroupUserMap
     {
         public Guid AssessGroup_FK { get; set; }
+        [Key]
         public Guid AssGroupUserMap { get; set; }
         public bool? DelFlag { get; set; }
         public DateTime? EditDate { get; set; }
         public Guid EditUserId { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? IsInCharge { get; set; }

@@ -11,15 +11,15 @@ namespace ZalraRen.Data
         public Guid AssessMentDetailOid { get; set; }
         public PAssessGroup AssGroup_FK { get; set; }
         public PAssessmentItem AssItem_FK { get; set; }
-        public string AssScore { get; set; }
+        public double? AssScore { get; set; }
         public bool? DelFlag { get; set; }
         public Guid DepartmentOid { get; set; }
         public DateTime? EditDate { get; set; }
         public Guid EditUserId { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFlowEnd { get; set; }
-        public bool? IsPartyOrDepart { get; set; }
+        public int? IsPartyOrDepart { get; set; }
         public bool? IsTemp { get; set; }
         public bool? IsValid { get; set; }
         public int? OrderNo { get; set; }

@@ -12,7 +12,7 @@ namespace ZalraRen.Data
         public Guid EditUserId { get; set; }
         public string EntityTableName { get; set; }
         public string EntityTitle { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? IsTemp { get; set; }

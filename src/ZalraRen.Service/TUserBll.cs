@@ -10,6 +10,7 @@ namespace ZalraRen.Service
     {
         TUser GetUserByLoginId(string loginId);
         IList<TUser> FindListByDomainName(ref JqGridParam jqgridparam, string domainName);
+        IList<TUser> FindBranchPartyMembers(string companyId, string branchId);
     }
 
     public class TUserBll : BaseBll<TUser>, ITUserBll
@@ -23,6 +24,16 @@ namespace ZalraRen.Service
         public IList<TUser> FindListByDomainName(ref JqGridParam jqgridparam, string domainName)
         {
             return FindListByPropertyHql(ref jqgridparam, new[] { "DomainName" }, new[] { domainName }, new[] { "=" });
+        }
+
+        /// <summary>The members of a party branch (PartyBranch_FK), and of a company (CompanyID) when one is given.</summary>
+        public IList<TUser> FindBranchPartyMembers(string companyId, string branchId)
+        {
+            var names = new List<string>();
+            var values = new List<string>();
+            if (!string.IsNullOrEmpty(companyId)) { names.Add("CompanyID"); values.Add(companyId); }
+            if (!string.IsNullOrEmpty(branchId)) { names.Add("PartyBranch_FK"); values.Add(branchId); }
+            return FindListByPropertyHql(names.ToArray(), values.ToArray(), names.Select(n => "=").ToArray(), "");
         }
     }
 }

@@ -7,7 +7,6 @@ using System.Globalization;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Web.Security;
-using ZalraRen.Web;
 using ZalraRen.Utility;
 using ZalraRen.Service;
 using ZalraRen.Data;

@@ -1,8 +1,6 @@
 using ZalraRen.Data;
 using ZalraRen.Service;
 using ZalraRen.Utility;
-using Npoi.Mapper;
-using NPOI.XSSF.UserModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -10,8 +10,6 @@ using System.Globalization;
 using ZalraRen.Service;
 using ZalraRen.Data;
 using ZalraRen.Utility;
-using ZalraRen.Web;
-using ZalraRen.Common;
 
 namespace ZalraRen.Areas.PartyPlatform.Controllers
 { 

@@ -1,13 +1,10 @@
 using System;
-using System.Data.Entity.Validation;
 using System.Web.Mvc;
 using ZalraRen.Utility;
-using NPOI.OpenXmlFormats.Dml;
 using ZalraRen.Data;
 using ZalraRen.Service;
 using System.Collections.Generic;
 using System.Linq;
-using Spring.Context.Support;
 using System.Collections;
 
 namespace ZalraRen.Areas.PartyPlatform.Controllers

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Web;
 using System.Web.Mvc;
 using ZalraRen.Utility;
-using LitJSON;
 using Newtonsoft.Json.Linq;
 using System.Data.OleDb;
 using Newtonsoft.Json;

@@ -9,7 +9,6 @@ using ZalraRen.Utility;
 using System.Diagnostics;
 using System.Text;
 using Newtonsoft.Json;
-using Fenritia.Common.Tools;
 using System.Collections;
 
 namespace ZalraRen.Areas.PartyPlatform.Controllers
