@@ -11,6 +11,7 @@ namespace ZalraRen.Service
         TUser GetUserByLoginId(string loginId);
         IList<TUser> FindListByDomainName(ref JqGridParam jqgridparam, string domainName);
         IList<TUser> FindListByKeyWords(ref JqGridParam jqgridparam, string keywords, string companyID);
+        IList<TUser> FindBranchPartyMembers(string companyId, string branchId);
     }
 
     public class TUserBll : BaseBll<TUser>, ITUserBll
@@ -32,6 +33,16 @@ namespace ZalraRen.Service
             var f = KeyWords(keywords);
             if (!string.IsNullOrEmpty(companyID)) f.And("x.CompanyID = :company", "company", Guid.Parse(companyID));
             return Find(ref jqgridparam, true, f);
+        }
+
+        /// <summary>The members of a party branch (PartyBranch_FK), and of a company (CompanyID) when one is given.</summary>
+        public IList<TUser> FindBranchPartyMembers(string companyId, string branchId)
+        {
+            var names = new List<string>();
+            var values = new List<string>();
+            if (!string.IsNullOrEmpty(companyId)) { names.Add("CompanyID"); values.Add(companyId); }
+            if (!string.IsNullOrEmpty(branchId)) { names.Add("PartyBranch_FK"); values.Add(branchId); }
+            return FindListByPropertyHql(names.ToArray(), values.ToArray(), names.Select(n => "=").ToArray(), "");
         }
     }
 }
