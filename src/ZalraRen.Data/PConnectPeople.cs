@@ -10,7 +10,7 @@ namespace ZalraRen.Data
         public string Backup3 { get; set; }
         public string Backup4 { get; set; }
         public string Backup5 { get; set; }
-        public string BranchID { get; set; }
+        public Guid BranchID { get; set; }
         public string BranchName { get; set; }
         public Guid CompanyID { get; set; }
         public string ConnectUserName { get; set; }
@@ -19,7 +19,7 @@ namespace ZalraRen.Data
         public DateTime? EditDate { get; set; }
         public Guid EditUserId { get; set; }
         public string Host { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? IsTemp { get; set; }
@@ -28,11 +28,11 @@ namespace ZalraRen.Data
         public Guid OrgID { get; set; }
         public string OrgName { get; set; }
         public string ParticipantsNumber { get; set; }
-        public Guid? PConnectPeopleOID { get; set; }
+        public Guid PConnectPeopleOID { get; set; }
         public string PConnectPeopleTheme { get; set; }
         public string Post { get; set; }
-        public string RealScore { get; set; }
-        public string Score { get; set; }
+        public double? RealScore { get; set; }
+        public double? Score { get; set; }
         public bool? StartFlowFlag { get; set; }
         public string Status { get; set; }
         public Guid Sys_Creater { get; set; }

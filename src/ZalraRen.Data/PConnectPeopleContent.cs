@@ -13,20 +13,21 @@ namespace ZalraRen.Data
         public bool? DelFlag { get; set; }
         public DateTime? EditDate { get; set; }
         public Guid EditUserId { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? IsTemp { get; set; }
         public bool? IsValid { get; set; }
         public string Opinion { get; set; }
         public int? OrderNo { get; set; }
-        public string OrgID { get; set; }
+        public Guid? OrgID { get; set; }
         public string OrgName { get; set; }
-        public string PConnectPeople_FK { get; set; }
-        public Guid? PConnectPeopleOID { get; set; }
+        public Guid PConnectPeople_FK { get; set; }
+        [Key]
+        public Guid PConnectPeopleOID { get; set; }
         public string PConnectPeopleTheme { get; set; }
-        public string RealScore { get; set; }
-        public string Score { get; set; }
+        public double? RealScore { get; set; }
+        public double? Score { get; set; }
         public bool? StartFlowFlag { get; set; }
         public string Status { get; set; }
         public Guid? Sys_Creater { get; set; }

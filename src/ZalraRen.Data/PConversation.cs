@@ -14,15 +14,15 @@ namespace ZalraRen.Data
         public bool? DelFlag { get; set; }
         public DateTime? EditDate { get; set; }
         public Guid EditUserId { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? IsTemp { get; set; }
         public bool? IsValid { get; set; }
         public int? OrderNo { get; set; }
-        public string OrgID { get; set; }
+        public Guid OrgID { get; set; }
         public string OrgName { get; set; }
-        public string PartyBranchID { get; set; }
+        public Guid PartyBranchID { get; set; }
         public string PartyBranchName { get; set; }
         public Guid PConversationOID { get; set; }
         public string Post { get; set; }

@@ -15,7 +15,7 @@ namespace ZalraRen.Data
         public Guid EditUserId { get; set; }
         public string EleContent { get; set; }
         public string ElectionType { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? IsPublic { get; set; }

@@ -19,17 +19,17 @@ namespace ZalraRen.Data
         public string HonorFileName { get; set; }
         public string HonorName { get; set; }
         public string HonorType { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? IsTemp { get; set; }
         public bool? IsValid { get; set; }
         public int? OrderNo { get; set; }
         public string Owner { get; set; }
-        public string OwnerID { get; set; }
+        public Guid? OwnerID { get; set; }
         public Guid PHonorOID { get; set; }
-        public string RealScore { get; set; }
-        public string Score { get; set; }
+        public double? RealScore { get; set; }
+        public double? Score { get; set; }
         public bool? StartFlowFlag { get; set; }
         public string Status { get; set; }
         public Guid? Sys_Creater { get; set; }

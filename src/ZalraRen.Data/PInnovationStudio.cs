@@ -16,7 +16,7 @@ namespace ZalraRen.Data
         public DateTime? EditDate { get; set; }
         public Guid EditUserId { get; set; }
         public string Education { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public string InnovationField { get; set; }
         public string InnovationStudioName { get; set; }
         public bool? IsChecked { get; set; }
@@ -29,14 +29,14 @@ namespace ZalraRen.Data
         public string Opinion4 { get; set; }
         public int? OrderNo { get; set; }
         public string OrgName { get; set; }
-        public Guid? PersonInCharge { get; set; }
+        public string PersonInCharge { get; set; }
         public string Phone { get; set; }
         public Guid PInnovationStudioOID { get; set; }
         public string Post { get; set; }
         public string Prize { get; set; }
-        public string RealScore { get; set; }
+        public double? RealScore { get; set; }
         public string Remark { get; set; }
-        public string Score { get; set; }
+        public double? Score { get; set; }
         public bool? StartFlowFlag { get; set; }
         public string Status { get; set; }
         public Guid Sys_Creater { get; set; }

@@ -12,11 +12,11 @@ namespace ZalraRen.Data
         public string Backup4 { get; set; }
         public string Backup5 { get; set; }
         public Guid CompanyID { get; set; }
-        public DateTime? CurrPostTime { get; set; }
+        public string CurrPostTime { get; set; }
         public bool? DelFlag { get; set; }
         public DateTime? EditDate { get; set; }
         public Guid EditUserId { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? IsTemp { get; set; }
@@ -25,7 +25,7 @@ namespace ZalraRen.Data
         public int? OrderNo { get; set; }
         public Guid PLeaderOID { get; set; }
         public string Post { get; set; }
-        public DateTime? SamePostTime { get; set; }
+        public string SamePostTime { get; set; }
         public bool? StartFlowFlag { get; set; }
         public string Status { get; set; }
         public Guid Sys_Creater { get; set; }

@@ -5,7 +5,7 @@ namespace ZalraRen.Data
 {
     public class PParticipant
     {
-        public string Age { get; set; }
+        public int? Age { get; set; }
         public string Backup1 { get; set; }
         public string Backup2 { get; set; }
         public string Backup3 { get; set; }
@@ -17,7 +17,7 @@ namespace ZalraRen.Data
         public string Education { get; set; }
         public Guid Entity { get; set; }
         public Guid EntityType { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? IsTemp { get; set; }
@@ -30,13 +30,13 @@ namespace ZalraRen.Data
         public string ParticipantName { get; set; }
         public string Post { get; set; }
         public Guid PParticipantOID { get; set; }
-        public string RealScore { get; set; }
-        public string Score { get; set; }
+        public double? RealScore { get; set; }
+        public double? Score { get; set; }
         public bool? StartFlowFlag { get; set; }
         public string Status { get; set; }
         public Guid Sys_Creater { get; set; }
         public DateTime? Sys_CreateTime { get; set; }
-        public string WorkAge { get; set; }
+        public int? WorkAge { get; set; }
         public string WorkTitle { get; set; }
         public const string PropertyNameEntity = "Entity";
     }

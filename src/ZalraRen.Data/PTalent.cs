@@ -15,7 +15,7 @@ namespace ZalraRen.Data
         public bool? DelFlag { get; set; }
         public DateTime? EditDate { get; set; }
         public Guid EditUserId { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? IsTemp { get; set; }
@@ -33,7 +33,7 @@ namespace ZalraRen.Data
         public string RegistrationStatus { get; set; }
         public string RegistrationUnit { get; set; }
         public DateTime? RegistrationValidTime { get; set; }
-        public string RegistrationYear { get; set; }
+        public int? RegistrationYear { get; set; }
         public bool? StartFlowFlag { get; set; }
         public string Status { get; set; }
         public Guid Sys_Creater { get; set; }

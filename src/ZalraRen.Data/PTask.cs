@@ -18,7 +18,7 @@ namespace ZalraRen.Data
         public DateTime? EditDate { get; set; }
         public Guid EditUserId { get; set; }
         public Guid EntityType { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? IsTemp { get; set; }
@@ -26,10 +26,10 @@ namespace ZalraRen.Data
         public DateTime? LimitDate { get; set; }
         public int? OrderNo { get; set; }
         public Guid PTaskOID { get; set; }
-        public string RealScore { get; set; }
+        public double? RealScore { get; set; }
         public string ReceiveDept { get; set; }
         public string ReceiveDeptID { get; set; }
-        public string Score { get; set; }
+        public double? Score { get; set; }
         public bool? StartFlowFlag { get; set; }
         public string Status { get; set; }
         public Guid Sys_Creater { get; set; }

@@ -17,7 +17,7 @@ namespace ZalraRen.Data
         public string Handler { get; set; }
         public Guid HandlerID { get; set; }
         public DateTime? HandleTime { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? IsOverdue { get; set; }
@@ -27,11 +27,11 @@ namespace ZalraRen.Data
         public int? OrderNo { get; set; }
         public PTask PTask_FK { get; set; }
         public Guid PTaskHandleOID { get; set; }
-        public string RealScore { get; set; }
+        public double? RealScore { get; set; }
         public string ReceiveDept { get; set; }
         public string ReceiveDeptID { get; set; }
         public string Result { get; set; }
-        public string Score { get; set; }
+        public double? Score { get; set; }
         public string ScoreReason { get; set; }
         public bool? StartFlowFlag { get; set; }
         public string Status { get; set; }

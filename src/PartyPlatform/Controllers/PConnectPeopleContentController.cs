@@ -10,12 +10,7 @@ using System.Web.Mvc;
 
 using ZalraRen.Data;
 using ZalraRen.Utility;
-using ZalraRen.Main;
 using ZalraRen.Service;
-using ZalraRen.Utility.Export;
-using System.Web.Extension.Mvc;
-using System.Web.Extension;
-using Utility.Log;
 #endregion
 namespace ZalraRen.Areas.PartyPlatform.Controllers
 {

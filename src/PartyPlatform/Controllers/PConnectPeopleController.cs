@@ -1,25 +1,15 @@
 using ZalraRen.Data;
-using Npoi.Mapper;
-using NPOI.HSSF.UserModel;
-using NPOI.SS.UserModel;
-using NPOI.XWPF.UserModel;
 using ZalraRen.Service;
-using ZalraRen.Service.Impl;
 using ZalraRen.Utility;
 using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.Diagnostics;
-using ZalraRen.Utility.Word;
-using Microsoft.Office.Interop.Word;
-using ZalraRen.Utility.Office;
 using System.Drawing.Imaging;
 using System.Linq;
 using System.Web;
 using System.Web.Mvc;
 using System.Web.Security;
-using ZalraRen.WebUI.Common;
-using ZalraRen.Utility.Excel;
 
 namespace ZalraRen.Areas.PartyPlatform.Controllers
 {

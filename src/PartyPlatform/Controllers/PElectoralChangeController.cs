@@ -253,7 +253,6 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 {
                     entity.ElectionOID = Guid.NewGuid();
                 }
-                entity.ElectionOID = formT.ElectionOID;
                 entity.ElectionTitle = formT.ElectionTitle;
                 entity.ElectionContent = formT.ElectionContent;
                 entity.ElectionType = formT.ElectionType;

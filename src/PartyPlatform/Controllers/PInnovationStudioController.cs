@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using System.Web.Mvc;
-using CloudPlus.Utility;
 using ZalraRen.Data;
 using ZalraRen.Service;
-using Spring.Web.Mvc;
 using ZalraRen.Utility;
 
 namespace ZalraRen.Areas.PartyPlatform.Controllers
@@ -37,7 +35,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                        PInnovationStudioOID=entity.PInnovationStudioOID,
                        InnovationStudioName=entity.InnovationStudioName,
                        PersonInCharge=entity.PersonInCharge,
-                       PersonInCharge_Text = !string.IsNullOrEmpty(entity.PersonInCharge) ? this._ITUserBll.FindEntityByGet(Guid.Parse(entity.PersonInCharge)).UserName : "",
+                       PersonInCharge_Text = entity.PersonInCharge.IsGuid() ? this._ITUserBll.FindEntityByGet(Guid.Parse(entity.PersonInCharge)).UserName : "",
                        OrgName=entity.OrgName,
                        Education=entity.Education,
                        WorkTitle=entity.WorkTitle,

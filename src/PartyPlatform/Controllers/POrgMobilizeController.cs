@@ -1,7 +1,6 @@
 using ZalraRen.Data;
 using ZalraRen.Service;
 using ZalraRen.Utility;
-using ZalraRen.Utility.Tree;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -6,7 +6,6 @@ using System.Web.Mvc;
 using ZalraRen.Data;
 using ZalraRen.Service;
 using ZalraRen.Utility;
-using System.Data.Entity.Validation;
 using System.Collections;
 using System.Globalization;
 namespace ZalraRen.Areas.PartyPlatform.Controllers

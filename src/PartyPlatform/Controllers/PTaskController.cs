@@ -323,7 +323,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                     // 先删除掉该任务的所有任务处置情况
                     IList<PTaskHandle> pHandleBeforeList = new List<PTaskHandle>(); ;
                     JqGridParam jqgridparam = new JqGridParam();
-                    pHandleBeforeList = _IPTaskHandleBll.FindListByForeignKeys(ref jqgridparam, "", KeyValue);
+                    pHandleBeforeList = _IPTaskHandleBll.FindListByForeignKeys(ref jqgridparam, "", entity.PTaskOID.ToString());
                     foreach (PTaskHandle item in pHandleBeforeList)
                     {
                         _IPTaskHandleBll.Delete(item);
