@@ -18,7 +18,7 @@ namespace ZalraRen.Data
         public string EditContent { get; set; }
         public DateTime? EditDate { get; set; }
         public string ExamScore { get; set; }
-        public string ExamTimeLimit { get; set; }
+        public int? ExamTimeLimit { get; set; }
         public string FullScreen { get; set; }
         public int? Hits { get; set; }
         public string Inputer { get; set; }
@@ -53,8 +53,8 @@ namespace ZalraRen.Data
         public string ScorePublicType { get; set; }
         public string Teacher { get; set; }
         public int? TestHits { get; set; }
-        public string TimeLimitBegin { get; set; }
-        public string TimeLimitEnd { get; set; }
+        public DateTime? TimeLimitBegin { get; set; }
+        public DateTime? TimeLimitEnd { get; set; }
         public string Title { get; set; }
         public string TitleFontColor { get; set; }
         public int? TotalPeopleNums { get; set; }

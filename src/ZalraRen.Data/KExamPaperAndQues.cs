@@ -9,7 +9,7 @@ namespace ZalraRen.Data
         public Guid CreateUserId { get; set; }
         public bool? DelFlag { get; set; }
         public string EditContent { get; set; }
-        public DateTime EditDate { get; set; }
+        public DateTime? EditDate { get; set; }
         public string Intro { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFlowEnd { get; set; }
@@ -22,7 +22,7 @@ namespace ZalraRen.Data
         public int PaperAndQuesId { get; set; }
         public string PaperAndQuesName { get; set; }
         public KExamPaper PaperId { get; set; }
-        public string PerScore { get; set; }
+        public float? PerScore { get; set; }
         public string QuesIds { get; set; }
         public string QuesType { get; set; }
         public string Title { get; set; }

@@ -17,7 +17,7 @@ namespace ZalraRen.Data
         public Guid CreateUserId { get; set; }
         public bool? DelFlag { get; set; }
         public string Depth { get; set; }
-        public DateTime EditDate { get; set; }
+        public DateTime? EditDate { get; set; }
         public bool? Enable { get; set; }
         public string InputerName { get; set; }
         public string intro { get; set; }

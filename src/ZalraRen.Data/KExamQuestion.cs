@@ -11,7 +11,7 @@ namespace ZalraRen.Data
         public bool? DelFlag { get; set; }
         public int? Difficulty { get; set; }
         public string EditContent { get; set; }
-        public DateTime EditDate { get; set; }
+        public DateTime? EditDate { get; set; }
         public string ExamPaperClassId { get; set; }
         public string Inputer { get; set; }
         public bool? IsChecked { get; set; }

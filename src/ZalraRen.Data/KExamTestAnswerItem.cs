@@ -10,7 +10,7 @@ namespace ZalraRen.Data
         public bool? DelFlag { get; set; }
         public string EditContent { get; set; }
         public DateTime? EditDate { get; set; }
-        public int? GetScore { get; set; }
+        public float? GetScore { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? IsRight { get; set; }

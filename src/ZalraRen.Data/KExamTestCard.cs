@@ -10,7 +10,7 @@ namespace ZalraRen.Data
         public DateTime CreateTime { get; set; }
         public Guid CreateUserId { get; set; }
         public bool? DelFlag { get; set; }
-        public string DeptId { get; set; }
+        public Guid DeptId { get; set; }
         public string DeptName { get; set; }
         public string EditContent { get; set; }
         public DateTime? EditDate { get; set; }
@@ -33,7 +33,7 @@ namespace ZalraRen.Data
         public int? PaperId { get; set; }
         public string QuestionSerialNum { get; set; }
         public string Remark { get; set; }
-        public float Score { get; set; }
+        public double? Score { get; set; }
         public string SessionRnd { get; set; }
         public string SubjectiveScore { get; set; }
         public string SubmitAnswer { get; set; }

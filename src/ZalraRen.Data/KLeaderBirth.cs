@@ -10,7 +10,7 @@ namespace ZalraRen.Data
         public string Backup3 { get; set; }
         public string Backup4 { get; set; }
         public string Backup5 { get; set; }
-        public string Birthday { get; set; }
+        public DateTime? Birthday { get; set; }
         public string BriefIntro { get; set; }
         public Guid CompanyID { get; set; }
         public bool? DelFlag { get; set; }
@@ -18,7 +18,7 @@ namespace ZalraRen.Data
         public DateTime? EditDate { get; set; }
         public Guid EditUserId { get; set; }
         public string HeadImg { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? IsTemp { get; set; }
@@ -29,7 +29,7 @@ namespace ZalraRen.Data
         [Key]
         public Guid PLeaderBirthOID { get; set; }
         public int? PV { get; set; }
-        public string StartFlowFlag { get; set; }
+        public bool? StartFlowFlag { get; set; }
         public string Status { get; set; }
         public Guid Sys_Creater { get; set; }
         public DateTime? Sys_CreateTime { get; set; }

@@ -20,29 +20,29 @@ namespace ZalraRen.Data
         public Guid EditUserId { get; set; }
         public int? FileType { get; set; }
         public string FileUrl { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFlowEnd { get; set; }
-        public string isPublic { get; set; }
+        public int? isPublic { get; set; }
         public bool? IsTemp { get; set; }
         public bool? IsTop { get; set; }
         public bool? IsValid { get; set; }
         public string KeyWords { get; set; }
         public Guid KStudyOID { get; set; }
-        public string NegativeNum { get; set; }
+        public int? NegativeNum { get; set; }
         public int? OrderNo { get; set; }
-        public string PositiveNum { get; set; }
+        public int? PositiveNum { get; set; }
         public DateTime? Publish_Date { get; set; }
         public string Publish_Dept { get; set; }
         public int? PV { get; set; }
-        public string RealScore { get; set; }
-        public string Score { get; set; }
+        public double? RealScore { get; set; }
+        public double? Score { get; set; }
         public string Source { get; set; }
         public bool? StartFlowFlag { get; set; }
         public string Status { get; set; }
         public string StudyName { get; set; }
         public string StudySubName { get; set; }
-        public string StudyType { get; set; }
+        public int? StudyType { get; set; }
         public Guid Sys_Creater { get; set; }
         public DateTime? Sys_CreateTime { get; set; }
         public const string PropertyNameFileType = "FileType";

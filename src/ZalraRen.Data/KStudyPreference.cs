@@ -16,8 +16,8 @@ namespace ZalraRen.Data
         public bool? DelFlag { get; set; }
         public DateTime? EditDate { get; set; }
         public Guid EditUserId { get; set; }
-        public string FileType { get; set; }
-        public string IDN { get; set; }
+        public int? FileType { get; set; }
+        public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? IsTemp { get; set; }
@@ -27,8 +27,8 @@ namespace ZalraRen.Data
         public string Page { get; set; }
         public string PreferContent { get; set; }
         public int? PreferType { get; set; }
-        public string RealScore { get; set; }
-        public string Score { get; set; }
+        public double? RealScore { get; set; }
+        public double? Score { get; set; }
         public bool? StartFlowFlag { get; set; }
         public string Status { get; set; }
         public KStudy Study_FK { get; set; }
@@ -37,7 +37,7 @@ namespace ZalraRen.Data
         public DateTime? Sys_CreateTime { get; set; }
         public Guid UserID { get; set; }
         public string UserName { get; set; }
-        public DateTime? ViewTime { get; set; }
+        public int? ViewTime { get; set; }
         public const string PropertyNameIsValid = "IsValid";
         public const string PropertyNamePreferType = "PreferType";
         public const string PropertyNameStudy_FK = "Study_FK";

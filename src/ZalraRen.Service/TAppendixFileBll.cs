@@ -9,6 +9,7 @@ namespace ZalraRen.Service
     public interface ITAppendixFileBll : IBaseBll<TAppendixFile>
     {
         IList<TAppendixFile> FindListByEntityId(string entityId);
+        bool IsEntityHasAppdixFile(string entityId);
     }
 
     public class TAppendixFileBll : BaseBll<TAppendixFile>, ITAppendixFileBll
@@ -17,6 +18,12 @@ namespace ZalraRen.Service
         public IList<TAppendixFile> FindListByEntityId(string entityId)
         {
             return FindListByPropertyHql(new[] { "Entity" }, new[] { entityId }, new[] { "=" }, "UploadDate");
+        }
+
+        /// <summary>Whether a record has a file attached.</summary>
+        public bool IsEntityHasAppdixFile(string entityId)
+        {
+            return FindListByEntityId(entityId).Count > 0;
         }
     }
 }

@@ -10,6 +10,7 @@ namespace ZalraRen.Service
     {
         TUser GetUserByLoginId(string loginId);
         IList<TUser> FindListByDomainName(ref JqGridParam jqgridparam, string domainName);
+        IList<TUser> FindListByKeyWords(ref JqGridParam jqgridparam, string keywords, string companyId);
     }
 
     public class TUserBll : BaseBll<TUser>, ITUserBll
@@ -23,6 +24,14 @@ namespace ZalraRen.Service
         public IList<TUser> FindListByDomainName(ref JqGridParam jqgridparam, string domainName)
         {
             return FindListByPropertyHql(ref jqgridparam, new[] { "DomainName" }, new[] { domainName }, new[] { "=" });
+        }
+
+        /// <summary>The users with the keywords, of the company when given.</summary>
+        public IList<TUser> FindListByKeyWords(ref JqGridParam jqgridparam, string keywords, string companyId)
+        {
+            var f = KeyWords(keywords);
+            if (!string.IsNullOrEmpty(companyId)) f.And("x.CompanyID = :company", "company", Guid.Parse(companyId));
+            return Find(ref jqgridparam, true, f);
         }
     }
 }

@@ -6,7 +6,6 @@ using System.Web.Mvc;
 using ZalraRen.Service;
 using ZalraRen.Data;
 using ZalraRen.Utility;
-using ZalraRen.Common;
 using System.Collections.Generic;
 
 namespace ZalraRen.Areas.ExaminationSystem.Controllers

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.Entity.Validation;
 using System.Diagnostics;
 using System.Linq;
 using System.Text;
@@ -13,7 +12,6 @@ using ZalraRen.Utility;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
 using NPOI.XSSF.UserModel;
-using Npoi.Mapper;
 using System.IO;
 
 namespace ZalraRen.Areas.ExaminationSystem.Controllers
@@ -675,6 +673,7 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
             var guid = string.Format("~/Resource/UploadFile/KExamQuestion/{0}", System.Guid.NewGuid().ToString() + Path.GetExtension(FileName));
 
             var serverPath = Server.MapPath(guid);
+            Directory.CreateDirectory(Path.GetDirectoryName(serverPath));
   
             if (!System.IO.File.Exists(serverPath))
             {
@@ -738,7 +737,7 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
                             OptionNum = Convert.ToInt32(record.GetCell(4, missingCellPolicy).NumericCellValue),//备选答案数量
 
                             QuesClassId = _IKExamQuesClassBll.FindEntityByGet(Convert.ToInt32(record.GetCell(5, missingCellPolicy).NumericCellValue)),//试卷类型
-                            QuesTypeId = _IKExamQuesTypeBll.FindEntityByGet(Convert.ToInt32(record.GetCell(6, missingCellPolicy).NumericCellValue)), //题目类型
+                            QuesTypeId = _IKExamQuesTypeBll.FindEntityByGet(GetCellValueAsString(record.GetCell(6, missingCellPolicy))), //题目类型
                             Difficulty = Convert.ToInt32(record.GetCell(7, missingCellPolicy).NumericCellValue),//难度系数
                             QuestionScore = Convert.ToSingle(record.GetCell(8, missingCellPolicy) == null ? 0 : record.GetCell(8, missingCellPolicy).NumericCellValue),//题目所占分数
                             isPublic = Convert.ToBoolean(record.GetCell(9, missingCellPolicy).NumericCellValue),//是否公开

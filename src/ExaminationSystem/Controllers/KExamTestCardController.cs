@@ -689,7 +689,7 @@ int? lasttime = (entity.ExamTimeLimit - hasusedtime)*60;
                 }
                 else
                 {
-                    keyi=ketailist.SingleOrDefault(m=>m.QuestionId.QuestionId==Convert.ToInt32((i.Name).Split('-').First()));
+                    keyi=ketailist.SingleOrDefault(m=>m.QuestionId.QuestionId==Convert.ToInt32((i.Name).Split('-').First())) ?? new KExamTestAnswerItem();
                 }
 
                 keyi.PaperId = _IKExamPaperBll.FindEntityByGet(int.Parse(PaperId));
@@ -805,7 +805,7 @@ int? lasttime = (entity.ExamTimeLimit - hasusedtime)*60;
                 }
                 else
                 {
-                    keyi = ketailist.SingleOrDefault(m => m.QuestionId.QuestionId == Convert.ToInt32((i.Name).Split('-').First()));
+                    keyi = ketailist.SingleOrDefault(m => m.QuestionId.QuestionId == Convert.ToInt32((i.Name).Split('-').First())) ?? new KExamTestAnswerItem();
                 }
 
                 keyi.PaperId = _IKExamPaperBll.FindEntityByGet(int.Parse(PaperId));

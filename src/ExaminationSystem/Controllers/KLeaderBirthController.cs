@@ -5,8 +5,6 @@ using System.Web;
 using System.Web.Mvc;
 using System.Text.RegularExpressions;
 using System.Diagnostics;
-using Spring.Web.Mvc;
-using Spring.Context;
 using ZalraRen.Data;
 using ZalraRen.Service;
 using ZalraRen.Utility;

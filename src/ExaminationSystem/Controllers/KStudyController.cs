@@ -8,13 +8,8 @@ using System.Linq;
 using System.Web;
 using System.Web.Mvc;
 
-using ZalraRen.Web;
 using ZalraRen.Utility;
 using ZalraRen.Service;
-using ZalraRen.Framework;
-using ZalraRen.UIUtility;
-using Spring.Context;
-using ZalraRen.Web.Controllers;
 using System.IO;
 using NPOI.XSSF.UserModel;
 using NPOI.SS.UserModel;

@@ -360,7 +360,7 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
                     entity.IsValid = true;
                     _IKStudyPreferenceBll.SaveOrUpdate(entity);
 
-                    studyEntity.CV = studyEntity.CV + 1;
+                    studyEntity.CV = (studyEntity.CV ?? 0) + 1;
                     
                     _IKStudyBll.SaveOrUpdate(studyEntity);
                     return Content("1");
