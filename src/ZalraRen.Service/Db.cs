@@ -49,7 +49,7 @@ namespace ZalraRen.Service
             mapper.BeforeMapProperty += (insp, member, prop) =>
             {
                 var t = member.LocalMember.GetPropertyOrFieldType();
-                if (t == typeof(string)) prop.Type(NHibernateUtil.StringClob);
+                if (t == typeof(string)) { prop.Type(NHibernateUtil.StringClob); prop.Length(1000000); }
                 if (t == typeof(byte[])) prop.Type(NHibernateUtil.BinaryBlob);
                 if (t == typeof(decimal) || t == typeof(decimal?)) { prop.Precision(18); prop.Scale(4); }
             };
