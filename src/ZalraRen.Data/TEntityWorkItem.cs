@@ -21,6 +21,10 @@ namespace ZalraRen.Data
         public string Version { get; set; }
         public string WorkItemCaption { get; set; }
         public string WorkItemId { get; set; }
+        /// <summary>The engine's activity definition (LeaveApply_Wor1_Act2), activity instance and the work item this one was sent from.</summary>
+        public string ActDefId { get; set; }
+        public string ActInstId { get; set; }
+        public string FromWorkItemId { get; set; }
         public const string PropertyNameEntity = "Entity";
         public const string PropertyNameEntityType = "EntityType";
         public const string PropertyNameStartTime = "StartTime";

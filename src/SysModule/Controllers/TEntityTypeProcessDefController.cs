@@ -15,10 +15,8 @@ namespace ZalraRen.Areas.SysModule.Controllers
     using System.Collections;
     using System.Diagnostics;
 
-	using Spring.Web.Mvc;
     using ZalraRen.Data;
     using ZalraRen.Service;
-    using WelraroCloudPlus.Utility;
     using ZalraRen.Utility;
     using ZalraRen.Areas.SysModule.Controllers;
     using System.Net.Http;

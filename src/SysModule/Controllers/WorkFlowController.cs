@@ -13,6 +13,7 @@ using ZalraRen.Utility;
 using System.Configuration;
 using Newtonsoft.Json.Linq;
 using ZalraRen.Areas.SysModule.Models;
+using WorkItemModel = ZalraRen.Areas.SysModule.Models.WorkItemListModel;
 
 
 namespace ZalraRen.Areas.SysModule.Controllers
