@@ -37,11 +37,12 @@ namespace ZalraRen.Tests
 
         static string AppUrl(Web web, string item) { return (string)web.Json("/SysModule/WorkFlow/getWorkItemAppUrl", "workitemid", item)["appUrl"]; }
 
-        static string Proc(Web w, string item)
+        static string Param(Web w, string item, string name)
         {
-            string url = AppUrl(w, item);
-            return url.Split('?')[1].Split('&').First(p => p.StartsWith("procInstId=")).Substring(11);
+            return AppUrl(w, item).Split('?')[1].Split('&').First(p => p.StartsWith(name + "=")).Substring(name.Length + 1);
         }
+
+        static string Proc(Web w, string item) { return Param(w, item, "procInstId"); }
 
         static JToken Submit(Web w, string item)
         {
@@ -135,6 +136,7 @@ namespace ZalraRen.Tests
             string again = Item(admin, rec[1] + "-提交申请");
             Assert.Equal("成功分配", Op(admin, "WF_NEXT", "workItemid", again, "operaters", Leader, "appID", ""));
             string lead = Item(leader, rec[1] + "-部门负责人审批");
+            Assert.Contains(leader.Json("/SysModule/WorkFlow/getActersForCurActivity", "procActId", Param(leader, lead, "procActId")), u => (string)u["UserId"] == Dept);
             Assert.Equal("成功转签", Op(leader, "WF_SIGNTO", "workItemid", lead, "operaterstr", Dept, "appId", ""));
             string signed = Item(dept, rec[1]);
             Assert.Equal("成功终止", Op(dept, "WF_ABORT", "workItemId", signed));
