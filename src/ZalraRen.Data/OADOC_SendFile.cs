@@ -12,7 +12,7 @@ namespace ZalraRen.Data
         public string CopySend { get; set; }
         public string Copyto { get; set; }
         public DateTime? CreateTime { get; set; }
-        public Guid? CreateUserId { get; set; }
+        public Guid CreateUserId { get; set; }
         public bool? DelFlag { get; set; }
         public string DocNO { get; set; }
         public string DocType { get; set; }
@@ -22,10 +22,10 @@ namespace ZalraRen.Data
         public string DraftManLeaderPhone { get; set; }
         public string DraftManPhone { get; set; }
         public DateTime? EditDate { get; set; }
-        public Guid? EditUserId { get; set; }
+        public Guid EditUserId { get; set; }
         public string FileCharger { get; set; }
         public string GeneralChecker { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public string InstanceID { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFlowEnd { get; set; }
@@ -34,7 +34,7 @@ namespace ZalraRen.Data
         public bool? IsValid { get; set; }
         public string KeyWords { get; set; }
         public string Memo { get; set; }
-        public string OADOC_NOInit_FK { get; set; }
+        public Guid OADOC_NOInit_FK { get; set; }
         public string OADOC_NOInitResOID { get; set; }
         public Guid OADOC_SendFileOID { get; set; }
         public string PrintNum { get; set; }
@@ -44,7 +44,7 @@ namespace ZalraRen.Data
         public string Sendto { get; set; }
         public string SendType { get; set; }
         public string SerialNum { get; set; }
-        public string SigDT { get; set; }
+        public DateTime? SigDT { get; set; }
         public string Signature { get; set; }
         public string SignatureOID { get; set; }
         public bool? StartFlowFlag { get; set; }

@@ -21,13 +21,13 @@ namespace ZalraRen.Data
         public bool? IsTemp { get; set; }
         public bool? IsValid { get; set; }
         public int? OrderNo { get; set; }
-        public string Page { get; set; }
+        public int? Page { get; set; }
         public string PartyJoin17Content { get; set; }
         public Guid PartyJoin17OID { get; set; }
         public Guid Sys_Creater { get; set; }
         public DateTime? Sys_CreateTime { get; set; }
         public Guid UserID { get; set; }
         public string UserName { get; set; }
-        public string Versions { get; set; }
+        public int? Versions { get; set; }
     }
 }

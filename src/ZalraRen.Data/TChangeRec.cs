@@ -17,7 +17,7 @@ namespace ZalraRen.Data
         public bool? IsFlowEnd { get; set; }
         public bool? IsTemp { get; set; }
         public bool? IsValid { get; set; }
-        public string KeyValueRec { get; set; }
+        public Guid KeyValueRec { get; set; }
         public string RecData { get; set; }
         public Guid Sys_Creater { get; set; }
         public DateTime? Sys_CreateTime { get; set; }

@@ -23,10 +23,10 @@ namespace ZalraRen.Data
         public bool? IsTemp { get; set; }
         public bool? IsValid { get; set; }
         public int? OrderNo { get; set; }
-        public string SYS_Created { get; set; }
+        public DateTime? SYS_Created { get; set; }
         public string SYS_CreatedBy { get; set; }
         public string SYS_DIVISION { get; set; }
-        public string SYS_LAST_UPD { get; set; }
+        public DateTime? SYS_LAST_UPD { get; set; }
         public string SYS_LAST_UPD_BY { get; set; }
         public string SYS_ORG { get; set; }
         public string SYS_POSTN { get; set; }

@@ -19,7 +19,7 @@ namespace ZalraRen.Data
         public bool? IsValid { get; set; }
         public int? Mon { get; set; }
         public int? NUMM { get; set; }
-        public string OADOCNOInit_FK { get; set; }
+        public Guid OADOCNOInit_FK { get; set; }
         public int? OrderNo { get; set; }
         public string Status { get; set; }
         public int? Year { get; set; }

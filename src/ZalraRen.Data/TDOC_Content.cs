@@ -5,7 +5,7 @@ namespace ZalraRen.Data
 {
     public class TDOC_Content
     {
-        public string BusinessOID { get; set; }
+        public Guid BusinessOID { get; set; }
         public string BusinessTableName { get; set; }
         public byte[] Content { get; set; }
         public string ContentType { get; set; }
@@ -13,7 +13,7 @@ namespace ZalraRen.Data
         public string EditContent { get; set; }
         public DateTime? EditDate { get; set; }
         public Guid? EditUserId { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? IsTemp { get; set; }

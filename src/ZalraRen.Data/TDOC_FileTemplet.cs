@@ -14,7 +14,7 @@ namespace ZalraRen.Data
         public DateTime? EditDate { get; set; }
         public Guid EditUserId { get; set; }
         public string FileType { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsDocTplBody { get; set; }
         public bool? IsFlowEnd { get; set; }
@@ -24,7 +24,7 @@ namespace ZalraRen.Data
         public int? OrderNo { get; set; }
         public string StartFlowFlag { get; set; }
         public DateTime? SYS_Created { get; set; }
-        public string SYS_CreatedBy { get; set; }
+        public Guid? SYS_CreatedBy { get; set; }
         public Guid Sys_Creater { get; set; }
         public DateTime? Sys_CreateTime { get; set; }
         public string SYS_Deleted { get; set; }
@@ -33,7 +33,7 @@ namespace ZalraRen.Data
         public Guid Sys_EditUserId { get; set; }
         [Key]
         public Guid SYS_FileTempletOID { get; set; }
-        public string SYS_LAST_UPD { get; set; }
+        public DateTime? SYS_LAST_UPD { get; set; }
         public string SYS_LAST_UPD_BY { get; set; }
         public string SYS_ORG { get; set; }
         public string SYS_POSTN { get; set; }

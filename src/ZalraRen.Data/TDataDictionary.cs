@@ -10,7 +10,7 @@ namespace ZalraRen.Data
         public DateTime CreateDate { get; set; }
         [Key]
         public Guid DataDictionaryOID { get; set; }
-        public DateTime EditDate { get; set; }
+        public DateTime? EditDate { get; set; }
         public string Enabled { get; set; }
         public string FullName { get; set; }
         public bool? IsTree { get; set; }

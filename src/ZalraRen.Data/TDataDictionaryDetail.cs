@@ -13,7 +13,7 @@ namespace ZalraRen.Data
         [Key]
         public Guid DataDictionaryDetailOID { get; set; }
         public string DeleteMark { get; set; }
-        public DateTime EditDate { get; set; }
+        public DateTime? EditDate { get; set; }
         public Guid EditUserId { get; set; }
         public string EditUserName { get; set; }
         public string Enabled { get; set; }

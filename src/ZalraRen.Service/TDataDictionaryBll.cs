@@ -8,9 +8,17 @@ namespace ZalraRen.Service
 {
     public interface ITDataDictionaryBll : IBaseBll<TDataDictionary>
     {
+        TDataDictionary AssignValue(TDataDictionary source, TDataDictionary target);
     }
 
     public class TDataDictionaryBll : BaseBll<TDataDictionary>, ITDataDictionaryBll
     {
+        /// <summary>Copies the values of every property but the id from source onto target, and returns target.</summary>
+        public TDataDictionary AssignValue(TDataDictionary source, TDataDictionary target)
+        {
+            foreach (var p in typeof(TDataDictionary).GetProperties())
+                if (p.CanRead && p.CanWrite && p != IdProperty) p.SetValue(target, p.GetValue(source));
+            return target;
+        }
     }
 }

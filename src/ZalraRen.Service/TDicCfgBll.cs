@@ -8,11 +8,19 @@ namespace ZalraRen.Service
 {
     public interface ITDicCfgBll : IBaseBll<TDicCfg>
     {
+        IList<TDicCfg> FindListByForeignKeys(ref JqGridParam jqgridparam, string keywords, string TDataDictionary_Fk);
         string getDicNamebyCode(string dicCode, string value);
     }
 
     public class TDicCfgBll : BaseBll<TDicCfg>, ITDicCfgBll
     {
+        /// <summary>The rows with the keywords, of the TDataDictionary_Fk given (all when it is empty).</summary>
+        public IList<TDicCfg> FindListByForeignKeys(ref JqGridParam jqgridparam, string keywords, string TDataDictionary_Fk)
+        {
+            var f = KeyWords(keywords);
+            if (!string.IsNullOrEmpty(TDataDictionary_Fk)) f.And("x.TDataDictionary_Fk.id = :fk", "fk", Guid.Parse(TDataDictionary_Fk));
+            return Find(ref jqgridparam, true, f);
+        }
         /// <summary>
         /// The label of a code: the dictionary configured for the table field dicCode (TableFieldName),
         /// and in it the item whose Code is value; the value itself when none is configured.

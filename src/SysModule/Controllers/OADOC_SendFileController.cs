@@ -8,8 +8,6 @@ using System.Web.Mvc;
 using System.Data;
 using System.Web.Routing;
 
-using Spring.Context;
-using Spring.Context.Support;
 
 using ZalraRen.Utility;
 using ZalraRen.Data;
@@ -338,7 +336,6 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 entity.ReCheckPerson = formT.ReCheckPerson;
                 entity.FileCharger = formT.FileCharger;
                 entity.GeneralChecker = formT.GeneralChecker;
-                entity.OADOC_NOInitResOID = formT.OADOC_NOInitResOID;
                 entity.CopySend = formT.CopySend;
 
                 _IOADOC_SendFileBll.SaveOrUpdate(entity);
@@ -524,7 +521,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
             Content1 = Content[0];
             Content1.Content = data;
             _ITDOC_ContentBll.Save(Content1);
-            return Content(JsonHelper.ToJson(true));
+            return this.Content(JsonHelper.ToJson(true));
         }
         public ActionResult CheckContent(string SendfileOID)
         {
@@ -536,20 +533,20 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 if (Content1.Content == null)
                 {
                     JsonMessage _jsonMessage = new JsonMessage { Success = true, Code = "1", Message = "成功了，新建" };
-                    return Content(_jsonMessage.ToString());
+                    return this.Content(_jsonMessage.ToString());
 
                 }
                 else
                 {
                     JsonMessage _jsonMessage = new JsonMessage { Success = true, Code = "2", Message = "成功了，编辑" };
-                    return Content(_jsonMessage.ToString());
+                    return this.Content(_jsonMessage.ToString());
 
                 }
             }
             else
             {
                 JsonMessage _jsonMessage = new JsonMessage { Success = false, Code = "-1", Message = "失败了，数据库中没有对应的数据" };
-                return Content(_jsonMessage.ToString());
+                return this.Content(_jsonMessage.ToString());
             }
         }
         public ActionResult OpenContent(string SendfileOID)

@@ -86,13 +86,13 @@ namespace ZalraRen.Areas.SysModule.Controllers
                     }
                 }
             }
-            catch (WebException ex)
+            catch (AggregateException ex)
             {
-                string signFolder = this.Server.MapPath(".") + "/content/SignImg/";
+                string signFolder = this.Server.MapPath("~") + "/content/SignImg/";
                 url = signFolder + userDomain.Trim() + ".bmp";
-                if (IsInsideFolder(signFolder, url) && Directory.Exists(url))
+                if (IsInsideFolder(signFolder, url) && System.IO.File.Exists(url))
                 {
-                    byte[] byteData = new byte[2];
+                    byte[] byteData = new byte[new FileInfo(url).Length];
                     StreamReader sr = new StreamReader(url);
                     sr.BaseStream.Read(byteData, 0, byteData.Length);
                     return File(byteData, "image/bmp");

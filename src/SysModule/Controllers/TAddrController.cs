@@ -7,7 +7,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Web;
 using System.Web.Mvc;
-using ZalraRen.Web;
 
 namespace ZalraRen.Areas.SysModule.Controllers
 {

@@ -8,7 +8,6 @@ using System.Web.Mvc;
 using ZalraRen.Service;
 using ZalraRen.Data;
 using ZalraRen.Utility;
-using ZalraRen.Data.Common;
 
 
 namespace ZalraRen.Areas.SysModule.Controllers

@@ -1,6 +1,5 @@
 namespace ZalraRen.Areas.SysModule.Controllers
 {
-    using LitJSON;
     using ZalraRen.Data;
     using ZalraRen.Service;
     using ZalraRen.Utility;

@@ -1,8 +1,5 @@
-using Npoi.Mapper;
-using NPOI.XSSF.UserModel;
 using ZalraRen.Service;
 using ZalraRen.Utility;
-using LitJSON;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
