@@ -34,13 +34,13 @@ namespace ZalraRen.Tests
         public void DataDictionaryTreeItemsAndSortOrder()
         {
             var w = Web.Admin();
-            string code = "D" + U(), c = Sys + "TDataDictionary/";
-            Assert.Equal("新增成功。", (string)w.Json(c + "SubmitFormSortManage", "KeyValue", "", "ParentId", "04000000-0000-0000-0000-000000000001", "FullName", "字典" + code, "Code", code, "Enabled", "1", "IsTree", "false", "SortCode", "9" + code)["Message"]);
+            string code = "D" + U(), c = Sys + "TDataDictionary/", sort = "zz" + DateTime.UtcNow.Ticks;
+            Assert.Equal("新增成功。", (string)w.Json(c + "SubmitFormSortManage", "KeyValue", "", "ParentId", "04000000-0000-0000-0000-000000000001", "FullName", "字典" + code, "Code", code, "Enabled", "1", "IsTree", "false", "SortCode", sort)["Message"]);
             var tree = w.Post(c + "TreeJson");
             Assert.Contains("字典" + code, tree);
             string dic = JToken.Parse(tree).SelectTokens("$..ChildNodes[*]").First(n => (string)n["value"] == code)["id"].ToString();
             Assert.Equal("数据字典", (string)w.Json(c + "SetFormSortManage", "KeyValue", dic)["ParentName"]);
-            Assert.Contains("9" + code, w.Page(c + "SortManage"));
+            Assert.Contains("最大排序码: " + sort, w.Page(c + "SortManage"));
 
             w.Json(c + "SubmitForm", "KeyValue", "", "DataDictionaryId", dic, "Code", "A", "FullName", "甲", "Enabled", "1", "SortCode", "1");
             w.Json(c + "SubmitForm", "KeyValue", "", "DataDictionaryId", dic, "Code", "B", "FullName", "乙", "Enabled", "1", "SortCode", "2");
