@@ -17,7 +17,7 @@ namespace ZalraRen.Data
         public Guid EntityType { get; set; }
         public string GeneralPartyBranch { get; set; }
         public Guid GeneralPartyBranchID { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? IsTemp { get; set; }

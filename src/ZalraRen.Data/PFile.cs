@@ -18,7 +18,7 @@ namespace ZalraRen.Data
         public string FileNo { get; set; }
         public string FileType { get; set; }
         public string FromOrg { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? IsTemp { get; set; }
@@ -26,8 +26,8 @@ namespace ZalraRen.Data
         public string Keywords { get; set; }
         public int? OrderNo { get; set; }
         public Guid PFileOID { get; set; }
-        public string RealScore { get; set; }
-        public string Score { get; set; }
+        public double? RealScore { get; set; }
+        public double? Score { get; set; }
         public bool? StartFlowFlag { get; set; }
         public string Status { get; set; }
         public Guid? Sys_Creater { get; set; }

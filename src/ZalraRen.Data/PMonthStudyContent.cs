@@ -19,7 +19,7 @@ namespace ZalraRen.Data
         public Guid EditUserId { get; set; }
         public string GeneralPartyBranch { get; set; }
         public Guid GeneralPartyBranchID { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? IsTemp { get; set; }

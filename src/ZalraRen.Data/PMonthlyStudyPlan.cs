@@ -5,7 +5,7 @@ namespace ZalraRen.Data
 {
     public class PMonthlyStudyPlan
     {
-        public Guid? AnnualStudyPlan_FK { get; set; }
+        public Guid AnnualStudyPlan_FK { get; set; }
         public string AnnualStudyPlanName { get; set; }
         public string Backup1 { get; set; }
         public string Backup2 { get; set; }
@@ -15,11 +15,11 @@ namespace ZalraRen.Data
         public Guid CompanyID { get; set; }
         public bool? DelFlag { get; set; }
         public DateTime? EditDate { get; set; }
-        public Guid? EditUserId { get; set; }
-        public Guid? EntityType { get; set; }
+        public Guid EditUserId { get; set; }
+        public Guid EntityType { get; set; }
         public string GeneralPartyBranch { get; set; }
-        public Guid? GeneralPartyBranchID { get; set; }
-        public string IDN { get; set; }
+        public Guid GeneralPartyBranchID { get; set; }
+        public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? IsTemp { get; set; }
@@ -30,19 +30,19 @@ namespace ZalraRen.Data
         public int? OrderNo { get; set; }
         public string Participants { get; set; }
         public string PartyBranch { get; set; }
-        public Guid? PartyBranchID { get; set; }
+        public Guid PartyBranchID { get; set; }
         public string PersonInCharge { get; set; }
-        public Guid? PersonInChargeID { get; set; }
+        public Guid PersonInChargeID { get; set; }
         public string PlanContent { get; set; }
         public DateTime? PlanEndDate { get; set; }
         public DateTime? PlanStartDate { get; set; }
-        public Guid? PlanType { get; set; }
-        public Guid? PMeeting_FK { get; set; }
-        public Guid? PMonthlyStudyPlanOID { get; set; }
+        public Guid PlanType { get; set; }
+        public Guid PMeeting_FK { get; set; }
+        public Guid PMonthlyStudyPlanOID { get; set; }
         public bool? StartFlowFlag { get; set; }
         public string Status { get; set; }
         public string StudyStyle { get; set; }
-        public Guid? Sys_Creater { get; set; }
+        public Guid Sys_Creater { get; set; }
         public DateTime? Sys_CreateTime { get; set; }
         public string Year { get; set; }
     }

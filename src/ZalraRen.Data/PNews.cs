@@ -11,17 +11,17 @@ namespace ZalraRen.Data
         public string Backup3 { get; set; }
         public string Backup4 { get; set; }
         public string Backup5 { get; set; }
-        public string BadHit { get; set; }
-        public string CanComment { get; set; }
+        public int? BadHit { get; set; }
+        public bool? CanComment { get; set; }
         public Guid CompanyID { get; set; }
         public bool? DelFlag { get; set; }
         public DateTime? EditDate { get; set; }
         public Guid EditUserId { get; set; }
         public Guid Entity { get; set; }
         public Guid EntityType { get; set; }
-        public string GoodHit { get; set; }
-        public string HitRate { get; set; }
-        public string IDN { get; set; }
+        public int? GoodHit { get; set; }
+        public int? HitRate { get; set; }
+        public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? IsPublic { get; set; }
@@ -32,13 +32,13 @@ namespace ZalraRen.Data
         public DateTime? NewsTime { get; set; }
         public string NewsType { get; set; }
         public int? OrderNo { get; set; }
-        public string OrgID { get; set; }
+        public Guid OrgID { get; set; }
         public string OrgName { get; set; }
         public string Participants { get; set; }
         public Guid PNewsOID { get; set; }
         public int? PV { get; set; }
-        public string RealScore { get; set; }
-        public string Score { get; set; }
+        public double? RealScore { get; set; }
+        public double? Score { get; set; }
         public bool? StartFlowFlag { get; set; }
         public string Status { get; set; }
         public string SubTitle { get; set; }

@@ -10,15 +10,15 @@ namespace ZalraRen.Data
         public string Backup3 { get; set; }
         public string Backup4 { get; set; }
         public string Backup5 { get; set; }
-        public string BadHit { get; set; }
-        public string CanComment { get; set; }
+        public int? BadHit { get; set; }
+        public bool? CanComment { get; set; }
         public Guid CompanyID { get; set; }
         public bool? DelFlag { get; set; }
         public DateTime? EditDate { get; set; }
         public Guid EditUserId { get; set; }
-        public string GoodHit { get; set; }
-        public string HitRate { get; set; }
-        public string IDN { get; set; }
+        public int? GoodHit { get; set; }
+        public int? HitRate { get; set; }
+        public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? IsPublic { get; set; }
@@ -33,14 +33,14 @@ namespace ZalraRen.Data
         [Key]
         public Guid PositionConstructionOID { get; set; }
         public int? PV { get; set; }
-        public string RealScore { get; set; }
-        public string Score { get; set; }
+        public double? RealScore { get; set; }
+        public double? Score { get; set; }
         public bool? StartFlowFlag { get; set; }
         public string Status { get; set; }
         public Guid Sys_Creater { get; set; }
         public DateTime? Sys_CreateTime { get; set; }
         public string Title { get; set; }
-        public string Type { get; set; }
+        public int? Type { get; set; }
         public const string PropertyNameCompanyID = "CompanyID";
         public const string PropertyNameOrgId = "OrgId";
         public const string PropertyNamePositionConstructionOID = "PositionConstructionOID";

@@ -18,7 +18,7 @@ namespace ZalraRen.Data
         public string DeptName { get; set; }
         public DateTime? EditDate { get; set; }
         public Guid EditUserId { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? IsInnerPublic { get; set; }
@@ -28,8 +28,8 @@ namespace ZalraRen.Data
         public int? OrderNo { get; set; }
         public Guid PPropagandaOID { get; set; }
         public string Publication { get; set; }
-        public string RealScore { get; set; }
-        public string Score { get; set; }
+        public double? RealScore { get; set; }
+        public double? Score { get; set; }
         public bool? StartFlowFlag { get; set; }
         public string Status { get; set; }
         public DateTime? SubmitTime { get; set; }

@@ -16,7 +16,7 @@ namespace ZalraRen.Data
         public bool? DelFlag { get; set; }
         public DateTime? EditDate { get; set; }
         public Guid EditUserId { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? IsOverdue { get; set; }
@@ -31,8 +31,8 @@ namespace ZalraRen.Data
         public Guid OrgID { get; set; }
         public string OrgName { get; set; }
         public Guid PSudyNoteOID { get; set; }
-        public string RealScore { get; set; }
-        public string Score { get; set; }
+        public double? RealScore { get; set; }
+        public double? Score { get; set; }
         public bool? StartFlowFlag { get; set; }
         public string Status { get; set; }
         public string StudyType { get; set; }

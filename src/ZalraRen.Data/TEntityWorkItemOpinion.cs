@@ -32,7 +32,7 @@ namespace ZalraRen.Data
         public int? proceIntId { get; set; }
         public string Role { get; set; }
         public string RoleName { get; set; }
-        public string Signature { get; set; }
+        public byte[] Signature { get; set; }
         public DateTime? StartTime { get; set; }
         public bool? TEntityWorkItemOpinio_Active { get; set; }
         public bool? TEntityWorkItemOpinio_Flag { get; set; }

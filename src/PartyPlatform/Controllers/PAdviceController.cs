@@ -1,4 +1,3 @@
-using System.Data.Entity;
 using System.Collections.Generic;
 using System.Web;
 using System.Web.Mvc;

@@ -6,8 +6,6 @@ using System.Web.Mvc;
 using ZalraRen.Utility;
 using ZalraRen.Data;
 using System.Linq.Expressions;
-using System.Data.Entity;
-using System.Data.Entity.Infrastructure;
 using ZalraRen.Service;
 using System.Diagnostics;
 

@@ -9,7 +9,6 @@ using System.Web.UI;
 using ZalraRen.Service;
 using ZalraRen.Data;
 using ZalraRen.Utility;
-using ZalraRen.Data.Extensions;
 using Newtonsoft.Json;
 using System.Globalization;
 

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using System.Web.Mvc;
-using Utility;
 
 namespace ZalraRen.Areas.PartyPlatform.Controllers
 {

@@ -1,5 +1,6 @@
 using ZalraRen.Data;
 using ZalraRen.Models;
+using WorkItemModel = ZalraRen.Areas.SysModule.Models.WorkItemListModel;
 using ZalraRen.Service;
 using ZalraRen.Utility;
 using System;

@@ -92,6 +92,14 @@ namespace ZalraRen
             }
         }
 
+        /// <summary>The signed-in user (LoginUserKey) is the request's user, so that [Authorize] lets it pass.</summary>
+        protected override void OnAuthentication(System.Web.Mvc.Filters.AuthenticationContext filterContext)
+        {
+            if ((filterContext.HttpContext.User == null || !filterContext.HttpContext.User.Identity.IsAuthenticated) && LoginUserId != Guid.Empty)
+                filterContext.Principal = new System.Security.Principal.GenericPrincipal(new System.Security.Principal.GenericIdentity(LoginUserId.ToString(), "Forms"), new string[0]);
+            base.OnAuthentication(filterContext);
+        }
+
         /// <summary>
         /// The list page (a grid on ListJsonForGrid) and the form page (EntityJson in, SubmitForm out)
         /// of a controller that has no Index or Form action of its own.
