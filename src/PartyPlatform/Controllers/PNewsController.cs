@@ -359,7 +359,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
             Stopwatch stopwatch = CommonHelper.TimerStart();
 
             IList<PNews> list = new List<PNews>();
-            if (keywords == "" && NewsType == "" && NewsSt == "" && NewsEt == "" && NewsLocation == "")
+            if (keywords.IsNullOrEmpty() && NewsType.IsNullOrEmpty() && NewsSt.IsNullOrEmpty() && NewsEt.IsNullOrEmpty() && NewsLocation.IsNullOrEmpty())
             {
                 string[] _filterContent = new string[1];
                 _filterContent[0] = "IsTop";

@@ -251,7 +251,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 list.Add(_IPNoticeBll.FindEntityByGet(item.Entity));
             }
             //按条件查询
-            if (keywords == "" && Urgency == "" && NoticeSt == "" && NoticeEt == "")
+            if (keywords.IsNullOrEmpty() && Urgency.IsNullOrEmpty() && NoticeSt.IsNullOrEmpty() && NoticeEt.IsNullOrEmpty())
             {
                 list = list.OrderByDescending(n => n.IsTop).ThenByDescending(n => n.Sys_CreateTime).ToList();
             }
