@@ -13,6 +13,9 @@ namespace ZalraRen.Service
 
     public class PFeedbackBll : BaseBll<PFeedback>, IPFeedbackBll
     {
+        /// <summary>The entity type of notices (TEntityType, EntityTypeCode 3), as PNoticeController writes it.</summary>
+        public static readonly Guid NoticeEntityType = Guid.Parse("39baa4ea-231c-473a-bae4-2171f9b75462");
+
         /// <summary>
         /// The feedback rows (attendance, sign-ups) on records of the entity type whose EntityTypeCode is given
         /// (1 meetings), of the user when given, and only the checked-in ones when isJoined is "1".

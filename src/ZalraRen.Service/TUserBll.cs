@@ -13,6 +13,7 @@ namespace ZalraRen.Service
         IList<TUser> FindListByDomainName(ref JqGridParam jqgridparam, string domainName);
         IList<TUser> FindListByKeyWords(ref JqGridParam jqgridparam, string keywords, string companyID);
         IList<TUser> FindBranchPartyMembers(string companyId, string branchId);
+        IList<TUser> FindListByForeignKeys(ref JqGridParam jqgridparam, string keywords, int partyType, string companyID, string branchID);
     }
 
     public class TUserBll : BaseBll<TUser>, ITUserBll
@@ -53,6 +54,16 @@ namespace ZalraRen.Service
             if (!string.IsNullOrEmpty(companyId)) { names.Add("CompanyID"); values.Add(companyId); }
             if (!string.IsNullOrEmpty(branchId)) { names.Add("PartyBranch_FK"); values.Add(branchId); }
             return FindListByPropertyHql(names.ToArray(), values.ToArray(), names.Select(n => "=").ToArray(), "");
+        }
+
+        /// <summary>The users with the keywords, of the party type (when not 0), company and party branch when given.</summary>
+        public IList<TUser> FindListByForeignKeys(ref JqGridParam jqgridparam, string keywords, int partyType, string companyID, string branchID)
+        {
+            var f = KeyWords(keywords);
+            if (partyType != 0) f.And("x.PartyType = :party", "party", partyType.ToString());
+            if (!string.IsNullOrEmpty(companyID)) f.And("x.CompanyID = :company", "company", Guid.Parse(companyID));
+            if (!string.IsNullOrEmpty(branchID)) f.And("x.PartyBranch_FK = :branch", "branch", Guid.Parse(branchID));
+            return Find(ref jqgridparam, true, f);
         }
     }
 }

@@ -6,14 +6,9 @@ using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.Mvc;
 using System.Web.SessionState;
-using NPOI.HSSF.UserModel;
 using ZalraRen.Data;
 using ZalraRen.Service;
 using ZalraRen.Utility;
-using NPOI.XSSF.UserModel;
-using NPOI.HSSF.Util;
-using NPOI.SS.UserModel;
-using Npoi.Mapper;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using System.Diagnostics;
@@ -364,7 +359,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
             Stopwatch stopwatch = CommonHelper.TimerStart();
 
             IList<PNews> list = new List<PNews>();
-            if (keywords == "" && NewsType == "" && NewsSt == "" && NewsEt == "" && NewsLocation == "")
+            if (keywords.IsNullOrEmpty() && NewsType.IsNullOrEmpty() && NewsSt.IsNullOrEmpty() && NewsEt.IsNullOrEmpty() && NewsLocation.IsNullOrEmpty())
             {
                 string[] _filterContent = new string[1];
                 _filterContent[0] = "IsTop";

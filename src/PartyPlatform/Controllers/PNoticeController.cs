@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using System.Web.Mvc;
-using Utility;
 
 namespace ZalraRen.Areas.PartyPlatform.Controllers
 {
@@ -252,7 +251,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 list.Add(_IPNoticeBll.FindEntityByGet(item.Entity));
             }
             //按条件查询
-            if (keywords == "" && Urgency == "" && NoticeSt == "" && NoticeEt == "")
+            if (keywords.IsNullOrEmpty() && Urgency.IsNullOrEmpty() && NoticeSt.IsNullOrEmpty() && NoticeEt.IsNullOrEmpty())
             {
                 list = list.OrderByDescending(n => n.IsTop).ThenByDescending(n => n.Sys_CreateTime).ToList();
             }
