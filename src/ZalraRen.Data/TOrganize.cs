@@ -23,7 +23,7 @@ namespace ZalraRen.Data
         public string OrganizeType { get; set; }
         public string OrgName { get; set; }
         public Guid ParentId { get; set; }
-        public string RootOrgOID { get; set; }
+        public Guid RootOrgOID { get; set; }
         public bool? TOrganize_ActiveFlag { get; set; }
         public bool? TOrganize_Flag { get; set; }
         public Guid TOrganizeOID { get; set; }

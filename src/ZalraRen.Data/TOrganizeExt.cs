@@ -13,7 +13,7 @@ namespace ZalraRen.Data
         public DateTime? CreateTime { get; set; }
         public Guid CreateUserId { get; set; }
         public string CreditClass { get; set; }
-        public string CreditMax { get; set; }
+        public decimal? CreditMax { get; set; }
         public bool? DelFlag { get; set; }
         public string EditContent { get; set; }
         public DateTime? EditDate { get; set; }
@@ -40,7 +40,7 @@ namespace ZalraRen.Data
         public string TaxNO { get; set; }
         public string TaxRate { get; set; }
         public string TelephoneNO { get; set; }
-        public string TOrganize_Fk { get; set; }
+        public Guid TOrganize_Fk { get; set; }
         public string TOrganizeExtDESC { get; set; }
         public Guid TOrganizeExtOID { get; set; }
         public string TradeType { get; set; }

@@ -170,7 +170,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
                     IList<TDataDictionaryDetail> result = new List<TDataDictionaryDetail>();
                     JqGridParam jqgridparam = new JqGridParam();
                     //结构类型
-                    result = _ITDataDictionaryDetailBll.FindListByForeignKeys(jqgridparam, "13e7feb2-c53b-4b82-a8e1-04b21c842416");
+                    result = _ITDataDictionaryDetailBll.FindListByPropertyHql(new[] { TDataDictionaryDetail.PropertyNameDataDictionary_Fk }, new[] { "13e7feb2-c53b-4b82-a8e1-04b21c842416" }, new[] { "=" }, "");
                     foreach (TDataDictionaryDetail detail in result)
                     {
                         //添加组织机构

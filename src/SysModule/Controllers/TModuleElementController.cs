@@ -10,7 +10,6 @@ using ZalraRen.Service;
 using ZalraRen.Data;
 using System.Linq.Expressions;
 using System.Data;
-using ZalraRen.Utility.EntityFactory;
 #endregion
 
 namespace ZalraRen.Areas.SysModule.Controllers

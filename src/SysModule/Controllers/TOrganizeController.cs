@@ -1,4 +1,3 @@
-using ZalraRen.Coordinate;
 using ZalraRen.Data;
 using ZalraRen.Service;
 using ZalraRen.Utility;

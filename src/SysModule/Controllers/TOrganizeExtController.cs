@@ -3,12 +3,8 @@ using System.Collections.Generic;
 using System.Web;
 using System.Web.Mvc;
 using ZalraRen.Utility;
-using ZalraRen.Web;
 using ZalraRen.Data;
 using ZalraRen.Service;
-using ZalraRen.Web.Utility;
-using Spring.Context.Support;
-using ZalraRen.Web.Common.Controllers;
 using System;
 
 namespace ZalraRen.Areas.SysModule.Controllers

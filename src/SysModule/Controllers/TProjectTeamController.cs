@@ -2,7 +2,6 @@ using Npoi.Mapper;
 using NPOI.XSSF.UserModel;
 using ZalraRen.Service;
 using ZalraRen.Utility;
-using LitJSON;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -9,8 +9,6 @@ using ZalraRen.Data;
 using ZalraRen.Service;
 using System.Text;
 using System.IO;
-using Spring.Context.Support;
-using ZalraRen.Utility.WebControl;
 
 
 namespace ZalraRen.Areas.SysModule.Controllers

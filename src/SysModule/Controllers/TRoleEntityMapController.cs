@@ -12,7 +12,6 @@ using ZalraRen.Service;
 using System.Threading;
 using Newtonsoft.Json;
 using Common.Model;
-using Common.Service;
 namespace ZalraRen.Areas.SysModule.Controllers
 {
     /// <summary>

@@ -12,11 +12,6 @@ using ZalraRen.Data;
 using ZalraRen.Service;
 using ZalraRen.Utility;
 
-using Spring.Context;
-using Spring.Context.Support;
-using Spring.Web.Mvc;
-using Spring.Transaction;
-using Spring.Transaction.Interceptor;
 
 namespace ZalraRen.Areas.SysModule.Controllers
 {

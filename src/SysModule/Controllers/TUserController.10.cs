@@ -1,13 +1,11 @@
 using System;
 using System.Web;
 using System.Web.Mvc;
-using ZalraRen.Cfg;
 using ZalraRen.Service;
 using ZalraRen.Data;
 using ZalraRen.Utility;
 using Npoi.Mapper;
 using Newtonsoft.Json;
-using LitJSON;
 
 namespace ZalraRen.Areas.SysModule.Controllers
 {

@@ -1,4 +1,3 @@
-using Common;
 using ZalraRen.Data;
 using ZalraRen.Service;
 using ZalraRen.Utility;
@@ -8,7 +7,6 @@ using System.Linq;
 using System.Web;
 using System.Web.Configuration;
 using System.Web.Mvc;
-using LitJSON;
 
 namespace ZalraRen.Areas.SysModule.Controllers
 {

@@ -6,8 +6,6 @@ using System.Web.Mvc;
 using ZalraRen.Utility;
 using ZalraRen.Data;
 using ZalraRen.Service;
-using ZalraRen.Service.Authority;
-using Microsoft.Office.Interop.Word;
 using System.Diagnostics;
 
 namespace ZalraRen.Areas.SysModule.Controllers

@@ -3,7 +3,6 @@ using ZalraRen.Service;
 using ZalraRen.Utility;
 using System;
 using System.Collections.Generic;
-using System.Data.Entity;
 using System.Linq;
 using System.Web;
 using System.Web.Mvc;

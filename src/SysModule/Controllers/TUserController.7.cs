@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using System.Web.Mvc;
-using Common;
 using System.Web.Security;
 using ZalraRen.Data;
 using ZalraRen.Service;
 using ZalraRen.Utility;
-using Utility.MiscUtility;
 using ZalraRen.Service.Helper;
 
 namespace ZalraRen.Areas.SysModule.Controllers

@@ -1,11 +1,7 @@
 using System;
 using System.Web;
 using System.Web.Mvc;
-using ZalraRen.Areas.BaseModule.Controllers;
-using Spring.Context;
-using Spring.Context.Support;
 using ZalraRen.Data;
-using WelraroCloudPlus.Utility.Helper;
 using ZalraRen.Service;
 using System.Data.SqlClient;
 using NPOI.HSSF.UserModel;
@@ -14,12 +10,6 @@ namespace ZalraRen.Areas.SysModule.Controllers
 {
     public partial class TUserController : PublicController
     {
-        /// <summary>
-        /// The company lookup for CompanyName goes through this property. Spring.NET sets it by
-        /// property injection, and until then it is null, so any row whose CompanyID is not all
-        /// zeros needs it assigned before mapping.
-        /// </summary>
-        public ITOrganizeBll _ITOrganizeBll { get; set; }
 
         #region Case1
 

@@ -8,7 +8,6 @@ using System.Web.UI.WebControls;
 using ZalraRen.Data;
 using ZalraRen.Service;
 using ZalraRen.Utility;
-using ZalraRen.Web.Extensions;
 
 
 
