@@ -67,7 +67,7 @@ namespace ZalraRen.Tests
             var w = Web.Admin();
             var name = "p" + Uid();
             var id = NewUser(w, name);
-            Assert.True((bool)w.Json(S + "TUser/PartyUserSubmitForm", "KeyValue", id, "UserName", name, "PartyType", "1", "IsRPCPartyMem", "true")["Success"]);
+            Assert.True((bool)w.Json(S + "TUser/PartyUserSubmitForm", "KeyValue", id, "UserName", name, "Gender", "1", "PartyType", "1", "IsRPCPartyMem", "true")["Success"]);
             Assert.True((bool)w.Json(S + "TUser/UnionMemUserSubmitForm", "KeyValue", id, "UserName", name, "IsUnionMem", "true")["Success"]);
             Assert.Equal(1, (int)w.Json(S + "TUser/ListJsonForGrid", "partyTypePara", "1", "keywords", name, "page", "1", "rows", "5")["records"]);
             Assert.Equal(1, (int)w.Json(S + "TUser/ListJsonForGrid", "partyTypePara", "5", "keywords", name, "page", "1", "rows", "5")["records"]);
@@ -102,6 +102,137 @@ namespace ZalraRen.Tests
             Assert.Equal(png, me.Get(S + "TUser/GetFilePic?userId=" + id).Content.ReadAsByteArrayAsync().Result);
             Assert.True((bool)me.Json(S + "TUser/UpdSign", "uid", id, "data", "data:image/png;base64," + Convert.ToBase64String(png))["Success"]);
             Assert.Contains("个人信息", me.Page(S + "TUser/EditPersonalInfo"));
+        }
+
+        /// <summary>Saves a record and finds its id with the list action and the keyword.</summary>
+        static string Saved(Web w, string ctrl, string list, string idField, string kw, params string[] form)
+        {
+            Assert.True((bool)w.Json(S + ctrl + "/SubmitForm", form)["Success"]);
+            return (string)w.Json(S + ctrl + "/" + list, "keywords", kw, "page", "1", "rows", "10")["rows"][0][idField];
+        }
+
+        static string NewOrg(Web w, string name)
+        {
+            return Saved(w, "TOrganize", "ListJsonForGrid", "TOrganizeOID", name, "ParentOID", Root, "ParentId", Root, "OrgName", name, "OrganizeType", "2", "OrganizeCode", "3", "CompanyID", Root);
+        }
+
+        [Fact]
+        public void OrganizationTreeBranchesMergesAndPicks()
+        {
+            var w = Web.Admin();
+            var name = "o" + Uid();
+            var id = NewOrg(w, name);
+            Assert.Contains(name, w.Post(S + "TOrganize/TreeGridListJson", "tOrganizeOID", Root));
+            Assert.Contains(w.Json(S + "TOrganize/GetAllOrgByTypeForDdl", "Type", "2", "Code", "3"), o => (string)o["text"] == name);
+            Assert.True((bool)w.Json(S + "TOrganize/Branch", "key", id, "name", name + "b")["Success"]);
+            var branch = (string)w.Json(S + "TOrganize/ListJsonForGrid", "keywords", name + "b", "page", "1", "rows", "5")["rows"][0]["TOrganizeOID"];
+            Assert.Contains(name + "b", w.Post(S + "TOrganize/TreeGridListJson", "tOrganizeOID", id));
+            Assert.True((bool)w.Json(S + "TOrganize/Merge", "id", branch)["Success"]);
+            Assert.Equal(0, (int)w.Json(S + "TOrganize/ListJsonForGrid", "keywords", name + "b", "page", "1", "rows", "5")["records"]);
+            Assert.False((bool)w.Json(S + "TOrganize/Merge", "id", Guid.NewGuid().ToString())["Success"]);
+            Assert.True((bool)w.Json(S + "TOrganize/Delete", "KeyValues", id)["Success"]);
+            Assert.Contains("组织机构", w.Page(S + "TOrganize/ListTreeForBackground"));
+        }
+
+        [Fact]
+        public void TenantsGetARootOrganizationAnAdminRoleAndUser()
+        {
+            var w = Web.Admin();
+            var name = "t" + Uid();
+            var idn = Saved(w, "TIDN", "ListJsonForGrid", "TIDNOID", name, "OrganizeName", name);
+            var orgs = w.Json(S + "TOrganize/ListJsonForGrid", "IDN", idn, "page", "1", "rows", "10");
+            Assert.Contains(orgs["rows"], o => (string)o["OrgName"] == name);
+            Assert.Contains(orgs["rows"], o => (string)o["OrgName"] == "党组织");
+            Assert.Equal(1, (int)w.Json(S + "TRole/ListJsonForGrid", "IDN", idn, "page", "1", "rows", "10")["records"]);
+            Assert.Equal(name + "管理员", (string)w.Json(S + "TUser/ListJsonForGridAll", "partyTypePara", "0", "keywords", "admin" + idn, "page", "1", "rows", "5")["rows"][0]["UserName"]);
+            Assert.Equal("1", w.Post(S + "TIDN/SetValid", "TIDNOID", idn));
+        }
+
+        [Fact]
+        public void RolesGetMenuActivitiesAndUsers()
+        {
+            var w = Web.Admin();
+            var name = "r" + Uid();
+            Assert.True((bool)w.Json(S + "TRole/SubmitFormForOrgRoles", "TRoleName", name, "OrganizeID", Root)["Success"]);
+            var role = (string)w.Json(S + "TRole/ListRolesByRoleTypeCode", "keywords", name, "page", "1", "rows", "5")["rows"][0]["TRoleOID"];
+            var user = NewUser(w, "ru" + Uid());
+            Assert.True((bool)w.Json(S + "TRole/TEntityActivitySubmitForm", "tRoleOID", role, "tEntityActivityStr", "10000000-0000-0000-0000-000000000001")["Success"]);
+            Assert.Contains("10000000-0000-0000-0000-000000000001", w.Post(S + "TRole/GetTEntityActivityJson", "tRoleOID", role));
+            Assert.True((bool)w.Json(S + "TRole/TUserSubmitForm", "tRoleOID", role, "tUserStr", user)["Success"]);
+            Assert.Contains(user, w.Post(S + "TRole/GetTUserJson", "tRoleOID", role));
+            Assert.DoesNotContain(user, w.Post(S + "TRole/GetTUserNoTypeJson", "tRoleOID", role));
+            Assert.True((bool)w.Json(S + "TRole/Delete", "KeyValues", role)["Success"]);
+            Assert.Contains("岗位", w.Page(S + "TRole/PostList"));
+        }
+
+        [Fact]
+        public void UsersAreAssignedToRolesAndCommittees()
+        {
+            var w = Web.Admin();
+            var org = NewOrg(w, "c" + Uid());
+            var name = "cr" + Uid();
+            Assert.True((bool)w.Json(S + "TRole/SubmitFormForOrgRoles", "TRoleName", name, "OrganizeID", org)["Success"]);
+            var role = (string)w.Json(S + "TRole/ListRolesByRoleTypeCode", "keywords", name, "page", "1", "rows", "5")["rows"][0]["TRoleOID"];
+            Assert.True((bool)w.Json(S + "TOrgRoleMap/SubmitForm", "TOrganize_Fk", org, "TRole_Fk", role)["Success"]);
+            var user = NewUser(w, "cu" + Uid());
+            Assert.True((bool)w.Json(S + "TRoleUserMap/SubmitForm", "TRole_Fk", role, "TUser_Fk", user)["Success"]);
+            Assert.False((bool)w.Json(S + "TRoleUserMap/SubmitForm", "TRole_Fk", role, "TUser_Fk", user)["Success"]);
+            Assert.Equal(1, (int)w.Json(S + "TRoleUserMap/ListJsonForGrid", "TRole_Fk", role, "page", "1", "rows", "5")["records"]);
+            Assert.Contains(user, w.Post(S + "TRoleUserMap/CommitteeListForGrid", "orgid", org));
+            Assert.Contains("支部委员", w.Page(S + "TRoleUserMap/AddCommittee?orgid=" + org));
+        }
+
+        [Fact]
+        public void UsersAreAssignedToOrganizationsAndPersonsInChargeFound()
+        {
+            var w = Web.Admin();
+            var org = NewOrg(w, "g" + Uid());
+            var name = "gu" + Uid();
+            var user = NewUser(w, name);
+            Assert.True((bool)w.Json(S + "TOrgUserMap/SubmitForm", "TOrganize_Fk", org, "TUser_Fk", user)["Success"]);
+            Assert.Equal(1, (int)w.Json(S + "TOrgUserMap/ListJsonForGrid", "TOrganize_Fk", org, "page", "1", "rows", "5")["records"]);
+            Assert.Contains(name, w.Post(S + "TOrgUserMap/GetPersonForOrg", "OrganizeOIDs", Root));
+            Assert.Contains(user, w.Post(S + "TOrgUserMap/GetPersonInChargeForOrg", "OrganizeOIDs", Root) + w.Post(S + "TUser/ListJsonForGrid", "partyTypePara", "0", "keywords", name));
+        }
+
+        [Fact]
+        public void RolesAreMappedToOrganizationsAndModules()
+        {
+            var w = Web.Admin();
+            var org = NewOrg(w, "m" + Uid());
+            Assert.True((bool)w.Json(S + "TOrgRoleMap/SubmitForm", "TOrganize_Fk", org, "TRole_Fk", Root, "IsMainRole", "true")["Success"]);
+            Assert.Equal(1, (int)w.Json(S + "TOrgRoleMap/ListJsonForGrid", "TOrganize_Fk", org, "page", "1", "rows", "5")["records"]);
+            Assert.Contains(w.Json(S + "TOrgUserMap/GetPersonInChargeForOrg", "OrganizeOIDs", org), u => (string)u["value"] == Root);
+            Assert.False((bool)w.Json(S + "TRoleEntityMap/SubmitForm", "TRole_Fk", Root, "TModule_Fk", "10000000-0000-0000-0000-000000000001")["Success"]);
+            Assert.True((int)w.Json(S + "TRoleEntityMap/ListJsonForGrid", "TRole_Fk", Root, "page", "1", "rows", "5")["records"] >= 3);
+        }
+
+        [Fact]
+        public void ModuleElementsActionModelsAndPermissionsAreDefined()
+        {
+            var w = Web.Admin();
+            var dom = "d" + Uid();
+            Assert.True((bool)w.Json(S + "TModuleElement/SubmitForm", "DomId", dom, "DomName", dom, "Welraro_Module_Fk", "10000000-0000-0000-0000-000000000001")["Success"]);
+            Assert.Equal(1, (int)w.Json(S + "TModuleElement/ListJsonForGrid", "keywords", dom, "Welraro_Module_Fk", "10000000-0000-0000-0000-000000000001", "page", "1", "rows", "5")["records"]);
+            var model = Saved(w, "TActModel", "ListJsonForGrid", "TActModelOID", dom + "m", "ActionName", dom + "m", "ActionId", dom);
+            var flow = "f" + Uid();
+            Assert.True((bool)w.Json(S + "TEntityActPermission/SubmitForm", "FlowActionID", flow, "ActModelLst", model, "TEntityActivity_Fk", "10000000-0000-0000-0000-000000000001", "TEntityType_Fk", Guid.NewGuid().ToString())["Success"]);
+            Assert.Equal(1, (int)w.Json(S + "TEntityActPermission/ListJsonForGrid", "keywords", flow, "page", "1", "rows", "5")["records"]);
+            Assert.True((bool)w.Json(S + "TEntityActPermission/SubmitForm", "FlowActionID", flow, "ActModelLst", model, "TEntityActivity_Fk", "10000000-0000-0000-0000-000000000001", "TEntityType_Fk", Guid.NewGuid().ToString())["Success"]);
+            Assert.Equal(1, (int)w.Json(S + "TEntityActPermission/ListJsonForGrid", "keywords", flow, "page", "1", "rows", "5")["records"]);
+        }
+
+        [Fact]
+        public void AuthRulesGroupsAndProjectTeamsAreKept()
+        {
+            var w = Web.Admin();
+            var n = "a" + Uid();
+            var rule = Saved(w, "TAuthRule", "ListJsonForGrid", "TAuthRuleOID", n, "AuthRuleName", n);
+            Assert.True((bool)w.Json(S + "TAuthRule/Delete", "KeyValues", rule)["Success"]);
+            Assert.Equal(0, (int)w.Json(S + "TAuthRule/ListJsonForGrid", "keywords", n, "page", "1", "rows", "5")["records"]);
+            Saved(w, "TGroup", "ListJsonForGrid", "TGroupOID", n + "g", "GroupName", n + "g");
+            Saved(w, "TProjectTeam", "ListJsonForGrid", "PTId", n + "p", "Person", n + "p", "Role", "leader");
+            Assert.Equal("1", (string)w.Json(S + "TProjectTeam/IsFieldValueExist", "fieldName", "Person", "recValue", n + "p")["Code"]);
         }
     }
 }
