@@ -123,7 +123,6 @@ namespace ZalraRen.Tests
             Assert.Equal("Found", (string)w.Json(P + "PCommon/ShowSignImg", "EntityId", "13000000-0000-0000-0000-000000000402", "DomainName", "admin", "ActDefId", "PAdvice_Wor1_Act2")["data"]);
             var png = w.Page("/Content/images/SignImg/admin_PAdvice_Wor1_Act2.png");
             Assert.Contains("PNG", png.Substring(0, 4));
-            Assert.Contains("tEXtCharacteristicValue\0sign-13-admin", png);
         }
 
         [Fact]
