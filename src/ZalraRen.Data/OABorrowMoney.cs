@@ -17,11 +17,11 @@ namespace ZalraRen.Data
         public string BusinessAddr { get; set; }
         public string CompernyName { get; set; }
         public string ContraceCode { get; set; }
-        public string ContractAmount { get; set; }
+        public decimal? ContractAmount { get; set; }
         public Guid DeptID { get; set; }
         public string DeptName { get; set; }
-        public string FlowInstanceId { get; set; }
-        public string IDN { get; set; }
+        public int? FlowInstanceId { get; set; }
+        public int? IDN { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? OABorrowMoney_ActiveFlag { get; set; }
         public bool? OABorrowMoney_Flag { get; set; }
@@ -31,13 +31,13 @@ namespace ZalraRen.Data
         public string PayType { get; set; }
         public string PhoneNumber { get; set; }
         public string PrjName { get; set; }
-        public string RepaymentBalance { get; set; }
+        public decimal? RepaymentBalance { get; set; }
         public bool? StartFlowFlag { get; set; }
         public string Status { get; set; }
         public decimal? SureMoney { get; set; }
         public Guid? SYS_Creater { get; set; }
         public DateTime? SYS_CreateTime { get; set; }
-        public string SYS_DIVISION { get; set; }
+        public Guid? SYS_DIVISION { get; set; }
         public DateTime? Sys_EditDate { get; set; }
         public Guid? Sys_EditUserId { get; set; }
     }

@@ -10,7 +10,7 @@ namespace ZalraRen.Data
         public string backup3 { get; set; }
         public Guid DeptID { get; set; }
         public string DeptName { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? IsFlowEnd { get; set; }
         public Guid OABillSheet_FK { get; set; }
         public Guid OABusiTripApply_FK { get; set; }
@@ -21,13 +21,13 @@ namespace ZalraRen.Data
         public bool? StartFlowFlag { get; set; }
         public string Status { get; set; }
         public string StayOver { get; set; }
-        public string StayOverFlag { get; set; }
+        public bool? StayOverFlag { get; set; }
         public Guid? Sys_Creater { get; set; }
         public DateTime? Sys_CreateTime { get; set; }
         public DateTime? Sys_EditDate { get; set; }
         public Guid Sys_EditUserId { get; set; }
         public decimal? TolMount { get; set; }
         public string TrafficOver { get; set; }
-        public string TrafficOverFlag { get; set; }
+        public bool? TrafficOverFlag { get; set; }
     }
 }

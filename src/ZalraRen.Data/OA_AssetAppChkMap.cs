@@ -5,7 +5,7 @@ namespace ZalraRen.Data
 {
     public class OA_AssetAppChkMap
     {
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public int? InspectedNum { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? IsInspected { get; set; }

@@ -8,10 +8,10 @@ namespace ZalraRen.Data
         public string Brand { get; set; }
         public string GoodCode { get; set; }
         public string GoodName { get; set; }
-        public string GoodNum { get; set; }
+        public int? GoodNum { get; set; }
         public string GoodSpecification { get; set; }
-        public string IDN { get; set; }
-        public string InspectedNum { get; set; }
+        public int? IDN { get; set; }
+        public int? InspectedNum { get; set; }
         public bool? IsFlowEnd { get; set; }
         public OA_AssetApply OA_AssetApply_FK { get; set; }
         public bool? OA_AssetApplyDetail_ActiveFlag { get; set; }

@@ -13,7 +13,7 @@ namespace ZalraRen.Data
         public Guid CheckUser_FK { get; set; }
         public string CheckUserName { get; set; }
         public string Conclusion { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public string InstallAndDebug { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? IsInspected { get; set; }
@@ -23,7 +23,7 @@ namespace ZalraRen.Data
         public bool? OA_AssetCheck_Flag { get; set; }
         public Guid OA_AssetCheckOID { get; set; }
         public DateTime? PurchaseDate { get; set; }
-        public string Quantity { get; set; }
+        public int? Quantity { get; set; }
         public decimal? SinglePrice { get; set; }
         public string Specification { get; set; }
         public bool? StartFlowFlag { get; set; }

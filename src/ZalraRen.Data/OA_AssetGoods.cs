@@ -9,7 +9,7 @@ namespace ZalraRen.Data
         public string GoodDescption { get; set; }
         public string GoodDetails { get; set; }
         public string GoodName { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? OA_AssetGoods_ActiveFlag { get; set; }
         public bool? OA_AssetGoods_Flag { get; set; }

@@ -31,7 +31,7 @@ namespace ZalraRen.Data
         public Guid DeptID { get; set; }
         public string DeptName { get; set; }
         public string Handler { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? IsTrip { get; set; }
         public decimal? NeedAmount1 { get; set; }
@@ -42,7 +42,7 @@ namespace ZalraRen.Data
         public Guid OA_AssetApply_FK { get; set; }
         public Guid OA_BillSheetOID { get; set; }
         public Guid OA_OfficialReceptions_FK { get; set; }
-        public string OABillSheet_ActiverFlag { get; set; }
+        public bool? OABillSheet_ActiverFlag { get; set; }
         public bool? OABillSheet_Flag { get; set; }
         public string OABorrowMoney_Fk { get; set; }
         public Guid OABusiTripApply_FK { get; set; }
@@ -54,7 +54,7 @@ namespace ZalraRen.Data
         public DateTime? Sys_CreateTime { get; set; }
         public DateTime? Sys_EditDate { get; set; }
         public Guid Sys_EditUserId { get; set; }
-        public string TicketNum { get; set; }
+        public int? TicketNum { get; set; }
         public decimal? TolAgreeAmount { get; set; }
         public decimal? TolNeedAmount { get; set; }
         public const string PropertyNameBillSheetTitle = "BillSheetTitle";

@@ -6,17 +6,17 @@ namespace ZalraRen.Data
     public class OA_OfficialReceptions
     {
         public string AccomppanyPeople { get; set; }
-        public string AccomppanyPeopleCount { get; set; }
+        public int? AccomppanyPeopleCount { get; set; }
         public string AccomppanyPeopleIDs { get; set; }
         public decimal? ActualCost { get; set; }
         public decimal? EstimatedCost { get; set; }
-        public string GuestCount { get; set; }
+        public int? GuestCount { get; set; }
         public string GuestUnit { get; set; }
         public Guid HandlerOrg_FK { get; set; }
         public string HandlerOrgName { get; set; }
         public Guid HandlerUser_FK { get; set; }
         public string HandlerUserName { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? IsHandled { get; set; }
         public bool? OA_OfficialReceptions_ActiveFlag { get; set; }

@@ -297,6 +297,17 @@ namespace ZalraRen.Service
             return q.List<T>();
         }
 
+        /// <summary>
+        /// FindListRelativeMySelf: the rows with the keywords that the user created (creator property) or that have a
+        /// work item of the entity type done or to do by the user.
+        /// </summary>
+        protected IList<T> FindRelativeTo(ref JqGridParam jq, string creator, string userId, string entityTypeOid, string keywords)
+        {
+            var f = KeyWords(keywords).And("(x." + creator + " = :me or x." + IdProperty.Name + " in (select w.Entity from TEntityWorkItem w where w.OpePerson = :me and w.EntityType.id = :type))", "me", Guid.Parse(userId));
+            f.Params["type"] = Guid.Parse(entityTypeOid);
+            return Find(ref jq, true, f);
+        }
+
         /// <summary>The rows whose reference navigation has the id fkValue (FindListByFK&lt;Nav&gt;Keys).</summary>
         protected IList<T> FindListByFK(ref JqGridParam jq, string navigation, string fkValue)
         {

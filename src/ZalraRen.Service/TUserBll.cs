@@ -13,6 +13,7 @@ namespace ZalraRen.Service
         IList<TUser> FindListByDomainName(ref JqGridParam jqgridparam, string domainName);
         IList<TUser> FindListByKeyWords(ref JqGridParam jqgridparam, string keywords, string companyID);
         IList<TUser> FindBranchPartyMembers(string companyId, string branchId);
+        string getUserNamesBysOIDList(string userOIDs);
     }
 
     public class TUserBll : BaseBll<TUser>, ITUserBll
@@ -53,6 +54,19 @@ namespace ZalraRen.Service
             if (!string.IsNullOrEmpty(companyId)) { names.Add("CompanyID"); values.Add(companyId); }
             if (!string.IsNullOrEmpty(branchId)) { names.Add("PartyBranch_FK"); values.Add(branchId); }
             return FindListByPropertyHql(names.ToArray(), values.ToArray(), names.Select(n => "=").ToArray(), "");
+        }
+
+        /// <summary>The names of the users whose ids are listed (comma-separated), joined with commas.</summary>
+        public string getUserNamesBysOIDList(string userOIDs)
+        {
+            var names = new List<string>();
+            foreach (var id in (userOIDs ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                Guid g;
+                var u = Guid.TryParse(id.Trim(), out g) ? Get(g) : null;
+                if (u != null) names.Add(u.UserName);
+            }
+            return string.Join(",", names);
         }
     }
 }

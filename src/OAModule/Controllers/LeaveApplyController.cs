@@ -7,7 +7,6 @@ using System.Web.Mvc;
 using ZalraRen.Utility;
 using ZalraRen.Data;
 using ZalraRen.Service;
-using ZalraRen.Service.Impl;
 using System.Data;
 using System.Globalization;
 

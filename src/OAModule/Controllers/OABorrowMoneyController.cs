@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using System.Web.Mvc;
-using ZalraRen.Core;
 using ZalraRen.Service;
 using ZalraRen.Data;
 using ZalraRen.Utility;

@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Web;
 using System.Web.Mvc;
-using Spring.Context;
 using ZalraRen.Data;
 using ZalraRen.Service;
 using ZalraRen.Utility;

@@ -65,6 +65,11 @@ namespace ZalraRen
             return value == null ? "" : value.Value.ToString("0.00");
         }
 
+        public static string ToFormatString(this decimal value)
+        {
+            return ((decimal?)value).ToFormatString();
+        }
+
         /// <summary>A date, given as a date or as its text, in the format; "" when there is none.</summary>
         public static string DateFormat(this object value, string format)
         {
