@@ -26,6 +26,7 @@ namespace ZalraRen.Service
         int CountMemberByGender(string companyID, string gender);
         int CountMemberEduByEduType(string companyID, string eduBackground);
         int GetAgeByBirthdate(DateTime birthdate);
+        string getUserNamesBysOIDList(string userOIDs);
     }
 
     public class TUserBll : BaseBll<TUser>, ITUserBll
@@ -205,6 +206,19 @@ namespace ZalraRen.Service
             int age = today.Year - birthdate.Year;
             if (birthdate.Date > today.AddYears(-age)) age--;
             return age;
+        }
+
+        /// <summary>The names of the users whose ids are listed (comma-separated), joined with commas.</summary>
+        public string getUserNamesBysOIDList(string userOIDs)
+        {
+            var names = new List<string>();
+            foreach (var id in (userOIDs ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                Guid g;
+                var u = Guid.TryParse(id.Trim(), out g) ? Get(g) : null;
+                if (u != null) names.Add(u.UserName);
+            }
+            return string.Join(",", names);
         }
     }
 }
