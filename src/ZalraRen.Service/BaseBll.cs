@@ -198,7 +198,7 @@ namespace ZalraRen.Service
 
         /// <summary>
         /// names[i] op values[i], all joined with and; a reference is compared by its id, "like" matches
-        /// anywhere in the text, and a null value means "is null".
+        /// anywhere in the text, and a filter whose value is empty (left blank on the page) is left out.
         /// </summary>
         protected Filter Where(Type entityType, string[] propertyNames, string[] values, string[] operators)
         {
@@ -217,7 +217,7 @@ namespace ZalraRen.Service
                     path += ".id";
                     type = Session.SessionFactory.GetClassMetadata(((EntityType)type).GetAssociatedEntityName()).IdentifierType;
                 }
-                if (value == null) { f.And(path + (op == "=" ? " is null" : " is not null"), null, null); continue; }
+                if (string.IsNullOrEmpty(value)) continue;
                 string p = "p" + i;
                 if (op == "like")
                     f.And("str(" + path + ") like :" + p, p, value.Contains("%") ? value : "%" + value + "%");
