@@ -13,13 +13,13 @@ namespace ZalraRen.Data
         public string Backup5 { get; set; }
         public DateTime? BranchDate { get; set; }
         public string BranchOpinion { get; set; }
-        public string CalendarBirth { get; set; }
+        public DateTime? CalendarBirth { get; set; }
         public bool? DelFlag { get; set; }
         public DateTime? EditDate { get; set; }
         public Guid EditUserId { get; set; }
         public DateTime? FinishTime { get; set; }
         public bool? Gender { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFinished { get; set; }
         public bool? IsFlowEnd { get; set; }

@@ -5,14 +5,14 @@ namespace ZalraRen.Data
 {
     public class PartyJoin05
     {
-        public string Age { get; set; }
+        public int? Age { get; set; }
         public DateTime? ApplyJoinPartyTime { get; set; }
         public string Backup1 { get; set; }
         public string Backup2 { get; set; }
         public string Backup3 { get; set; }
         public string Backup4 { get; set; }
         public string Backup5 { get; set; }
-        public string CalendarBirth { get; set; }
+        public DateTime? CalendarBirth { get; set; }
         public bool? DelFlag { get; set; }
         public Guid DeveloperID { get; set; }
         public string DeveloperName { get; set; }
@@ -21,7 +21,7 @@ namespace ZalraRen.Data
         public Guid EditUserId { get; set; }
         public DateTime? FinishTime { get; set; }
         public bool? Gender { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFinished { get; set; }
         public bool? IsFlowEnd { get; set; }

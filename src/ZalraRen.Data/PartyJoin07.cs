@@ -11,14 +11,14 @@ namespace ZalraRen.Data
         public string Backup3 { get; set; }
         public string Backup4 { get; set; }
         public string Backup5 { get; set; }
-        public string CalendarBirth { get; set; }
+        public DateTime? CalendarBirth { get; set; }
         public bool? DelFlag { get; set; }
         public string Edication { get; set; }
         public DateTime? EditDate { get; set; }
         public Guid EditUserId { get; set; }
         public DateTime? FinishTime { get; set; }
         public bool? Gender { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFinished { get; set; }
         public bool? IsFlowEnd { get; set; }
@@ -43,7 +43,7 @@ namespace ZalraRen.Data
         public string TrainAdd { get; set; }
         public string TrainCheckResult { get; set; }
         public string TrainContent { get; set; }
-        public string TrainDay { get; set; }
+        public int? TrainDay { get; set; }
         public DateTime? TrainFinishDate { get; set; }
         public string TrainOrgUnit { get; set; }
         public DateTime? TrainStartDate { get; set; }

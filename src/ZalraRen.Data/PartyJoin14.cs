@@ -10,7 +10,7 @@ namespace ZalraRen.Data
         public string Backup3 { get; set; }
         public string Backup4 { get; set; }
         public string Backup5 { get; set; }
-        public string BePositiveTIme { get; set; }
+        public DateTime? BePositiveTIme { get; set; }
         public string CompanyAndJob { get; set; }
         public bool? DelFlag { get; set; }
         public DateTime? DevelopTime { get; set; }
@@ -18,7 +18,7 @@ namespace ZalraRen.Data
         public Guid EditUserId { get; set; }
         public string Education { get; set; }
         public DateTime? FinishTime { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFinished { get; set; }
         public bool? IsFlowEnd { get; set; }
@@ -36,14 +36,14 @@ namespace ZalraRen.Data
         public string Title { get; set; }
         public string TrainCompany { get; set; }
         public string TrainContent { get; set; }
-        public string TrainForm { get; set; }
+        public int? TrainForm { get; set; }
         public string TrainLocation { get; set; }
         public string TrainResult { get; set; }
         public DateTime? TrainTime { get; set; }
         public DateTime? UserBirthDate { get; set; }
         public Guid UserID { get; set; }
         public string UserName { get; set; }
-        public string UserSex { get; set; }
+        public bool? UserSex { get; set; }
         public string UserSubmit { get; set; }
         public const string PropertyNameUserID = "UserID";
     }

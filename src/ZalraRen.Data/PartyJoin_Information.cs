@@ -13,10 +13,10 @@ namespace ZalraRen.Data
         public bool? DelFlag { get; set; }
         public DateTime? EditDate { get; set; }
         public Guid EditUserId { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public string InformationName { get; set; }
-        public string InformationNeedNum { get; set; }
-        public string InformationNo { get; set; }
+        public int? InformationNeedNum { get; set; }
+        public int? InformationNo { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsTemp { get; set; }
         public bool? IsValid { get; set; }

@@ -14,13 +14,13 @@ namespace ZalraRen.Data
         public DateTime? EditDate { get; set; }
         public Guid EditUserId { get; set; }
         public DateTime? FinishTime { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public string InformationName { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFinished { get; set; }
         public bool? IsTemp { get; set; }
         public bool? IsValid { get; set; }
-        public string Num { get; set; }
+        public int? Num { get; set; }
         public int? OrderNo { get; set; }
         public PartyJoin16 PartyJoin_KF { get; set; }
         public PartyJoin_Information PJ_Information_FK { get; set; }

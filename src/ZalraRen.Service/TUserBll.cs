@@ -13,6 +13,7 @@ namespace ZalraRen.Service
         IList<TUser> FindListByDomainName(ref JqGridParam jqgridparam, string domainName);
         IList<TUser> FindListByKeyWords(ref JqGridParam jqgridparam, string keywords, string companyID);
         IList<TUser> FindBranchPartyMembers(string companyId, string branchId);
+        int GetAgeByBirthdate(DateTime birthdate);
     }
 
     public class TUserBll : BaseBll<TUser>, ITUserBll
@@ -53,6 +54,14 @@ namespace ZalraRen.Service
             if (!string.IsNullOrEmpty(companyId)) { names.Add("CompanyID"); values.Add(companyId); }
             if (!string.IsNullOrEmpty(branchId)) { names.Add("PartyBranch_FK"); values.Add(branchId); }
             return FindListByPropertyHql(names.ToArray(), values.ToArray(), names.Select(n => "=").ToArray(), "");
+        }
+
+        /// <summary>Age in whole years on today's date.</summary>
+        public int GetAgeByBirthdate(DateTime birthdate)
+        {
+            var age = DateTime.Today.Year - birthdate.Year;
+            if (birthdate.Date > DateTime.Today.AddYears(-age)) age--;
+            return age;
         }
     }
 }

@@ -13,7 +13,6 @@ using System.Diagnostics;
 using ZalraRen.Data;
 using ZalraRen.Service;
 using ZalraRen.Utility;
-using ZalraRen.Utility.WebControl;
 using ZalraRen.Areas.PartyPlatform.Models;
 
 namespace ZalraRen.Areas.PartyPlatform.Controllers {

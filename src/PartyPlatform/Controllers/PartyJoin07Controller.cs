@@ -6,7 +6,6 @@ using System.Web.Mvc;
 using ZalraRen.Data;
 using ZalraRen.Service;
 using ZalraRen.Utility;
-using Npoi.Mapper;
 using System.Data.SqlClient;
 using System.Web.UI;
 

@@ -11,7 +11,6 @@ using NPOI.HSSF.UserModel;
 using ZalraRen.Data;
 using ZalraRen.Service;
 using ZalraRen.Utility;
-using WelraroCloudPlus.Utility;
 
 namespace ZalraRen.Areas.PartyPlatform.Controllers
 {

@@ -3,8 +3,6 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
     using ZalraRen.Data;
     using ZalraRen.Service;
     using ZalraRen.Utility;
-    using Spring.Context;
-    using Spring.Context.Support;
     using System;
     using System.Collections;
     using System.Collections.Generic;

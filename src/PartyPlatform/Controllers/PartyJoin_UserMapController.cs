@@ -2199,7 +2199,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                     {
                         var entity = new PartyJoin_UserMap();
                         entity.PJ_UserMapId = Guid.NewGuid();
-                        entity.UserId = CurrentUserId;
+                        entity.UserId = MyExtensions.IsNullOrEmpty(KeyValue) ? CurrentUserId : Guid.Parse(KeyValue);
                         entity.PJ_EntityId = entitys[i];
                         entity.Status = 0;
                         entity.Sys_Creater = CurrentUserId;
@@ -2291,7 +2291,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
 
             string[] _PropertyNames = new string[] { PartyJoin01.PropertyNameCompanyID, PartyJoin01.PropertyNameUserName, PartyJoin01.PropertyNameOrgOID };
             string[] _FilterValues = new string[] { CurrentLoginUser.CompanyID.ToString(), UserName, OrgID };
-            string[] _Operators = new string[] { " like", "=" };
+            string[] _Operators = new string[] { "=", " like", "=" };
 
             Entitys = _IPartyJoin01Bll.FindListByPropertyHql(ref jqgridparam, _PropertyNames, _FilterValues, _Operators);
             var rows = Entitys.Select(entity => new
