@@ -433,35 +433,41 @@ namespace ZalraRen.Service
             Session.Flush();
         }
 
+        /// <summary>Work item ids are numbered max + 1: one request at a time.</summary>
+        static readonly object ItemIds = new object();
+
         /// <summary>One work item per user at the activity; a new activity instance (numbered as its first item) unless one is given.</summary>
         void CreateItems(WfProcessInst p, WfActivityDef act, IList<Guid> users, string state, string fromWorkItemId, string actInstId)
         {
-            int next = Convert.ToInt32(Session.CreateSQLQuery("select coalesce(max(cast(WorkItemId as signed)), 0) + 1 from TEntityWorkItem").UniqueResult());
-            var type = Session.Get<TEntityType>(Guid.Parse(p.EntityType));
-            var status = Status(state);
-            actInstId = actInstId ?? next.ToString();
-            foreach (var u in users)
+            lock (ItemIds)
             {
-                Session.Save(new TEntityWorkItem
+                int next = Convert.ToInt32(Session.CreateSQLQuery("select coalesce(max(cast(WorkItemId as signed)), 0) + 1 from TEntityWorkItem").UniqueResult());
+                var type = Session.Get<TEntityType>(Guid.Parse(p.EntityType));
+                var status = Status(state);
+                actInstId = actInstId ?? next.ToString();
+                foreach (var u in users)
                 {
-                    id = Guid.NewGuid(),
-                    WorkItemId = (next++).ToString(),
-                    ActDefId = act.Id,
-                    ActInstId = actInstId,
-                    FromWorkItemId = fromWorkItemId,
-                    ProcessInst = p.ProcInstId.ToString(),
-                    Entity = p.Entity,
-                    EntityType = type,
-                    EntityWorkItemStatusCode = status,
-                    OpePerson = u,
-                    Role = p.StarterRole.ToString(),
-                    WorkItemCaption = p.Title + "-" + act.Name,
-                    StartTime = DateTime.Now,
-                    Version = "1",
-                    IsValid = true
-                });
+                    Session.Save(new TEntityWorkItem
+                    {
+                        id = Guid.NewGuid(),
+                        WorkItemId = (next++).ToString(),
+                        ActDefId = act.Id,
+                        ActInstId = actInstId,
+                        FromWorkItemId = fromWorkItemId,
+                        ProcessInst = p.ProcInstId.ToString(),
+                        Entity = p.Entity,
+                        EntityType = type,
+                        EntityWorkItemStatusCode = status,
+                        OpePerson = u,
+                        Role = p.StarterRole.ToString(),
+                        WorkItemCaption = p.Title + "-" + act.Name,
+                        StartTime = DateTime.Now,
+                        Version = "1",
+                        IsValid = true
+                    });
+                }
+                Session.Flush();
             }
-            Session.Flush();
         }
 
         #endregion
