@@ -530,3 +530,9 @@ INSERT INTO TEntityActivity (TEntityActivityOID, Name, FuncPage, ParentId, Order
 ('10000000-0000-0000-0010-000000000216', '集中培训考察', '/PartyPlatform/PartyJoin14/PartyJoin14Table', '00000000-0000-0000-0000-000000000000', 1016, 1, 1, 1);
 INSERT INTO TRoleEntityMap (TRoleModuleMapOID, TRole_Fk, TModule_Fk, TRoleModuleMap_Flag, IsTemp, IsValid, CreateUserId, EditUserId)
 SELECT UUID(), '00000000-0000-0000-0000-000000000001', TEntityActivityOID, 1, 0, 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000' FROM TEntityActivity WHERE TEntityActivityOID LIKE '10000000-0000-0000-0010-0000000002%';
+
+-- issue 13, job 8: the menu row of the suggestions (submit, approve through PAdvice_Wor1, list and print).
+INSERT INTO TEntityActivity (TEntityActivityOID, Name, FuncPage, ParentId, OrderNo, IsToplevel, TEntityActivity_Flag, TEntityActivity_ActiveFlag) VALUES
+('13000000-0000-0000-0000-000000000801', '合理化建议', '/PartyPlatform/PAdvice/QueryListForAll', '00000000-0000-0000-0000-000000000000', 1319, 1, 1, 1);
+INSERT INTO TRoleEntityMap (TRoleModuleMapOID, TRole_Fk, TModule_Fk, TRoleModuleMap_Flag, IsTemp, IsValid, CreateUserId, EditUserId) VALUES
+('13000000-0000-0000-0000-000000000802', '00000000-0000-0000-0000-000000000001', '13000000-0000-0000-0000-000000000801', 1, 0, 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000');
