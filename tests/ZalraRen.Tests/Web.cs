@@ -5,6 +5,9 @@ using System.Net;
 using System.Net.Http;
 using Newtonsoft.Json.Linq;
 
+// The tests share one running program and database (and admin's to-do list): they run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace ZalraRen.Tests
 {
     /// <summary>A browser of the running program (ZR_BASE_URL, default http://127.0.0.1:8099) with its own cookies.</summary>
