@@ -530,3 +530,30 @@ INSERT INTO TEntityActivity (TEntityActivityOID, Name, FuncPage, ParentId, Order
 ('10000000-0000-0000-0010-000000000216', '集中培训考察', '/PartyPlatform/PartyJoin14/PartyJoin14Table', '00000000-0000-0000-0000-000000000000', 1016, 1, 1, 1);
 INSERT INTO TRoleEntityMap (TRoleModuleMapOID, TRole_Fk, TModule_Fk, TRoleModuleMap_Flag, IsTemp, IsValid, CreateUserId, EditUserId)
 SELECT UUID(), '00000000-0000-0000-0000-000000000001', TEntityActivityOID, 1, 0, 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000' FROM TEntityActivity WHERE TEntityActivityOID LIKE '10000000-0000-0000-0010-0000000002%';
+-- issue 11: the party-admission pipeline, steps 15 to 30: the menu of the step pages, the material that step 16 asks for,
+-- two applicants (i11a, i11b, password admin) taken through steps 15 to 30 by the tests.
+INSERT INTO TEntityActivity (TEntityActivityOID, Name, FuncPage, ParentId, OrderNo, IsToplevel, TEntityActivity_Flag, TEntityActivity_ActiveFlag) VALUES
+('11000000-0000-0000-0011-000000000201', '支部委员会审查台账', '/PartyPlatform/PartyJoin15/Index', '00000000-0000-0000-0000-000000000000', 1101, 1, 1, 1),
+('11000000-0000-0000-0011-000000000202', '上级党委预审', '/PartyPlatform/PartyJoin16/EditView', '00000000-0000-0000-0000-000000000000', 1102, 1, 1, 1),
+('11000000-0000-0000-0011-000000000203', '材料审批表', '/PartyPlatform/PartyJoin16/MaterialsForm', '00000000-0000-0000-0000-000000000000', 1103, 1, 1, 1),
+('11000000-0000-0000-0011-000000000204', '入党志愿书', '/PartyPlatform/PartyJoin17/EditView', '00000000-0000-0000-0000-000000000000', 1104, 1, 1, 1),
+('11000000-0000-0000-0011-000000000205', '支部大会接收预备党员', '/PartyPlatform/PartyJoin19/EditView', '00000000-0000-0000-0000-000000000000', 1105, 1, 1, 1),
+('11000000-0000-0000-0011-000000000206', '上级党委派人谈话', '/PartyPlatform/PartyJoin20/EditView', '00000000-0000-0000-0000-000000000000', 1106, 1, 1, 1),
+('11000000-0000-0000-0011-000000000207', '上级党委审批', '/PartyPlatform/PartyJoin21/EditView', '00000000-0000-0000-0000-000000000000', 1107, 1, 1, 1),
+('11000000-0000-0000-0011-000000000208', '预备党员备案', '/PartyPlatform/PartyJoin22/EditView', '00000000-0000-0000-0000-000000000000', 1108, 1, 1, 1),
+('11000000-0000-0000-0011-000000000209', '预备党员备案表', '/PartyPlatform/PartyJoin22/YuBeiPartyRecordForm', '00000000-0000-0000-0000-000000000000', 1109, 1, 1, 1),
+('11000000-0000-0000-0011-000000000210', '编入党支部', '/PartyPlatform/PartyJoin_UserMap/PartyJoin23_DistributeParty', '00000000-0000-0000-0000-000000000000', 1110, 1, 1, 1),
+('11000000-0000-0000-0011-000000000211', '入党宣誓', '/PartyPlatform/PartyJoin24/Index', '00000000-0000-0000-0000-000000000000', 1111, 1, 1, 1),
+('11000000-0000-0000-0011-000000000212', '继续教育考察', '/PartyPlatform/PartyJoin25/Index', '00000000-0000-0000-0000-000000000000', 1112, 1, 1, 1),
+('11000000-0000-0000-0011-000000000213', '预备期谈话', '/PartyPlatform/PartyJoin26/Index', '00000000-0000-0000-0000-000000000000', 1113, 1, 1, 1),
+('11000000-0000-0000-0011-000000000214', '转正申请', '/PartyPlatform/PartyJoin27/Index', '00000000-0000-0000-0000-000000000000', 1114, 1, 1, 1),
+('11000000-0000-0000-0011-000000000215', '关联支部大会', '/PartyPlatform/PartyJoin_UserMap/PartyJoin28_ConnectMeeting', '00000000-0000-0000-0000-000000000000', 1115, 1, 1, 1),
+('11000000-0000-0000-0011-000000000216', '上级党委审批转正', '/PartyPlatform/PartyJoin29/Index', '00000000-0000-0000-0000-000000000000', 1116, 1, 1, 1),
+('11000000-0000-0000-0011-000000000217', '材料归档', '/PartyPlatform/PartyJoin30/Index', '00000000-0000-0000-0000-000000000000', 1117, 1, 1, 1);
+INSERT INTO TRoleEntityMap (TRoleModuleMapOID, TRole_Fk, TModule_Fk, TRoleModuleMap_Flag, IsTemp, IsValid, CreateUserId, EditUserId)
+SELECT UUID(), '00000000-0000-0000-0000-000000000001', TEntityActivityOID, 1, 0, 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000' FROM TEntityActivity WHERE TEntityActivityOID LIKE '11000000-0000-0000-0011-0000000002%';
+INSERT INTO PartyJoin_Information (PJ_InformationOID, InformationName, InformationNo, InformationNeedNum, PJ_EntityId, IDN, IsTemp, IsChecked, IsValid, DelFlag, OrderNo, EditDate, EditUserId, Sys_Creater, Sys_CreateTime) VALUES
+('11000000-0000-0000-0011-000000000301', '发展对象预审材料', 1, 2, '10000000-0000-0000-0010-000000000016', 1, 0, 1, 1, 0, 1, NOW(), '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000001', NOW());
+INSERT INTO TUser (TUserOID, UserName, DomainName, Account, UserCode, Password, IDN, CompanyID, DeptID, DeptName, PartyBranch_FK, Gender, Peoples, NativePlace, CalendarBirth, Post, EduBackground, JoinWorkTime, TUser_Flag, TUser_ActiveFlag, IsTemp, IsValid, DelFlag, OrderNo, CreateTime, CreateUserId, EditUserId, Sys_CreaterId) VALUES
+('11000000-0000-0000-0011-000000000101', '入党申请人丁', 'i11a', 'i11a', 'i11a', '21232F297A57A5A743894A0E4A801FC3', 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000001', '总公司', '00000000-0000-0000-0000-000000000000', '1', '01', '北京', '1996-06-15', '职员', '本科', '2019-07-01', 1, 1, 0, 1, 0, 1, NOW(), '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000001'),
+('11000000-0000-0000-0011-000000000102', '入党申请人戊', 'i11b', 'i11b', 'i11b', '21232F297A57A5A743894A0E4A801FC3', 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000001', '总公司', '00000000-0000-0000-0000-000000000000', '0', '01', '北京', '1997-07-15', '职员', '本科', '2019-07-01', 1, 1, 0, 1, 0, 2, NOW(), '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000001');

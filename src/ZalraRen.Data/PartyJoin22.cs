@@ -10,12 +10,12 @@ namespace ZalraRen.Data
         public string Backup3 { get; set; }
         public string Backup4 { get; set; }
         public string Backup5 { get; set; }
-        public string CalendarBirth { get; set; }
+        public DateTime? CalendarBirth { get; set; }
         public bool? DelFlag { get; set; }
         public DateTime? EditDate { get; set; }
         public Guid EditUserId { get; set; }
         public DateTime? FinishTime { get; set; }
-        public string Gender { get; set; }
+        public bool? Gender { get; set; }
         public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFinished { get; set; }

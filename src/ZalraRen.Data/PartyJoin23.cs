@@ -21,7 +21,7 @@ namespace ZalraRen.Data
         public bool? IsTemp { get; set; }
         public bool? IsValid { get; set; }
         public int? OrderNo { get; set; }
-        public string OrderNum { get; set; }
+        public int? OrderNum { get; set; }
         public string PartyJoin23Content { get; set; }
         public Guid PartyJoin23OID { get; set; }
         public bool? StartFlowFlag { get; set; }

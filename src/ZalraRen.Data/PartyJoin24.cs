@@ -11,7 +11,7 @@ namespace ZalraRen.Data
         public string Backup4 { get; set; }
         public string Backup5 { get; set; }
         public bool? DelFlag { get; set; }
-        public string DeveloperID { get; set; }
+        public Guid? DeveloperID { get; set; }
         public string DeveloperName { get; set; }
         public DateTime? EditDate { get; set; }
         public Guid EditUserId { get; set; }
@@ -27,7 +27,7 @@ namespace ZalraRen.Data
         public Guid? Sys_Creater { get; set; }
         public DateTime? Sys_CreateTime { get; set; }
         public string Title { get; set; }
-        public string UserID { get; set; }
+        public Guid? UserID { get; set; }
         public string UserName { get; set; }
     }
 }

@@ -10,7 +10,7 @@ namespace ZalraRen.Data
         public string Backup3 { get; set; }
         public string Backup4 { get; set; }
         public string Backup5 { get; set; }
-        public string CheckMark { get; set; }
+        public int? CheckMark { get; set; }
         public bool? DelFlag { get; set; }
         public DateTime? EditDate { get; set; }
         public Guid? EditUserId { get; set; }
@@ -26,7 +26,7 @@ namespace ZalraRen.Data
         public Guid? Sys_Creater { get; set; }
         public DateTime? Sys_CreateTime { get; set; }
         public string Title { get; set; }
-        public string UserID { get; set; }
+        public Guid? UserID { get; set; }
         public string UserName { get; set; }
         public const string PropertyNameUserID = "UserID";
     }

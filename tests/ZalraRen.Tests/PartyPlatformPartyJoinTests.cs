@@ -49,7 +49,7 @@ namespace ZalraRen.Tests
         }
 
         /// <summary>Starts a PartyJoin_Wor* process on a record as admin and approves each step as wfparty with an opinion.</summary>
-        static void Approve(Web admin, string id, string type, string code, string title, params string[] acts)
+        internal static void Approve(Web admin, string id, string type, string code, string title, params string[] acts)
         {
             var m = admin.Json("/SysModule/WorkFlow/StartProcessForPartyJoin", "entityid", id, "EntityTypeId", type, "Role", Office, "EntityTitle", title,
                 "ProcessDefCode", code, "ProcessDefName", "", "dataName", "", "dataValue", "", "dataName2", "", "dataValue2", "");

@@ -11,7 +11,6 @@ using ZalraRen.Data;
 using ZalraRen.Service;
 using ZalraRen.Utility;
 
-using ZalraRen.Filter;
 namespace ZalraRen.Areas.PartyPlatform.Controllers
 {
     public class PartyJoin15Controller : PublicController

@@ -381,9 +381,9 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
             {
                 if (string.IsNullOrEmpty(formT.PartyJoin17Content))
                 {
-                    JsonMessage jm = new JsonMessage { Success = true, Code = "-1", Message = "保存失败请上传入党志愿书" };
+                    JsonMessage jm0 = new JsonMessage { Success = true, Code = "-1", Message = "保存失败请上传入党志愿书" };
 
-                    return Content(jm.ToString());
+                    return Content(jm0.ToString());
                 }
                 PartyJoin17 baseEntity = new PartyJoin17();
                 string strOperateType = "新增成功。";

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using System.Web.Mvc;
-using Spring.Context;
-using Spring.Context.Support;
 using ZalraRen.Service;
 using ZalraRen.Utility;
 using ZalraRen.Data;

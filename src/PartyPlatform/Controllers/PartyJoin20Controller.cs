@@ -14,8 +14,6 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
 	using ZalraRen.Data;
 	using ZalraRen.Utility;
 	using ZalraRen.Service;
-	using Spring.Context;
-	using Spring.Context.Support;
 	using Microsoft.SqlServer.Server;
 
 	public class PartyJoin20Controller : PublicController

@@ -6,7 +6,6 @@ using System.Web.Mvc;
 using System.Data;
 using System.Data.SqlClient;
 using System.Data.Sql;
-using System.Data.Entity;
 using System.ComponentModel.DataAnnotations;
 using System.Diagnostics;
 using System.Globalization;

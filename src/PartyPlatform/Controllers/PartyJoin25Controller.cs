@@ -10,7 +10,6 @@ using System.Web.Mvc;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using System.ComponentModel.DataAnnotations;
-using Spring.Web.Mvc;
 using ZalraRen.Utility;
 using ZalraRen.Service;
 using ZalraRen.Data;

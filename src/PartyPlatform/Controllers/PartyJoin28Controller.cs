@@ -5,7 +5,6 @@ using System.Web;
 using System.Web.Mvc;
 using ZalraRen.Data;
 using Newtonsoft.Json;
-using LitJSON;
 using ZalraRen.Service;
 using ZalraRen.Utility;
 using Common;

@@ -322,6 +322,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 }
                 else
                     entity.PJ_Information_FK = null;
+                if (formT.PartyJoin_KF != null) entity.PartyJoin_KF = formT.PartyJoin_KF;
                 //保存实体
                 _IPartyJoin_InformationSubBll.SaveOrUpdate(entity);
                 //返回成功信息
