@@ -7,7 +7,7 @@ namespace ZalraRen.Data
     {
         public string AttachName { get; set; }
         public string Contentype { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public Guid InstanceID { get; set; }
         public bool? IsFlowEnd { get; set; }
         public string KeyWords { get; set; }
@@ -21,7 +21,7 @@ namespace ZalraRen.Data
         public string RecFileDealPerson { get; set; }
         public string RecFileSerialNo { get; set; }
         public string RecType { get; set; }
-        public string RecvNum { get; set; }
+        public int? RecvNum { get; set; }
         public string SecretLev { get; set; }
         public string SenderName { get; set; }
         public string SerialNum { get; set; }

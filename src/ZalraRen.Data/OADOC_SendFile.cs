@@ -26,7 +26,7 @@ namespace ZalraRen.Data
         public string FileCharger { get; set; }
         public string GeneralChecker { get; set; }
         public int? IDN { get; set; }
-        public string InstanceID { get; set; }
+        public Guid? InstanceID { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? IsIssued { get; set; }
@@ -37,22 +37,22 @@ namespace ZalraRen.Data
         public Guid OADOC_NOInit_FK { get; set; }
         public string OADOC_NOInitResOID { get; set; }
         public Guid OADOC_SendFileOID { get; set; }
-        public string PrintNum { get; set; }
+        public int? PrintNum { get; set; }
         public string ReCheckPerson { get; set; }
         public string ReCheckPersonOID { get; set; }
         public string SecretLev { get; set; }
         public string Sendto { get; set; }
         public string SendType { get; set; }
-        public string SerialNum { get; set; }
+        public int? SerialNum { get; set; }
         public DateTime? SigDT { get; set; }
         public string Signature { get; set; }
-        public string SignatureOID { get; set; }
+        public Guid? SignatureOID { get; set; }
         public bool? StartFlowFlag { get; set; }
         public string Status { get; set; }
         public Guid? Sys_Creater { get; set; }
         public DateTime? Sys_CreateTime { get; set; }
-        public string SYS_DIVISION { get; set; }
-        public string SYS_ORG { get; set; }
+        public Guid? SYS_DIVISION { get; set; }
+        public Guid? SYS_ORG { get; set; }
         public string Title { get; set; }
         public string UrgentLev { get; set; }
         public string Year { get; set; }

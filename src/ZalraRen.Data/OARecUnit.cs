@@ -5,7 +5,7 @@ namespace ZalraRen.Data
 {
     public class OARecUnit
     {
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? OARecUnit_ActiveFlag { get; set; }
         public bool? OARecUnit_Flag { get; set; }
         public Guid OARecUnitOID { get; set; }

@@ -12,7 +12,7 @@ namespace ZalraRen.Data
         public Guid EditUserId { get; set; }
         public string ExcutePerIDs { get; set; }
         public string ExcutePers { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? IsTemp { get; set; }

@@ -6,7 +6,7 @@ namespace ZalraRen.Data
     public class OA_OrgUserMap
     {
         public string EntityTypeName { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? IsValid { get; set; }
         public bool? OA_OrgUserMap_ActiverFlag { get; set; }
         public bool? OA_OrgUserMap_Flag { get; set; }

@@ -7,7 +7,6 @@ using System.Data;
 using ZalraRen.Service;
 using ZalraRen.Data;
 using ZalraRen.Utility;
-using ZalraRen.Common;
 using Common;
 
 namespace ZalraRen.Areas.OAModule.Controllers

@@ -1,6 +1,5 @@
 using ZalraRen;
 using ZalraRen.Data;
-using ZalraRen.DataAccess;
 using ZalraRen.Service;
 using ZalraRen.Utility;
 using System;
@@ -303,7 +302,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
                         //系统id
                         OADOC_SendFileEntity.OADOC_NOInitResOID = tDOCNOInitRes.DOCNOInitResOID.ToString();
 
-                        TDOCNOInit cacheObj = _ITDOCNOInitBll.FindEntityByGet(Guid.Parse(OADOC_SendFileEntity.OADOC_NOInit_FK.ToString()));
+                        TDOCNOInit cacheObj = _ITDOCNOInitBll.FindEntityByGet(Guid.Parse(formT.OADOC_NOInit_FK.ToString()));
                         cacheObj.CurrentNum = _ITDOCNOInitResBll.GetMaxNUMM(formT.OADOC_NOInit_FK) + 1;
                     }
                 }
@@ -395,7 +394,6 @@ namespace ZalraRen.Areas.OAModule.Controllers
                 OADOC_SendFileEntity.ReCheckPerson = formT.ReCheckPerson;
                 OADOC_SendFileEntity.FileCharger = formT.FileCharger;
                 OADOC_SendFileEntity.GeneralChecker = formT.GeneralChecker;
-                OADOC_SendFileEntity.OADOC_NOInitResOID = formT.OADOC_NOInitResOID;
                 OADOC_SendFileEntity.CopySend = formT.CopySend;
                 _IOADOC_SendFileBll.SaveOrUpdate(OADOC_SendFileEntity);
                 var jsonData = new JsonMessage

@@ -9,7 +9,6 @@ using System.Linq;
 using System.Web;
 using System.Web.Mvc;
 using System.Web.UI;
-using ZalraRen.Utility.FlowEntity;
 using NPOI.HSSF.UserModel;
 
 namespace ZalraRen.Areas.OAModule.Controllers

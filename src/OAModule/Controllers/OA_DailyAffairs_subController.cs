@@ -7,7 +7,6 @@ using System.Web.Mvc;
 using ZalraRen.Service;
 using ZalraRen.Data;
 using ZalraRen.Utility;
-using ZalraRen.Web;
 
 namespace ZalraRen.Areas.OAModule.Controllers
 {
