@@ -56,13 +56,13 @@ namespace ZalraRen.Tests
         }
 
         /// <summary>The user agrees on his item of the record ("同意" + activity) and submits it; the activity.</summary>
-        static string Approve(string user, string id, string type, string title)
+        static string Approve(string user, string id, string type, string title, string agree = "1")
         {
             var w = As(user);
             string item = Item(w, title), proc = Param(w, item, "procInstId"), act = Param(w, item, "actDefId");
-            w.Json("/SysModule/TEntityWorkItemOpinion/SaveOpinion", "entityId", id, "entityTypeId", type, "IsAgree", "1", "Opinion", "同意" + act,
+            w.Json("/SysModule/TEntityWorkItemOpinion/SaveOpinion", "entityId", id, "entityTypeId", type, "IsAgree", agree, "Opinion", "同意" + act,
                 "NeedSign", "0", "workitemid", item, "proceIntId", proc, "ActDefId", act);
-            w.Json("/SysModule/WorkFlow/SaveIdea", "procInstId", proc, "IdeaCode", "1");
+            w.Json("/SysModule/WorkFlow/SaveIdea", "procInstId", proc, "IdeaCode", agree);
             Assert.Equal("1", (string)w.Json("/SysModule/WorkFlow/SubmitWorkItem", "workItemId", item)["Code"]);
             return act;
         }
@@ -255,6 +255,19 @@ namespace ZalraRen.Tests
             Assert.Equal("收文", (string)admin.Json(c + "EntityJson", "KeyValue", id)["EntityTypeName"]);
             Assert.Equal("办公室", (string)admin.Json(c + "EntityJson", "KeyValue", id)["RoleName"]);
             Assert.Equal("删除成功。", (string)admin.Json(c + "Delete", "KeyValues", id)["Message"]);
+        }
+
+        [Fact]
+        public void ASealRequestTheDepartmentRefusesEndsThere()
+        {
+            var admin = Web.Admin();
+            string reason = "拒绝用印" + New(), c = "/OAModule/OA_Seal/";
+            Assert.Equal("新增成功。", (string)admin.Json(c + "SubmitForm", "KeyValue", "", "SealUsage", "1", "SealApplyReason", reason, "SealOrgOID", Root)["Message"]);
+            string id = (string)Rows(admin, c + "ListJsonForGrid", "keywords", reason, "StartFlowFlag", "", "UseOrg", "", "SealUsage", "1").Single()["OA_SealOID"];
+            Start(admin, id, Seal, reason, "OA_Seal_Wor1");
+            Assert.Equal("OA_Seal_Wor1_Act2", Approve("wfdept", id, Seal, reason, "0"));
+            Assert.True((bool)admin.Json(c + "EntityJsonForDetail", "KeyValue", id)["IsFlowEnd"]);
+            Assert.DoesNotContain(reason, As("wfoffice").Post("/SysModule/WorkFlow/GetWorkItemListJsonData"));
         }
     }
 }
