@@ -7,7 +7,6 @@ using System.Data;
 using ZalraRen.Service;
 using ZalraRen.Data;
 using ZalraRen.Utility;
-using ZalraRen.Common;
 using Common;
 
 namespace ZalraRen.Areas.OAModule.Controllers
@@ -386,7 +385,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
                 Sys_CreateTime = entity.Sys_CreateTime.HasValue ? ((DateTime)entity.Sys_CreateTime).ToString("yyyy-MM-dd") : DateTime.Now.ToString(),
                 IDN = !entity.IDN.HasValue ? CurrentLoginUser.IDN : entity.IDN,
                 Contentype = entity.Contentype == null ? "" : entity.Contentype,
-                RecFileSerialNo = entity.RecFileSerialNo == null ? _IOADOC_RecFileBll.FindMax<OADOC_RecFile>("RecFileSerialNo").ToString() : entity.RecFileSerialNo,
+                RecFileSerialNo = entity.RecFileSerialNo == null ? Convert.ToString(_IOADOC_RecFileBll.FindMax<OADOC_RecFile>("RecFileSerialNo")) : entity.RecFileSerialNo,
                 RecFileDealPerson = entity.RecFileDealPerson == null ? "" : entity.RecFileDealPerson,
                 OADOC_RecFile_Flag = !entity.OADOC_RecFile_Flag.HasValue ? true : entity.OADOC_RecFile_Flag,
                 OADOC_RecFile_ActiveFlag = !entity.OADOC_RecFile_ActiveFlag.HasValue ? true : entity.OADOC_RecFile_ActiveFlag,
@@ -465,7 +464,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
                 Sys_CreateTime = entity.Sys_CreateTime.HasValue ? ((DateTime)entity.Sys_CreateTime).ToString("yyyy-MM-dd") : DateTime.Now.ToString(),
                 IDN = !entity.IDN.HasValue ? CurrentLoginUser.IDN : entity.IDN,
                 Contentype = entity.Contentype == null ? "" : entity.Contentype,
-                RecFileSerialNo = entity.RecFileSerialNo == null ? _IOADOC_RecFileBll.FindMax<OADOC_RecFile>("RecFileSerialNo").ToString() : entity.RecFileSerialNo,
+                RecFileSerialNo = entity.RecFileSerialNo == null ? Convert.ToString(_IOADOC_RecFileBll.FindMax<OADOC_RecFile>("RecFileSerialNo")) : entity.RecFileSerialNo,
                 RecFileDealPerson = entity.RecFileDealPerson == null ? "" : entity.RecFileDealPerson,
                 OADOC_RecFile_Flag = !entity.OADOC_RecFile_Flag.HasValue ? true : entity.OADOC_RecFile_Flag,
                 OADOC_RecFile_ActiveFlag = !entity.OADOC_RecFile_ActiveFlag.HasValue ? true : entity.OADOC_RecFile_ActiveFlag,
@@ -533,7 +532,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
                 Sys_CreateTime = entity.Sys_CreateTime.HasValue ? ((DateTime)entity.Sys_CreateTime).ToString("yyyy-MM-dd HH:mm:ss") : DateTime.Now.ToString(),
                 IDN = !entity.IDN.HasValue ? CurrentLoginUser.IDN : entity.IDN,
                 Contentype = entity.Contentype == null ? "" : entity.Contentype,
-                RecFileSerialNo = entity.RecFileSerialNo == null ? _IOADOC_RecFileBll.FindMax<OADOC_RecFile>("RecFileSerialNo").ToString() : entity.RecFileSerialNo,
+                RecFileSerialNo = entity.RecFileSerialNo == null ? Convert.ToString(_IOADOC_RecFileBll.FindMax<OADOC_RecFile>("RecFileSerialNo")) : entity.RecFileSerialNo,
                 RecFileDealPerson = entity.RecFileDealPerson == null ? "" : entity.RecFileDealPerson,
                 OADOC_RecFile_Flag = !entity.OADOC_RecFile_Flag.HasValue ? true : entity.OADOC_RecFile_Flag,
                 OADOC_RecFile_ActiveFlag = !entity.OADOC_RecFile_ActiveFlag.HasValue ? true : entity.OADOC_RecFile_ActiveFlag,
