@@ -530,3 +530,24 @@ INSERT INTO TEntityActivity (TEntityActivityOID, Name, FuncPage, ParentId, Order
 ('10000000-0000-0000-0010-000000000216', '集中培训考察', '/PartyPlatform/PartyJoin14/PartyJoin14Table', '00000000-0000-0000-0000-000000000000', 1016, 1, 1, 1);
 INSERT INTO TRoleEntityMap (TRoleModuleMapOID, TRole_Fk, TModule_Fk, TRoleModuleMap_Flag, IsTemp, IsValid, CreateUserId, EditUserId)
 SELECT UUID(), '00000000-0000-0000-0000-000000000001', TEntityActivityOID, 1, 0, 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000' FROM TEntityActivity WHERE TEntityActivityOID LIKE '10000000-0000-0000-0010-0000000002%';
+
+-- issue 16: party dues, online payment and the mobile Web API: a party branch with two members (dy16 is also a WeChat Work
+-- user of the stand-in server; sign in as dy16 / admin), the dues product the orders name, the menu.
+INSERT INTO TOrganize (TOrganizeOID, OrgName, OrganizeCode, OrganizeType, OrganizeLevel, ParentId, RootOrgOID, IDN, TOrganize_Flag, TOrganize_ActiveFlag, Enable, IsTemp, IsValid, OrderNo, CreateTime, CreateUserId, EditUserId, CompanyID)
+VALUES ('16000000-0000-0000-0000-000000000001', '第十六党支部', '3', '3', '3', '13000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000001', 1, 1, 1, 1, 0, 1, 1601, NOW(), '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000001');
+INSERT INTO TUser (TUserOID, UserName, DomainName, Account, UserCode, Password, IDN, CompanyID, DeptID, DeptName, PartyBranch_FK, PartyBranchName, PartyType, FinancialNo, Gender, TUser_Flag, TUser_ActiveFlag, IsTemp, IsValid, DelFlag, OrderNo, CreateTime, CreateUserId, EditUserId, Sys_CreaterId) VALUES
+('16000000-0000-0000-0000-000000000011', '缴费党员', 'dy16', 'dy16', 'dy16', '21232F297A57A5A743894A0E4A801FC3', 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000001', '总公司', '16000000-0000-0000-0000-000000000001', '第十六党支部', '1', 'CW16011', '2', 1, 1, 0, 1, 0, 1601, NOW(), '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000001'),
+('16000000-0000-0000-0000-000000000012', '计划党员', 'dy16b', 'dy16b', 'dy16b', '21232F297A57A5A743894A0E4A801FC3', 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000001', '总公司', '16000000-0000-0000-0000-000000000001', '第十六党支部', '1', 'CW16012', '1', 1, 1, 0, 1, 0, 1602, NOW(), '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000001');
+INSERT INTO PaymentProduct (PaymentProductOID, ProductName, ProductRemark, ProductAbbr, IDN, Sys_Creater, EditUserId, Sys_CreateTime, IsValid, DelFlag, OrderNo)
+VALUES ('e883de14-02e3-477e-918d-1c0946fd5743', '党费', '党员按月缴纳的党费', 'DF', 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000', NOW(), 1, 0, 1);
+INSERT INTO TEntityActivity (TEntityActivityOID, Name, FuncPage, ParentId, OrderNo, IsToplevel, TEntityActivity_Flag, TEntityActivity_ActiveFlag) VALUES
+('16000000-0000-0000-0000-000000000101', '党费计划管理', '/PartyPlatform/PFee/ManageFeePlan', '00000000-0000-0000-0000-000000000000', 1601, 1, 1, 1),
+('16000000-0000-0000-0000-000000000102', '党费台账', '/PartyPlatform/PaymentPartyMembershipDues/Index', '00000000-0000-0000-0000-000000000000', 1602, 1, 1, 1),
+('16000000-0000-0000-0000-000000000103', '党费使用申请', '/PartyPlatform/PFeeUsage/Index', '00000000-0000-0000-0000-000000000000', 1603, 1, 1, 1),
+('16000000-0000-0000-0000-000000000104', '缴费产品', '/PartyPlatform/PaymentProduct/Index', '00000000-0000-0000-0000-000000000000', 1604, 1, 1, 1),
+('16000000-0000-0000-0000-000000000105', '公司党费缴纳记录', '/PartyPlatform/PaymentRecords/CompanyPaymentRecordsList', '00000000-0000-0000-0000-000000000000', 1605, 1, 1, 1),
+('16000000-0000-0000-0000-000000000106', '支部党费缴纳记录', '/PartyPlatform/PaymentRecords/PartyPaymentRecordsList', '00000000-0000-0000-0000-000000000000', 1606, 1, 1, 1),
+('16000000-0000-0000-0000-000000000107', '我的党费缴纳记录', '/PartyPlatform/PaymentRecords/PersonalPaymentRecordsList', '00000000-0000-0000-0000-000000000000', 1607, 1, 1, 1);
+INSERT INTO TRoleEntityMap (TRoleModuleMapOID, TRole_Fk, TModule_Fk, TRoleModuleMap_Flag, IsTemp, IsValid, CreateUserId, EditUserId)
+SELECT CONCAT('16000000-0000-0000-0000-000000000', SUBSTRING(TEntityActivityOID, 34, 3) + 100), '00000000-0000-0000-0000-000000000001', TEntityActivityOID, 1, 0, 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000'
+FROM TEntityActivity WHERE TEntityActivityOID LIKE '16000000-0000-0000-0000-000000000%';

@@ -8,7 +8,7 @@ namespace ZalraRen.Data
         public bool? DelFlag { get; set; }
         public DateTime? EditDate { get; set; }
         public Guid EditUserId { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? IsValid { get; set; }
         public int? OrderNo { get; set; }
         public Guid PaymentProductOID { get; set; }

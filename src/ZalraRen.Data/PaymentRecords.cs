@@ -19,7 +19,7 @@ namespace ZalraRen.Data
         public Guid EditUserId { get; set; }
         public string ErrCodeDes { get; set; }
         public string FeeType { get; set; }
-        public string IDN { get; set; }
+        public int? IDN { get; set; }
         public bool? IsChecked { get; set; }
         public bool? IsFinish { get; set; }
         public bool? IsFlowEnd { get; set; }
@@ -39,13 +39,13 @@ namespace ZalraRen.Data
         public Guid ProductID { get; set; }
         public string ResultCode { get; set; }
         public string SpbillCreateIp { get; set; }
-        public string StartFlowFlag { get; set; }
+        public bool? StartFlowFlag { get; set; }
         public string Status { get; set; }
         public Guid Sys_Creater { get; set; }
         public DateTime? Sys_CreateTime { get; set; }
         public DateTime? TimeEndPay { get; set; }
-        public string TimeExpire { get; set; }
-        public string TimeStart { get; set; }
+        public DateTime? TimeExpire { get; set; }
+        public DateTime? TimeStart { get; set; }
         public Guid ToBusiness { get; set; }
         public Guid ToBusiness2 { get; set; }
         public Guid ToBusiness3 { get; set; }

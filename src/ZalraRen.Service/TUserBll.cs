@@ -9,6 +9,7 @@ namespace ZalraRen.Service
     public interface ITUserBll : IBaseBll<TUser>
     {
         TUser GetUserByLoginId(string loginId);
+        TUser UserValidateByDomainName(string domainName);
         IList<TUser> FindListByDomainName(ref JqGridParam jqgridparam, string domainName);
         IList<TUser> FindListByForeignKeys(ref JqGridParam jqgridparam, string keywords, int partyTypePara, string companyID);
         IList<TUser> FindListByForeignKeys(ref JqGridParam jqgridparam, string keywords, int partyTypePara, string companyID, string partyBranchID);
@@ -35,6 +36,12 @@ namespace ZalraRen.Service
         public TUser GetUserByLoginId(string loginId)
         {
             return FindListByPropertyHql(new[] { "DomainName" }, new[] { loginId }, new[] { "=" }, "").FirstOrDefault();
+        }
+
+        /// <summary>The user whose WeChat Work user id is his login name (DomainName); null for none or a blank name.</summary>
+        public TUser UserValidateByDomainName(string domainName)
+        {
+            return string.IsNullOrEmpty(domainName) ? null : GetUserByLoginId(domainName);
         }
 
         public IList<TUser> FindListByDomainName(ref JqGridParam jqgridparam, string domainName)

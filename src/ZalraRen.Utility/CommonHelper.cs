@@ -17,6 +17,12 @@ namespace ZalraRen.Utility
             return watch.ElapsedMilliseconds + " 毫秒";
         }
 
+        /// <summary>Writes the elapsed time of the watch and what was done to the trace (the request's timing log).</summary>
+        public static void WritenTimeInfo(Stopwatch watch, string info)
+        {
+            Trace.WriteLine(TimerEnd(watch) + " " + info);
+        }
+
         public static string GetGuid
         {
             get { return Guid.NewGuid().ToString(); }

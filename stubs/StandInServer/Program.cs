@@ -5,6 +5,7 @@
 //     GET  /DjWeb/GetArticleType?companyId=  the portal's article columns, from article-types.json beside this program
 //     POST /DjWeb/SyncWebSite                takes an article (JSON), keeps it in memory, answers {data:{Success},Msg}
 //     GET  /DjWeb/Articles                   the articles received so far
+//   WeChat Work, WeChat, WeChat Pay, the audio conversion, the flow picture and the signature images: see WeChat.cs.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -16,12 +17,13 @@ using Newtonsoft.Json.Linq;
 
 namespace StandInServer
 {
-    class Program
+    partial class Program
     {
         delegate object Handler(HttpListenerRequest req, string body);
 
         static readonly string Here = AppDomain.CurrentDomain.BaseDirectory;
         static readonly List<JObject> articles = new List<JObject>();
+        static byte[] lastBody = new byte[0];
 
         static readonly Dictionary<string, Handler> routes = new Dictionary<string, Handler>(StringComparer.OrdinalIgnoreCase)
         {
@@ -33,6 +35,7 @@ namespace StandInServer
         static void Main(string[] args)
         {
             string port = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("STANDIN_PORT") ?? "8199";
+            AddWeChatRoutes();
             var listener = new HttpListener();
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             listener.Start();
@@ -47,8 +50,8 @@ namespace StandInServer
 
         static void Answer(HttpListenerContext ctx)
         {
-            string body;
-            using (var r = new StreamReader(ctx.Request.InputStream, Encoding.UTF8)) body = r.ReadToEnd();
+            using (var ms = new MemoryStream()) { ctx.Request.InputStream.CopyTo(ms); lastBody = ms.ToArray(); }
+            string body = Encoding.UTF8.GetString(lastBody);
             Handler h;
             object result;
             lock (routes)
@@ -60,8 +63,10 @@ namespace StandInServer
                     catch (Exception ex) { ctx.Response.StatusCode = 400; result = new { Msg = ex.Message }; }
                 }
             }
-            var bytes = result as byte[] ?? Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(result));
-            ctx.Response.ContentType = result is byte[] ? "application/octet-stream" : "application/json; charset=utf-8";
+            var reply = result as Reply;
+            if (reply != null) { ctx.Response.StatusCode = reply.Status; if (reply.Location != null) ctx.Response.RedirectLocation = reply.Location; }
+            var bytes = reply != null ? reply.Bytes : result as byte[] ?? Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(result));
+            ctx.Response.ContentType = reply != null ? reply.ContentType : result is byte[] ? "application/octet-stream" : "application/json; charset=utf-8";
             ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
             ctx.Response.Close();
         }

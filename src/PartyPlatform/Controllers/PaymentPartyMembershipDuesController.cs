@@ -17,7 +17,6 @@ using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Reflection;
 using System.Linq.Expressions;
-using LitJSON;
 
 using ZalraRen.Areas.PartyPlatform.Models;
 using NPOI.HSSF.UserModel;

@@ -7,7 +7,6 @@ using System.Web.Mvc;
 using ZalraRen.Data;
 using ZalraRen.Service;
 using ZalraRen.Utility;
-using Spring.Web.Mvc;
 using System.Globalization;
 using System.Diagnostics;
 using System.Configuration;

@@ -185,6 +185,7 @@ namespace ZalraRen.Controllers
         string _fwappsecret = (ConfigurationManager.AppSettings["FWAppSecret"]);
         string _fwNotifyUrl = (ConfigurationManager.AppSettings["FWNotifyUrl"]);
         string _fwRedirectUrl = (ConfigurationManager.AppSettings["FWRedirectUrl"]);
+        static string _qyapiHost = ConfigurationManager.AppSettings["QyApiHost"], _wxOpenHost = ConfigurationManager.AppSettings["WxOpenHost"], _wxApiHost = ConfigurationManager.AppSettings["WxApiHost"];
 
         #region wxjsappi 支付
 
@@ -213,7 +214,7 @@ namespace ZalraRen.Controllers
                     {
                         using (HttpClient httpClient = new HttpClient())
                         {
-                            var response = httpClient.GetStringAsync(string.Format("https://api.weixin.qq.com/cgi-bin/token?grant_type=client_credential&appid={0}&secret={1}", _fwappid, _fwappsecret));
+                            var response = httpClient.GetStringAsync(string.Format(_wxApiHost + "/cgi-bin/token?grant_type=client_credential&appid={0}&secret={1}", _fwappid, _fwappsecret));
                             JObject o = JObject.Parse(response.Result);
                             as_expire = DateTime.Now.AddSeconds(o["expires_in"].Value<int>() - 5);
                             access_token = o["access_token"].Value<string>();
@@ -243,7 +244,7 @@ namespace ZalraRen.Controllers
                 {
                     using (HttpClient httpClient = new HttpClient())
                     {
-                        JObject o = JObject.Parse(httpClient.GetStringAsync(string.Format("https://api.weixin.qq.com/cgi-bin/ticket/getticket?access_token={0}&type=jsapi", AccessToken)).Result);
+                        JObject o = JObject.Parse(httpClient.GetStringAsync(string.Format(_wxApiHost + "/cgi-bin/ticket/getticket?access_token={0}&type=jsapi", AccessToken)).Result);
                         as_js_expire = DateTime.Now.AddSeconds(o["expires_in"].Value<int>() - 5);
                         jsapi_ticket = o["ticket"].Value<string>();
                     }
@@ -362,7 +363,7 @@ namespace ZalraRen.Controllers
             return Convert.ToBase64String(
                 Encoding.UTF8.GetBytes(
                string.Format(
-                "https://open.weixin.qq.com/connect/oauth2/authorize?appid={0}&redirect_uri={1}&response_type=code&scope=snsapi_base#wechat_redirect",
+                _wxOpenHost + "/connect/oauth2/authorize?appid={0}&redirect_uri={1}&response_type=code&scope=snsapi_base#wechat_redirect",
                 _fwappid, HttpUtility.JavaScriptStringEncode(urlLeading + "/nmdsapi/Controllers/MobilePayment/LoadWeixinUser"))
                 ));
         }
@@ -377,7 +378,7 @@ namespace ZalraRen.Controllers
         {
             using (HttpClient httpClient = new HttpClient())
             {
-                var response = httpClient.GetStringAsync(string.Format("https://api.weixin.qq.com/sns/oauth2/access_token?appid={0}&secret={1}&code={2}&grant_type=authorization_code", _fwappid, _fwappsecret, code));
+                var response = httpClient.GetStringAsync(string.Format(_wxApiHost + "/sns/oauth2/access_token?appid={0}&secret={1}&code={2}&grant_type=authorization_code", _fwappid, _fwappsecret, code));
                 JObject o = JObject.Parse(response.Result);
                 _code = code;
                 refresh_token = o["refresh_token"].Value<string>();
@@ -406,7 +407,7 @@ namespace ZalraRen.Controllers
                 UserPayData user = new UserPayData();
                 using (HttpClient httpClient = new HttpClient())
                 {
-                    var response = httpClient.GetStringAsync(string.Format("https://api.weixin.qq.com/sns/userinfo?access_token={0}&openid={1}&lang=zh_CN", AccessToken, openid));
+                    var response = httpClient.GetStringAsync(string.Format(_wxApiHost + "/sns/userinfo?access_token={0}&openid={1}&lang=zh_CN", AccessToken, openid));
                     JObject o = JObject.Parse(response.Result);
                     user.openid = o["openid"].Value<string>();         //             用户的唯一标识
                     user.nickname = o["nickname"].Value<string>();     //           用户昵称
@@ -444,7 +445,7 @@ namespace ZalraRen.Controllers
         [System.Web.Mvc.ValidateInput(false)]
         public HttpResponseMessage GetOpenid(string code)
         {
-            HttpWebRequest request = System.Net.WebRequest.Create("https://qyapi.weixin.qq.com/cgi-bin/user/convert_to_openid" + "?access_token=" + AccessToken) as HttpWebRequest;
+            HttpWebRequest request = System.Net.WebRequest.Create(_qyapiHost + "/cgi-bin/user/convert_to_openid" + "?access_token=" + AccessToken) as HttpWebRequest;
             request.ContentType = "application/json";
             request.Method = "POST";          // 方式
 

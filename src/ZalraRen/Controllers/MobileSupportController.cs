@@ -21,7 +21,6 @@ using System.Web.Http;
 using ZalraRen.Service;
 using Newtonsoft.Json;
 using ZalraRen.Utility;
-using ExcelHelper = Common.Utility.ExcelHelper;
 using Dic = System.Collections.Generic.IDictionary<string, object>;
 using ZalraRen.Data;
 

@@ -34,6 +34,7 @@ namespace ZalraRen.Controllers
         private string _redirect = System.Configuration.ConfigurationManager.AppSettings["Redirect"];
         private string _agentid = System.Configuration.ConfigurationManager.AppSettings["Agentid"];
         private string _basePath = System.Configuration.ConfigurationManager.AppSettings["UploadFilePath"];
+        private static string _qyapiHost = ConfigurationManager.AppSettings["QyApiHost"], _wxOpenHost = ConfigurationManager.AppSettings["WxOpenHost"], _m4aHost = ConfigurationManager.AppSettings["M4aHost"];
         protected string _userId = "";
         protected string _code = "";
         //新消息设置密钥
@@ -69,7 +70,7 @@ namespace ZalraRen.Controllers
                     using (HttpClient client = new HttpClient())
                     {
                         JObject result = JObject.Parse(client.GetStringAsync(
-                           string.Format("https://qyapi.weixin.qq.com/cgi-bin/gettoken?corpid={0}&corpsecret={1}", _corpid, _secret)).Result);
+                           string.Format(_qyapiHost + "/cgi-bin/gettoken?corpid={0}&corpsecret={1}", _corpid, _secret)).Result);
                         as_expire = DateTime.Now.AddSeconds(result["expires_in"].Value<int>() - 5);
                         access_token = result["access_token"].Value<string>();
                     }
@@ -87,7 +88,7 @@ namespace ZalraRen.Controllers
                     using (HttpClient client = new HttpClient())
                     {
                         JObject result = JObject.Parse(client.GetStringAsync(
-                            string.Format("https://qyapi.weixin.qq.com/cgi-bin/get_jsapi_ticket?access_token={0}", AccessToken)).Result);
+                            string.Format(_qyapiHost + "/cgi-bin/get_jsapi_ticket?access_token={0}", AccessToken)).Result);
                         as_js_expire = DateTime.Now.AddSeconds(result["expires_in"].Value<int>() - 5);
                         jsapi_ticket = result["ticket"].Value<string>();
                     }
@@ -105,7 +106,7 @@ namespace ZalraRen.Controllers
                     using (HttpClient client = new HttpClient())
                     {
                         JObject result = JObject.Parse(client.GetStringAsync(
-                            string.Format("https://qyapi.weixin.qq.com/cgi-bin/ticket/get?access_token={0}&type=contact", AccessToken)).Result);
+                            string.Format(_qyapiHost + "/cgi-bin/ticket/get?access_token={0}&type=contact", AccessToken)).Result);
                         as_gu_expire = DateTime.Now.AddSeconds(result["expires_in"].Value<int>() - 5);
                         group_ticket = result["ticket"].Value<string>();
                         groupId = result["group_id"].Value<string>();
@@ -245,7 +246,7 @@ namespace ZalraRen.Controllers
 
             //创建Http请求(post)
             HttpWebRequest web_request = WebRequest.Create(
-                "https://qyapi.weixin.qq.com/cgi-bin/message/send?access_token=" + AccessToken) as HttpWebRequest;
+                _qyapiHost + "/cgi-bin/message/send?access_token=" + AccessToken) as HttpWebRequest;
             web_request.ContentType = "application/json";
             web_request.Method = "POST";
             using (Stream stream = web_request.GetRequestStream())
@@ -401,7 +402,7 @@ namespace ZalraRen.Controllers
         public string WeixinAddress(string urlLeading)
         {
             Byte[] bytes = Encoding.UTF8.GetBytes(string.Format(
-                "https://open.weixin.qq.com/connect/oauth2/authorize?appid={0}&redirect_uri={1}&response_type=code&scope=snsapi_base#wechat_redirect",
+                _wxOpenHost + "/connect/oauth2/authorize?appid={0}&redirect_uri={1}&response_type=code&scope=snsapi_base#wechat_redirect",
                 _corpid, HttpUtility.JavaScriptStringEncode(urlLeading + "/nmdsapi/Controllers/MobileVerify/LoadWeixinUser")));
             return Convert.ToBase64String(bytes);
         }
@@ -413,7 +414,7 @@ namespace ZalraRen.Controllers
             using (HttpClient client = new HttpClient())
             {
                 JObject result = JObject.Parse(client.GetStringAsync(
-                    string.Format("https://qyapi.weixin.qq.com/cgi-bin/user/getuserinfo?access_token={0}&code={1}", AccessToken, code)).Result);
+                    string.Format(_qyapiHost + "/cgi-bin/user/getuserinfo?access_token={0}&code={1}", AccessToken, code)).Result);
                 _code = code;
                 _userId = result["UserId"].Value<string>();
             }
@@ -444,7 +445,7 @@ namespace ZalraRen.Controllers
                 for (int i = 0; i < model.mediaId.Length; i++)
                 {
                     HttpWebRequest web_request = HttpWebRequest.Create(string.Format(
-                    "https://qyapi.weixin.qq.com/cgi-bin/media/get?access_token={0}&media_id={1}",
+                    _qyapiHost + "/cgi-bin/media/get?access_token={0}&media_id={1}",
                            AccessToken, model.mediaId[i])) as HttpWebRequest;
 
                     HttpWebResponse httpResponse = web_request.GetResponse() as HttpWebResponse;
@@ -525,7 +526,7 @@ namespace ZalraRen.Controllers
                 if (model.MediaId.Length > 1)
                 {
                     HttpWebRequest web_request = HttpWebRequest.Create(string.Format(
-                        "https://qyapi.weixin.qq.com/cgi-bin/media/get?access_token={0}&media_id={1}",
+                        _qyapiHost + "/cgi-bin/media/get?access_token={0}&media_id={1}",
                         AccessToken, model.MediaId)) as HttpWebRequest;
 
                     HttpWebResponse httpResponse = web_request.GetResponse() as HttpWebResponse;
@@ -739,7 +740,7 @@ namespace ZalraRen.Controllers
                 var entity = request["entity"].ToString();
                 var entityType = request["entityType"].ToString();
                 HttpWebRequest web_request = HttpWebRequest.Create(string.Format(
-                    "https://qyapi.weixin.qq.com/cgi-bin/media/get?access_token={0}&media_id={1}",
+                    _qyapiHost + "/cgi-bin/media/get?access_token={0}&media_id={1}",
                     AccessToken, mediaId)) as HttpWebRequest;
                 HttpWebResponse httpResponse = web_request.GetResponse() as HttpWebResponse;
                 using (Stream response = httpResponse.GetResponseStream())
@@ -759,7 +760,7 @@ namespace ZalraRen.Controllers
                         {
                             response.CopyTo(memoryStream);
                             memoryStream.Seek(0, SeekOrigin.Begin);
-                            HttpWebRequest web_m4aRequest = WebRequest.Create("http://10.126.80.19/Default/M4aStreamToString") as HttpWebRequest;
+                            HttpWebRequest web_m4aRequest = WebRequest.Create(_m4aHost + "/Default/M4aStreamToString") as HttpWebRequest;
                             web_m4aRequest.Method = "POST";
                             using (Stream streamReponse = web_m4aRequest.GetRequestStream())
                             {
