@@ -183,5 +183,150 @@ namespace ZalraRen.Tests
             w.Post(P + "PaymentProduct/Delete", "KeyValues", product);
             Assert.Empty(w.Json(P + "PaymentProduct/ListJsonForGrid", "page", "1", "rows", "10", "keywords", tag)["rows"]);
         }
+    
+        /// <summary>A mobile client of a user: it keeps the user CheckUser gives back in its LoginUserKey cookie, as the mobile pages do.</summary>
+        static Web Mobile(string user)
+        {
+            var w = new Web();
+            string json = Encoding.UTF8.GetString(Convert.FromBase64String((string)w.Json(Api + "MobileVerify/CheckUser", "uid", user, "pwd", "x")));
+            w.Cookies.Add(new Uri(Web.BaseUrl), new Cookie("LoginUserKey", Uri.EscapeDataString(json)));
+            return w;
+        }
+
+        static string Hex(HashAlgorithm h, string text) { return string.Concat(h.ComputeHash(Encoding.UTF8.GetBytes(text)).Select(b => b.ToString("X2"))); }
+
+        /// <summary>WeChat Pay's payment notice of an order, signed with the merchant key (or not), as ProcessNotify receives it.</summary>
+        static string Notify(string outTradeNo, string transactionId, bool rightSign = true)
+        {
+            var f = new System.Collections.Generic.SortedDictionary<string, string>(StringComparer.Ordinal) { { "appid", "YOUR_APPID" }, { "bank_type", "CFT" }, { "is_subscribe", "Y" },
+                { "mch_id", "YOUR_MCHID" }, { "nonce_str", Tag() }, { "openid", "oStandIn-dy16-0016" }, { "out_trade_no", outTradeNo }, { "result_code", "SUCCESS" },
+                { "return_code", "SUCCESS" }, { "total_fee", "3000" }, { "transaction_id", transactionId } };
+            f["sign"] = rightSign ? Hex(MD5.Create(), string.Join("&", f.Select(p => p.Key + "=" + p.Value)) + "&key=YOUR_PAY_KEY") : "0";
+            string xml = "<xml>" + string.Concat(f.Select(p => "<" + p.Key + "><![CDATA[" + p.Value + "]]></" + p.Key + ">")) + "</xml>";
+            using (var http = new HttpClient())
+                return http.PostAsync(Web.BaseUrl + Api + "MobilePayment/ProcessNotify", new StringContent(xml, Encoding.UTF8, "text/xml")).Result.Content.ReadAsStringAsync().Result;
+        }
+
+        /// <summary>The test's own call to the stand-in WeChat Pay: the order is paid; its transaction id.</summary>
+        static string SetPaid(string outTradeNo)
+        {
+            using (var http = new HttpClient())
+                return (string)JObject.Parse(http.PostAsync(StandIn + "/pay/test/setpaid?out_trade_no=" + outTradeNo, new StringContent("")).Result.Content.ReadAsStringAsync().Result)["transaction_id"];
+        }
+
+        [Fact]
+        public void AYearOrderPaysTheWholePlanAndFinishesIt()
+        {
+            var w = Web.Admin();
+            int year = Year();
+            string plan = NewPlan(w, year);
+            string order = (string)SignIn("dy16").Json(P + "PaymentRecords/SaveOrder", "entityId", plan, "project", year + "年党费", "money", "120", "phoneModel", "t16", "frequency", "year", "month", "0")["Message"];
+            Assert.True((bool)JToken.Parse(Mobile("dy16").Page(Api + "MobilePayment/WxJsApiParam?prId=" + order))["Item1"]);
+            string outTradeNo = (string)w.Json(P + "PaymentRecords/EntityJson", "KeyValue", order)["OutTradeNo"];
+            Assert.Empty(w.Json(P + "PFee/ListMembershipDuesPlan", "page", "1", "rows", "50", "Years", year.ToString(), "PayFinished", "True")["rows"]);
+            Assert.Contains("SUCCESS", Notify(outTradeNo, SetPaid(outTradeNo)));
+            var finished = w.Json(P + "PFee/ListMembershipDuesPlan", "page", "1", "rows", "50", "Years", year.ToString(), "PayFinished", "True")["rows"].Single();
+            Assert.Equal(120m, (decimal)finished["PayedTotal"]);
+            Assert.Equal(0m, (decimal)finished["HasPayTotal"]);
+            w.Post(P + "PaymentPartyMembershipDues/Delete", "KeyValues", plan);
+        }
+
+        [Fact]
+        public void DuesArePaidOnlineOnlyWhenWeChatPayHasThePayment()
+        {
+            var w = Web.Admin();
+            int year = Year();
+            string plan = NewPlan(w, year);
+            string order = (string)SignIn("dy16").Json(P + "PaymentRecords/SaveOrder", "entityId", plan, "project", year + "年一季度党费", "money", "30", "phoneModel", "t16", "frequency", "season", "month", "1")["Message"];
+            var mobile = Mobile("dy16");
+            var placed = JToken.Parse(mobile.Page(Api + "MobilePayment/WxJsApiParam?prId=" + order));
+            Assert.True((bool)placed["Item1"]);
+            var record = w.Json(P + "PaymentRecords/EntityJson", "KeyValue", order);
+            Assert.Equal((string)JObject.Parse((string)placed["Item3"])["prepay_id"], (string)record["PrepayId"]);
+            string outTradeNo = (string)record["OutTradeNo"];
+
+            Assert.Contains("订单查询失败", Notify(outTradeNo, "4200000000000016"));
+            Assert.Contains("签名验证错误", Notify(outTradeNo, "4200000000000016", false));
+            Assert.False((bool)w.Json(P + "PaymentRecords/EntityJson", "KeyValue", order)["IsFinish"]);
+            string transaction = SetPaid(outTradeNo);
+            Assert.Contains("SUCCESS", Notify(outTradeNo, transaction));
+
+            record = w.Json(P + "PaymentRecords/EntityJson", "KeyValue", order);
+            Assert.True((bool)record["IsFinish"]);
+            Assert.Equal(transaction, (string)record["TransactionID"]);
+            Assert.Equal("一季度完成", (string)record["SeasonFinished"]);
+            var dues = w.Json(P + "PaymentPartyMembershipDues/EntityJson", "KeyValue", plan);
+            Assert.True((bool)dues["MarPay"] && !(bool)dues["AprPay"]);
+            Assert.Equal(30m, (decimal)JObject.Parse(w.Page(P + "PaymentRecords/GetEntityJsonBy?keyValue=season-1&entityId=" + plan))["Money"]);
+            Assert.Contains(SignIn("dy16").Json(P + "PaymentRecords/ListSelfJsonForGridOnlyUser", "page", "1", "rows", "500")["rows"], r => (string)r["PaymentRecordsOID"] == order && decimal.Parse((string)r["PlanFee"]) == 30m);
+            Assert.Contains(w.Json(P + "PaymentRecords/ListSelfJsonForGrid", "page", "1", "rows", "500", "org", "party", "OrgID", Branch, "Type", "1")["rows"], r => (string)r["PaymentRecordsOID"] == order);
+            Assert.Contains(w.Json(P + "PaymentRecords/ListSelfJsonForGrid", "page", "1", "rows", "500", "org", "com")["rows"], r => (string)r["PaymentRecordsOID"] == order);
+            foreach (var page in new[] { "Company", "Party", "Personal" }) Assert.Contains("党费缴纳记录", w.Page(P + "PaymentRecords/" + page + "PaymentRecordsList"));
+            Assert.False((bool)JToken.Parse(mobile.Page(Api + "MobilePayment/WxJsApiParam?prId=" + order))["Item1"]);
+            Assert.Equal("prepay_id=wx16", (string)JObject.Parse(JToken.Parse(mobile.Page(Api + "MobilePayment/JsPaySignature?prepay=wx16")).ToString())["package"]);
+            w.Post(P + "PaymentPartyMembershipDues/Delete", "KeyValues", plan);
+        }
+
+        [Fact]
+        public void WeChatWorkSignsInSignsPagesAndSendsMessages()
+        {
+            var w = new Web();
+            string address = Encoding.UTF8.GetString(Convert.FromBase64String(JToken.Parse(w.Page(Api + "MobileVerify/WeixinAddress?urlLeading=http://m16")).ToString()));
+            Assert.StartsWith(StandIn + "/wxopen/connect/oauth2/authorize?appid=wwstandin16", address);
+            string code;
+            using (var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
+                code = http.GetAsync(address.Split('#')[0] + "&userid=dy16").Result.Headers.Location.Query.Split('=', '&')[1];
+            var signedIn = w.Get(Api + "MobileVerify/LoadWeixinUser?code=" + code);
+            Assert.Equal(HttpStatusCode.MovedPermanently, signedIn.StatusCode);
+            Assert.Contains("缴费党员", Encoding.UTF8.GetString(Convert.FromBase64String(signedIn.Headers.Location.Fragment.Substring("#user=".Length))));
+
+            var js = JObject.Parse(w.Page(Api + "MobileVerify/GroupJsSign?url=http://m16/a"));
+            Assert.StartsWith("grp-", (string)js["groupId"]);
+            Assert.Equal(40, ((string)js["signature"]).Length);
+            string ts = "16", nonce = "zz" + Tag(), sign;
+            using (var sha1 = SHA1.Create()) { var parts = new[] { "YOUR_SERVER_TOKEN", ts, nonce }; Array.Sort(parts); sign = Hex(sha1, string.Concat(parts)).ToLower(); }
+            Assert.Equal("echo16", w.Page(Api + "MobileVerify/FWMsgSign?signature=" + sign + "&timestamp=" + ts + "&nonce=" + nonce + "&echostr=echo16"));
+            Assert.Equal(HttpStatusCode.Unauthorized, w.Get(Api + "MobileVerify/FWMsgSign?signature=0&timestamp=" + ts + "&nonce=" + nonce + "&echostr=echo16").StatusCode);
+            Assert.Equal(HttpStatusCode.Unauthorized, w.Get(Api + "MobileVerify/MsgSign?msg_signature=0&timestamp=1&nonce=2&echostr=e").StatusCode);
+
+            string text = "msg-" + Tag();
+            Assert.Equal("true", w.Post(Api + "MobileVerify/MsgSend", "userid", "dy16", "msgtype", "text", "ct", text, "safe", "0"));
+            using (var http = new HttpClient()) Assert.Contains(text, http.GetStringAsync(StandIn + "/qyapi/messages").Result);
+        }
+
+        [Fact]
+        public void WeChatWorkMediaBecomeAttachmentsAndVoiceText()
+        {
+            var m = Mobile("dy16");
+            string entity = Guid.NewGuid().ToString();
+            using (var http = new HttpClient { BaseAddress = new Uri(Web.BaseUrl) })
+            {
+                http.DefaultRequestHeaders.Add("Cookie", m.Cookies.GetCookieHeader(new Uri(Web.BaseUrl)));
+                var images = JObject.Parse(http.PostAsync(Api + "MobileVerify/MediaImageUpload", new StringContent(new JObject { ["mediaId"] = new JArray("img16", "none16"), ["Entity"] = entity,
+                    ["EntityType"] = entity, ["uploadFilePath"] = "t16" }.ToString(), Encoding.UTF8, "application/json")).Result.Content.ReadAsStringAsync().Result);
+                string path = (string)images["JArray"].Single();
+                Assert.Equal(136, m.Get(path.Substring(1)).Content.ReadAsByteArrayAsync().Result.Length);
+                Assert.Equal("图片上传成功", (string)JObject.Parse(http.PostAsync(Api + "MobileVerify/UserImageUpload", new StringContent(new JObject { ["MediaId"] = "img16", ["UserId"] = Dy16b }.ToString(),
+                    Encoding.UTF8, "application/json")).Result.Content.ReadAsStringAsync().Result)["msg"]);
+            }
+            Assert.Equal("党费已缴纳", (string)m.Json(Api + "MobileVerify/AudioResourceToString", "mediaId", "voice16", "entity", entity, "entityType", entity)["data"]["result"]);
+            Assert.Equal("无法识别的音频", (string)m.Json(Api + "MobileVerify/AudioResourceToString", "mediaId", "img16", "entity", entity, "entityType", entity)["data"]["errmsg"]);
+            Assert.Equal(HttpStatusCode.BadRequest, m.Send(Api + "MobileVerify/AudioResourceToString", "mediaId", "none16", "entity", entity, "entityType", entity).StatusCode);
+        }
+
+        [Fact]
+        public void WeChatSignInGivesTheOpenidOfTheUser()
+        {
+            var w = new Web();
+            string address = Encoding.UTF8.GetString(Convert.FromBase64String(JToken.Parse(w.Page(Api + "MobilePayment/WeixinAddress?urlLeading=http://m16")).ToString()));
+            string code;
+            using (var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
+                code = http.GetAsync(address.Split('#')[0] + "&userid=dy16").Result.Headers.Location.Query.Split('=', '&')[1];
+            Assert.EndsWith("_ProductPage.html?openid=oStandIn-dy16-0016", w.Get(Api + "MobilePayment/LoadWeixinUser?code=" + code).Headers.Location.ToString());
+            Assert.Equal(HttpStatusCode.MovedPermanently, w.Get(Api + "MobilePayment/GetUserInfo").StatusCode);
+            Assert.Equal(60111, (int)w.Json(Api + "MobilePayment/GetOpenid?code=" + code)["errcode"]);
+            Assert.Equal("wxstandin16", (string)JObject.Parse(w.Page(Api + "MobilePayment/JsSign?url=http://m16"))["appId"]);
+            Assert.Equal("127.0.0.1", JToken.Parse(Mobile("dy16").Page(Api + "MobilePayment/GetLocalAdds")).ToString());
+        }
     }
 }

@@ -264,7 +264,8 @@ namespace ZalraRen.Controllers
                 }
             }
 
-            var httpResponse = (web_request.GetResponse() as HttpWebResponse).StatusCode;
+            HttpStatusCode httpResponse;
+            using (var answer = web_request.GetResponse() as HttpWebResponse) httpResponse = answer.StatusCode;
             return httpResponse == HttpStatusCode.OK;
         }
 
