@@ -19,13 +19,5 @@ namespace ZalraRen.Service
             if (string.IsNullOrEmpty(userId)) userId = PublicController.LoginUserId.ToString();
             return FindListByPropertyHql(new[] { "UserOID" }, new[] { userId }, new[] { "=" }, "Sys_CreateTime");
         }
-
-        /// <summary>The applications matching the search fields that are filled in (an empty field does not filter).</summary>
-        public override IList<PartyJoin01> FindListByPropertyHql(ref JqGridParam jqgridparam, string[] propertyNames, string[] values, string[] operators)
-        {
-            var used = Enumerable.Range(0, propertyNames.Length).Where(i => !string.IsNullOrEmpty(values[i])).ToArray();
-            return base.FindListByPropertyHql(ref jqgridparam, used.Select(i => propertyNames[i]).ToArray(), used.Select(i => values[i]).ToArray(),
-                used.Select(i => operators.Length > i ? operators[i] : "=").ToArray());
-        }
     }
 }
