@@ -38,12 +38,12 @@ namespace ZalraRen.Controllers
         protected string _userId = "";
         protected string _code = "";
         //新消息设置密钥
-        private const string _msgToken = "YOUR_MSG_TOKEN";
-        private const string _msgEncodingAESKey = "YOUR_MSG_ENCODING_AES_KEY";
+        private static string _msgToken = ConfigurationManager.AppSettings["MsgToken"];
+        private static string _msgEncodingAESKey = ConfigurationManager.AppSettings["MsgEncodingAESKey"];
 
         //新服务器配置密钥
-        private const string _serverToken = "YOUR_SERVER_TOKEN";
-        private const string _serverEncodingAESKey = "YOUR_SERVER_ENCODING_AES_KEY";
+        private static string _serverToken = ConfigurationManager.AppSettings["ServerToken"];
+        private static string _serverEncodingAESKey = ConfigurationManager.AppSettings["ServerEncodingAESKey"];
 
         private static string access_token;
         private static string jsapi_ticket;
