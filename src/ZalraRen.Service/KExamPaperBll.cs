@@ -13,6 +13,14 @@ namespace ZalraRen.Service
 
     public class KExamPaperBll : BaseBll<KExamPaper>, IKExamPaperBll
     {
+        /// <summary>Saves the paper under its title as its name; a paper made from the paper form is made by hand (MakeMethord 1).</summary>
+        public override void SaveOrUpdate(KExamPaper entity)
+        {
+            entity.PaperName = entity.Title;
+            entity.MakeMethord = entity.MakeMethord ?? 1;
+            base.SaveOrUpdate(entity);
+        }
+
         /// <summary>The papers with the keywords, of the paper type and of the question type when given.</summary>
         public IList<KExamPaper> FindListByForeignKeys(ref JqGridParam jqgridparam, string keywords, string paperTypeId, string quesTypeId)
         {

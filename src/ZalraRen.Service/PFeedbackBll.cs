@@ -16,6 +16,15 @@ namespace ZalraRen.Service
         /// <summary>The entity type of notices (TEntityType, EntityTypeCode 3), as PNoticeController writes it.</summary>
         public static readonly Guid NoticeEntityType = Guid.Parse("39baa4ea-231c-473a-bae4-2171f9b75462");
 
+        /// <summary>The feedback rows whose text contains the keywords, or of the record (a meeting ...) whose id the keywords are.</summary>
+        public override IList<PFeedback> FindListByKeyWords(ref JqGridParam jqgridparam, string keywords)
+        {
+            Guid entity;
+            if (Guid.TryParse(keywords, out entity))
+                return FindListByFK(ref jqgridparam, PFeedback.PropertyNameEntity, keywords);
+            return base.FindListByKeyWords(ref jqgridparam, keywords);
+        }
+
         /// <summary>
         /// The feedback rows (attendance, sign-ups) on records of the entity type whose EntityTypeCode is given
         /// (1 meetings), of the user when given, and only the checked-in ones when isJoined is "1".

@@ -220,6 +220,26 @@ namespace ZalraRen.Tests
         }
 
         [Fact]
+        public void ANewPaperIsListedAmongTheManualPapersUnderItsTitle()
+        {
+            var w = Web.Admin();
+            string name = "手工卷" + U();
+            Assert.True((bool)w.Json(E + "KExamPaper/SubmitForm", "KeyValue", "", "Title", name, "ExamTimeLimit", "30", "PaperTypeId", "2", "QuesTypeId", QuesTypeDzdg)["Success"]);
+            Assert.Contains(w.Json(E + "KExamPaper/ManualPaperList", "MakeMethord", "1"), r => (string)r["PaperName"] == name);
+        }
+
+        [Fact]
+        public void AfterATemporarySaveTheExamLeavesTheRestOfItsTime()
+        {
+            var w = Web.Admin();
+            var p = ComposedPaper(w, "暂存" + U());
+            w.Json(E + "KExamTestCard/AddStudentIdsToTestCard", "KeyValue", p[0], "StudentIds", Admin);
+            var card = (string)Rows(w, E + "KExamTestCard/ListJsonForGrid", "isSubmit", "false", "sidx", "TestCardID", "sord", "desc").First(r => (string)r["PaperId"] == p[0])["TestCardID"];
+            w.Json(E + "KExamTestCard/SubmitForTemp", "AnswerJson", "{\"" + p[2] + "-2\":\"对\"}", "PaperId", p[0], "TestCardID", card, "usedTime", "5");
+            Assert.Equal(1500, (int)w.Json(E + "KExamTestCard/PaperInfo", "PaperId", p[0], "TestCardID", card)["timeleft"]);
+        }
+
+        [Fact]
         public void MarkersScoreTheAnswersAndScoresAreAnalysed()
         {
             var w = Web.Admin();

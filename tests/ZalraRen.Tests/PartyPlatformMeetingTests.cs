@@ -73,6 +73,18 @@ namespace ZalraRen.Tests
         }
 
         [Fact]
+        public void TheMeetingPrintListsTheInvitedPeopleByAttendance()
+        {
+            var w = Web.Admin();
+            var m = NewMeeting(w, "打印会" + Guid.NewGuid().ToString("N"), "1", DateTime.Now.AddMinutes(-5).ToString("yyyy-MM-dd HH:mm"));
+            w.Json(P + "PFeedback/CreateAttendeeList", "EntityType", MeetingType, "Entity", m, "AttendeeList", Admin + ",05000000-0000-0000-0000-000000000301");
+            w.Json(P + "PMeeting/ValidateCheckInMeeting", "MeetingID", m, "DomainName", "admin");
+            var print = w.Json(P + "PMeeting/EntityJsonForPrint", "KeyValue", m);
+            Assert.Equal("管理员 ", (string)print["joinUserStr"]);
+            Assert.Equal("部门负责人甲 ", (string)print["noJoinUserStr"]);
+        }
+
+        [Fact]
         public void LeaveIsAskedBeforeAFutureMeetingStarts()
         {
             var w = Web.Admin();
@@ -191,7 +203,7 @@ namespace ZalraRen.Tests
             var byTime = w.Json(P + "Intranet/MeetingStatisticsByTime", "companyID", Admin, "year", "2024")["meetingStatistics"];
             Assert.Contains(byTime, r => (int)r["Month"] == 7 && (string)r["MeetingType"] == "2" && (int)r["Count"] >= 1);
             Assert.Contains(w.Json(P + "Intranet/MeetingStatistics")["meetingStatistics"], r => (string)r["MeetingType"] == "2");
-            Assert.Contains("Intranet", w.Page(P + "Intranet/Index"));
+            Assert.Contains("内网检索", w.Page(P + "Intranet/Index"));
         }
     }
 }

@@ -834,7 +834,7 @@ int? lasttime = (entity.ExamTimeLimit - hasusedtime)*60;
             KExamTestCard cardent = _IKExamTestCardBll.FindEntityByGet(int.Parse(TestCardID));
             string normalanswer = normalanswerstr.ToString();
 
-            cardent.HasUsedTime = lefttime.ToString();
+            cardent.HasUsedTime = (timelimit - lefttime).ToString();
             cardent.SubmitAnswer = normalanswer;
             cardent.IsSubmit = false;
             _IKExamTestCardBll.SaveOrUpdate(cardent);
