@@ -16,6 +16,6 @@ namespace ZalraRen.Data
         public bool? IsTree { get; set; }
         public Guid ParentId { get; set; }
         public string Remark { get; set; }
-        public string SortCode { get; set; }
+        public int? SortCode { get; set; }
     }
 }

@@ -20,7 +20,7 @@ namespace ZalraRen.Data
         public string FullName { get; set; }
         public Guid ParentId { get; set; }
         public string Remark { get; set; }
-        public string SortCode { get; set; }
+        public int? SortCode { get; set; }
         public const string FTPropertyNameDataDictionary_Fk = "DataDictionary_Fk";
         public const string FTPropertyNameDataDictionaryDetailOID = "DataDictionaryDetailOID";
         public const string PropertyNameCode = "Code";

@@ -21,7 +21,7 @@ namespace ZalraRen.Data
         public bool? IsTemp { get; set; }
         public bool? IsValid { get; set; }
         public int? OrderNo { get; set; }
-        public Guid? OrganizeID { get; set; }
+        public Guid OrganizeID { get; set; }
         public Guid ParentId { get; set; }
         public string RoleCode { get; set; }
         public string RoleDesc { get; set; }

@@ -198,7 +198,8 @@ namespace ZalraRen.Service
 
         /// <summary>
         /// names[i] op values[i], all joined with and; a reference is compared by its id, "like" matches
-        /// anywhere in the text, and a filter whose value is empty (left blank on the page) is left out.
+        /// anywhere in the text, and a filter whose value is empty (left blank on the page) is left out,
+        /// but an empty id matches nothing.
         /// </summary>
         protected Filter Where(Type entityType, string[] propertyNames, string[] values, string[] operators)
         {
@@ -217,7 +218,7 @@ namespace ZalraRen.Service
                     path += ".id";
                     type = Session.SessionFactory.GetClassMetadata(((EntityType)type).GetAssociatedEntityName()).IdentifierType;
                 }
-                if (string.IsNullOrEmpty(value)) continue;
+                if (string.IsNullOrEmpty(value)) { if (name == meta.IdentifierPropertyName) f.And("1=0", null, null); continue; }
                 string p = "p" + i;
                 if (op == "like")
                     f.And("str(" + path + ") like :" + p, p, value.Contains("%") ? value : "%" + value + "%");

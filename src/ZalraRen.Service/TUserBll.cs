@@ -32,10 +32,11 @@ namespace ZalraRen.Service
 
     public class TUserBll : BaseBll<TUser>, ITUserBll
     {
-        /// <summary>The user who signs in with this login name (DomainName).</summary>
+        /// <summary>The user who signs in with this login name (DomainName, or the Account a tenant's admin is given).</summary>
         public TUser GetUserByLoginId(string loginId)
         {
-            return FindListByPropertyHql(new[] { "DomainName" }, new[] { loginId }, new[] { "=" }, "").FirstOrDefault();
+            var jq = new JqGridParam();
+            return Find(ref jq, false, new Filter().And("(x.DomainName = :login or x.Account = :login)", "login", loginId ?? "")).FirstOrDefault();
         }
 
         /// <summary>The user whose WeChat Work user id is his login name (DomainName); null for none or a blank name.</summary>

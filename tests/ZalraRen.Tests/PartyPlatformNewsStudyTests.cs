@@ -166,6 +166,17 @@ namespace ZalraRen.Tests
         }
 
         [Fact]
+        public void ASaveWithNoKeyChangesNoOtherPost()
+        {
+            var w = Web.Admin();
+            string tag = Tag(), key = Guid.NewGuid().ToString();
+            w.Json(P + "PPositionConstruction/SubmitForm", "KeyValue", key, "Title", "Key-" + tag, "Type", "1");
+            Assert.False((bool)w.Json(P + "PPositionConstruction/SubmitForm", "KeyValue", "", "Title", "NoKey-" + tag, "Type", "1")["Success"]);
+            Assert.Equal("Key-" + tag, (string)w.Json(P + "PPositionConstruction/EntityJson", "KeyValue", key)["Title"]);
+            Assert.Empty(w.Json(P + "PPositionConstruction/ListJsonForGrid", "page", "1", "rows", "5", "keywords", "NoKey-" + tag, "orgID", Guid.Empty.ToString())["rows"]);
+        }
+
+        [Fact]
         public void PositionPostsPropagandaRankingsAndPublicOpinionAreKept()
         {
             var w = Web.Admin();

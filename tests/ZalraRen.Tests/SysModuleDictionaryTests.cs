@@ -34,18 +34,19 @@ namespace ZalraRen.Tests
         public void DataDictionaryTreeItemsAndSortOrder()
         {
             var w = Web.Admin();
-            string code = "D" + U(), c = Sys + "TDataDictionary/", sort = "zz" + DateTime.UtcNow.Ticks;
+            string code = "D" + U(), c = Sys + "TDataDictionary/", sort = "2000000000";
             Assert.Equal("新增成功。", (string)w.Json(c + "SubmitFormSortManage", "KeyValue", "", "ParentId", "04000000-0000-0000-0000-000000000001", "FullName", "字典" + code, "Code", code, "Enabled", "1", "IsTree", "false", "SortCode", sort)["Message"]);
             var tree = w.Post(c + "TreeJson");
             Assert.Contains("字典" + code, tree);
             string dic = JToken.Parse(tree).SelectTokens("$..ChildNodes[*]").First(n => (string)n["value"] == code)["id"].ToString();
             Assert.Equal("数据字典", (string)w.Json(c + "SetFormSortManage", "KeyValue", dic)["ParentName"]);
+            Assert.Equal("", (string)w.Json(c + "SetFormSortManage", "KeyValue", "04000000-0000-0000-0000-000000000001")["ParentName"]);
             Assert.Contains("最大排序码: " + sort, w.Page(c + "SortManage"));
 
-            w.Json(c + "SubmitForm", "KeyValue", "", "DataDictionaryId", dic, "Code", "A", "FullName", "甲", "Enabled", "1", "SortCode", "1");
-            w.Json(c + "SubmitForm", "KeyValue", "", "DataDictionaryId", dic, "Code", "B", "FullName", "乙", "Enabled", "1", "SortCode", "2");
+            w.Json(c + "SubmitForm", "KeyValue", "", "DataDictionaryId", dic, "Code", "A", "FullName", "甲", "Enabled", "1", "SortCode", "10");
+            w.Json(c + "SubmitForm", "KeyValue", "", "DataDictionaryId", dic, "Code", "B", "FullName", "乙", "Enabled", "1", "SortCode", "9");
             var items = w.Json(c + "TreeGridListJson", "DataDictionaryId", dic);
-            Assert.Equal(new[] { "甲", "乙" }, items["rows"].Select(r => (string)r["FullName"]));
+            Assert.Equal(new[] { "乙", "甲" }, items["rows"].Select(r => (string)r["FullName"]));
             string a = Id(items, "DataDictionaryDetailOID", "Code", "A");
             w.Json(c + "SubmitForm", "KeyValue", "", "DataDictionaryId", dic, "ParentId", a, "Code", "A1", "FullName", "甲一", "Enabled", "1", "SortCode", "3");
             Assert.Equal("甲一", (string)w.Json(c + "BinDingItemsJson", "Code", code).First(i => (string)i["Code"] == "A1")["FullName"]);

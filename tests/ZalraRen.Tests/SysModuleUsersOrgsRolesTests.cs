@@ -135,7 +135,7 @@ namespace ZalraRen.Tests
         }
 
         [Fact]
-        public void TenantsGetARootOrganizationAnAdminRoleAndUser()
+        public void TenantsGetARootOrganizationAnAdminRoleAndUserWhoSignsIn()
         {
             var w = Web.Admin();
             var name = "t" + Uid();
@@ -146,6 +146,25 @@ namespace ZalraRen.Tests
             Assert.Equal(1, (int)w.Json(S + "TRole/ListJsonForGrid", "IDN", idn, "page", "1", "rows", "10")["records"]);
             Assert.Equal(name + "管理员", (string)w.Json(S + "TUser/ListJsonForGridAll", "partyTypePara", "0", "keywords", "admin" + idn, "page", "1", "rows", "5")["rows"][0]["UserName"]);
             Assert.Equal("1", w.Post(S + "TIDN/SetValid", "TIDNOID", idn));
+            Assert.True((bool)new Web().Json("/HomeSysModule/SubmitSignin", "UserName", "admin" + idn, "PassWord", "admin")["Success"]);
+        }
+
+        [Fact]
+        public void EachRoleKindShowsOnItsListAndAnOrgRoleFormOpens()
+        {
+            var w = Web.Admin();
+            var n = "k" + Uid();
+            var org = NewOrg(w, n);
+            foreach (var kind in new[] { "SystemRoles", "RelativeRoles", "OrgRoles", "OrgPost" })
+                Assert.True((bool)w.Json(S + "TRole/SubmitFormFor" + kind, "KeyValue", "", "TRoleName", n + kind, "OrganizeID", kind == "OrgRoles" ? "" : org)["Success"]);
+            foreach (var list in new[] { "PlatformSystemRoleList:SystemRoles:0:", "PlatformRelativeRoleList:RelativeRoles:1:", "RoleList:OrgRoles:2:1", "PostList:OrgPost:2:0" })
+            {
+                var p = list.Split(':');
+                Assert.Contains("{ roleTypeCode: \"" + p[2] + "\"" + (p[3] == "" ? "" : ", roleType: \"" + p[3] + "\"") + " }", w.Page(S + "TRole/" + p[0]));
+                var rows = w.Json(S + "TRole/ListRolesByRoleTypeCode", "roleTypeCode", p[2], "roleType", p[3], "keywords", n, "page", "1", "rows", "10")["rows"];
+                Assert.Equal(n + p[1], (string)rows.Single()["TRoleName"]);
+                if (p[1] == "OrgRoles") Assert.Equal("", (string)w.Json(S + "TRole/EntityJson", "KeyValue", (string)rows.Single()["TRoleOID"])["OrganizeName"]);
+            }
         }
 
         [Fact]
