@@ -22,7 +22,7 @@ namespace ZalraRen.Data
         public string Status { get; set; }
         public string StayOver { get; set; }
         public bool? StayOverFlag { get; set; }
-        public Guid? Sys_Creater { get; set; }
+        public Guid Sys_Creater { get; set; }
         public DateTime? Sys_CreateTime { get; set; }
         public DateTime? Sys_EditDate { get; set; }
         public Guid Sys_EditUserId { get; set; }
