@@ -52,6 +52,37 @@ namespace ZalraRen.Tests
             return act;
         }
 
+        /// <summary>What the shared form posts for a new record of the controller: the fields of its EntityJson with an empty key, the typed
+        /// values over them, and as KeyValue the new id field the page names (newKey), or an empty key.</summary>
+        static string[] NewForm(Web w, string controller, string newKey, params string[] typed)
+        {
+            var e = (JObject)w.Json("/OAModule/" + controller + "/EntityJson", "KeyValue", "");
+            var d = e.Properties().ToDictionary(p => p.Name, p => (string)p.Value ?? "");
+            for (int i = 0; i + 1 < typed.Length; i += 2) d[typed[i]] = typed[i + 1];
+            d["KeyValue"] = newKey == null ? "" : (string)e[newKey];
+            return d.SelectMany(p => new[] { p.Key, p.Value }).ToArray();
+        }
+
+        [Fact]
+        public void ANewLoanIsSavedUnderTheIdItsEmptyFormGives()
+        {
+            var admin = Web.Admin();
+            string title = "新借款" + New();
+            var form = NewForm(admin, "OABorrowMoney", "OABorrowMoneyOID", "BorrowTitle", title, "BorrowMoney", "800", "DeptID", Root);
+            Assert.Equal("录入成功。", (string)admin.Json("/OAModule/OABorrowMoney/SubmitForm", form)["Message"]);
+            var row = admin.Json("/OAModule/OABorrowMoney/ListSelfJsonForGrid", "keywords", title, "page", "1", "rows", "10")["rows"].Single();
+            Assert.Equal(form[Array.IndexOf(form, "KeyValue") + 1], (string)row["OABorrowMoneyOID"]);
+        }
+
+        [Fact]
+        public void ANewTravelSheetIsSavedUnderAnEmptyKeyFromItsEmptyForm()
+        {
+            var admin = Web.Admin();
+            string dept = "新差旅" + New();
+            Assert.Equal("新增成功。", (string)admin.Json("/OAModule/OATripSheet/SubmitForm", NewForm(admin, "OATripSheet", null, "DeptName", dept, "DeptID", Root))["Message"]);
+            Assert.Single(admin.Json("/OAModule/OATripSheet/ListJsonForGrid", "keywords", dept, "page", "1", "rows", "10")["rows"]);
+        }
+
         static void Pages(Web w, string controller, params string[] actions)
         {
             foreach (var a in actions) w.Page("/OAModule/" + controller + "/" + a);
