@@ -10,14 +10,14 @@ namespace ZalraRen.Data
         public string Backup1 { get; set; }
         public string BillAddr { get; set; }
         public string Borrower { get; set; }
-        public decimal? BorrowMoney { get; set; }
+        public decimal BorrowMoney { get; set; }
         public string BorrowReason { get; set; }
         public string BorrowTitle { get; set; }
         public string BorrowType { get; set; }
         public string BusinessAddr { get; set; }
         public string CompernyName { get; set; }
         public string ContraceCode { get; set; }
-        public decimal? ContractAmount { get; set; }
+        public decimal ContractAmount { get; set; }
         public Guid DeptID { get; set; }
         public string DeptName { get; set; }
         public int? FlowInstanceId { get; set; }
@@ -31,10 +31,10 @@ namespace ZalraRen.Data
         public string PayType { get; set; }
         public string PhoneNumber { get; set; }
         public string PrjName { get; set; }
-        public decimal? RepaymentBalance { get; set; }
+        public decimal RepaymentBalance { get; set; }
         public bool? StartFlowFlag { get; set; }
         public string Status { get; set; }
-        public decimal? SureMoney { get; set; }
+        public decimal SureMoney { get; set; }
         public Guid? SYS_Creater { get; set; }
         public DateTime? SYS_CreateTime { get; set; }
         public Guid? SYS_DIVISION { get; set; }

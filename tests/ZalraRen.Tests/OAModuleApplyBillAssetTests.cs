@@ -123,6 +123,47 @@ namespace ZalraRen.Tests
             Assert.Equal("成功了", (string)admin.Json("/OAModule/OABorrowMoney/ApplyLoanWorkFlowEnd", "BorrowMoneyOid", id)["Message"]);
         }
 
+        static string AppUrl(Web w, string title)
+        {
+            return (string)w.Json("/SysModule/WorkFlow/getWorkItemAppUrl", "workitemid", (string)Item(w, title)["workItemId"])["appUrl"];
+        }
+
+        [Fact]
+        public void AFiveDayLeaveCountsItsDaysOnItsFormAndGoesToTheOfficeAndTheLeader()
+        {
+            var admin = Web.Admin();
+            string id = New(), title = "请假" + id;
+            admin.Json("/OAModule/LeaveApply/SubmitForm", "KeyValue", id, "ApplyOrgID", Root, "PersonType", "1", "LeaveType", "1", "PlanStartDate", "2030-04-01", "PlanFinishDate", "2030-04-05");
+            string proc = Start(admin, id, Leave, title, "LeaveApply_Wor1");
+            var dept = As("wfdept");
+            Assert.Contains("CalcuLeaveDaytime", dept.Page(AppUrl(dept, title)));
+            Assert.Equal(5, (int)dept.Json("/SysModule/WorkFlow/CalcuLeaveDaytime", "procInstId", proc, "entityId", id)["days"]);
+            Assert.Equal("success", (string)dept.Json("/OAModule/LeaveApply/SaveLeaveDaytime", "KeyValue", id, "RealDaytime", "5")["Message"]);
+            Assert.Equal("LeaveApply_Wor1_Act2", Approve(dept, id, Leave, title));
+            Assert.Equal("LeaveApply_Wor1_Act3", Approve(As("wfoffice"), id, Leave, title));
+            Assert.Equal("LeaveApply_Wor1_Act5", Approve(As("wfleader"), id, Leave, title));
+            Assert.Contains("ReportBack?KeyValue=" + id, admin.Page(AppUrl(admin, title)));
+            Assert.Equal("保存实际请假结束时间成功", (string)admin.Json("/OAModule/LeaveApply/SaveRealLeaveFinishDate", "KeyValue", id)["Message"]);
+            var print = admin.Json("/OAModule/LeaveApply/EntityJsonForPrint", "KeyValue", id);
+            Assert.Equal(5, (int)print["LeaveDaytime"]);
+            Assert.Equal(DateTime.Now.ToString("yyyy-MM-dd"), (string)print["RealFinishDate"]);
+        }
+
+        [Fact]
+        public void ALoanOpensBeforeFinanceAndItsPrintShowsTheAgreedAmount()
+        {
+            var admin = Web.Admin();
+            string id = New(), title = "借款" + id;
+            admin.Json("/OAModule/OABorrowMoney/SubmitForm", "KeyValue", id, "BorrowTitle", title, "BorrowMoney", "800", "DeptID", Root, "detOids", "");
+            Assert.Equal(0, (double)admin.Json("/OAModule/OABorrowMoney/EntityJson", "KeyValue", id)["SureMoney"]);
+            Start(admin, id, Loan, title, "OA_ApplyLoan_Wor1");
+            Approve(As("wfdept"), id, Loan, title);
+            var office = As("wfoffice");
+            Assert.Contains("SaveAgreeAmount", office.Page(AppUrl(office, title)));
+            Assert.Equal("true", office.Post("/OAModule/OABorrowMoney/SaveAgreeAmount", "KeyValue", id, "SureMoney", "750"));
+            Assert.Equal(750, (double)office.Json("/OAModule/OABorrowMoney/EntityJsonForPrint", "KeyValue", id)["SureMoney"]);
+        }
+
         [Fact]
         public void TravelSheetsKeepTheirLinesTotalsAndPersons()
         {
