@@ -30,7 +30,7 @@ namespace ZalraRen.Data
         public double? Score { get; set; }
         public bool? StartFlowFlag { get; set; }
         public string Status { get; set; }
-        public Guid? Sys_Creater { get; set; }
+        public Guid Sys_Creater { get; set; }
         public DateTime? Sys_CreateTime { get; set; }
         public const string PropertyNameBusinessType = "BusinessType";
         public const string PropertyNameFileName = "FileName";
