@@ -634,3 +634,7 @@ INSERT INTO TEntityActivity (TEntityActivityOID, Name, FuncPage, ParentId, Order
 INSERT INTO TRoleEntityMap (TRoleModuleMapOID, TRole_Fk, TModule_Fk, TRoleModuleMap_Flag, IsTemp, IsValid, CreateUserId, EditUserId)
 SELECT CONCAT('16000000-0000-0000-0000-000000000', SUBSTRING(TEntityActivityOID, 34, 3) + 100), '00000000-0000-0000-0000-000000000001', TEntityActivityOID, 1, 0, 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000'
 FROM TEntityActivity WHERE TEntityActivityOID LIKE '16000000-0000-0000-0000-000000000%';
+
+-- issue 20: a business-trip application (its own pages are not in the program) that trip sheets, trip bills and trip persons refer to.
+INSERT INTO OABusiTripApply (OABusiTripApplyOID, BusiTripTitle, TripAddr, TripType, SubPjtName, BorrowMoney, ConnectPhone, ApplyReason) VALUES
+('20000000-0000-0000-0000-000000000201', '上海出差', '上海', 'ptcc', '总公司', '0', '010-12345678', '业务洽谈');

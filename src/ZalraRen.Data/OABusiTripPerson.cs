@@ -5,7 +5,7 @@ namespace ZalraRen.Data
 {
     public class OABusiTripPerson
     {
-        public string AccountMoney { get; set; }
+        public decimal? AccountMoney { get; set; }
         public string BillCheckLevel { get; set; }
         public string CON_JOB_TITLE { get; set; }
         public string DivisionLeader { get; set; }

@@ -7,11 +7,11 @@ namespace ZalraRen.Data
     {
         public string AccordingTo { get; set; }
         public string AccountCode { get; set; }
-        public decimal? AgreeAmount1 { get; set; }
-        public decimal? AgreeAmount2 { get; set; }
-        public decimal? AgreeAmount3 { get; set; }
-        public decimal? AgreeAmount4 { get; set; }
-        public decimal? AgreeAmount5 { get; set; }
+        public decimal AgreeAmount1 { get; set; }
+        public decimal AgreeAmount2 { get; set; }
+        public decimal AgreeAmount3 { get; set; }
+        public decimal AgreeAmount4 { get; set; }
+        public decimal AgreeAmount5 { get; set; }
         public decimal? AlreadyPay { get; set; }
         public string backup1 { get; set; }
         public string backup2 { get; set; }
@@ -34,11 +34,11 @@ namespace ZalraRen.Data
         public int? IDN { get; set; }
         public bool? IsFlowEnd { get; set; }
         public bool? IsTrip { get; set; }
-        public decimal? NeedAmount1 { get; set; }
-        public decimal? NeedAmount2 { get; set; }
-        public decimal? NeedAmount3 { get; set; }
-        public decimal? NeedAmount4 { get; set; }
-        public decimal? NeedAmount5 { get; set; }
+        public decimal NeedAmount1 { get; set; }
+        public decimal NeedAmount2 { get; set; }
+        public decimal NeedAmount3 { get; set; }
+        public decimal NeedAmount4 { get; set; }
+        public decimal NeedAmount5 { get; set; }
         public Guid OA_AssetApply_FK { get; set; }
         public Guid OA_BillSheetOID { get; set; }
         public Guid OA_OfficialReceptions_FK { get; set; }

@@ -7,7 +7,8 @@ namespace ZalraRen.Tests
 {
     public class OAModuleApplyBillAssetTests
     {
-        const string Root = "00000000-0000-0000-0000-000000000001", Office = "05000000-0000-0000-0000-000000000104", AssetApply = "06000000-0000-0000-0000-000000000201";
+        const string Root = "00000000-0000-0000-0000-000000000001", Office = "05000000-0000-0000-0000-000000000104", AssetApply = "06000000-0000-0000-0000-000000000201",
+            TripApply = "20000000-0000-0000-0000-000000000201";
         const string Leave = "72e7cc10-faa1-4bdd-acfe-0b2256e0d694", Loan = "d41d404c-7003-4d01-bef2-8cc8d1891c76", Bill = "72638810-ca31-47b5-b8c0-b195800d02d9",
             Reception = "331556c4-c79f-4d5e-9541-916fe8c795ae", Check = "f7f17231-9a18-4c40-8d83-1084158208f0";
 
@@ -129,7 +130,7 @@ namespace ZalraRen.Tests
             var admin = Web.Admin();
             string dept = "差旅" + New();
             Pages(admin, "OATripSheet", "TripSheetPage");
-            Assert.Equal("新增成功。", (string)admin.Json("/OAModule/OATripSheet/SubmitForm", "KeyValue", "", "DeptName", dept, "DeptID", Root, "TolMount", "0")["Message"]);
+            Assert.Equal("新增成功。", (string)admin.Json("/OAModule/OATripSheet/SubmitForm", "KeyValue", "", "DeptName", dept, "DeptID", Root, "TolMount", "0", "OABusiTripApply_FK", TripApply)["Message"]);
             string sheet = (string)admin.Json("/OAModule/OATripSheet/ListJsonForGrid", "keywords", dept, "page", "1", "rows", "10")["rows"].Single()["OATripSheetOID"];
             foreach (var fee in new[] { "100", "50.5" })
                 Assert.Equal("新增成功。", (string)admin.Json("/OAModule/OATripSheet_Sub/SubmitForm", "KeyValue", "", "OATripSheet_FK", sheet, "FromAddress", "北京", "ToAddr", "上海",
@@ -140,16 +141,19 @@ namespace ZalraRen.Tests
             Assert.Equal("新增成功。", (string)admin.Json("/OAModule/OA_BillSheet/SubmitFormForNormalBill", "KeyValue", "", "DeptID", Root, "backup1", bill, "OATripSheet_FK", sheet)["Message"]);
             string billId = (string)admin.Json("/OAModule/OA_BillSheet/ListSelfNormalJsonForGrid", "keywords", bill, "page", "1", "rows", "10")["rows"].Single()["OA_BillSheetOID"];
             Assert.Equal(210.5m, (decimal)admin.Json("/OAModule/OATripSheet_Sub/CalcuTotalTripFee", "OATripSheetOID", sheet)["TripFee"]);
-            Assert.Equal(210.5m, (decimal)admin.Json("/OAModule/OA_BillSheet/EntityJson", "KeyValue", billId)["NeedAmount1"]);
+            Assert.Equal(210.5m, (decimal)admin.Json("/OAModule/OA_BillSheet/EntityJson", "KeyValue", billId)["TolNeedAmount"]);
+            Assert.Equal("上海", (string)admin.Json("/OAModule/OATripSheet/EntityJsonForPrint", "KeyValue", sheet)["TripAddr"]);
             Assert.Equal("该采购单有明细信息", (string)admin.Json("/OAModule/OATripSheet_Sub/CalcuDetailCount", "KeyValue", billId)["Message"]);
             Assert.Equal("删除成功。", (string)admin.Json("/OAModule/OATripSheet_Sub/Delete", "KeyValues", (string)lines[0]["OATripSheet_SubOID"])["Message"]);
             Assert.Single(admin.Json("/OAModule/OATripSheet_Sub/ListJsonForGrid", "OATripSheet_FK", sheet, "page", "1", "rows", "10")["rows"]);
 
             string person = "出差人" + New();
             Assert.StartsWith("操作失败", (string)admin.Json("/OAModule/OABusiTripPerson/SubmitForm", "KeyValue", "", "UserName", person, "PersonDivistionOID", "")["Message"]);
-            Assert.Equal("新增成功。", (string)admin.Json("/OAModule/OABusiTripPerson/SubmitForm", "KeyValue", "", "UserName", person, "PersonDivistionOID", Root)["Message"]);
+            Assert.Equal("新增成功。", (string)admin.Json("/OAModule/OABusiTripPerson/SubmitForm", "KeyValue", "", "UserName", person, "PersonDivistionOID", Root,
+                "OABusiTripApply_FK", TripApply)["Message"]);
             var row = admin.Json("/OAModule/OABusiTripPerson/ListJsonForGrid", "keywords", person, "page", "1", "rows", "10")["rows"].Single();
             Assert.Equal("总公司", (string)row["PersonDeptName"]);
+            Assert.Equal("上海出差", (string)admin.Json("/OAModule/OABusiTripPerson/EntityJson", "KeyValue", (string)row["OABusiTripPersonOID"])["OABusiTripApply_FKName"]);
         }
 
         [Fact]

@@ -204,6 +204,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
                 entity.PersonDivistionOID = formT.PersonDivistionOID;
                 var org = _ITOrganizeBll.FindEntityByGet(Guid.Parse(formT.PersonDivistionOID));
                 entity.PersonDeptName = org.OrgName;
+                entity.OABusiTripApply_FK = string.IsNullOrEmpty(OABusiTripApply_FK) ? null : _IOABusiTripApplyBll.LoadFromId(Guid.Parse(OABusiTripApply_FK));
 
                 _IOABusiTripPersonBll.SaveOrUpdate(entity);
 
