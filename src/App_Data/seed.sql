@@ -651,3 +651,14 @@ FROM TEntityActivity WHERE TEntityActivityOID LIKE '16000000-0000-0000-0000-0000
 -- issue 20: a business-trip application (its own pages are not in the program) that trip sheets, trip bills and trip persons refer to.
 INSERT INTO OABusiTripApply (OABusiTripApplyOID, BusiTripTitle, TripAddr, TripType, SubPjtName, BorrowMoney, ConnectPhone, ApplyReason) VALUES
 ('20000000-0000-0000-0000-000000000201', '上海出差', '上海', 'ptcc', '总公司', '0', '010-12345678', '业务洽谈');
+
+-- issue 30: the home pages (主页) of the system, the meeting-room booking and the party platform: their menu rows.
+INSERT INTO TEntityActivity (TEntityActivityOID, Name, FuncPage, ParentId, OrderNo, IsToplevel, TEntityActivity_Flag, TEntityActivity_ActiveFlag) VALUES
+('30c00000-0000-0000-0000-000000000001', '系统主页', '/HomeSysModule/Index', '00000000-0000-0000-0000-000000000000', 4, 1, 1, 1),
+('30c00000-0000-0000-0000-000000000002', '会议室预定主页', '/HomeBookMeetRoom/Index', '00000000-0000-0000-0000-000000000000', 805, 1, 1, 1),
+('30c00000-0000-0000-0000-000000000003', '党建平台主页', '/HomePartyPlatform/Index', '00000000-0000-0000-0000-000000000000', 1300, 1, 1, 1);
+
+INSERT INTO TRoleEntityMap (TRoleModuleMapOID, TRole_Fk, TModule_Fk, TRoleModuleMap_Flag, IsTemp, IsValid, CreateUserId, EditUserId) VALUES
+('30c00000-0000-0000-0000-000000000101', '00000000-0000-0000-0000-000000000001', '30c00000-0000-0000-0000-000000000001', 1, 0, 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000'),
+('30c00000-0000-0000-0000-000000000102', '00000000-0000-0000-0000-000000000001', '30c00000-0000-0000-0000-000000000002', 1, 0, 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000'),
+('30c00000-0000-0000-0000-000000000103', '00000000-0000-0000-0000-000000000001', '30c00000-0000-0000-0000-000000000003', 1, 0, 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000');
