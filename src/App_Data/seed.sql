@@ -651,3 +651,14 @@ FROM TEntityActivity WHERE TEntityActivityOID LIKE '16000000-0000-0000-0000-0000
 -- issue 20: a business-trip application (its own pages are not in the program) that trip sheets, trip bills and trip persons refer to.
 INSERT INTO OABusiTripApply (OABusiTripApplyOID, BusiTripTitle, TripAddr, TripType, SubPjtName, BorrowMoney, ConnectPhone, ApplyReason) VALUES
 ('20000000-0000-0000-0000-000000000201', '上海出差', '上海', 'ptcc', '总公司', '0', '010-12345678', '业务洽谈');
+
+-- issue 27: the bill sub-types (OA_BillSheet.BillSubType, read through TDicCfg OA_BillSheetbxlm): 4 is a reception bill, the others are the other bills' kinds.
+INSERT INTO TDataDictionary (DataDictionaryOID, Code, FullName, ParentId, CreateDate, EditDate, Enabled) VALUES
+('27000000-0000-0000-0000-000000000101', 'OA_BillSheetbxlm', '报销类目', '00000000-0000-0000-0000-000000000000', NOW(), NOW(), '1');
+INSERT INTO TDataDictionaryDetail (DataDictionaryDetailOID, DataDictionary_Fk, Code, FullName, SortCode, ParentId, CreateDate, CreateUserId, EditDate, EditUserId, Enabled) VALUES
+('27000000-0000-0000-0000-000000000111', '27000000-0000-0000-0000-000000000101', '1', '办公费', '1', '00000000-0000-0000-0000-000000000000', NOW(), '00000000-0000-0000-0000-000000000001', NOW(), '00000000-0000-0000-0000-000000000000', '1'),
+('27000000-0000-0000-0000-000000000112', '27000000-0000-0000-0000-000000000101', '2', '会议费', '2', '00000000-0000-0000-0000-000000000000', NOW(), '00000000-0000-0000-0000-000000000001', NOW(), '00000000-0000-0000-0000-000000000000', '1'),
+('27000000-0000-0000-0000-000000000113', '27000000-0000-0000-0000-000000000101', '3', '培训费', '3', '00000000-0000-0000-0000-000000000000', NOW(), '00000000-0000-0000-0000-000000000001', NOW(), '00000000-0000-0000-0000-000000000000', '1'),
+('27000000-0000-0000-0000-000000000114', '27000000-0000-0000-0000-000000000101', '4', '接待费', '4', '00000000-0000-0000-0000-000000000000', NOW(), '00000000-0000-0000-0000-000000000001', NOW(), '00000000-0000-0000-0000-000000000000', '1');
+INSERT INTO TDicCfg (TDicCfgOID, TableFieldName, TDataDictionary_Fk, TDicCfg_Flag, IsTemp, IsValid, Sys_Creater, Sys_CreateTime, EditUserId) VALUES
+('27000000-0000-0000-0000-000000000141', 'OA_BillSheetbxlm', '27000000-0000-0000-0000-000000000101', 1, 0, 1, '00000000-0000-0000-0000-000000000001', NOW(), '00000000-0000-0000-0000-000000000000');
