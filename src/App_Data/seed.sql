@@ -651,3 +651,13 @@ FROM TEntityActivity WHERE TEntityActivityOID LIKE '16000000-0000-0000-0000-0000
 -- issue 20: a business-trip application (its own pages are not in the program) that trip sheets, trip bills and trip persons refer to.
 INSERT INTO OABusiTripApply (OABusiTripApplyOID, BusiTripTitle, TripAddr, TripType, SubPjtName, BorrowMoney, ConnectPhone, ApplyReason) VALUES
 ('20000000-0000-0000-0000-000000000201', '上海出差', '上海', 'ptcc', '总公司', '0', '010-12345678', '业务洽谈');
+
+-- issue 29: the menu rows of the work-development hub (PBusinessOpen/Index) and the company lists of contacting the people and of talks.
+INSERT INTO TEntityActivity (TEntityActivityOID, Name, FuncPage, ParentId, OrderNo, IsToplevel, TEntityActivity_Flag, TEntityActivity_ActiveFlag) VALUES
+('29b00000-0000-0000-0000-000000000101', '工作开展', '/PartyPlatform/PBusinessOpen/Index', '00000000-0000-0000-0000-000000000000', 2901, 1, 1, 1),
+('29b00000-0000-0000-0000-000000000102', '单位联系群众', '/PartyPlatform/PConnectPeople/QueryListForCompany', '00000000-0000-0000-0000-000000000000', 2902, 1, 1, 1),
+('29b00000-0000-0000-0000-000000000103', '单位谈心谈话', '/PartyPlatform/PConversation/QueryListForCompany', '00000000-0000-0000-0000-000000000000', 2903, 1, 1, 1);
+INSERT INTO TRoleEntityMap (TRoleModuleMapOID, TRole_Fk, TModule_Fk, TRoleModuleMap_Flag, IsTemp, IsValid, CreateUserId, EditUserId) VALUES
+('29b00000-0000-0000-0000-000000000201', '00000000-0000-0000-0000-000000000001', '29b00000-0000-0000-0000-000000000101', 1, 0, 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000'),
+('29b00000-0000-0000-0000-000000000202', '00000000-0000-0000-0000-000000000001', '29b00000-0000-0000-0000-000000000102', 1, 0, 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000'),
+('29b00000-0000-0000-0000-000000000203', '00000000-0000-0000-0000-000000000001', '29b00000-0000-0000-0000-000000000103', 1, 0, 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000');
