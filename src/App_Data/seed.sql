@@ -651,3 +651,22 @@ FROM TEntityActivity WHERE TEntityActivityOID LIKE '16000000-0000-0000-0000-0000
 -- issue 20: a business-trip application (its own pages are not in the program) that trip sheets, trip bills and trip persons refer to.
 INSERT INTO OABusiTripApply (OABusiTripApplyOID, BusiTripTitle, TripAddr, TripType, SubPjtName, BorrowMoney, ConnectPhone, ApplyReason) VALUES
 ('20000000-0000-0000-0000-000000000201', '上海出差', '上海', 'ptcc', '总公司', '0', '010-12345678', '业务洽谈');
+
+-- issue 30: the SysModule registers, organization, committee, statistics and platform role pages that had no menu row.
+INSERT INTO TEntityActivity (TEntityActivityOID, Name, FuncPage, ParentId, OrderNo, IsToplevel, TEntityActivity_Flag, TEntityActivity_ActiveFlag) VALUES
+('30a00000-0000-0000-0000-000000000001', '民主党派名册', '/SysModule/TUser/OtherPartyUserList', '03000000-0000-0000-0000-000000000001', 31, 0, 1, 1),
+('30a00000-0000-0000-0000-000000000002', '青年突击队名册', '/SysModule/TUser/YouthShookBrigadeUserList', '03000000-0000-0000-0000-000000000001', 32, 0, 1, 1),
+('30a00000-0000-0000-0000-000000000003', '预备役名册', '/SysModule/TUser/ReserveUserList', '03000000-0000-0000-0000-000000000001', 33, 0, 1, 1),
+('30a00000-0000-0000-0000-000000000004', '工会会员名册', '/SysModule/TUser/UnionMemUserList', '03000000-0000-0000-0000-000000000001', 34, 0, 1, 1),
+('30a00000-0000-0000-0000-000000000005', '入党阶段查询', '/SysModule/TUser/PartySearchUserList', '03000000-0000-0000-0000-000000000001', 35, 0, 1, 1),
+('30a00000-0000-0000-0000-000000000006', '党组织统计', '/SysModule/TUser/AnalysisPartyOrg', '03000000-0000-0000-0000-000000000001', 36, 0, 1, 1),
+('30a00000-0000-0000-0000-000000000007', '党组织', '/SysModule/TOrganize/ListTreeParty', '03000000-0000-0000-0000-000000000001', 37, 0, 1, 1),
+('30a00000-0000-0000-0000-000000000008', '党组织成员', '/SysModule/TOrganize/ListTreePartyMember', '03000000-0000-0000-0000-000000000001', 38, 0, 1, 1),
+('30a00000-0000-0000-0000-000000000009', '支部委员', '/SysModule/TOrganize/ListTreePartyCommittee', '03000000-0000-0000-0000-000000000001', 39, 0, 1, 1),
+('30a00000-0000-0000-0000-000000000010', '机构列表', '/SysModule/TOrganize/ListForDocNum', '03000000-0000-0000-0000-000000000001', 40, 0, 1, 1),
+('30a00000-0000-0000-0000-000000000011', '系统角色', '/SysModule/TRole/PlatformSystemRoleList', '03000000-0000-0000-0000-000000000001', 41, 0, 1, 1),
+('30a00000-0000-0000-0000-000000000012', '相对角色', '/SysModule/TRole/PlatformRelativeRoleList', '03000000-0000-0000-0000-000000000001', 42, 0, 1, 1);
+
+INSERT INTO TRoleEntityMap (TRoleModuleMapOID, TRole_Fk, TModule_Fk, TRoleModuleMap_Flag, IsTemp, IsValid, CreateUserId, EditUserId)
+SELECT CONCAT('30a00000-0000-0000-0001', SUBSTRING(TEntityActivityOID, 24)), '00000000-0000-0000-0000-000000000001', TEntityActivityOID, 1, 0, 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000'
+FROM TEntityActivity WHERE TEntityActivityOID LIKE '30a00000-%';

@@ -198,7 +198,7 @@ namespace ZalraRen.Service
 
         /// <summary>
         /// names[i] op values[i], all joined with and; a reference is compared by its id, "like" matches
-        /// anywhere in the text, and a filter whose value is empty (left blank on the page) is left out,
+        /// anywhere in the text, "in" takes a list of quoted values ('a','b'), and a filter whose value is empty (left blank on the page) is left out,
         /// but an empty id matches nothing.
         /// </summary>
         protected Filter Where(Type entityType, string[] propertyNames, string[] values, string[] operators)
@@ -222,6 +222,13 @@ namespace ZalraRen.Service
                 string p = "p" + i;
                 if (op == "like")
                     f.And("str(" + path + ") like :" + p, p, value.Contains("%") ? value : "%" + value + "%");
+                else if (op == "in")
+                {
+                    // a list of quoted values, as 'a','b' (a quote inside doubled)
+                    var items = value.Split(',').Select(v => v.Trim().Trim('\'').Replace("''", "'")).ToList();
+                    f.And(path + " in (" + string.Join(", ", items.Select((v, j) => ":" + p + "_" + j)) + ")", null, null);
+                    for (int j = 0; j < items.Count; j++) f.Params[p + "_" + j] = Parse(items[j], type);
+                }
                 else
                     f.And(path + " " + op + " :" + p, p, Parse(value, type));
             }
