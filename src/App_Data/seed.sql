@@ -670,3 +670,6 @@ INSERT INTO TEntityActivity (TEntityActivityOID, Name, FuncPage, ParentId, Order
 INSERT INTO TRoleEntityMap (TRoleModuleMapOID, TRole_Fk, TModule_Fk, TRoleModuleMap_Flag, IsTemp, IsValid, CreateUserId, EditUserId)
 SELECT CONCAT('30a00000-0000-0000-0001', SUBSTRING(TEntityActivityOID, 24)), '00000000-0000-0000-0000-000000000001', TEntityActivityOID, 1, 0, 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000'
 FROM TEntityActivity WHERE TEntityActivityOID LIKE '30a00000-%';
+-- one member of the other-party, youth commando, reserve and union registers (sign in as i30a / admin)
+INSERT INTO TUser (TUserOID, UserName, DomainName, Account, UserCode, Password, IDN, CompanyID, DeptID, DeptName, PartyBranch_FK, Gender, PartyType, IsRPCPartyMem, IsYouthCommandos, IsReserve, IsUnionMem, TUser_Flag, TUser_ActiveFlag, IsTemp, IsValid, DelFlag, OrderNo, CreateTime, CreateUserId, EditUserId, Sys_CreaterId) VALUES
+('30a00000-0000-0000-0000-000000000101', '名册成员', 'i30a', 'i30a', 'i30a', '21232F297A57A5A743894A0E4A801FC3', 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000001', '总公司', '00000000-0000-0000-0000-000000000000', '2', '2', 0, 1, 1, 1, 1, 1, 0, 1, 0, 300, NOW(), '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000001');
