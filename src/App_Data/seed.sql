@@ -701,3 +701,24 @@ INSERT INTO PAnnualStudyPlan (PAnnualStudyPlanOID, PlanName, Backup1, PartyBranc
 ('29a00000-0000-0000-0000-000000000007', '学习计划示例', '2027', '第一党支部', '13000000-0000-0000-0000-000000000002', '', '00000000-0000-0000-0000-000000000000', '管理员', '00000000-0000-0000-0000-000000000001', '集中学习', '2027-01-01', '2027-12-31', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000001', 1, 0, 0, '00000000-0000-0000-0000-000000000001', NOW(), '00000000-0000-0000-0000-000000000000');
 INSERT INTO PMonthlyStudyPlan (PMonthlyStudyPlanOID, MonthlyStudyTitle, AnnualStudyPlan_FK, AnnualStudyPlanName, PartyBranch, PartyBranchID, GeneralPartyBranch, GeneralPartyBranchID, PersonInCharge, PersonInChargeID, StudyStyle, PlanContent, Year, Month, PlanStartDate, PlanEndDate, PlanType, PMeeting_FK, EntityType, CompanyID, IsValid, IDN, Sys_Creater, Sys_CreateTime, EditUserId) VALUES
 ('29a00000-0000-0000-0000-000000000008', '2027年度1月份学习计划', '29a00000-0000-0000-0000-000000000007', '学习计划示例', '第一党支部', '13000000-0000-0000-0000-000000000002', '', '00000000-0000-0000-0000-000000000000', '管理员', '00000000-0000-0000-0000-000000000001', '集中学习', '', '2027', '1', '2027-01-01', '2027-01-31', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000001', 1, 1, '00000000-0000-0000-0000-000000000001', NOW(), '00000000-0000-0000-0000-000000000000');
+-- issue 30: the SysModule registers, organization, committee, statistics and platform role pages that had no menu row.
+INSERT INTO TEntityActivity (TEntityActivityOID, Name, FuncPage, ParentId, OrderNo, IsToplevel, TEntityActivity_Flag, TEntityActivity_ActiveFlag) VALUES
+('30a00000-0000-0000-0000-000000000001', '民主党派名册', '/SysModule/TUser/OtherPartyUserList', '03000000-0000-0000-0000-000000000001', 31, 0, 1, 1),
+('30a00000-0000-0000-0000-000000000002', '青年突击队名册', '/SysModule/TUser/YouthShookBrigadeUserList', '03000000-0000-0000-0000-000000000001', 32, 0, 1, 1),
+('30a00000-0000-0000-0000-000000000003', '预备役名册', '/SysModule/TUser/ReserveUserList', '03000000-0000-0000-0000-000000000001', 33, 0, 1, 1),
+('30a00000-0000-0000-0000-000000000004', '工会会员名册', '/SysModule/TUser/UnionMemUserList', '03000000-0000-0000-0000-000000000001', 34, 0, 1, 1),
+('30a00000-0000-0000-0000-000000000005', '入党阶段查询', '/SysModule/TUser/PartySearchUserList', '03000000-0000-0000-0000-000000000001', 35, 0, 1, 1),
+('30a00000-0000-0000-0000-000000000006', '党组织统计', '/SysModule/TUser/AnalysisPartyOrg', '03000000-0000-0000-0000-000000000001', 36, 0, 1, 1),
+('30a00000-0000-0000-0000-000000000007', '党组织', '/SysModule/TOrganize/ListTreeParty', '03000000-0000-0000-0000-000000000001', 37, 0, 1, 1),
+('30a00000-0000-0000-0000-000000000008', '党组织成员', '/SysModule/TOrganize/ListTreePartyMember', '03000000-0000-0000-0000-000000000001', 38, 0, 1, 1),
+('30a00000-0000-0000-0000-000000000009', '支部委员', '/SysModule/TOrganize/ListTreePartyCommittee', '03000000-0000-0000-0000-000000000001', 39, 0, 1, 1),
+('30a00000-0000-0000-0000-000000000010', '机构列表', '/SysModule/TOrganize/ListForDocNum', '03000000-0000-0000-0000-000000000001', 40, 0, 1, 1),
+('30a00000-0000-0000-0000-000000000011', '系统角色', '/SysModule/TRole/PlatformSystemRoleList', '03000000-0000-0000-0000-000000000001', 41, 0, 1, 1),
+('30a00000-0000-0000-0000-000000000012', '相对角色', '/SysModule/TRole/PlatformRelativeRoleList', '03000000-0000-0000-0000-000000000001', 42, 0, 1, 1);
+
+INSERT INTO TRoleEntityMap (TRoleModuleMapOID, TRole_Fk, TModule_Fk, TRoleModuleMap_Flag, IsTemp, IsValid, CreateUserId, EditUserId)
+SELECT CONCAT('30a00000-0000-0000-0001', SUBSTRING(TEntityActivityOID, 24)), '00000000-0000-0000-0000-000000000001', TEntityActivityOID, 1, 0, 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000'
+FROM TEntityActivity WHERE TEntityActivityOID LIKE '30a00000-%';
+-- one member of the other-party, youth commando, reserve and union registers (sign in as i30a / admin)
+INSERT INTO TUser (TUserOID, UserName, DomainName, Account, UserCode, Password, IDN, CompanyID, DeptID, DeptName, PartyBranch_FK, Gender, PartyType, IsRPCPartyMem, IsYouthCommandos, IsReserve, IsUnionMem, TUser_Flag, TUser_ActiveFlag, IsTemp, IsValid, DelFlag, OrderNo, CreateTime, CreateUserId, EditUserId, Sys_CreaterId) VALUES
+('30a00000-0000-0000-0000-000000000101', '名册成员', 'i30a', 'i30a', 'i30a', '21232F297A57A5A743894A0E4A801FC3', 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000001', '总公司', '00000000-0000-0000-0000-000000000000', '2', '2', 0, 1, 1, 1, 1, 1, 0, 1, 0, 300, NOW(), '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000001');
