@@ -651,3 +651,10 @@ FROM TEntityActivity WHERE TEntityActivityOID LIKE '16000000-0000-0000-0000-0000
 -- issue 20: a business-trip application (its own pages are not in the program) that trip sheets, trip bills and trip persons refer to.
 INSERT INTO OABusiTripApply (OABusiTripApplyOID, BusiTripTitle, TripAddr, TripType, SubPjtName, BorrowMoney, ConnectPhone, ApplyReason) VALUES
 ('20000000-0000-0000-0000-000000000201', '上海出差', '上海', 'ptcc', '总公司', '0', '010-12345678', '业务洽谈');
+-- issue 30 (i30b): the menu rows of the exam lists of their own: the user's own scores and the branch's answered papers.
+INSERT INTO TEntityActivity (TEntityActivityOID, Name, FuncPage, ParentId, OrderNo, IsToplevel, TEntityActivity_Flag, TEntityActivity_ActiveFlag) VALUES
+('30b00000-0000-0000-0000-000000000001', '个人成绩', '/ExaminationSystem/KExamTestCard/PersonalScoreList', '09000000-0000-0000-0000-000000000300', 19, 0, 1, 1),
+('30b00000-0000-0000-0000-000000000002', '部门答卷', '/ExaminationSystem/KExamTestCard/AllAnsweredTCList', '09000000-0000-0000-0000-000000000300', 20, 0, 1, 1);
+INSERT INTO TRoleEntityMap (TRoleModuleMapOID, TRole_Fk, TModule_Fk, TRoleModuleMap_Flag, IsTemp, IsValid, CreateUserId, EditUserId)
+SELECT CONCAT('30b00000-0000-0000-0001-', SUBSTRING(TEntityActivityOID, 25)), '00000000-0000-0000-0000-000000000001', TEntityActivityOID, 1, 0, 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000'
+FROM TEntityActivity WHERE TEntityActivityOID LIKE '30b00000-0000-0000-0000-%';
