@@ -651,10 +651,14 @@ FROM TEntityActivity WHERE TEntityActivityOID LIKE '16000000-0000-0000-0000-0000
 -- issue 20: a business-trip application (its own pages are not in the program) that trip sheets, trip bills and trip persons refer to.
 INSERT INTO OABusiTripApply (OABusiTripApplyOID, BusiTripTitle, TripAddr, TripType, SubPjtName, BorrowMoney, ConnectPhone, ApplyReason) VALUES
 ('20000000-0000-0000-0000-000000000201', '上海出差', '上海', 'ptcc', '总公司', '0', '010-12345678', '业务洽谈');
--- issue 30 (i30b): the menu rows of the exam lists of their own: the user's own scores and the branch's answered papers.
+-- issue 30 (i30b): the menu rows of the exam lists of their own (the user's own scores, the branch's answered papers), and two study records of admin's whose rows lead to the attachment pages.
 INSERT INTO TEntityActivity (TEntityActivityOID, Name, FuncPage, ParentId, OrderNo, IsToplevel, TEntityActivity_Flag, TEntityActivity_ActiveFlag) VALUES
 ('30b00000-0000-0000-0000-000000000001', '个人成绩', '/ExaminationSystem/KExamTestCard/PersonalScoreList', '09000000-0000-0000-0000-000000000300', 19, 0, 1, 1),
 ('30b00000-0000-0000-0000-000000000002', '部门答卷', '/ExaminationSystem/KExamTestCard/AllAnsweredTCList', '09000000-0000-0000-0000-000000000300', 20, 0, 1, 1);
 INSERT INTO TRoleEntityMap (TRoleModuleMapOID, TRole_Fk, TModule_Fk, TRoleModuleMap_Flag, IsTemp, IsValid, CreateUserId, EditUserId)
 SELECT CONCAT('30b00000-0000-0000-0001-', SUBSTRING(TEntityActivityOID, 25)), '00000000-0000-0000-0000-000000000001', TEntityActivityOID, 1, 0, 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000'
 FROM TEntityActivity WHERE TEntityActivityOID LIKE '30b00000-0000-0000-0000-%';
+-- A study note and a study experience of admin's, whose rows open the attachment pages (the note's month content is the one with learning materials).
+INSERT INTO PSudyNote (PSudyNoteOID, NoteTitle, StudyType, MonthStudyContent_FK, AnnualStudyPlan_FK, MonthlyStudyPlan_FK, CompanyID, OrgID, UserID, UserName, EditUserId, Sys_Creater, Sys_CreateTime, SubmitTime, ValidStartTime, ValidFinishTime) VALUES
+('30b00000-0000-0000-0000-000000000101', '学习笔记(附件示例)', '学习笔记', '04000000-0000-0000-0000-000000000042', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000001', '管理员', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000001', NOW(), NOW(), '2020-01-01', '2099-12-31'),
+('30b00000-0000-0000-0000-000000000102', '学习心得(附件示例)', '学习心得', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000001', '管理员', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000001', NOW(), NOW(), NULL, NULL);
