@@ -73,6 +73,7 @@ namespace ZalraRen
                 cfg.Formatters.Remove(cfg.Formatters.XmlFormatter);
             });
             AreaRegistration.RegisterAllAreas();
+            RouteTable.Routes.MapHttpRoute("nmdsapi", "nmdsapi/Controllers/{controller}/{action}"); // the WeChat sign-in address that WeixinAddress names
             RouteTable.Routes.IgnoreRoute("{resource}.axd/{*pathInfo}");
             RouteTable.Routes.MapRoute("Default", "{controller}/{action}/{id}",
                 new { controller = "HomeSysModule", action = "SignIn", id = UrlParameter.Optional },
