@@ -32,6 +32,15 @@ namespace ZalraRen.Service
 
     public class TUserBll : BaseBll<TUser>, ITUserBll
     {
+        /// <summary>Deletes the users with the given ids, and their role and organization assignments, which name them.</summary>
+        public override int IListDelete(string ids)
+        {
+            foreach (var id in (ids ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+                foreach (var map in new[] { "TRoleUserMap", "TOrgUserMap" })
+                    Session.CreateQuery("delete from " + map + " m where m.TUser_Fk.id = :u").SetParameter("u", Guid.Parse(id.Trim())).ExecuteUpdate();
+            return base.IListDelete(ids);
+        }
+
         /// <summary>The user who signs in with this login name (DomainName, or the Account a tenant's admin is given).</summary>
         public TUser GetUserByLoginId(string loginId)
         {
