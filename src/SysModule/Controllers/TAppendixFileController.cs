@@ -752,7 +752,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 TAppendixFile.AppendixFileName = FileName;
                 TAppendixFile.FileType = fileExtension;
                 TAppendixFile.Entity = PartyJoin17.PartyJoin17OID;
-                TAppendixFile.EntityType = Guid.Parse("");
+                TAppendixFile.EntityType = Guid.Empty;
                 TAppendixFile.FileContent = image;
                 TAppendixFile.FilePath = FileRealName;
                 TAppendixFile.IsValid = true;
