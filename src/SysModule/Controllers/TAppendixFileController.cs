@@ -525,6 +525,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
                         p.ApplyDate = DateTime.Now;
                         p.ApplyForm_FK = TAppendixFile.TAppendixFileOID;
                         p.IDN = CurrentLoginUser.IDN;
+                        p.CompanyID = CurrentLoginUser.CompanyID;
                         p.Sys_CreateTime = DateTime.Now;
                         p.Sys_Creater = CurrentUserId;
                         _IPartyJoin01Bll.SaveOrUpdate(p);
