@@ -34,14 +34,14 @@ namespace ZalraRen.Service
 
         /// <summary>
         /// The user's current step (Status 1, the lowest); when none is current the last finished step;
-        /// when the user has no steps a row with Status 0 and OrderNo 0.
+        /// when the user has no steps a row with Status 0, OrderNo 0 and no process name.
         /// </summary>
         public PartyJoin_UserMap CheckEnterProcess(string userId)
         {
             var steps = Steps(userId);
             return steps.FirstOrDefault(x => x.Status == 1)
                 ?? steps.LastOrDefault(x => x.Status == 2)
-                ?? new PartyJoin_UserMap { Status = 0, OrderNo = 0 };
+                ?? new PartyJoin_UserMap { Status = 0, OrderNo = 0, PJ_EntityId = new PartyJoin_Entity() };
         }
 
         /// <summary>The user's row of step orderNo (null when the user has none).</summary>

@@ -264,7 +264,7 @@ namespace ZalraRen.Controllers
                 TUser entity = new TUser();
                 entity.TUserOID = Guid.NewGuid();
                 entity.DomainName = UserName;
-                entity.Password = PassWord;
+                entity.Password = FormsAuthentication.HashPasswordForStoringInConfigFile(PassWord, "MD5");
                 _ITUserBll.Save(entity);
                 return Content(JsonHelper.ToJson(true));
             }

@@ -610,7 +610,7 @@ namespace ZalraRen.Controllers
                 TUser tuser = new TUser();
                 tuser.TUserOID = Guid.NewGuid();
                 tuser.DomainName = UserName;
-                tuser.Password = PassWord;
+                tuser.Password = FormsAuthentication.HashPasswordForStoringInConfigFile(PassWord, "MD5");
                 _ITUserBll.Save(tuser);
                 return Content(JsonHelper.ToJson(true));
             }

@@ -265,7 +265,7 @@ namespace ZalraRen.Controllers
 
                 UserInfo.TUserOID = Guid.NewGuid();
                 UserInfo.DomainName = UserName;
-                UserInfo.Password = PassWord;
+                UserInfo.Password = FormsAuthentication.HashPasswordForStoringInConfigFile(PassWord, "MD5");
 
                 _ITUserBll.Save(UserInfo);
                 return Content(JsonHelper.ToJson(true));
