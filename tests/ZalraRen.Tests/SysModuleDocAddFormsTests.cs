@@ -22,7 +22,7 @@ namespace ZalraRen.Tests
                 new[] { "TEntityType", "EntityTypeName,EntityTypeCode,EntityTypeClass,EntitiyTable,EntityFieldTitle", "EntityTypeName" },
                 new[] { "TDOCNOInit", "Title,ADFileType,CurrentNum,NoRound,Prefix,Middle,Suffix,Length,ShareDept,ShareDeptID,SYS_ORG,MaxNum,MinNum", "Title" },
                 new[] { "TDOCNOInitRes", "DOCNOInitResOID,NUMM,Status,Year,Mon,OADOCNOInit_FK", "Status" },
-                new[] { "TDOC_Content", "OADOC_ContentOID,OADOC_ContentName,Content,ContentType,BusinessOID,BusinessTableName,IDN,TDOC_FileTemplet_Flag,TDOC_FileTemplet_ActiveFlag,StartFlowFlag,Sys_CreateTime,Sys_Creater,Sys_EditDate,Sys_EditUserId", "OADOC_ContentName" },
+                new[] { "TDOC_Content", "OADOC_ContentOID,OADOC_ContentName,ContentType,BusinessOID,BusinessTableName,IDN,TDOC_FileTemplet_Flag,TDOC_FileTemplet_ActiveFlag,StartFlowFlag,Sys_CreateTime,Sys_Creater,Sys_EditDate,Sys_EditUserId", "OADOC_ContentName" },
                 new[] { "TDOCData", "DOCDataOID,SYS_Created,SYS_LAST_UPD,FileName,FileType,FileBody,BuisnessKey,DOCDesc,SYS_CreatedBy,SYS_REPLACEMENT,SYS_POSTN,SYS_DIVISION,SYS_ORG,SYS_LAST_UPD_BY", "FileName" },
                 new[] { "OADOC_SendFile", "DocType,SendType,Title,SerialNum,DocNO,Sendto,Copyto,KeyWords,UrgentLev,SecretLev,PrintNum,DraftDept,SYS_DIVISION,SYS_ORG,SigDT,Signature,SignatureOID,IsIssued,AttachName,Memo,InstanceID,Status,OADOC_NOInit_FK,Contentype,CheckPersonOID,CheckPerson,ReCheckPersonOID,ReCheckPerson,FileCharger,GeneralChecker,CopySend", "Title" },
             };
