@@ -46,7 +46,8 @@ namespace ZalraRen.Tests
                 Assert.Equal(names.OrderBy(s => s), mine.Select(r => (string)r[p[5]]).OrderBy(s => s));
                 foreach (var r in mine) w.Json(E + controller + "/Delete", "KeyValues", (string)r[p[6]]);
             }
-            foreach (var page in new[] { "KStudyPreference/Index", "KExamTestCard/AnsweredTCList" })
+            foreach (var page in new[] { "KStudyPreference/Index", "KExamTestCard/AnsweredTCList", "KExamTestCard/AllAnsweredTCList", "KExamTestCard/MarkList",
+                "KExamTestCard/PersonalScoreList", "KExamTestCard/ScoreList" })
                 Assert.Contains("_new: false", w.Page(E + page));
         }
 

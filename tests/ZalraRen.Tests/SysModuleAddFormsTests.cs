@@ -42,7 +42,10 @@ namespace ZalraRen.Tests
         public void EntityPagesAddTwoRecordsFromTheirNewForms()
         {
             var w = Web.Admin();
-            foreach (var p in new[] { "TRole/RoleList", "TEntityWorkItem/FlowAdminOperation" }) Assert.Contains("_new: false", w.Page(S + p));
+            foreach (var p in new[] { "TRole/RoleList", "TEntityWorkItem/FlowAdminOperation", "TRole/PlatformRelativeRoleList", "TRole/PlatformSystemRoleList", "TRole/PostList",
+                "TOrganize/ListTreePartyCommittee", "TOrganize/ListTreePartyMember", "TRoleUserMap/AddCommittee", "/OAModule/OA_Seal/QueryListForAll", "/OAModule/OA_Seal/QueryListForRelativeMe" })
+                Assert.Contains("_new: false", w.Page(p.StartsWith("/") ? p : S + p));
+            Assert.Equal(NewForm(w, "TOrganize/ListTreeForBackground"), NewForm(w, "TOrganize/ListForDocNum"));
             var pages = new[] {
                 // page, its 新增 form's fields, the field given the record's name, more typed values
                 new[] { "TActModel/Index", "ActionId,ActionName,ObjectType,ActionClass,IsUsed,ActMethod", "ActionName", "IsUsed", "true" },
