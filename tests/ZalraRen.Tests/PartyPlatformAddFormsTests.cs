@@ -57,9 +57,14 @@ namespace ZalraRen.Tests
                     "PlanFinishTime", "2027-02-01 11:00", "MeetingAddr", "会议室", "PresenterID", Admin, "OrgID", "13000000-0000-0000-0000-000000000002", "EntityType", Guid.Empty.ToString())["success"]);
             var names = w.Json(P + "PMeeting/ListPublicMeeting", "page", "1", "rows", "50", "keywords", tag, "meetingType", "", "orgID", "", "isPublic", "")["rows"].Select(r => (string)r["MeetingName"]);
             Assert.Equal(new[] { tag + "-1", tag + "-2" }, names.OrderBy(x => x));
+            foreach (var p in new[] { "PMeeting/CompanyMeetingList", "PMeeting/MyHostMeetingList", "PMeeting/PublicQueryList" })
+                Assert.Contains("Form?fields=" + fields, w.Page(P + p));
+            Assert.Contains("_new: \"Form?fields=ActivityName,ActivityTheme,ActivityType,ActivityAdd,PlanStartTime,PlanFinishTime,StartSignUpTime,FinishSignUpTime,LimitCount\"", w.Page(P + "PActivity/FZDY"));
 
             foreach (var p in new[] { P + "PartyJoin17/Index", P + "PartyJoin20/Index", P + "PMeeting/BranchMeetingList", P + "PActivity/HomeActivityList", P + "Intranet/Index",
-                P + "PLittleWishes/MyLittleWishes", P + "PaymentPartyMembershipDues/Index", "/HomePartyPlatform/Party" })
+                P + "PLittleWishes/MyLittleWishes", P + "PaymentPartyMembershipDues/Index", "/HomePartyPlatform/Party", P + "PMeeting/BranchMeetingListForAss", P + "PMeeting/MyHostMeetingList",
+                P + "PMeeting/MyMeetingList", P + "PLittleWishes/AchieveLittleWishes", P + "PLittleWishes/MultiPageAchieveWish", P + "PLittleWishes/MultiPageMyWish", P + "PLittleWishes/ReviewLittleWishes",
+                P + "PActivity/ActivityAssList", P + "PActivity/ParticipateActivities" })
                 Assert.Contains("_new: false", w.Page(p));
         }
 
