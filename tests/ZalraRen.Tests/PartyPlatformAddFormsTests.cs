@@ -64,7 +64,7 @@ namespace ZalraRen.Tests
             foreach (var p in new[] { P + "PartyJoin17/Index", P + "PartyJoin20/Index", P + "PMeeting/BranchMeetingList", P + "PActivity/HomeActivityList", P + "Intranet/Index",
                 P + "PLittleWishes/MyLittleWishes", P + "PaymentPartyMembershipDues/Index", "/HomePartyPlatform/Party", P + "PMeeting/BranchMeetingListForAss", P + "PMeeting/MyHostMeetingList",
                 P + "PMeeting/MyMeetingList", P + "PLittleWishes/AchieveLittleWishes", P + "PLittleWishes/MultiPageAchieveWish", P + "PLittleWishes/MultiPageMyWish", P + "PLittleWishes/ReviewLittleWishes",
-                P + "PActivity/ActivityAssList", P + "PActivity/ParticipateActivities" })
+                P + "PActivity/ActivityAssList", P + "PActivity/ParticipateActivities", "/HomePartyPlatform/InnerHomePage", "/HomePartyPlatform/PartyNewsMoreList" })
                 Assert.Contains("_new: false", w.Page(p));
         }
 
