@@ -98,6 +98,27 @@ namespace ZalraRen.Tests
                 Assert.Equal("注册失败，存在相同的用户名", (string)new Web().Json("/" + home + "/SubmitSignup", "UserName", name, "PassWord", "x")["Message"]);
         }
 
+        /// <summary>The application letter uploaded on step 1's page (UploadFileForStep01) as the user.</summary>
+        static string UploadLetter(Web app, string letter)
+        {
+            var form = new MultipartFormDataContent { { new ByteArrayContent(Encoding.UTF8.GetBytes("入党申请")), "Filedata", "letter.txt" }, { new StringContent(letter), "Entity" },
+                { new StringContent(Guid.Empty.ToString()), "EntityType" }, { new StringContent("1"), "Type" } };
+            return new HttpClient(new HttpClientHandler { CookieContainer = app.Cookies }) { BaseAddress = new Uri(Web.BaseUrl) }.PostAsync(S + "TAppendixFile/FileUploadForStep01", form).Result.Content.ReadAsStringAsync().Result;
+        }
+
+        /// <summary>An applicant of admin's company who uploads before entering the pipeline has no step yet: 入党人员 lists him at step 0 (it answered 500 for everyone).</summary>
+        [Fact]
+        public void AnApplicantWithNoStepsYetIsListedAtStepNought()
+        {
+            var admin = Web.Admin();
+            string name = "前" + U();
+            var app = SignUp("HomeSysModule", name, "pw");
+            string uid = (string)app.Json("/HomeSysModule/getPersoninfo")["UserOID"];
+            Assert.True((bool)admin.Json(S + "TUser/SubmitForm", "KeyValue", uid, "UserName", name, "DomainName", name, "CompanyID", Root)["Success"]);
+            Assert.Contains("上传成功!", UploadLetter(app, Guid.NewGuid().ToString()));
+            Assert.Equal("0/30", (string)Rows(admin, P + "PartyJoin_UserMap/ListJoinPartyUser", "UserName", name).Single(r => (string)r["UserOID"] == uid)["Process"]);
+        }
+
         /// <summary>The signed-up user is given the company in 用户管理 (a signed-up user has none, and the step-1 upload copies the user's company to the application).</summary>
         [Fact]
         public void ASignedUpApplicantsLetterFromStepOnesPageListsHimOnTheApplicantsList()
@@ -111,14 +132,8 @@ namespace ZalraRen.Tests
             var link = Regex.Match(admin.Page(P + "PartyJoin01/Index"), "href=\"(/SysModule/TAppendixFile/UploadFileForStep01\\?Entity=[^&]*&Type=1)\"").Groups[1].Value;
             string letter = link.Split('=')[1].Split('&')[0];
             Assert.Contains("FileUploadForStep01", app.Page(link));
-            Func<string> upload = () =>
-            {
-                var form = new MultipartFormDataContent { { new ByteArrayContent(Encoding.UTF8.GetBytes("入党申请")), "Filedata", "letter.txt" }, { new StringContent(letter), "Entity" },
-                    { new StringContent(Guid.Empty.ToString()), "EntityType" }, { new StringContent("1"), "Type" } };
-                return new HttpClient(new HttpClientHandler { CookieContainer = app.Cookies }) { BaseAddress = new Uri(Web.BaseUrl) }.PostAsync(S + "TAppendixFile/FileUploadForStep01", form).Result.Content.ReadAsStringAsync().Result;
-            };
-            Assert.Contains("上传成功!", upload());
-            Assert.Contains("已经上传过了!", upload());
+            Assert.Contains("上传成功!", UploadLetter(app, letter));
+            Assert.Contains("已经上传过了!", UploadLetter(app, letter));
             Assert.Contains("\"入党流程\": \"UserMapProcessDetail?KeyValue={UserOID}\"", admin.Page(P + "PartyJoin_UserMap/UserJoinList"));
             Assert.Equal(letter, (string)Rows(admin, P + "PartyJoin_UserMap/ListJoinPartyUser", "UserName", name).Single(r => (string)r["UserOID"] == uid)["PartyJoin01OID"]);
             Assert.Contains("PartyJoin02_Finish", admin.Page(P + "PartyJoin_UserMap/UserMapProcessDetail?KeyValue=" + uid));
