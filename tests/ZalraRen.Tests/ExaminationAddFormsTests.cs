@@ -3,19 +3,14 @@ using System.Linq;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
+using static ZalraRen.Tests.Web;
+
 namespace ZalraRen.Tests
 {
     /// <summary>Issues 33 and 34: the exam pages' 新增 forms, and a manual paper's parts (大题) made from its page.</summary>
     public class ExaminationAddFormsTests
     {
         const string E = "/ExaminationSystem/", Admin = "00000000-0000-0000-0000-000000000001", QuesTypeDzdg = "09000000-0000-0000-0000-000000000002";
-
-        static string U() { return Guid.NewGuid().ToString("N").Substring(0, 8); }
-
-        static JArray Rows(Web w, string path, params string[] form)
-        {
-            return (JArray)w.Json(path, form.Concat(new[] { "page", "1", "rows", "200" }).ToArray())["rows"];
-        }
 
         [Fact]
         public void EachExamPageAddsTwoRecordsFromItsNewForm()

@@ -8,6 +8,8 @@ using NPOI.SS.UserModel;
 using NPOI.XSSF.UserModel;
 using Xunit;
 
+using static ZalraRen.Tests.Web;
+
 namespace ZalraRen.Tests
 {
     public class ExaminationSystemTests
@@ -17,13 +19,6 @@ namespace ZalraRen.Tests
         const string QuesTypeRoot = "09000000-0000-0000-0000-000000000001";
         const string QuesTypeDzdg = "09000000-0000-0000-0000-000000000002";
         const string SampleStudy = "09000000-0000-0000-0000-000000000201";
-
-        static string U() { return Guid.NewGuid().ToString("N").Substring(0, 8); }
-
-        static JArray Rows(Web w, string path, params string[] form)
-        {
-            return (JArray)w.Json(path, form.Concat(new[] { "page", "1", "rows", "200" }).ToArray())["rows"];
-        }
 
         /// <summary>A new question; its id.</summary>
         static string Question(Web w, string title, string quesClassId, string answer)

@@ -7,19 +7,14 @@ using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
+using static ZalraRen.Tests.Web;
+
 namespace ZalraRen.Tests
 {
     /// <summary>Issue 28: jobs that the pages gave a wrong result for, run as the pages run them.</summary>
     public class PageFaultsTests
     {
         const string S = "/SysModule/", E = "/ExaminationSystem/", LeaveTypes = "06000000-0000-0000-0000-000000000101";
-
-        static string U() { return Guid.NewGuid().ToString("N").Substring(0, 8); }
-
-        static JArray Rows(Web w, string path, params string[] form)
-        {
-            return (JArray)w.Json(path, form.Concat(new[] { "page", "1", "rows", "200" }).ToArray())["rows"];
-        }
 
         [Fact]
         public void ARoleListSearchFindsOneRoleByItsName()

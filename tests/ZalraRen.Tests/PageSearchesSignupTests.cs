@@ -6,19 +6,14 @@ using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
+using static ZalraRen.Tests.Web;
+
 namespace ZalraRen.Tests
 {
     /// <summary>Issue 34: searches that found nothing (or one leave type), signing up from the sign-in pages, a signed-up applicant on 入党人员.</summary>
     public class PageSearchesSignupTests
     {
         const string S = "/SysModule/", P = "/PartyPlatform/", Root = "00000000-0000-0000-0000-000000000001";
-
-        static string U() { return Guid.NewGuid().ToString("N").Substring(0, 8); }
-
-        static JArray Rows(Web w, string path, params string[] form)
-        {
-            return (JArray)w.Json(path, form.Concat(new[] { "page", "1", "rows", "500" }).ToArray())["rows"];
-        }
 
         /// <summary>A user signed up as the sign-in page does it, then signed in.</summary>
         static Web SignUp(string home, string name, string password)
@@ -106,28 +101,32 @@ namespace ZalraRen.Tests
             return new HttpClient(new HttpClientHandler { CookieContainer = app.Cookies }) { BaseAddress = new Uri(Web.BaseUrl) }.PostAsync(S + "TAppendixFile/FileUploadForStep01", form).Result.Content.ReadAsStringAsync().Result;
         }
 
+        /// <summary>A signed-up user whom admin gives the company in 用户管理 (a signed-up user has none, and the step-1 upload copies the user's company to the application).</summary>
+        static Web Applicant(Web admin, string name, out string uid)
+        {
+            var app = SignUp("HomeSysModule", name, "pw");
+            uid = (string)app.Json("/HomeSysModule/getPersoninfo")["UserOID"];
+            Assert.True((bool)admin.Json(S + "TUser/SubmitForm", "KeyValue", uid, "UserName", name, "DomainName", name, "CompanyID", Root)["Success"]);
+            return app;
+        }
+
         /// <summary>An applicant of admin's company who uploads before entering the pipeline has no step yet: 入党人员 lists him at step 0 (it answered 500 for everyone).</summary>
         [Fact]
         public void AnApplicantWithNoStepsYetIsListedAtStepNought()
         {
             var admin = Web.Admin();
-            string name = "前" + U();
-            var app = SignUp("HomeSysModule", name, "pw");
-            string uid = (string)app.Json("/HomeSysModule/getPersoninfo")["UserOID"];
-            Assert.True((bool)admin.Json(S + "TUser/SubmitForm", "KeyValue", uid, "UserName", name, "DomainName", name, "CompanyID", Root)["Success"]);
+            string name = "前" + U(), uid;
+            var app = Applicant(admin, name, out uid);
             Assert.Contains("上传成功!", UploadLetter(app, Guid.NewGuid().ToString()));
             Assert.Equal("0/30", (string)Rows(admin, P + "PartyJoin_UserMap/ListJoinPartyUser", "UserName", name).Single(r => (string)r["UserOID"] == uid)["Process"]);
         }
 
-        /// <summary>The signed-up user is given the company in 用户管理 (a signed-up user has none, and the step-1 upload copies the user's company to the application).</summary>
         [Fact]
         public void ASignedUpApplicantsLetterFromStepOnesPageListsHimOnTheApplicantsList()
         {
             var admin = Web.Admin();
-            string name = "申" + U();
-            var app = SignUp("HomeSysModule", name, "pw");
-            string uid = (string)app.Json("/HomeSysModule/getPersoninfo")["UserOID"];
-            Assert.True((bool)admin.Json(S + "TUser/SubmitForm", "KeyValue", uid, "UserName", name, "DomainName", name, "CompanyID", Root)["Success"]);
+            string name = "申" + U(), uid;
+            var app = Applicant(admin, name, out uid);
             Assert.Equal(uid, (string)app.Json(P + "PartyJoin_UserMap/InitialProcesses")["Message"]);
             var link = Regex.Match(admin.Page(P + "PartyJoin01/Index"), "href=\"(/SysModule/TAppendixFile/UploadFileForStep01\\?Entity=[^&]*&Type=1)\"").Groups[1].Value;
             string letter = link.Split('=')[1].Split('&')[0];

@@ -5,14 +5,14 @@ using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
+using static ZalraRen.Tests.Web;
+
 namespace ZalraRen.Tests
 {
     /// <summary>Issue 33: the 新增 link of SysModule's lists opens a form with the fields its SubmitForm reads, and what it saves is listed.</summary>
     public class SysModuleAddFormsTests
     {
         const string S = "/SysModule/", Root = "00000000-0000-0000-0000-000000000001";
-
-        static string U() { return Guid.NewGuid().ToString("N").Substring(0, 8); }
 
         /// <summary>The page's 新增 link.</summary>
         static string NewForm(Web w, string page)

@@ -4,14 +4,14 @@ using System.Net.Http;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
+using static ZalraRen.Tests.Web;
+
 namespace ZalraRen.Tests
 {
     /// <summary>Issue 4: dictionaries, attachments, document numbering and templates (SysModule).</summary>
     public class SysModuleDictionaryTests
     {
         const string Sys = "/SysModule/";
-
-        static string U() { return Guid.NewGuid().ToString("N").Substring(0, 8); }
 
         static string Id(JToken list, string idField, string field, string value)
         {

@@ -31,6 +31,15 @@ namespace ZalraRen.Tests
             return w;
         }
 
+        /// <summary>A short unique mark for the names of the records a test adds.</summary>
+        public static string U() { return Guid.NewGuid().ToString("N").Substring(0, 8); }
+
+        /// <summary>The rows of a jqGrid JSON action's first page of 500.</summary>
+        public static JArray Rows(Web w, string path, params string[] form)
+        {
+            return (JArray)w.Json(path, form.Concat(new[] { "page", "1", "rows", "500" }).ToArray())["rows"];
+        }
+
         public HttpResponseMessage Send(string path, params string[] form)
         {
             var pairs = new List<KeyValuePair<string, string>>();

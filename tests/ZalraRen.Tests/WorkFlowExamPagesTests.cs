@@ -4,19 +4,14 @@ using System.Net.Http;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
+using static ZalraRen.Tests.Web;
+
 namespace ZalraRen.Tests
 {
     /// <summary>The pages that offer a work item's limit, route and opinions, an answered paper's review, a paper's questions and a record's attachments.</summary>
     public class WorkFlowExamPagesTests
     {
         const string Leave = "72e7cc10-faa1-4bdd-acfe-0b2256e0d694", Office = "05000000-0000-0000-0000-000000000104", E = "/ExaminationSystem/";
-
-        static string U() { return Guid.NewGuid().ToString("N").Substring(0, 8); }
-
-        static JArray Rows(Web w, string path, params string[] form)
-        {
-            return (JArray)w.Json(path, form.Concat(new[] { "page", "1", "rows", "200" }).ToArray())["rows"];
-        }
 
         [Fact]
         public void AWorkItemsHandlingPanelSetsItsLimitAndLeadsToItsRouteAndOpinions()
