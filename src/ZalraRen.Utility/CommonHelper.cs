@@ -32,5 +32,16 @@ namespace ZalraRen.Utility
         {
             get { return Guid.Empty; }
         }
+
+        /// <summary>The extensions the web server runs as pages or handlers, or keeps as its settings: an upload saved
+        /// under the web root with one of them could be run by a request, so uploads refuse them.</summary>
+        public static bool IsServerScript(string fileExtension)
+        {
+            string ext = (fileExtension ?? "").Split(':')[0].Trim().TrimEnd('.', ' ').ToLowerInvariant();
+            return Array.IndexOf(ServerScripts, ext) >= 0;
+        }
+
+        private static readonly string[] ServerScripts = { ".aspx", ".asmx", ".ashx", ".asax", ".ascx", ".axd", ".svc", ".soap", ".rem", ".xamlx",
+            ".master", ".cshtml", ".vbhtml", ".config", ".asp", ".asa", ".cer", ".cdx", ".shtml", ".shtm", ".stm" };
     }
 }

@@ -153,6 +153,7 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
                     long FileLength = Filedata.ContentLength;
                     //文件后缀
                     string fileExtension = System.IO.Path.GetExtension(Filedata.FileName);
+                    if (CommonHelper.IsServerScript(fileExtension)) return HttpNotFound();
                     string folder = DateTime.Now.ToString("yyyyMMdd"); ;
                     string userid = "userid";
                     //文件位置.

@@ -401,6 +401,7 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
                     fileId = CommonHelper.GetGuid;
                     size = Filedata.ContentLength;
                     suffix = Path.GetExtension(Filedata.FileName);
+                    if (CommonHelper.IsServerScript(suffix)) return HttpNotFound();
                     string date = DateTime.Now.ToString("yyyyMMdd");
                     string userid = "userid";
                     filePath = string.Format("~/Upload/File/{0}/{1}/{2}{3}", userid, date, fileId, suffix);

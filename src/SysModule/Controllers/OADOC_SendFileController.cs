@@ -427,6 +427,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
                     string uid = CommonHelper.GetGuid;
                     long size = Filedata.ContentLength;
                     string ex = Path.GetExtension(Filedata.FileName);//获取文件后缀名
+                    if (CommonHelper.IsServerScript(ex)) return HttpNotFound();
                     string date = DateTime.Now.ToString("yyyyMMdd");//年月日为文件夹名
                     string userid = "userid";//userid
                     string fileNameS = String.Format("~/Upload/File/{0}/{1}/{2}{3}", userid, date, uid, ex);

@@ -277,6 +277,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 string guid = CommonHelper.GetGuid;
                 long len = Filedata.ContentLength;
                 string fileExtension = Path.GetExtension(Filedata.FileName); //后缀名
+                if (CommonHelper.IsServerScript(fileExtension)) return HttpNotFound();
 
                 string now = DateTime.Now.ToString("yyyyMMdd");
                 string y = "userid";//根据模块分类存储
@@ -356,6 +357,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
 
                 string FileName = System.IO.Path.GetFileName(Filedata.FileName);//原始文件名称
                 string fileExtension = Path.GetExtension(FileName); //文件扩展名
+                if (CommonHelper.IsServerScript(fileExtension)) return HttpNotFound();
                 string FileRealName = string.Format(@"~/Resource/{0}", Guid.NewGuid().ToString() + fileExtension);//保存文件名称
                 string str = Server.MapPath(FileRealName);
 
@@ -409,6 +411,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
 
                 string FileName = System.IO.Path.GetFileName(Filedata.FileName);//原始文件名称
                 string fileExtension = Path.GetExtension(FileName); //文件扩展名
+                if (CommonHelper.IsServerScript(fileExtension)) return HttpNotFound();
                 string FileRealName = string.Format(@"~/Resource/{0}", Guid.NewGuid().ToString() + fileExtension);//保存文件名称
                 string str = Server.MapPath(FileRealName);
 
@@ -477,6 +480,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
 
                         string FileName = System.IO.Path.GetFileName(Filedata.FileName);//原始文件名称
                         string fileExtension = Path.GetExtension(FileName); //文件扩展名
+                        if (CommonHelper.IsServerScript(fileExtension)) return HttpNotFound();
                         string FileRealName = string.Format(@"~/Resource/{0}", Guid.NewGuid().ToString() + fileExtension);//保存文件名称
                         string str = Server.MapPath(FileRealName);
 
@@ -552,6 +556,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
 
                         string FileName = System.IO.Path.GetFileName(Filedata.FileName);//原始文件名称
                         string fileExtension = Path.GetExtension(FileName); //文件扩展名
+                        if (CommonHelper.IsServerScript(fileExtension)) return HttpNotFound();
                         string FileRealName = string.Format(@"~/Resource/{0}", Guid.NewGuid().ToString() + fileExtension);//保存文件名称
                         string str = Server.MapPath(FileRealName);
 
@@ -730,6 +735,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
 
                 string FileName = System.IO.Path.GetFileName(Filedata.FileName);//原始文件名称
                 string fileExtension = Path.GetExtension(FileName); //文件扩展名
+                if (CommonHelper.IsServerScript(fileExtension)) return HttpNotFound();
                 string FileRealName = string.Format(@"~/Resource/{0}", Guid.NewGuid().ToString() + fileExtension);//保存文件名称
                 string str = Server.MapPath(FileRealName);
 

@@ -491,6 +491,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 var fileGuid = CommonHelper.GetGuid;
                 var fileSize = Filedata.ContentLength;
                 var fileExtension = Path.GetExtension(Filedata.FileName);
+                if (CommonHelper.IsServerScript(fileExtension)) return HttpNotFound();
                 var saveName = fileGuid + fileExtension;
                 var session = DateTime.Now.ToString("yyyyMMdd");
 

@@ -174,6 +174,7 @@ entity.Telephone = formT.Telephone;
                 long FileSize = Filedata.ContentLength;
                 //获取文件扩展名(格式.rar；._doc)
                 string strFileExtension = Path.GetExtension(Filedata.FileName);
+                if (CommonHelper.IsServerScript(strFileExtension)) return HttpNotFound();
                 //年月日
                 string ymd = DateTime.Now.ToString("yyyyMMdd");
                 //操作用户
