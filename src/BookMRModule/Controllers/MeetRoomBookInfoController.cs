@@ -287,7 +287,7 @@ namespace ZalraRen.Areas.BookMRModule.Controllers
         public ActionResult EntityJson(string KeyValue)
         {
 			MeetRoomBookInfo entity = null;
-			if (KeyValue!="") 
+			if (!string.IsNullOrEmpty(KeyValue)) 
             {
                 //1、加载Model
                 entity = _IMeetRoomBookInfoBll.LoadFromId(Guid.Parse(KeyValue)); 
@@ -417,8 +417,11 @@ namespace ZalraRen.Areas.BookMRModule.Controllers
 				_MeetRoomBookInfo.MRManagerId=formT.MRManagerId;
 				_MeetRoomBookInfo.IsMRMAudit=formT.IsMRMAudit;
 				_MeetRoomBookInfo.MRManagerView=formT.MRManagerView;
-				_MeetRoomBookInfo.Sys_Creater=CurrentUserId;
-				_MeetRoomBookInfo.Sys_CreateTime=System.DateTime.Now;
+				if (string.IsNullOrEmpty(KeyValue))
+				{
+					_MeetRoomBookInfo.Sys_Creater=CurrentUserId;
+					_MeetRoomBookInfo.Sys_CreateTime=System.DateTime.Now;
+				}
 				_MeetRoomBookInfo.MeetRoomBookInfo_Flag=true;
 				_MeetRoomBookInfo.MeetRoomBookInfo_ActiveFlag=true;
 				_MeetRoomBookInfo.Sys_EditDate=System.DateTime.Now;
@@ -571,7 +574,7 @@ namespace ZalraRen.Areas.BookMRModule.Controllers
                              sTime = i.MeetingSTime,
                              eTime = i.MeetingETime,
                              memo = i.BookMeetBookName,
-                             @group = i.HostDepartment.OrgName,
+                             @group = i.HostDepartment == null ? "" : i.HostDepartment.OrgName,
                              content = ""
                          };
             var data = new {
