@@ -140,7 +140,7 @@ namespace ZalraRen.Areas.BookMRModule.Controllers
         public ActionResult EntityJson(string KeyValue)
         {
             MeetRoomInfo entity = null;
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 entity = _IMeetRoomInfoBll.LoadFromId(Guid.Parse(KeyValue));
             }
@@ -207,8 +207,11 @@ namespace ZalraRen.Areas.BookMRModule.Controllers
                 entity.IsVoicetube = formT.IsVoicetube;
                 entity.IsSigningSeat = formT.IsSigningSeat;
                 entity.MRCPhone = formT.MRCPhone;
-                entity.Sys_Creater = CurrentUserId;
-                entity.Sys_CreateTime = DateTime.Now;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    entity.Sys_Creater = CurrentUserId;
+                    entity.Sys_CreateTime = DateTime.Now;
+                }
                 entity.MeetRoomInfo_Flag = formT.MeetRoomInfo_Flag;
                 entity.MeetRoomInfo_ActiveFlag = formT.MeetRoomInfo_ActiveFlag;
                 entity.StartFlowFlag = false;
