@@ -336,7 +336,7 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
                 }
                 else
                 {
-                    entityQuesId = entity.QuesIds.Split(',').ToList();
+                    entityQuesId = entity.QuesIds.Split(new[] {","}, StringSplitOptions.RemoveEmptyEntries).ToList();
                     entityQuesId2 = entityQuesId;
                 }
 
