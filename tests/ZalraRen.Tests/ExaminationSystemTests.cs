@@ -221,6 +221,8 @@ namespace ZalraRen.Tests
             string name = "手工卷" + U();
             Assert.True((bool)w.Json(E + "KExamPaper/SubmitForm", "KeyValue", "", "Title", name, "ExamTimeLimit", "30", "PaperTypeId", "2", "QuesTypeId", QuesTypeDzdg)["Success"]);
             Assert.Contains(w.Json(E + "KExamPaper/ManualPaperList", "MakeMethord", "1"), r => (string)r["PaperName"] == name);
+            Assert.True((bool)w.Json(E + "KExamPaper/SubmitForm", "KeyValue", "", "Title", name + "无类", "ExamTimeLimit", "30")["Success"]);
+            Assert.Single(Rows(w, E + "KExamPaper/ListJsonForGrid", "keywords", name + "无类"));
         }
 
         [Fact]

@@ -44,7 +44,7 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
             IList<KExamPaper> list = _IKExamPaperBll.FindListByForeignKeys(ref jqgridparam, keywords, PaperTypeId, QuesTypeId);
 			// Each row nests the two type references as flat Xxx_Yyy fields, which the grid
 			// columns and the sidx rewrite above depend on. A paper with no PaperTypeId or
-			// QuesTypeId fails here while rows are enumerated.
+			// QuesTypeId gets null in those fields.
 			var JsonData = new
 			{
 				total = jqgridparam.total,
@@ -105,10 +105,10 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
                             entity.DelFlag,
                             entity.OrderNo,
                             entity.IsFlowEnd,
-                            PaperTypeId_PaperTypeId = entity.PaperTypeId.PaperTypeId,
-                            PaperTypeId_PaperTypeName = entity.PaperTypeId.PaperTypeName,
-                            QuesTypeId_QuesTypeId = entity.QuesTypeId.QuesTypeId,
-                            QuesTypeId_QuesTypeName = entity.QuesTypeId.QuesTypeName,
+                            PaperTypeId_PaperTypeId = entity.PaperTypeId?.PaperTypeId,
+                            PaperTypeId_PaperTypeName = entity.PaperTypeId?.PaperTypeName,
+                            QuesTypeId_QuesTypeId = entity.QuesTypeId?.QuesTypeId,
+                            QuesTypeId_QuesTypeName = entity.QuesTypeId?.QuesTypeName,
 
 						}
 			};
@@ -189,10 +189,10 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
                 entity.DelFlag,
                 entity.OrderNo,
                 entity.IsFlowEnd,
-                PaperTypeId_PaperTypeId = entity.PaperTypeId.PaperTypeId,
-                PaperTypeId_PaperTypeName = entity.PaperTypeId.PaperTypeName,
-                QuesTypeId_QuesTypeId = entity.QuesTypeId.QuesTypeId,
-                QuesTypeId_QuesTypeName = entity.QuesTypeId.QuesTypeName,
+                PaperTypeId_PaperTypeId = entity.PaperTypeId?.PaperTypeId,
+                PaperTypeId_PaperTypeName = entity.PaperTypeId?.PaperTypeName,
+                QuesTypeId_QuesTypeId = entity.QuesTypeId?.QuesTypeId,
+                QuesTypeId_QuesTypeName = entity.QuesTypeId?.QuesTypeName,
 
 			};
 			return Content(JsonHelper.ToJson(JsonData));
@@ -213,24 +213,26 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
 				{
 					entity = _IKExamPaperBll.LoadFromId(int.Parse(KeyValue));
 				}	
-            // These assignments run on edit as well as create. Saving an existing paper resets
-            // Verify, Hits, TestHits and TotalPeopleNums to 0 and restamps AddDate and CreateTime
-            // with the current time.
+            // Verify, Hits, TestHits and TotalPeopleNums are set to 0 and AddDate and CreateTime
+            // are stamped only when a new paper is created; an edit keeps the stored values.
             entity.Title = formT.Title;
             entity.ExamTimeLimit = formT.ExamTimeLimit;
             entity.ExamScore = formT.ExamScore;
             entity.Inputer = formT.Inputer;
             entity.Intro = formT.Intro;
-            entity.Verify = 0;
-            entity.AddDate = DateTime.Now;
-            entity.Hits = 0;
-            entity.TestHits = 0;
+            if (string.IsNullOrEmpty(KeyValue))
+            {
+                entity.Verify = 0;
+                entity.AddDate = DateTime.Now;
+                entity.Hits = 0;
+                entity.TestHits = 0;
+                entity.TotalPeopleNums = 0;
+                entity.CreateTime = DateTime.Now;
+            }
             entity.IsRealExam = true;
             entity.TimeLimitBegin = formT.TimeLimitBegin;
             entity.TimeLimitEnd = formT.TimeLimitEnd;
-            entity.TotalPeopleNums = 0;
             entity.PassScore = formT.PassScore;
-            entity.CreateTime = DateTime.Now;
             entity.IsValid = true;
 				// The paper and question types are replaced only when an id is sent. An empty id
 				// keeps the current reference on edit and leaves it unset on create.
@@ -362,6 +364,7 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
 				string Id = CommonHelper.GetGuid;
 				long fileSize = Filedata.ContentLength;
 				string fileEextension = Path.GetExtension(Filedata.FileName);
+				if (CommonHelper.IsServerScript(fileEextension)) { return HttpNotFound(); }
 				string dateStr = DateTime.Now.ToString("yyyyMMdd");
 				string userId = "userid";
 				string fileNameNew = string.Format("~/Upload/File/{0}/{1}/{2}{3}", userId, dateStr, Id, fileEextension);
@@ -516,10 +519,10 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
                 i.DelFlag,
                 i.OrderNo,
                 i.IsFlowEnd,
-                PaperTypeId_PaperTypeId = i.PaperTypeId.PaperTypeId,
-                PaperTypeId_PaperTypeName = i.PaperTypeId.PaperTypeName,
-                QuesTypeId_QuesTypeId = i.QuesTypeId.QuesTypeId,
-                QuesTypeId_QuesTypeName = i.QuesTypeId.QuesTypeName
+                PaperTypeId_PaperTypeId = i.PaperTypeId?.PaperTypeId,
+                PaperTypeId_PaperTypeName = i.PaperTypeId?.PaperTypeName,
+                QuesTypeId_QuesTypeId = i.QuesTypeId?.QuesTypeId,
+                QuesTypeId_QuesTypeName = i.QuesTypeId?.QuesTypeName
             });
             //  Json对象
             return Content(Newtonsoft.Json.JsonConvert.SerializeObject(result));
