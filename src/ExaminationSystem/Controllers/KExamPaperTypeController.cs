@@ -181,6 +181,10 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
                 string fileId = CommonHelper.GetGuid;
                 long fileSize = Filedata.ContentLength; //文件大小  
                 string fileExtension = Path.GetExtension(Filedata.FileName);
+                if (CommonHelper.IsServerScript(fileExtension))
+                {
+                    return HttpNotFound();
+                }
                 string dateNow = DateTime.Now.ToString("yyyyMMdd");
 
                 string uploadDate = dateNow;
@@ -301,7 +305,7 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
                 };
 
                 string str = JsonHelper.ToJson(JsonData);
-                str = str.Insert(1, "\"" + KExamPaperType.PropertyNamePaperTypeName + "\":\"" + entity.PaperTypeName + "\",");
+                str = str.Insert(1, "\"" + KExamPaperType.PropertyNamePaperTypeName + "\":\"" + HttpUtility.JavaScriptStringEncode(entity.PaperTypeName) + "\",");
                 str = str.Insert(1, "\"level\":" + index + ",");
                 str = str.Insert(1, "\"isLeaf\":" + (ListData.Count(t => t.ParentId == entity.PaperTypeId) == 0 ? true : false).ToString().ToLower() + ",");
                 str = str.Insert(1, "\"expanded\":true,");
