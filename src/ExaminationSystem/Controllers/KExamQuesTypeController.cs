@@ -204,6 +204,10 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
                 string GuidId = CommonHelper.GetGuid;
                 long fileSize = Filedata.ContentLength;
                 var fileExtension = Path.GetExtension(Filedata.FileName);
+                if (CommonHelper.IsServerScript(fileExtension))
+                {
+                    return Content(new { ErrorMsg = "不允许上传该类型的文件。", FileInfo = (object)null }.ToJson());
+                }
                 var day = DateTime.Now.ToString("yyyyMMdd");
                 var uid = "userid";
                 var filePath = string.Format("~/Upload/File/{0}/{1}/{2}{3}", uid, day, GuidId, fileExtension);
@@ -320,7 +324,7 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
                 };
                 string strJson = treeModel.ToJson();
 
-                strJson = strJson.Insert(1, "\"QuesTypeDetailName\":\"" + entity.QuesTypeName + "\",");
+                strJson = strJson.Insert(1, "\"QuesTypeDetailName\":\"" + HttpUtility.JavaScriptStringEncode(entity.QuesTypeName) + "\",");
                 strJson = strJson.Insert(1, "\"level\":" + index + ",");
                 strJson = strJson.Insert(1, "\"isLeaf\":" + ((ListData.Count(t => t.ParentId == entity.QuesTypeId) == 0) ? "true" : "false") + ",");
                 strJson = strJson.Insert(1, "\"expanded\":true,");
