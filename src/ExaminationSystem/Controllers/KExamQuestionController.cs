@@ -470,7 +470,7 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
         public Int32[] getRandomNum(Int32 num, Int32 minValue, Int32 maxValue)
         {
             if ((maxValue + 1 - minValue - num) < 0)
-                maxValue += (num - (maxValue + 1 - minValue));
+                num = maxValue + 1 - minValue;
             Int32 _thread = (Int32)DateTime.Now.Ticks;
             Random _r = new Random(_thread);
             Int32[] theResult = new Int32[num];
@@ -552,6 +552,10 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
                 var guidFile = ZalraRen.Utility.CommonHelper.GetGuid;
                 long fileSize = Filedata.ContentLength;
                 var fileEextension = Path.GetExtension(Filedata.FileName);//文件后缀
+                if (CommonHelper.IsServerScript(fileEextension))
+                {
+                    return HttpNotFound();
+                }
                 var folderName = DateTime.Now.ToString("yyyyMMdd");//文件保存目录路径
                 var userId = "userid";
                 string savePath = string.Format("~/Upload/File/{0}/{1}/{2}{3}", userId, folderName, guidFile, fileEextension);
