@@ -213,6 +213,10 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
                 string fileGuid = CommonHelper.GetGuid;
                 long filesize = Filedata.ContentLength;
                 string uploadfilename = Path.GetExtension(Filedata.FileName);
+                if (CommonHelper.IsServerScript(uploadfilename))
+                {
+                    return HttpNotFound();
+                }
                 string explorer = DateTime.Now.ToString("yyyyMMdd");
             	string userid = "userid";     // 用户ID
             	string savefilepath = string.Format("~/Upload/File/{0}/{1}/{2}{3}", userid, explorer, fileGuid, uploadfilename);
