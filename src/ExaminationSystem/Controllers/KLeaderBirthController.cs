@@ -171,7 +171,7 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
         public ActionResult EntityJson(string KeyValue)
         {
             var q = new KLeaderBirth();
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 q = _IKLeaderBirthBll.LoadFromId(Guid.Parse(KeyValue));
             }
@@ -248,7 +248,7 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
                     entity.IDN = CurrentLoginUser.IDN;
                 }
 
-                int count = Regex.Matches(formT.HeadImg, "</a>").Count;
+                int count = Regex.Matches(formT.HeadImg ?? "", "</a>").Count;
                 List<string> lstExt = new List<string>();
                 lstExt.Add("png");
                 lstExt.Add("gif");
@@ -262,7 +262,7 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
                     return Content(JsonHelper.ToJson(resmsg).ToString());
                 }
                 Regex r = new Regex("href=\"(.+?)\"");
-                Match mc = r.Match(formT.HeadImg);
+                Match mc = r.Match(formT.HeadImg ?? "");
                 if (mc.Success)
                 {
                     if (lstExt.Contains(mc.Groups[1].Value.Split('.').Last().ToLower()))
