@@ -137,9 +137,9 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
                             select new
                             {
                                 id = entity.KStudyPreferenceOID,
-                                text = entity.Study_FK,
+                                text = entity.Study_FK == null ? "" : entity.Study_FK.StudyName,
                                 value = entity.KStudyPreferenceOID,
-                                name = entity.Study_FK
+                                name = entity.Study_FK == null ? "" : entity.Study_FK.StudyName
                             }).ToList();
             return Content(JsonHelper.ToJson(JsonData));
         }       
@@ -148,7 +148,7 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
         public ActionResult EntityJson(string KeyValue)
         {
             KStudyPreference entity = null;
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 entity = _IKStudyPreferenceBll.LoadFromId(Guid.Parse(KeyValue));
             }
@@ -227,8 +227,8 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
                 entity.IDN = CurrentLoginUser.IDN;
                 entity.StartFlowFlag = false;
                 entity.IsFlowEnd = false;
-                entity.Sys_CreateTime = System.DateTime.Now;
-                entity.Sys_Creater = CurrentUserId;                              
+                entity.Sys_CreateTime = String.IsNullOrEmpty(KeyValue) ? System.DateTime.Now : entity.Sys_CreateTime;
+                entity.Sys_Creater = String.IsNullOrEmpty(KeyValue) ? CurrentUserId : entity.Sys_Creater;                              
                 entity.Backup1 = formT.Backup1;
                 entity.Backup2 = formT.Backup2;
                 entity.Backup3 = formT.Backup3;
