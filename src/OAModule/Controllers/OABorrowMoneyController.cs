@@ -210,7 +210,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
         public ActionResult EntityJson(string KeyValue)
 		{
 			OABorrowMoney entity = null;
-			if (KeyValue != "")
+			if (!string.IsNullOrEmpty(KeyValue))
 			{
 				entity = _IOABorrowMoneyBll.LoadFromId(Guid.Parse(KeyValue));
 			}
@@ -273,7 +273,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
         public ActionResult EntityJsonForPrint(string KeyValue)
         {
             OABorrowMoney entity = new OABorrowMoney();
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 entity = _IOABorrowMoneyBll.LoadFromId(Guid.Parse(KeyValue));
             }
@@ -400,11 +400,15 @@ namespace ZalraRen.Areas.OAModule.Controllers
         { 
 			try
 			{
-                OABorrowMoney entity = new OABorrowMoney();
+                OABorrowMoney existing = _IOABorrowMoneyBll.FindEntityByGet(Guid.Parse(KeyValue));
+                OABorrowMoney entity = existing ?? new OABorrowMoney();
                 string strResult = KeyValue == "" ? "录入成功。" : "录入成功。";
                 entity.OABorrowMoneyOID = Guid.Parse(KeyValue);
-                entity.SYS_CreateTime = DateTime.Now;
-                entity.SYS_Creater = CurrentUserId;
+                if (existing == null)
+                {
+                    entity.SYS_CreateTime = DateTime.Now;
+                    entity.SYS_Creater = CurrentUserId;
+                }
                 entity.BorrowTitle = formT.BorrowTitle;
                 entity.Borrower = formT.Borrower;
                 entity.FlowInstanceId = formT.FlowInstanceId;
@@ -430,8 +434,11 @@ namespace ZalraRen.Areas.OAModule.Controllers
                 entity.RepaymentBalance = formT.RepaymentBalance;
                 entity.SYS_DIVISION = formT.SYS_DIVISION;
                 entity.Status = formT.Status;
-                entity.StartFlowFlag = false;
-                entity.IsFlowEnd = false;
+                if (existing == null)
+                {
+                    entity.StartFlowFlag = false;
+                    entity.IsFlowEnd = false;
+                }
                 entity.Sys_EditDate = DateTime.Now;
                 entity.Sys_EditUserId = CurrentUserId;
                 entity.OABorrowMoney_Flag = true;
