@@ -147,7 +147,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
         public ActionResult EntityJson(string KeyValue)
         {
             OABusiTripPerson entity = null;
-            if (KeyValue != "")
+            if (!String.IsNullOrEmpty(KeyValue))
             {
                 entity = _IOABusiTripPersonBll.LoadFromId(Guid.Parse(KeyValue));
 
