@@ -299,7 +299,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
         public ActionResult EntityJsonForPrint(string KeyValue)
         {
             OADOC_RecFile entity = null;
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 entity = _IOADOC_RecFileBll.LoadFromId(Guid.Parse(KeyValue));
             }
@@ -423,7 +423,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
         public ActionResult EntityJson(string KeyValue)
         {
             OADOC_RecFile entity = null;
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 entity = _IOADOC_RecFileBll.LoadFromId(Guid.Parse(KeyValue));
             }
@@ -491,7 +491,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
         public ActionResult EntityJsonCheckOnly(string KeyValue)
         {
             OADOC_RecFile entity = null;
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 entity = _IOADOC_RecFileBll.LoadFromId(Guid.Parse(KeyValue));
             }
@@ -570,7 +570,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
 
             try
             {
-                OADOC_RecFile _OADOC_RecFile = new OADOC_RecFile();
+                OADOC_RecFile _OADOC_RecFile = _IOADOC_RecFileBll.FindListById(KeyValue.Trim()).FirstOrDefault() ?? new OADOC_RecFile();
                 string successMsg = KeyValue == "" ? "新增成功。" : "编辑成功。";
 
 
@@ -593,8 +593,8 @@ namespace ZalraRen.Areas.OAModule.Controllers
                 _OADOC_RecFile.Status = formT.Status;
                 _OADOC_RecFile.ReceiveDT = formT.ReceiveDT;
                 _OADOC_RecFile.RecvNum = formT.RecvNum;
-                _OADOC_RecFile.Sys_Creater = CurrentUserId;
-                _OADOC_RecFile.Sys_CreateTime = DateTime.Now;
+                _OADOC_RecFile.Sys_Creater = _OADOC_RecFile.Sys_Creater == default(Guid) ? CurrentUserId : _OADOC_RecFile.Sys_Creater;
+                _OADOC_RecFile.Sys_CreateTime = _OADOC_RecFile.Sys_CreateTime ?? DateTime.Now;
                 _OADOC_RecFile.IDN = CurrentLoginUser.IDN;
                 _OADOC_RecFile.Contentype = formT.Contentype;
                 _OADOC_RecFile.RecFileSerialNo = formT.RecFileSerialNo;
@@ -610,7 +610,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
                 _IOADOC_RecFileBll.SaveOrUpdate(_OADOC_RecFile);
 
                 //向OA_RecUnit 插入一条OA_RecFileOrgFrom
-                if (_IOADOC_RecFileBll.CheckFieldValueExistInScrop<OARecUnit>(OARecUnit.PropertyNameRecUnitName, _OADOC_RecFile.OrgFrom.Trim(), OARecUnit.PropertyNameIDN, CurrentLoginUser.IDN.ToString(), "") == false)
+                if (!string.IsNullOrEmpty(_OADOC_RecFile.OrgFrom) && _IOADOC_RecFileBll.CheckFieldValueExistInScrop<OARecUnit>(OARecUnit.PropertyNameRecUnitName, _OADOC_RecFile.OrgFrom.Trim(), OARecUnit.PropertyNameIDN, CurrentLoginUser.IDN.ToString(), "") == false)
                 {
                     OARecUnit _OARecUnit = new OARecUnit();
                     _OARecUnit.RecUnitName = _OADOC_RecFile.OrgFrom.Trim();
