@@ -298,8 +298,11 @@ namespace ZalraRen.Areas.OAModule.Controllers
                 entity.backup3 = formT.backup3;
                 entity.OABusiTripApply_FK = formT.OABusiTripApply_FK;
                 entity.OABillSheet_FK = formT.OABillSheet_FK;
-                entity.Sys_CreateTime = DateTime.Now;
-                entity.Sys_Creater = CurrentUserId;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    entity.Sys_CreateTime = DateTime.Now;
+                    entity.Sys_Creater = CurrentUserId;
+                }
                 entity.IDN = CurrentLoginUser.IDN;
                 entity.Status = formT.Status;
                 entity.StartFlowFlag = false;
@@ -326,6 +329,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
         /// </summary>
         /// <param name="KeyValues"></param>
         /// <returns></returns>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try
