@@ -117,7 +117,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
         public ActionResult EntityJson(string KeyValue)
         {
             OATripSheet_Sub entity = null;
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 entity = _IOATripSheet_SubBll.LoadFromId(Guid.Parse(KeyValue));
             }
@@ -151,6 +151,8 @@ namespace ZalraRen.Areas.OAModule.Controllers
                 OilFee = entity.OilFee == 0 ? 0 : entity.OilFee,
 
                 OtherFee = entity.OtherFee == 0 ? 0 : entity.OtherFee,
+
+                RoadFee = entity.RoadFee == 0 ? 0 : entity.RoadFee,
 
                 StayFee = entity.StayFee == 0 ? 0 : entity.StayFee,
 
