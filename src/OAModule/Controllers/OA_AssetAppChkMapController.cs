@@ -116,7 +116,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
         public ActionResult EntityJson(string KeyValue)
         {
             Data.OA_AssetAppChkMap data = null;
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
 				//根据主键获取数据。
 				data = _IOA_AssetAppChkMapBll.LoadFromId(Guid.Parse(KeyValue));
@@ -165,9 +165,12 @@ namespace ZalraRen.Areas.OAModule.Controllers
                 //表单字段设定
 				data.IsInspected = formT.IsInspected;
 				data.IDN = CurrentLoginUser.IDN;
-				data.Sys_CreateTime = DateTime.Now;
-				data.Sys_Creater = CurrentUserId;
-				data.IsFlowEnd = false;
+				if (string.IsNullOrEmpty(KeyValue))
+				{
+					data.Sys_CreateTime = DateTime.Now;
+					data.Sys_Creater = CurrentUserId;
+					data.IsFlowEnd = false;
+				}
 				data.OA_AssetAppChkMap_Flag = true;
 				data.OA_AssetAppChkMap_ActiveFlag = true;
 				if (!OA_AssetApplyDetail_FK.IsNullOrEmpty())
