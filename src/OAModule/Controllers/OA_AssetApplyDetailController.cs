@@ -204,7 +204,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
         public ActionResult EntityJson(string KeyValue)
         {
             OA_AssetApplyDetail entity = null;
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 entity = _IOA_AssetApplyDetailBll.LoadFromId(new Guid(KeyValue));
             }
@@ -271,8 +271,8 @@ namespace ZalraRen.Areas.OAModule.Controllers
                 entity.GoodNum = formT.GoodNum;
                 entity.IDN = (CurrentLoginUser.IDN);
                 entity.StartFlowFlag =  false;
-                entity.Sys_CreateTime =DateTime.Now;
-                entity.Sys_Creater = CurrentUserId;
+                if (string.IsNullOrEmpty(KeyValue)) { entity.Sys_CreateTime =DateTime.Now; }
+                if (string.IsNullOrEmpty(KeyValue)) { entity.Sys_Creater = CurrentUserId; }
                 entity.IsFlowEnd = false;
                 entity.OA_AssetApplyDetail_Flag = (true);
                 entity.OA_AssetApplyDetail_ActiveFlag = (true);
