@@ -335,13 +335,14 @@ namespace ZalraRen.Areas.OAModule.Controllers
 
             string requestCreatTime = "";//审批发起时间
             //获取工作流实例ID
-            string proceIntId = _ITEntityWorkItemBll.GetProcessInstByObjInstance(KeyValue).Tables[0].Rows[0]["FlowInstanceId"].ToString();
+            var procInstTable = string.IsNullOrEmpty(KeyValue) ? null : _ITEntityWorkItemBll.GetProcessInstByObjInstance(KeyValue).Tables[0];
+            string proceIntId = procInstTable != null && procInstTable.Rows.Count > 0 ? procInstTable.Rows[0]["FlowInstanceId"].ToString() : "";
             //根绝工作流实例ID获取该工作流实例下的所有处理意见
             string[] StrproceIntId = new string[] { "proceIntId" };
             string[] Valued = new string[] { proceIntId };
             string[] Operationed = new string[] { "=" };
             JqGridParam jqgridpa = new JqGridParam();
-            IList<TEntityWorkItemOpinion> EntityWorkOpion = _ITEntityWorkItemOpinionBll.FindListByPropertyHql(ref jqgridpa, StrproceIntId, Valued, Operationed);
+            IList<TEntityWorkItemOpinion> EntityWorkOpion = proceIntId == "" ? new List<TEntityWorkItemOpinion>() : _ITEntityWorkItemOpinionBll.FindListByPropertyHql(ref jqgridpa, StrproceIntId, Valued, Operationed);
             //遍历当前工作流实例下的所有意见并按书序封装审批记录
             foreach (TEntityWorkItemOpinion t in EntityWorkOpion)
             {
@@ -446,7 +447,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
         {
             OA_AssetCheck entity = null;
 
-            if (KeyValue != "")//编辑状态下,取出编辑对象   
+            if (!string.IsNullOrEmpty(KeyValue))//编辑状态下,取出编辑对象   
             {
 
                 entity = _IOA_AssetCheckBll.LoadFromId(Guid.Parse(KeyValue));
@@ -507,7 +508,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
         {
             OA_AssetCheck entity = null;
 
-            if (KeyValue != "")//编辑状态下,取出编辑对象   
+            if (!string.IsNullOrEmpty(KeyValue))//编辑状态下,取出编辑对象   
             {
 
                 entity = _IOA_AssetCheckBll.LoadFromId(Guid.Parse(KeyValue));
@@ -646,7 +647,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
                     entity.CheckTheme = formT.CheckTheme;
                     entity.CheckUser_FK = CurrentUserId;
                     entity.CheckUserName = CurrentLoginUser.UserName;
-                    entity.CheckOrg_FK = CurrentLoginUser == null ? Guid.Empty : CurrentLoginUser.CompanyID;
+                    entity.CheckOrg_FK = formT.CheckOrg_FK;
                     JqGridParam jqGridParam = new JqGridParam();
                     entity.CheckOrgName = _ITOrganizeBll.FindEntityByGet(formT.CheckOrg_FK).OrgName;
                     //资产类型
