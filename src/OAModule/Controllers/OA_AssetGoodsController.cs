@@ -145,7 +145,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
         public ActionResult EntityJson(string KeyValue)
         {
             OA_AssetGoods _OA_AssetGoods = new OA_AssetGoods();
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 _OA_AssetGoods = _IOA_AssetGoodsBll.LoadFromId(Guid.Parse(KeyValue));
             }
@@ -194,12 +194,15 @@ namespace ZalraRen.Areas.OAModule.Controllers
                 _OA_AssetGoods.GoodName = formT.GoodName;
                 _OA_AssetGoods.GoodDescption = formT.GoodDescption;
                 _OA_AssetGoods.GoodDetails = formT.GoodDetails;
-                _OA_AssetGoods.IDN = CurrentLoginUser.IDN;
                 _OA_AssetGoods.Status = formT.Status;          
-                _OA_AssetGoods.StartFlowFlag = false;
-                _OA_AssetGoods.Sys_CreateTime = System.DateTime.Now;
-                _OA_AssetGoods.Sys_Creater = CurrentUserId;
-                _OA_AssetGoods.IsFlowEnd = false;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    _OA_AssetGoods.IDN = CurrentLoginUser.IDN;
+                    _OA_AssetGoods.StartFlowFlag = false;
+                    _OA_AssetGoods.Sys_CreateTime = System.DateTime.Now;
+                    _OA_AssetGoods.Sys_Creater = CurrentUserId;
+                    _OA_AssetGoods.IsFlowEnd = false;
+                }
                 _OA_AssetGoods.OA_AssetGoods_Flag = true;
                 _OA_AssetGoods.OA_AssetGoods_ActiveFlag = true;
   
@@ -221,6 +224,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
         /// <summary>
         /// 删除数据（Json）。
         /// </summary>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try
