@@ -683,8 +683,8 @@ namespace ZalraRen.Areas.OAModule.Controllers
             var data = from entity in list
                        select (new
                        {
-                           text = entity.OA_BillSheetOID,
-                           id = entity.BillSheetTitle,
+                           text = entity.BillSheetTitle,
+                           id = entity.OA_BillSheetOID,
                            OA_BillSheetOID = entity.OA_BillSheetOID,
                            BillSheetTitle = entity.BillSheetTitle
                        });
@@ -699,7 +699,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
         public ActionResult EntityJson(string KeyValue)
         {
             OA_BillSheet entity = null;
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 entity = _IOA_BillSheetBll.LoadFromId(Guid.Parse(KeyValue));
             }
@@ -916,7 +916,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
         {
             string strResult = "";
             OA_BillSheet entity = new OA_BillSheet();
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 entity = _IOA_BillSheetBll.LoadFromId(Guid.Parse(KeyValue));
             }
@@ -1270,7 +1270,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
         public ActionResult EntityJsonForTrip(string KeyValue)
         {
             OA_BillSheet entity = null;
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 entity = _IOA_BillSheetBll.LoadFromId(Guid.Parse(KeyValue));
             }
@@ -1591,8 +1591,8 @@ namespace ZalraRen.Areas.OAModule.Controllers
             _BillSheet.IDN = CurrentLoginUser.IDN;
             _BillSheet.StartFlowFlag = false;
             _BillSheet.IsFlowEnd = false;
-            _BillSheet.Sys_Creater = CurrentUserId;
-            _BillSheet.Sys_CreateTime = DateTime.Now;
+            _BillSheet.Sys_Creater = _BillSheet.Sys_Creater == new Guid() ? CurrentUserId : _BillSheet.Sys_Creater;
+            _BillSheet.Sys_CreateTime = _BillSheet.Sys_CreateTime ?? DateTime.Now;
             _BillSheet.Sys_EditDate = DateTime.Now;
             _BillSheet.Sys_EditUserId = CurrentUserId;
             _BillSheet.OABillSheet_Flag = formT.OABillSheet_Flag;
@@ -1615,8 +1615,8 @@ namespace ZalraRen.Areas.OAModule.Controllers
             _TripSheet.TolMount = formT.TolNeedAmount;
             _TripSheet.OABusiTripApply_FK = Guid.Parse(BusiTripApplyOID);
             _TripSheet.OABillSheet_FK = Guid.Parse(OA_BillSheetOID);
-            _TripSheet.Sys_CreateTime = DateTime.Now;
-            _TripSheet.Sys_Creater = CurrentUserId;
+            _TripSheet.Sys_CreateTime = _TripSheet.Sys_CreateTime ?? DateTime.Now;
+            _TripSheet.Sys_Creater = _TripSheet.Sys_Creater == new Guid() ? CurrentUserId : _TripSheet.Sys_Creater;
 
             _TripSheet.IDN = CurrentLoginUser.IDN;
             _TripSheet.StartFlowFlag = false;
@@ -1850,8 +1850,8 @@ namespace ZalraRen.Areas.OAModule.Controllers
                 entity.OABusiTripApply_FK = formT.OABusiTripApply_FK;
                 entity.OA_AssetApply_FK = formT.OA_AssetApply_FK;
 
-                entity.Sys_CreateTime = DateTime.Now;
-                entity.Sys_Creater = CurrentUserId;
+                entity.Sys_CreateTime = entity.Sys_CreateTime ?? DateTime.Now;
+                entity.Sys_Creater = entity.Sys_Creater == new Guid() ? CurrentUserId : entity.Sys_Creater;
                 entity.IDN = CurrentLoginUser.IDN;
                 entity.Status = formT.Status;
                 entity.StartFlowFlag = false;
@@ -1903,7 +1903,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
                 {
                     entity.OA_BillSheetOID = Guid.NewGuid();
                 }
-                entity.OA_BillSheetOID = formT.OA_BillSheetOID;
+                if (formT.OA_BillSheetOID != Guid.Empty) entity.OA_BillSheetOID = formT.OA_BillSheetOID;
                 entity.BillSheetTitle = formT.BillSheetTitle;
                 entity.ContraceCode = formT.ContraceCode;
                 entity.AccountCode = formT.AccountCode;
@@ -1945,8 +1945,8 @@ namespace ZalraRen.Areas.OAModule.Controllers
                 entity.OABusiTripApply_FK = formT.OABusiTripApply_FK;
                 entity.OA_AssetApply_FK = formT.OA_AssetApply_FK;
 
-                entity.Sys_CreateTime = DateTime.Now;
-                entity.Sys_Creater = CurrentUserId;
+                entity.Sys_CreateTime = entity.Sys_CreateTime ?? DateTime.Now;
+                entity.Sys_Creater = entity.Sys_Creater == new Guid() ? CurrentUserId : entity.Sys_Creater;
                 entity.IDN = CurrentLoginUser.IDN;
                 entity.Status = formT.Status;
                 entity.StartFlowFlag = false;
