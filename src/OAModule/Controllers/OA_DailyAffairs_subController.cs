@@ -144,7 +144,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
                          select new
                          {
                              ddlValue = entity.OA_DailyAffairs_subOID,
-                             ddlText = entity.OA_DailyAffairs_FK,
+                             ddlText = entity.Title,
                              OA_DailyAffairs_subOID = entity.OA_DailyAffairs_subOID,
                              OA_DailyAffairs_FK = entity.OA_DailyAffairs_FK,
 
@@ -162,7 +162,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
         public ActionResult EntityJson(string KeyValue)
         {
             ZalraRen.Data.OA_DailyAffairs_sub entity = null;
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 Guid keyValue = Guid.Parse(KeyValue);
                 entity = _IOA_DailyAffairs_subBll.LoadFromId(keyValue);
@@ -226,8 +226,16 @@ namespace ZalraRen.Areas.OAModule.Controllers
 				entity.Reply =formT.Reply;
 				entity.IDN = CurrentLoginUser.IDN;
 				entity.Status =formT.Status;
-				entity.Sys_CreateTime = DateTime.Now;
-				entity.Sys_Creater = CurrentUserId;
+				if (string.IsNullOrEmpty(KeyValue))
+				{
+				   entity.Sys_CreateTime = DateTime.Now;
+				   entity.Sys_Creater = CurrentUserId;
+				}
+				else
+				{
+				   entity.EditDate = DateTime.Now;
+				   entity.EditUserId = CurrentUserId;
+				}
 				entity.StartFlowFlag = Boolean.Parse("false");
 				entity.IsFlowEnd = Boolean.Parse("false");
 				entity.OA_DailyAffairs_sub_Flag = Boolean.Parse("true");
