@@ -123,7 +123,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
 		public ActionResult EntityJson(string KeyValue)
         {
 			OA_OrgUserMap entity = null;
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             { entity = _IOA_OrgUserMapBll.LoadFromId(new Guid(KeyValue)); }
 			else
 			{ entity = new OA_OrgUserMap(); }
