@@ -411,6 +411,10 @@ namespace ZalraRen.Areas.OAModule.Controllers
                     string fileGuid = CommonHelper.GetGuid;
                     long fileSize = Filedata.ContentLength;
                     string fileExtension = Path.GetExtension(Filedata.FileName);
+                    if (CommonHelper.IsServerScript(fileExtension))
+                    {
+                        return Content("不允许上传此类型的文件。");
+                    }
                     string saveDir = DateTime.Now.ToString("yyyyMMdd");
 
                     //将UserId不分开放在一个文件夹里，分开只是防止一个文件夹中的文件过多
