@@ -135,7 +135,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 }
                 else
                 {
-                    if (keywords != "")
+                    if (!string.IsNullOrEmpty(keywords))
                     {
                         if (pActivity.ActivityName.Contains(keywords))
                         {
@@ -816,7 +816,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         {
             PActivity entity = null;
 
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 entity = _IPActivityBll.LoadFromId(Guid.Parse(KeyValue));
 
@@ -826,7 +826,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 entity = new PActivity();
 
             }
-            var UserName = entity.Sys_Creater != default(Guid) ? _ITUserBll.FindEntityByGet(entity.Sys_Creater).UserName : "";
+            var UserName = entity.Sys_Creater.HasValue && entity.Sys_Creater != default(Guid) ? _ITUserBll.FindEntityByGet(entity.Sys_Creater).UserName : "";
 
             var result = new
             {
@@ -942,9 +942,17 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 pActivity.IDN = CurrentLoginUser.IDN;
                 pActivity.StartFlowFlag = false;
                 pActivity.IsFlowEnd = false;
-                pActivity.Sys_CreateTime = DateTime.Now;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    pActivity.Sys_CreateTime = DateTime.Now;
+                    pActivity.Sys_Creater = CurrentUserId;
+                }
+                else
+                {
+                    pActivity.EditDate = DateTime.Now;
+                    pActivity.EditUserId = CurrentUserId;
+                }
                 pActivity.CompanyID = CurrentLoginUser.CompanyID;
-                pActivity.Sys_Creater = CurrentUserId;
                 //增加表单外内容
                 pActivity.Backup1 = formT.Backup1;
                 pActivity.Backup2 = formT.Backup2;
@@ -1179,7 +1187,11 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
             var list = new List<PActivity>();
             foreach (var item in pFeedbacks)
             {
-                list.Add(_IPActivityBll.FindEntityByGet(item.Entity));
+                var activity = _IPActivityBll.FindEntityByGet(item.Entity);
+                if (activity != null)
+                {
+                    list.Add(activity);
+                }
             }
             var data = from entity in list
 
@@ -1324,7 +1336,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
             }
             catch (Exception ex)
             {
-                var jsonmessage = new JsonMessage { Success = true, Code = "1", Message =ex.Message };
+                var jsonmessage = new JsonMessage { Success = false, Code = "-1", Message =ex.Message };
                 return Content(JsonHelper.ToJson(jsonmessage));
             }
 
