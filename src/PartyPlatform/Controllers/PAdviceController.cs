@@ -179,7 +179,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
 		public ActionResult EntityJson(string KeyValue)
 		{
 			PAdvice dic = null;
-			if (KeyValue != "")
+			if (!string.IsNullOrEmpty(KeyValue))
 			{
 				dic = _IPAdviceBll.LoadFromId(Guid.Parse(KeyValue));
 			}
@@ -360,9 +360,11 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 dic.IDN = CurrentLoginUser.IDN;
                 dic.StartFlowFlag = false;
                 dic.IsFlowEnd = false;
-                dic.Sys_CreateTime = System.DateTime.Now;
+                if (string.IsNullOrEmpty(KeyValue))
+                    dic.Sys_CreateTime = System.DateTime.Now;
                 dic.CompanyID = CurrentLoginUser.CompanyID;
-                dic.Sys_Creater = CurrentUserId;
+                if (string.IsNullOrEmpty(KeyValue))
+                    dic.Sys_Creater = CurrentUserId;
                 dic.Backup1 = formT.Backup1;
                 dic.Backup2 = formT.Backup2;
                 dic.Backup3 = formT.Backup3;
