@@ -161,8 +161,8 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
             var query = from entity in list
                         select new
                         {
-                            Text = entity.PAnnualStudyPlanOID,
-                            Value = entity.PlanName,
+                            Text = entity.PlanName,
+                            Value = entity.PAnnualStudyPlanOID,
                             rel = entity.PAnnualStudyPlanOID,
                             data = entity.PlanName,// 用于扩展属性
 
@@ -246,6 +246,8 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 if (!string.IsNullOrEmpty(KeyValue))
                 {
                     storage = _IPAnnualStudyPlanBll.LoadFromId(Guid.Parse(KeyValue));
+                    if (storage == null || storage.Sys_Creater != CurrentUserId || storage.CompanyID != CurrentLoginUser.CompanyID)
+                        throw new Exception("无权编辑该记录。");
                     storage.PlanName = formT.PlanName;
                     storage.GeneralPartyBranchID = formT.GeneralPartyBranchID;
                     storage.GeneralPartyBranch = formT.GeneralPartyBranchID == Guid.Empty ? "" : _ITOrganizeBll.FindEntityByGet(formT.GeneralPartyBranchID).OrgName;
@@ -264,8 +266,6 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                     storage.PlanEndDate = new DateTime(Convert.ToInt32(formT.Backup1), 12, 31);
                     storage.IDN = CurrentLoginUser.IDN;
                     storage.CompanyID = CurrentLoginUser.CompanyID;
-                    storage.Sys_CreateTime = DateTime.Now;
-                    storage.Sys_Creater = CurrentUserId;
                     storage.Backup1 = formT.Backup1;
                     storage.Backup2 = formT.Backup2;
                     storage.Backup3 = formT.Backup3;
@@ -369,6 +369,9 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 {
                     foreach (string id in idArr)
                     {
+                        PAnnualStudyPlan plan = _IPAnnualStudyPlanBll.LoadFromId(Guid.Parse(id));
+                        if (plan == null || plan.Sys_Creater != CurrentUserId || plan.CompanyID != CurrentLoginUser.CompanyID)
+                            throw new Exception("无权删除该记录。");
                         operType = "有被引用的地方，不能删除。";
                     }
                 }
