@@ -88,8 +88,8 @@ namespace ZalraRen.Tests
             Assert.Equal(scoreB, (string)m.Json(P + "PAppraisalDetail/EntityItemJson", "UserID", MemberB, "AppraiserOid", MemberA, "PAppraisal_FK", a[0])["val"]);
 
             var totals = w.Json(P + "PAppraisal/GetAppraisalPageJson", "KeyValue", a[0], "OrgId", Branch).ToDictionary(u => (string)u["UserOid"]);
-            Assert.Equal(new[] { "3", "1", "1" }, new[] { "GoodNo", "PassNo", "UnPassNo" }.Select(k => (string)totals[MemberA][k]).ToArray());
-            Assert.Equal("0", (string)totals[MemberB]["GoodNo"]);
+            Assert.Equal(new[] { "1", "1", "0" }, new[] { "GoodNo", "PassNo", "UnPassNo" }.Select(k => (string)totals[MemberA][k]).ToArray());
+            Assert.Equal("2", (string)totals[MemberB]["GoodNo"]);
             Assert.Equal("50", (string)w.Json(P + "PAppraisal/GetProcessPercent", "PAppraisal_FK", a[0])["percent"]);
             var scored = m.Json(P + "PAppraisalDetail/MyAppraisalDetailList", "PAppraisal_FK", a[0], "page", "1", "rows", "10")["rows"].First(d => (string)d["UserID"] == MemberB);
             Assert.Equal(2, (int)scored["GoodNo"]);

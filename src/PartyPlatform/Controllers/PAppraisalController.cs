@@ -381,7 +381,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         public ActionResult EntityJson(string KeyValue)
         {
             PAppraisal entity = null;
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 entity = _IPAppraisalBll.LoadFromId(Guid.Parse(KeyValue));
             }
@@ -466,7 +466,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
             List<string> unpassno = new List<string>();
             foreach (var user in ulist)
             {
-                string[] _filterProperty = new string[] { PAppraisalDetail.PropertyNamePAppraisal_FK, PAppraisalDetail.PropertyNameAppraiserOid };
+                string[] _filterProperty = new string[] { PAppraisalDetail.PropertyNamePAppraisal_FK, PAppraisalDetail.PropertyNameUserID };
                 string[] _filterValue = new string[] { KeyValue, user.TUserOID.ToString() };
                 string[] _filterOp = new string[] { "=", "=" };
                 var detailList = _IPAppraisalDetailBll.FindListByPropertyHql(_filterProperty, _filterValue, _filterOp, "");
@@ -531,8 +531,16 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 entity.IDN = CurrentLoginUser.IDN;
                 entity.StartFlowFlag = false;
                 entity.IsFlowEnd = false;
-                entity.Sys_CreateTime = DateTime.Now;
-                entity.Sys_Creater = CurrentUserId;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    entity.Sys_CreateTime = DateTime.Now;
+                    entity.Sys_Creater = CurrentUserId;
+                }
+                else
+                {
+                    entity.EditDate = DateTime.Now;
+                    entity.EditUserId = CurrentUserId;
+                }
                 entity.Backup1 = formT.Backup1;
                 entity.Backup2 = formT.Backup2;
                 entity.Backup3 = formT.Backup3;
