@@ -409,7 +409,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 };
                 string json = JsonHelper.ToJson(tmp);
 
-                json = json.Insert(1, "\"" + PAppraisalItem.PropertyNameTitle + "\":\"" + entity.Title + "\",");
+                json = json.Insert(1, "\"" + PAppraisalItem.PropertyNameTitle + "\":\"" + System.Web.HttpUtility.JavaScriptStringEncode(entity.Title) + "\",");
                 json = json.Insert(1, "\"level\":" + index + ",");
                 json = json.Insert(1, "\"isLeaf\":" + (ListData.Count(t => t.ParentId == entity.PAppraislItemOID) == 0).ToString().ToLower() + ",");
                 json = json.Insert(1, "\"expanded\":true,");
@@ -468,8 +468,16 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
           model.IDN = CurrentLoginUser.IDN;//
           model.StartFlowFlag = false;//
           model.IsFlowEnd = false;//
-          model.Sys_CreateTime = DateTime.Now;//
-          model.Sys_Creater = CurrentUserId;//
+          if (string.IsNullOrEmpty(KeyValue))
+          {
+            model.Sys_CreateTime = DateTime.Now;//
+            model.Sys_Creater = CurrentUserId;//
+          }
+          else
+          {
+            model.EditDate = DateTime.Now;//
+            model.EditUserId = CurrentUserId;//
+          }
           model.Backup1 = formT.Backup1;//
           model.Backup2 = formT.Backup2;//
           model.Backup3 = formT.Backup3;//
@@ -511,7 +519,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
     public ActionResult SubmitSoneAppraisl(string UserID, string AppraiserOid,string KeyValue, string PAppraisal_FK)
     {
       string[] propertyNames = { PAppraisalDetail.PropertyNameUserID, PAppraisalDetail.PropertyNameAppraiserOid, PAppraisalDetail.PropertyNamePAppraisal_FK };
-      string[] propertyValues = { UserID, AppraiserOid, PAppraisal_FK };
+      string[] propertyValues = { UserID, CurrentUserId.ToString(), PAppraisal_FK };
       string[] operations = { "=", "=","=" };
 
       var fromT = _IPAppraisalDetailBll.FindListByPropertyHql(propertyNames, propertyValues, operations, "").FirstOrDefault();
