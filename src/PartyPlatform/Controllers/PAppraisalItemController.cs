@@ -340,8 +340,11 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 pAppraisalItemEntity.IDN = CurrentLoginUser.IDN;
                 pAppraisalItemEntity.StartFlowFlag = false;
                 pAppraisalItemEntity.IsFlowEnd = false;
-                pAppraisalItemEntity.Sys_CreateTime =  DateTime.Now;
-                pAppraisalItemEntity.Sys_Creater = CurrentUserId;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    pAppraisalItemEntity.Sys_CreateTime =  DateTime.Now;
+                    pAppraisalItemEntity.Sys_Creater = CurrentUserId;
+                }
 
                 if (!MyExtensions.IsNullOrEmpty(PAppraisal_FK))
                 {
@@ -549,7 +552,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 };
                 string strJson = JsonHelper.ToJson(JsonData);
 
-                strJson = strJson.Insert(1, "\"" + PAppraisalItem.PropertyNameTitle + "\":\"" + entity.Title + "\",");
+                strJson = strJson.Insert(1, "\"" + PAppraisalItem.PropertyNameTitle + "\":\"" + HttpUtility.JavaScriptStringEncode(entity.Title) + "\",");
 
                 strJson = strJson.Insert(1, "\"level\":" + index + ",");
 
