@@ -87,7 +87,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         public ActionResult EntityJson(string KeyValue)
         {
             var entity = new PAssessDepartMap();
-            if (KeyValue != "") entity = _IPAssessDepartMapBll.LoadFromId(Guid.Parse(KeyValue));
+            if (!string.IsNullOrEmpty(KeyValue)) entity = _IPAssessDepartMapBll.LoadFromId(Guid.Parse(KeyValue));
             var data = new
             {
                 CreatorDisplayName = entity.Sys_Creater != default(Guid) ? _ITUserBll.FindEntityByGet(entity.Sys_Creater).UserName : ""
@@ -128,7 +128,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 var result = (KeyValue == "") ? "新增成功。" : "编辑成功。";
                 if (!string.IsNullOrEmpty(KeyValue)) entity = _IPAssessDepartMapBll.LoadFromId(Guid.Parse(KeyValue)); else entity.AssDepartMapOid = System.Guid.NewGuid();
                 //数据赋值
-                entity.AssDepartMapOid = formT.AssDepartMapOid;
+                if (formT.AssDepartMapOid != Guid.Empty) entity.AssDepartMapOid = formT.AssDepartMapOid;
                 entity.Assessment_FK = formT.Assessment_FK;
                 entity.Department_FK = formT.Department_FK;
                 entity.AssessGroup_Fk = formT.AssessGroup_Fk;
@@ -138,8 +138,13 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 entity.IDN = CurrentLoginUser.IDN;
                 entity.StartFlowFlag = false;
                 entity.IsFlowEnd = false;
-                entity.Sys_CreateTime = System.DateTime.Now;
-                entity.Sys_Creater = CurrentUserId;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    entity.Sys_CreateTime = System.DateTime.Now;
+                    entity.Sys_Creater = CurrentUserId;
+                }
+                entity.EditDate = System.DateTime.Now;
+                entity.EditUserId = CurrentUserId;
                 _IPAssessDepartMapBll.SaveOrUpdate(entity);
                 return Content(new ZalraRen.Utility.JsonMessage { Success = true, Code = "1", Message = result }.ToString());
             }
