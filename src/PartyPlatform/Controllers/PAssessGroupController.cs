@@ -43,7 +43,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                                      PAssessGroupUserMap.PropertyNameIsInCharge },
                                new string[] { entity.AssessGroupOid.ToString (), "1" },
                                new string[] { "=", "=" },
-                               "").First().UserName,
+                               "").Select(m => m.UserName).FirstOrDefault() ?? "",
                            entity.Status,
                            entity.IDN,
 
@@ -250,13 +250,26 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 }
                 actualt.Name = formT.Name;
                 actualt.IDN = CurrentLoginUser.IDN;
-                actualt.Sys_CreateTime = DateTime.Now;
-                actualt.Sys_Creater = CurrentUserId;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    actualt.Sys_CreateTime = DateTime.Now;
+                    actualt.Sys_Creater = CurrentUserId;
+                }
                 _IPAssessGroupBll.SaveOrUpdate(actualt);
 
 
-                PAssessGroupUserMap pAssessGroupUserMap = new PAssessGroupUserMap();
-                pAssessGroupUserMap.AssGroupUserMap = Guid.NewGuid();
+                PAssessGroupUserMap pAssessGroupUserMap = _IPAssessGroupUserMapBll.FindListByPropertyHql(
+                    new string[] {
+                        PAssessGroupUserMap.PropertyNameAssessGroup_FK,
+                        PAssessGroupUserMap.PropertyNameIsInCharge },
+                    new string[] { actualt.AssessGroupOid.ToString(), "1" },
+                    new string[] { "=", "=" },
+                    "").FirstOrDefault();
+                if (pAssessGroupUserMap == null)
+                {
+                    pAssessGroupUserMap = new PAssessGroupUserMap();
+                    pAssessGroupUserMap.AssGroupUserMap = Guid.NewGuid();
+                }
                 pAssessGroupUserMap.AssessGroup_FK = actualt.AssessGroupOid;
                 pAssessGroupUserMap.IsInCharge = true;
                 pAssessGroupUserMap.UserId_FK = Guid.Parse(InCharge);
