@@ -176,11 +176,11 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         public ActionResult EntityJson(string KeyValue)
         {
             PAssessGroupUserMap entry = null;
-            if (KeyValue != "")
+            if (!String.IsNullOrEmpty(KeyValue))
             {
                 entry =_IPAssessGroupUserMapBll.LoadFromId(Guid.Parse(KeyValue));
             }
-            else
+            if (entry == null)
             {
                 entry = new PAssessGroupUserMap();
             }
@@ -235,7 +235,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 {
                     PAssessGroupUserMap.AssGroupUserMap = Guid.NewGuid();
                 }
-                PAssessGroupUserMap.AssGroupUserMap=formT.AssGroupUserMap;
+                if (formT.AssGroupUserMap != Guid.Empty) PAssessGroupUserMap.AssGroupUserMap=formT.AssGroupUserMap;
                 PAssessGroupUserMap.AssessGroup_FK = formT.AssessGroup_FK;
                 PAssessGroupUserMap.UserId_FK = formT.UserId_FK;
                 PAssessGroupUserMap.UserName = formT.UserName;
@@ -245,8 +245,16 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 PAssessGroupUserMap.IDN =  CurrentLoginUser.IDN;
                 PAssessGroupUserMap.StartFlowFlag = false;
                 PAssessGroupUserMap.IsFlowEnd = false;
-                PAssessGroupUserMap.Sys_CreateTime = DateTime.Now;
-                PAssessGroupUserMap.Sys_Creater = CurrentUserId;
+                if (String.IsNullOrEmpty(KeyValue))
+                {
+                    PAssessGroupUserMap.Sys_CreateTime = DateTime.Now;
+                    PAssessGroupUserMap.Sys_Creater = CurrentUserId;
+                }
+                else
+                {
+                    PAssessGroupUserMap.EditDate = DateTime.Now;
+                    PAssessGroupUserMap.EditUserId = CurrentUserId;
+                }
                 _IPAssessGroupUserMapBll.SaveOrUpdate(PAssessGroupUserMap);
 
                 JsonMessage json = new JsonMessage();
