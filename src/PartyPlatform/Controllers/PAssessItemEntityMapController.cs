@@ -127,7 +127,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         public ActionResult EntityJson(string KeyValue)
         {
             PAssessItemEntityMap entity = null;
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 //编辑情况
                 entity = _IPAssessItemEntityMapBll.LoadFromId(System.Guid.Parse(KeyValue));
@@ -192,16 +192,25 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                     entity.AssItemEntityMapOid = Guid.NewGuid();
                 }
 
-                entity.AssItemEntityMapOid = formT.AssItemEntityMapOid;
+                if (string.IsNullOrEmpty(KeyValue) && formT.AssItemEntityMapOid != Guid.Empty)
+                    entity.AssItemEntityMapOid = formT.AssItemEntityMapOid;
                 entity.AssEntity_FK = formT.AssEntity_FK;
                 entity.AssItem_FK = formT.AssItem_FK;
                 entity.Status = formT.Status;
 
-                entity.IDN = CurrentLoginUser.IDN;
-                entity.StartFlowFlag = false;
-                entity.IsFlowEnd = false;
-                entity.Sys_CreateTime = System.DateTime.Now;
-                entity.Sys_Creater = CurrentUserId;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    entity.IDN = CurrentLoginUser.IDN;
+                    entity.StartFlowFlag = false;
+                    entity.IsFlowEnd = false;
+                    entity.Sys_CreateTime = System.DateTime.Now;
+                    entity.Sys_Creater = CurrentUserId;
+                }
+                else
+                {
+                    entity.EditDate = System.DateTime.Now;
+                    entity.EditUserId = CurrentUserId;
+                }
 
                 _IPAssessItemEntityMapBll.SaveOrUpdate(entity);
                 var jm = new JsonMessage { Success = true, Code = "1", Message = msg };
