@@ -146,7 +146,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         {
 
             PAssessMentEntity ePAssessMentEntity = null;
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 ePAssessMentEntity = _IPAssessMentEntityBll.LoadFromId(Guid.Parse(KeyValue));
             }
@@ -204,16 +204,25 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                     //添加创建一个初始的ID
                     entityPAssessMentEntity.AssessEntityOid = Guid.NewGuid();
                 }
-                entityPAssessMentEntity.AssessEntityOid = formT.AssessEntityOid;
+                if (formT.AssessEntityOid != Guid.Empty)
+                    entityPAssessMentEntity.AssessEntityOid = formT.AssessEntityOid;
                 entityPAssessMentEntity.EntityTitle = formT.EntityTitle;
                 entityPAssessMentEntity.EntityTableName = formT.EntityTableName;
                 entityPAssessMentEntity.SearchUrl = formT.SearchUrl;
                 entityPAssessMentEntity.Status = formT.Status;
                 entityPAssessMentEntity.IDN = CurrentLoginUser.IDN;
-                entityPAssessMentEntity.StartFlowFlag = false;
-                entityPAssessMentEntity.IsFlowEnd = false;
-                entityPAssessMentEntity.Sys_CreateTime = DateTime.Now;
-                entityPAssessMentEntity.Sys_Creater = CurrentUserId;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    entityPAssessMentEntity.StartFlowFlag = false;
+                    entityPAssessMentEntity.IsFlowEnd = false;
+                    entityPAssessMentEntity.Sys_CreateTime = DateTime.Now;
+                    entityPAssessMentEntity.Sys_Creater = CurrentUserId;
+                }
+                else
+                {
+                    entityPAssessMentEntity.EditDate = DateTime.Now;
+                    entityPAssessMentEntity.EditUserId = CurrentUserId;
+                }
                 _IPAssessMentEntityBll.SaveOrUpdate(entityPAssessMentEntity);
                 JsonMessage jsonMsg = new JsonMessage { Success = true, Code = "1", Message = msgCZ };
                 return Content(jsonMsg.ToString());
