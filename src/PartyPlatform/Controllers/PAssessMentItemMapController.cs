@@ -190,15 +190,19 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 {
                     entity.AssessmentItemMapOId = Guid.NewGuid();
                 }
-                entity.AssessmentItemMapOId = formT.AssessmentItemMapOId;
+                if (formT.AssessmentItemMapOId != Guid.Empty)
+                    entity.AssessmentItemMapOId = formT.AssessmentItemMapOId;
                 entity.Assessment_FK = formT.Assessment_FK;
                 entity.AssessmentItem_FK = formT.AssessmentItem_FK;
                 entity.Status = formT.Status;
                 entity.IDN = CurrentLoginUser.IDN;
                 entity.StartFlowFlag = false;
                 entity.IsFlowEnd = false;
-                entity.Sys_CreateTime = DateTime.Now;
-                entity.Sys_Creater = CurrentUserId;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    entity.Sys_CreateTime = DateTime.Now;
+                    entity.Sys_Creater = CurrentUserId;
+                }
 
                 _IPAssessMentItemMapBll.SaveOrUpdate(entity);
                 JsonMessage jsonMsg = new JsonMessage();
