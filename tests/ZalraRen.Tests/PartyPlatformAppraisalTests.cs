@@ -142,6 +142,9 @@ namespace ZalraRen.Tests
             NewGroup(w, a[0]);
             Assert.Equal("修改成功", (string)w.Json(P + "PAssessment/SetPublic", "KeyValue", a[0])["Message"]);
             Assert.Equal("1", (string)w.Json(P + "PAssessment/EntityJson", "KeyValue", a[0])["Status"]);
+            string creator = (string)w.Json(P + "PAssessment/EntityJson", "KeyValue", a[0])["CreateUserName"];
+            SignIn("i15a").Json(P + "PAssessment/SubmitForm", "KeyValue", a[0], "Title", a[4]);
+            Assert.Equal(creator, (string)w.Json(P + "PAssessment/EntityJson", "KeyValue", a[0])["CreateUserName"]);
 
             w.Json(P + "PAssessmentItem/SubmitForm", "KeyValue", a[2], "Title", a[4] + "改", "Socre", "15", "ParentId", a[1]);
             Assert.Equal(15.0, (double)w.Json(P + "PAssessmentItem/EntityJson", "KeyValue", a[2])["Socre"]);

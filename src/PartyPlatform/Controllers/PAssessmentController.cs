@@ -237,7 +237,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         public ActionResult EntityJson(String KeyValue)
         {
             var entity = new PAssessment();
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 entity = _IPAssessmentBll.LoadFromId( Guid.Parse(KeyValue));
             }
@@ -309,8 +309,16 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 
                 entity.IDN = CurrentLoginUser.IDN;
                 entity.Status = "0";
-                entity.Sys_CreateTime = DateTime.Now;
-                entity.Sys_Creater = CurrentUserId;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    entity.Sys_CreateTime = DateTime.Now;
+                    entity.Sys_Creater = CurrentUserId;
+                }
+                else
+                {
+                    entity.EditDate = DateTime.Now;
+                    entity.EditUserId = CurrentUserId;
+                }
 
 	_IPAssessmentBll.SaveOrUpdate(entity);
 
