@@ -190,7 +190,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         public ActionResult EntityJson(string KeyValue)
         {
             PAssessmentItem entity = null;
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 entity = _IPAssessmentItemBll.LoadFromId(Guid.Parse(KeyValue));          //加载entity
             }
@@ -486,8 +486,11 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                  entity.LeastNum = formT.LeastNum;
                  entity.LimitDate = formT.LimitDate;
                 entity.IDN = CurrentLoginUser.IDN;
-                entity.Sys_CreateTime = DateTime.Now;
-                entity.Sys_Creater = CurrentUserId;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    entity.Sys_CreateTime = DateTime.Now;
+                    entity.Sys_Creater = CurrentUserId;
+                }
                 entity.ParentId = formT.ParentId;
                 
                 if (!MyExtensions.IsNullOrEmpty(Assessment_Fk))
@@ -544,8 +547,11 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 }
 
                 entity.Title = formT.Title;
-                entity.Sys_CreateTime = DateTime.Now;
-                entity.Sys_Creater = CurrentUserId;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    entity.Sys_CreateTime = DateTime.Now;
+                    entity.Sys_Creater = CurrentUserId;
+                }
 
                 string[] prop_collection = new string[] { PAssessmentItem.PropertyNameParentId };
                 string[] values_collection = new string[] { Guid.Empty.ToString() };
