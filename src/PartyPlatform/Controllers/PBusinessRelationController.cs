@@ -199,7 +199,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         public ActionResult EntityJson(string KeyValue)
         {
             PBusinessRelation entity = null;
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 entity = _IPBusinessRelationBll.LoadFromId(Guid.Parse(KeyValue));
             }
@@ -269,10 +269,18 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 entity.RealScore = formT.RealScore;
                 entity.Status = formT.Status;
                 entity.IDN = CurrentLoginUser.IDN;
-                entity.StartFlowFlag = false;
-                entity.IsFlowEnd = false;
-                entity.Sys_CreateTime = DateTime.Now;
-                entity.Sys_Creater = CurrentUserId;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    entity.StartFlowFlag = false;
+                    entity.IsFlowEnd = false;
+                    entity.Sys_CreateTime = DateTime.Now;
+                    entity.Sys_Creater = CurrentUserId;
+                }
+                else
+                {
+                    entity.EditDate = DateTime.Now;
+                    entity.EditUserId = CurrentUserId;
+                }
                 entity.Backup1 = formT.Backup1;
                 entity.Backup2 = formT.Backup2;
                 entity.Backup3 = formT.Backup3;
@@ -455,7 +463,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
             }
             foreach (var entity in entityS)
             {
-                switch (entity.MeetActiEntityType.ToString()) 
+                switch (entity.BusiEntityType.ToString()) 
                 {
                     case "58976d1e-54f5-44dd-819d-f08f1c524192":
                         {
