@@ -165,7 +165,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         public ActionResult EntityJson(string KeyValue)
         {
             PConnectPeopleContent entity = null;
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 entity = _IPConnectPeopleContentBll.LoadFromId(Guid.Parse(KeyValue));
             }
@@ -175,7 +175,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
             }
             var JsonData = new
             {
-                CreateUserName = entity.Sys_Creater != Guid.Empty ? _ITUserBll.FindEntityByGet(entity.Sys_Creater).UserName : "",
+                CreateUserName = entity.Sys_Creater.HasValue && entity.Sys_Creater != Guid.Empty ? _ITUserBll.FindEntityByGet(entity.Sys_Creater).UserName : "",
                 PConnectPeopleOID = (entity.PConnectPeopleOID == null)? new Guid() : entity.PConnectPeopleOID,
                 PConnectPeople_FK = (entity.PConnectPeople_FK == null) ? new Guid() : entity.PConnectPeople_FK,
                 PConnectPeopleTheme = (entity.PConnectPeopleTheme == null) ? "" : entity.PConnectPeopleTheme,
