@@ -145,7 +145,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         public ActionResult EntityJson(string KeyValue)
         {
             PFee entity = null;
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 entity = _IPFeeBll.LoadFromId(new Guid(KeyValue));
             }
@@ -225,8 +225,11 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 entity.IDN = CurrentLoginUser.IDN;
                 entity.StartFlowFlag = false;
                 entity.IsFlowEnd = false;
-                entity.Sys_CreateTime = DateTime.Now;
-                entity.Sys_Creater = CurrentUserId;
+                if (String.IsNullOrEmpty(KeyValue))
+                {
+                    entity.Sys_CreateTime = DateTime.Now;
+                    entity.Sys_Creater = CurrentUserId;
+                }
                 entity.Backup1 = formT.Backup1;
                 entity.Backup2 = formT.Backup2;
                 entity.Backup3 = formT.Backup3;
@@ -242,6 +245,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 return Content(json.ToString());
             }
         }
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try
@@ -288,7 +292,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                     using (StreamReader sr = new StreamReader(stream, System.Text.Encoding.Default))
                     {
                         IWorkbook Workbook = null;
-                        string FN = fileImport.FileName;
+                        string FN = fileImport.FileName.ToLower();
                         try
                         {
                             if (FN.IndexOf(".xlsx") > 0)
@@ -326,7 +330,10 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                         {
                             try
                             {
-                                ExcelToDB(Workbook, ref LogExcel);
+                                if (ExcelToDB(Workbook, ref LogExcel) == false)
+                                {
+                                    return Json(new { status = "failed", msg = "错误信息：" + LogExcel }, JsonRequestBehavior.DenyGet);
+                                }
                                 return Json(new { status = "success", msg = "上传成功！" }, JsonRequestBehavior.DenyGet);
                             }
                             catch (Exception ex)
@@ -442,7 +449,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                         PaymentPM.Oct = decimal.Parse(row.GetCell(cell15).ToString());
                         PaymentPM.Nov = decimal.Parse(row.GetCell(cell16).ToString());
                         PaymentPM.Dec = decimal.Parse(row.GetCell(cell17).ToString());
-                        PaymentPM.Total = decimal.Parse(row.Cells[cell18].NumericCellValue.ToString());
+                        PaymentPM.Total = decimal.Parse(row.GetCell(cell18).NumericCellValue.ToString());
                         PaymentPM.Remark = row.GetCell(cell19).ToString();
                         PaymentPM.JanPay = false;
                         PaymentPM.FebPay = false;
@@ -733,7 +740,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 catch (Exception ex)
                 {
                     b = false;
-                    row.Cells[ErrList].CellStyle = ics;
+                    (row.GetCell(ErrList) ?? row.CreateCell(ErrList)).CellStyle = ics;
                     ICell Ic_Que1 = row.CreateCell(LastCell + 1);
                     Ic_Que1.SetCellValue("导出失败");
                     Ic_Que1.CellStyle = ics;
@@ -867,20 +874,20 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         public decimal GetPayedTotal(PaymentPartyMembershipDues pay)
         {
             decimal total = 0;
-            if (!pay.FinishPay.Value)
+            if (pay.FinishPay != true)
             {
-                if (pay.JanPay.Value) total += pay.Jan;
-                if (pay.FebPay.Value) total += pay.Feb;
-                if (pay.MarPay.Value) total += pay.Mar;
-                if (pay.AprPay.Value) total += pay.Apr;
-                if (pay.MayPay.Value) total += pay.May;
-                if (pay.JunPay.Value) total += pay.Jun;
-                if (pay.JulPay.Value) total += pay.Jul;
-                if (pay.AugPay.Value) total += pay.Aug;
-                if (pay.SepPay.Value) total += pay.Sep;
-                if (pay.OctPay.Value) total += pay.Oct;
-                if (pay.NovPay.Value) total += pay.Nov;
-                if (pay.DecPay.Value) total += pay.Dec;
+                if (pay.JanPay == true) total += pay.Jan;
+                if (pay.FebPay == true) total += pay.Feb;
+                if (pay.MarPay == true) total += pay.Mar;
+                if (pay.AprPay == true) total += pay.Apr;
+                if (pay.MayPay == true) total += pay.May;
+                if (pay.JunPay == true) total += pay.Jun;
+                if (pay.JulPay == true) total += pay.Jul;
+                if (pay.AugPay == true) total += pay.Aug;
+                if (pay.SepPay == true) total += pay.Sep;
+                if (pay.OctPay == true) total += pay.Oct;
+                if (pay.NovPay == true) total += pay.Nov;
+                if (pay.DecPay == true) total += pay.Dec;
             }
             else
                 total = pay.Total;
