@@ -261,10 +261,18 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                                 entity.Remarks=formT.Remarks;
                                 entity.Status=formT.Status;
                                 entity.IDN=CurrentLoginUser.IDN;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
                                 entity.StartFlowFlag=false;
                                 entity.IsFlowEnd=false;
                                 entity.Sys_CreateTime=DateTime.Now;
                                 entity.Sys_Creater=CurrentUserId;
+                }
+                else
+                {
+                                entity.EditDate=DateTime.Now;
+                                entity.EditUserId=CurrentUserId;
+                }
                                 entity.Backup1=formT.Backup1;
                                 entity.Backup2=formT.Backup2;
                                 entity.Backup3=formT.Backup3;
@@ -286,6 +294,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
 
        #region 删除
 
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
 
