@@ -289,7 +289,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         {
 
             PFeedback item = null;
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 item = _IPFeedbackBll.LoadFromId(Guid.Parse(KeyValue));
             }
@@ -386,8 +386,16 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 item.IDN = CurrentLoginUser.IDN;
                 item.StartFlowFlag = false;
                 item.IsFlowEnd = false;
-                item.Sys_CreateTime = DateTime.Now;
-                item.Sys_Creater = CurrentUserId;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    item.Sys_CreateTime = DateTime.Now;
+                    item.Sys_Creater = CurrentUserId;
+                }
+                else
+                {
+                    item.EditDate = DateTime.Now;
+                    item.EditUserId = CurrentUserId;
+                }
                 item.Backup1 = formT.Backup1;
                 item.Backup2 = formT.Backup2;
                 item.Backup3 = formT.Backup3;
