@@ -351,9 +351,9 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         public ActionResult EntityJson(string KeyValue)
         {
             PFile entity = null;
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
-                entity = _IPFileBll.LoadFromId(Guid.Parse(KeyValue));
+                entity = _IPFileBll.LoadFromId(Guid.Parse(KeyValue)) ?? new PFile();
 
             }
             else
