@@ -313,8 +313,16 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 entity.IDN = CurrentLoginUser.IDN;//文挡拥有者
                 entity.StartFlowFlag = false;
                 entity.IsFlowEnd = false;
-                entity.Sys_CreateTime = System.DateTime.Now;
-                entity.Sys_Creater = CurrentUserId ;
+                if (string.IsNullOrEmpty(KeyValue))//新建状态
+                {
+                    entity.Sys_CreateTime = System.DateTime.Now;
+                    entity.Sys_Creater = CurrentUserId ;
+                }
+                else//编辑状态
+                {
+                    entity.EditDate = System.DateTime.Now;
+                    entity.EditUserId = CurrentUserId;
+                }
                 entity.Backup1 = formT.Backup1;
                 entity.Backup2 = formT.Backup2;
                 entity.Backup3 = formT.Backup3;
@@ -342,6 +350,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         /// </summary>
         /// <param name="KeyValues">主键</param>
         /// <returns></returns>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try
