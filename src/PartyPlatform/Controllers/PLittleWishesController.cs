@@ -431,8 +431,11 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 entity.IDN = this.CurrentLoginUser.IDN;
                 entity.StartFlowFlag = false;
                 entity.IsFlowEnd = false;
-                entity.Sys_CreateTime = DateTime.Now;
-                entity.Sys_Creater = this.CurrentUserId;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    entity.Sys_CreateTime = DateTime.Now;
+                    entity.Sys_Creater = this.CurrentUserId;
+                }
                 _IPLittleWishesBll.SaveOrUpdate(entity);
                 JsonMessage jsonMsg = new JsonMessage { Success = true, Code = "1", Message = sucessMsg };
                 return Content(jsonMsg.ToString());
