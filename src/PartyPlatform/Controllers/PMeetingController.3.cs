@@ -123,7 +123,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
             {
                 data = _IPMeetingBll.GetListByUserPlanTime(ref jqgridparam,CurrentUserId,isStarted,keywords);
             }
-            else { data = _IPMeetingBll.GetListByUserPlanTime(ref jqgridparam, CurrentUserId, isStarted,keywords); }
+            else { data = _IPMeetingBll.GetListByUserPlanTime(ref jqgridparam, Guid.Parse(userOID), isStarted,keywords); }
 
             int total = jqgridparam.total;
             int page = jqgridparam.page;
