@@ -32,11 +32,12 @@ namespace ZalraRen.Tests
             var host = w.Json(P + "PMeeting/MyHostMeetingListJsonForGrid", "rows", "10", "page", "1", "keywords", tag, "startTime", "2025-03-06", "endTime", "2025-03-06");
             Assert.Equal("支委会" + tag, (string)host["rows"].Single()["MeetingName"]);
 
-            w.Json(P + "PMeeting/SubmitForm", "KeyValue", a, "MeetingName", "支部大会改" + tag, "MeetingType", "1", "PresenterID", Admin, "OrgID", Guid.Empty.ToString());
+            w.Json(P + "PMeeting/SubmitForm", "KeyValue", a, "MeetingName", "支部大会改" + tag, "MeetingType", "1", "PresenterID", Admin, "OrgID", Guid.Empty.ToString(), "IsPublic", "false");
             Assert.True((bool)w.Json(P + "PMeeting/SetIsReport", "KeyValue", a, "IsReport", "true")["Success"]);
             Assert.True((bool)w.Json(P + "PMeeting/SubmitFormForMobile", "KeyValue", a, "MeetingContent", "记录" + tag, "MeetingContentImg", "")["Success"]);
             var e = w.Json(P + "PMeeting/EntityJson", "KeyValue", a);
             Assert.Equal("支部大会改" + tag, (string)e["MeetingName"]);
+            Assert.False((bool)e["IsPublic"]);
             Assert.StartsWith("记录" + tag, (string)e["MeetingContent"]);
 
             Assert.True((bool)w.Json(P + "PMeeting/Delete", "KeyValues", b)["Success"]);

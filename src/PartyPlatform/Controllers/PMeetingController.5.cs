@@ -237,9 +237,12 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 pMeeting.IDN = CurrentLoginUser.IDN;
                 pMeeting.StartFlowFlag = false;
                 pMeeting.IsFlowEnd = false;
-                pMeeting.Sys_CreateTime = DateTime.Now;
-                pMeeting.Sys_Creater = CurrentUserId;
-                pMeeting.IsPublic = true;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    pMeeting.Sys_CreateTime = DateTime.Now;
+                    pMeeting.Sys_Creater = CurrentUserId;
+                }
+                pMeeting.IsPublic = formT.IsPublic ?? true;
                 pMeeting.IsTemp = false;
                 pMeeting.IsChecked = false;
                 pMeeting.IsValid = true;
@@ -305,9 +308,12 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 pMeeting.IDN = CurrentLoginUser.IDN;
                 pMeeting.StartFlowFlag = false;
                 pMeeting.IsFlowEnd = false;
-                pMeeting.Sys_CreateTime = DateTime.Now;
-                pMeeting.Sys_Creater = CurrentUserId;
-                pMeeting.IsPublic = true;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    pMeeting.Sys_CreateTime = DateTime.Now;
+                    pMeeting.Sys_Creater = CurrentUserId;
+                }
+                pMeeting.IsPublic = formT.IsPublic ?? true;
                 pMeeting.IsTemp = false;
                 pMeeting.IsChecked = false;
                 pMeeting.IsValid = true;
