@@ -106,11 +106,11 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
             if (listTemp.Count > 0)
             {
                 PSyncWebSiteArticleTemp lp = listTemp.First();
-                if (lp.IsConfirmed.Value && !lp.IsPassed.Value)
+                if (lp.IsConfirmed == true && lp.IsPassed != true)
                 {
                     return "提交待审核";
                 }
-                else if (lp.IsConfirmed.Value && lp.IsPassed.Value)
+                else if (lp.IsConfirmed == true && lp.IsPassed == true)
                 {
                     return "提交已审核";
                 }
@@ -733,7 +733,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         {
             #region 查询逻辑对象
             PNews entity = null;
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 entity = _IPNewsBll.LoadFromId(Guid.Parse(KeyValue));
             }
@@ -881,8 +881,16 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 dd.StartFlowFlag = false;
                 dd.IsFlowEnd = false;
 
-                dd.Sys_CreateTime = System.DateTime.Now;
-                dd.Sys_Creater = CurrentUserId;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    dd.Sys_CreateTime = System.DateTime.Now;
+                    dd.Sys_Creater = CurrentUserId;
+                }
+                else
+                {
+                    dd.EditDate = System.DateTime.Now;
+                    dd.EditUserId = CurrentUserId;
+                }
                 dd.CompanyID = CurrentLoginUser.CompanyID;
                 dd.OrgID = CurrentLoginUser.PartyBranch_FK;
                 dd.OrgName = CurrentLoginUser.PartyBranchName;
