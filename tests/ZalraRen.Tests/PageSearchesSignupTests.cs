@@ -50,6 +50,7 @@ namespace ZalraRen.Tests
                     "selectedNoticePeople", "admin", "selectedNoticePeopleOID", Root)["message"]);
             var found = Rows(w, P + "PNotice/MyNoticeList", "Urgency", "2", "NoticeSt", today, "NoticeEt", today).Where(n => ((string)n["Title"]).StartsWith(tag));
             Assert.Equal(new[] { tag + "-2", tag + "-2" }, found.Select(n => (string)n["Title"]));
+            Assert.Equal(3, Rows(w, P + "PNotice/MyNoticeList", "keywords", tag, "NoticeEt", today).Count);
         }
 
         [Fact]

@@ -264,7 +264,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 }
                 else
                 {
-                    NoticeSt = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+                    NoticeSt = DateTime.MinValue.ToString("yyyy-MM-dd HH:mm:ss");
                 }
                 if (!NoticeEt.IsNullOrEmpty())
                 {
@@ -274,7 +274,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 {
                     NoticeEt = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                 }
-                list = list.Cast<PNotice>().Where(n => n.Sys_CreateTime > DateTime.Parse(NoticeSt) && n.Sys_CreateTime < DateTime.Parse(NoticeEt) && n.Urgency == Urgency).ToList();
+                list = list.Cast<PNotice>().Where(n => n.Sys_CreateTime > DateTime.Parse(NoticeSt) && n.Sys_CreateTime < DateTime.Parse(NoticeEt) && (string.IsNullOrEmpty(Urgency) || n.Urgency == Urgency) && (string.IsNullOrEmpty(keywords) || (n.Title != null && n.Title.Contains(keywords)))).ToList();
             }
             var data =
                 list.Select(
@@ -512,7 +512,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
             //通知人
             List<string> NPName = new List<string>();
             List<string> NPID = new List<string>();
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 entity = _IPNoticeBll.LoadFromId(Guid.Parse(KeyValue));
                 string[] _filterPropertys = { "Entity" };
@@ -623,8 +623,16 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 entity.IDN = CurrentLoginUser.IDN;
                 entity.StartFlowFlag = false;
                 entity.IsFlowEnd = false;
-                entity.Sys_CreateTime = System.DateTime.Now;
-                entity.Sys_Creater = CurrentUserId;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    entity.Sys_CreateTime = System.DateTime.Now;
+                    entity.Sys_Creater = CurrentUserId;
+                }
+                else
+                {
+                    entity.EditDate = System.DateTime.Now;
+                    entity.EditUserId = CurrentUserId;
+                }
 
                 entity.Backup1 = formT.Backup1;
                 entity.Backup2 = formT.Backup2;
@@ -636,6 +644,10 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 {
                     string[] _filterPropertys = { "Entity" };
                     string[] _filterValues = { entity.PNoticeOID.ToString() };
+                    foreach (var oid in selectedNoticePeopleOID.Split(','))
+                    {
+                        Guid.Parse(oid);
+                    }
                     string[] _filterOps = { "=" };
 
                     IList<PFeedback> feedbacks = _IPFeedbackBll.FindListByPropertyHql(_filterPropertys, _filterValues, _filterOps, "Sys_CreateTime desc");
