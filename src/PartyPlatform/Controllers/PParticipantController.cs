@@ -234,7 +234,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
 
                 //对象属性赋值
 
-                entity.EntityType = EntityType == "" ? default(Guid) : Guid.Parse(EntityType);
+                entity.EntityType = String.IsNullOrEmpty(EntityType) ? default(Guid) : Guid.Parse(EntityType);
                 entity.Entity = Entity == "" ? default(Guid) : Guid.Parse(Entity);
                 entity.ParticipantID = formT.ParticipantID;
                 entity.ParticipantName = formT.ParticipantID != default(Guid) ? _ITUserBll.FindEntityByGet(formT.ParticipantID).UserName : "";
@@ -249,11 +249,14 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 entity.Score = formT.Score;
                 entity.RealScore = formT.RealScore;
                 entity.Status = formT.Status;
-                entity.IDN = CurrentLoginUser.IDN;
-                entity.StartFlowFlag = false;
-                entity.IsFlowEnd = false;
-                entity.Sys_CreateTime = DateTime.Now;
-                entity.Sys_Creater = CurrentUserId;
+                if (String.IsNullOrEmpty(KeyValue))
+                {
+                    entity.IDN = CurrentLoginUser.IDN;
+                    entity.StartFlowFlag = false;
+                    entity.IsFlowEnd = false;
+                    entity.Sys_CreateTime = DateTime.Now;
+                    entity.Sys_Creater = CurrentUserId;
+                }
                 entity.IsValid = true;
 
                 //调用BLL添加方法
@@ -275,6 +278,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
             }
         }
 
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
 
