@@ -268,6 +268,11 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 else
                 {
                     item = listPPC.FirstOrDefault();
+                    if (item.CompanyID != CurrentLoginUser.CompanyID)
+                    {
+                        JsonMessage jmDenied = new JsonMessage { Success = false, Code = "-1", Message = "操作失败：无权编辑该记录。" };
+                        return Content(jmDenied.ToString());
+                    }
                 }
 
                 //3.直接修改实体对象的值 
@@ -323,6 +328,13 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 foreach (string value in KeyValue)
                 {
                     message = "有被引用的地方，不能删除。";
+                    PPositionConstruction owned = _IPPositionConstructionBll.FindEntityByGet(Guid.Parse(value)) as PPositionConstruction;
+                    if (owned != null && owned.CompanyID != CurrentLoginUser.CompanyID)
+                    {
+                        delflag = false;
+                        message = "无权删除该记录。";
+                        break;
+                    }
                 }
 
                 if (delflag)
