@@ -368,7 +368,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
             //初始化参数
             PPropaganda datajson = null;
             //查询对象
-            if (KeyValue != "")
+            if (!String.IsNullOrEmpty(KeyValue))
             {
                 datajson = _IPPropagandaBll.LoadFromId(Guid.Parse(KeyValue));
             }
@@ -549,6 +549,8 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 datajson.IDN = CurrentLoginUser.IDN; //岗位综合码
 
 
+                if (String.IsNullOrEmpty(KeyValue))
+                {
                 datajson.StartFlowFlag = false;
 
 
@@ -559,6 +561,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
 
 
                 datajson.Sys_Creater = CurrentUserId;
+                }
 
 
                 datajson.Backup1 = formT.Backup1;
