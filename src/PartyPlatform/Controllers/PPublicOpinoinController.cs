@@ -108,8 +108,8 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                             cell = new object[] {                                          
                             entity.Sys_Creater == Guid.Empty ? "" : _ITUserBll.FindEntityByGet(entity.Sys_Creater).UserName,
                                             entity.PPublicOpinoinOID,
-                                            highlight ? entity.Title.Replace(keywords, "<span style='color:#FF0012'>" + HttpUtility.HtmlEncode(keywords) + "</span>") : entity.Title,
-                                            highlight ? entity.OpinoinContent.Replace(keywords,"<span style='color:#FF0012'>"+HttpUtility.HtmlEncode(keywords)+"</span>") : entity.OpinoinContent,
+                                            highlight ? (HttpUtility.HtmlEncode(entity.Title) ?? "").Replace(HttpUtility.HtmlEncode(keywords), "<span style='color:#FF0012'>" + HttpUtility.HtmlEncode(keywords) + "</span>") : HttpUtility.HtmlEncode(entity.Title),
+                                            highlight ? (HttpUtility.HtmlEncode(entity.OpinoinContent) ?? "").Replace(HttpUtility.HtmlEncode(keywords),"<span style='color:#FF0012'>"+HttpUtility.HtmlEncode(keywords)+"</span>") : HttpUtility.HtmlEncode(entity.OpinoinContent),
                                             entity.PublicDate,
                                             entity.Author,
                                             entity.CrawlingTime==null?"":entity.CrawlingTime.Value.ToString("yyyy-MM-dd HH:mm:ss"),
@@ -198,7 +198,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         public ActionResult EntityJson(string KeyValue)
         {
             PPublicOpinoin entity = null;
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 entity = _IPPublicOpinoinBll.LoadFromId(Guid.Parse(KeyValue));
             }
