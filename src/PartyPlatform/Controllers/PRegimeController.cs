@@ -445,8 +445,6 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 objModel.RegimeName = formT.RegimeName;
                 objModel.RegimeContent = formT.RegimeContent;
                 objModel.PublicTime = formT.PublicTime;
-                objModel.OrgName = CurrentLoginUser.PartyBranchName;
-                objModel.OrgID = CurrentLoginUser.PartyBranch_FK;
                 objModel.IsPublic = formT.IsPublic;
                 objModel.PMeeting_FK = formT.PMeeting_FK;
                 objModel.MeetingName = objModel.PMeeting_FK != default(Guid) ? _IPMeetingBll.FindEntityByGet(objModel.PMeeting_FK).MeetingName : "";
@@ -459,9 +457,19 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 objModel.StartFlowFlag = false;
                 objModel.IsFlowEnd = false;
 
-                objModel.Sys_CreateTime = DateTime.Now;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    objModel.Sys_CreateTime = DateTime.Now;
+                    objModel.OrgName = CurrentLoginUser.PartyBranchName;
+                    objModel.OrgID = CurrentLoginUser.PartyBranch_FK;
+                    objModel.Sys_Creater = CurrentUserId;
+                }
+                else
+                {
+                    objModel.EditDate = DateTime.Now;
+                    objModel.EditUserId = CurrentUserId;
+                }
                 objModel.CompanyID = CurrentLoginUser.CompanyID;
-                objModel.Sys_Creater = CurrentUserId;
                 objModel.Backup1 = formT.Backup1;
                 objModel.Backup2 = formT.Backup2;
                 objModel.Backup3 = formT.Backup3;
