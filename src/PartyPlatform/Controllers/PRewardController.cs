@@ -123,7 +123,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         public ActionResult EntityJson(string KeyValue)
         {
             PReward entity = null;
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 entity = _IPRewardBll.LoadFromId(Guid.Parse(KeyValue));
             }
@@ -192,8 +192,11 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
 						entity.IDN = CurrentLoginUser.IDN;
 						entity.StartFlowFlag = false;
 						entity.IsFlowEnd = false;
-						entity.Sys_CreateTime = DateTime.Now;
-						entity.Sys_Creater = CurrentUserId;
+						if (string.IsNullOrEmpty(KeyValue))
+						{
+							entity.Sys_CreateTime = DateTime.Now;
+							entity.Sys_Creater = CurrentUserId;
+						}
 						entity.Backup1 = formT.Backup1;
 						entity.Backup2 = formT.Backup2;
 						entity.Backup3 = formT.Backup3;
