@@ -302,9 +302,9 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                         entity.IDN = CurrentLoginUser.IDN;
                         entity.StartFlowFlag = false;
                         entity.IsFlowEnd = false;
-                        entity.Sys_CreateTime = DateTime.Now;
+                        if (string.IsNullOrEmpty(KeyValue)) entity.Sys_CreateTime = DateTime.Now; else entity.EditDate = DateTime.Now;
          
-                        entity.Sys_Creater = CurrentUserId;
+                        if (string.IsNullOrEmpty(KeyValue)) entity.Sys_Creater = CurrentUserId; else entity.EditUserId = CurrentUserId;
                         entity.Backup1 = formT.Backup1;
                         entity.Backup2 = formT.Backup2;
                         entity.Backup3 = formT.Backup3;
@@ -326,6 +326,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         /// </summary>
         /// <param name="KeyValues">PSupervision标识ID</param>
         /// <returns>Json信息</returns>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try
