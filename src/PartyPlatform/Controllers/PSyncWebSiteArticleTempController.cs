@@ -94,8 +94,8 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                             Sys_CreateTime = entity.Sys_CreateTime.HasValue ? entity.Sys_CreateTime.Value.ToString("yyyy-MM-dd HH:mm:ss", DateTimeFormatInfo.InvariantInfo) : "",
                             entity.EditUserId,
                             EditDate = entity.EditDate.HasValue ? entity.EditDate.Value.ToString("yyyy-MM-dd HH:mm:ss", DateTimeFormatInfo.InvariantInfo) : "",
-                            IsConfirmed = entity.IsConfirmed.Value?"已提交":"未提交",
-                            IsPassed = entity.IsPassed.Value?"已审核":"未审核",
+                            IsConfirmed = entity.IsConfirmed == true?"已提交":"未提交",
+                            IsPassed = entity.IsPassed == true?"已审核":"未审核",
                             entity.IsTemp,
                             entity.IsValid,
                             entity.Backup1,
@@ -152,7 +152,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         {
            
             PSyncWebSiteArticleTemp entity = null;
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
 
                 entity = _IPSyncWebSiteArticleTempBll.LoadFromId(Guid.Parse(KeyValue));
@@ -218,7 +218,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                     entity.ID = Guid.NewGuid();
 
                 }
-				    entity.ID=formT.ID;
+				    if (string.IsNullOrEmpty(KeyValue) && formT.ID != Guid.Empty) entity.ID=formT.ID;
 					entity.Entity=formT.Entity;
 					entity.EntityType=formT.EntityType;
 					entity.ArticleCategoryID=formT.ArticleCategoryID;
@@ -229,8 +229,13 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
 					entity.StatusId=formT.StatusId;
 					entity.IsPublish=formT.IsPublish;
 					entity.Publisher=formT.Publisher;
-					entity.Sys_Creater=CurrentUserId;
-					entity.Sys_CreateTime=DateTime.Now;
+					if (string.IsNullOrEmpty(KeyValue))
+					{
+						entity.Sys_Creater=CurrentUserId;
+						entity.Sys_CreateTime=DateTime.Now;
+					}
+					entity.EditUserId=CurrentUserId;
+					entity.EditDate=DateTime.Now;
 					entity.IsConfirmed=formT.IsConfirmed;
 					entity.IsPassed=formT.IsPassed;
 					entity.Backup1=formT.Backup1;
