@@ -230,7 +230,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         public ActionResult EntityJson(string KeyValue)
         {
             PTask entity = null;
-            if (KeyValue != "")
+            if (!KeyValue.IsNullOrEmpty())
             {
                 entity = _IPTaskBll.LoadFromId(Guid.Parse(KeyValue));
             }
@@ -287,7 +287,8 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
             String message = "";
             try
             {
-                var entity = new PTask();
+                var existing = KeyValue.IsNullOrEmpty() ? null : _IPTaskBll.FindListById(KeyValue).FirstOrDefault();
+                var entity = existing ?? new PTask();
                 entity.PTaskOID = KeyValue.IsNullOrEmpty() ? Guid.NewGuid() : Guid.Parse(KeyValue);
                 entity.TaskName = formT.TaskName;
                 entity.TaskDescription = formT.TaskDescription;
@@ -306,8 +307,11 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 entity.StartFlowFlag = false;
                 entity.IsFlowEnd = false;
                 entity.IsTemp = false;
-                entity.Sys_CreateTime = DateTime.Now;
-                entity.Sys_Creater = CurrentUserId;
+                if (existing == null)
+                {
+                    entity.Sys_CreateTime = DateTime.Now;
+                    entity.Sys_Creater = CurrentUserId;
+                }
                 entity.IsValid = true;
                 entity.DelFlag = false;
                 entity.Backup1 = formT.Backup1;
