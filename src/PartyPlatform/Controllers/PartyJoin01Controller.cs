@@ -254,10 +254,13 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 entity.PersonalIntro_FK = formT.PersonalIntro_FK;
                 entity.Status = formT.Status;
                 entity.IDN = CurrentLoginUser.IDN;  //按照当前登录用户的身份编号存储
-                entity.StartFlowFlag = false;
-                entity.IsFlowEnd = false;
-                entity.Sys_CreateTime = DateTime.Now;
-                entity.Sys_Creater = CurrentUserId;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    entity.StartFlowFlag = false;
+                    entity.IsFlowEnd = false;
+                    entity.Sys_CreateTime = DateTime.Now;
+                    entity.Sys_Creater = CurrentUserId;
+                }
                 entity.Backup1 = formT.Backup1;
                 entity.Backup2 = formT.Backup2;
                 entity.Backup3 = formT.Backup3;
@@ -281,6 +284,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         #endregion
 
         #region 删除功能
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try
