@@ -207,7 +207,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         {
             PartyJoin03 entity = null;
             
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 entity = _IPartyJoin03Bll.LoadFromId(Guid.Parse(KeyValue));
 
@@ -310,10 +310,13 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 entity.FinishTime = formT.FinishTime;
                 entity.Status = formT.Status;
                 entity.IDN = CurrentLoginUser.IDN;
-                entity.StartFlowFlag = false;
-                entity.IsFlowEnd = false;
-                entity.Sys_CreateTime = DateTime.Now;
-                entity.Sys_Creater = CurrentUserId;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    entity.StartFlowFlag = false;
+                    entity.IsFlowEnd = false;
+                    entity.Sys_CreateTime = DateTime.Now;
+                    entity.Sys_Creater = CurrentUserId;
+                }
                 entity.Backup1 = formT.Backup1;
                 entity.Backup2 = formT.Backup2;
                 entity.Backup3 = formT.Backup3;
@@ -340,7 +343,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         {
             PartyJoin03 entity = null;
             
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 entity = _IPartyJoin03Bll.LoadFromId(Guid.Parse(KeyValue));
 
@@ -350,12 +353,13 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 entity = new PartyJoin03();
             }
             //思想汇报节点显示审核意见
-            string proceIntId=_ITEntityWorkItemBll.GetProcessInstByObjInstance(KeyValue).Tables[0].Rows[0]["FlowInstanceId"].ToString();
+            var procTable = _ITEntityWorkItemBll.GetProcessInstByObjInstance(KeyValue).Tables[0];
+            string proceIntId = procTable.Rows.Count > 0 ? procTable.Rows[0]["FlowInstanceId"].ToString() : "";
             string[] keyStr = new string[] { "proceIntId" };
             string[] keyIds = new string[] { proceIntId };
             string[] method = new string[] {"="};
             JqGridParam jqgridparam_entityWorkItemOpinion=new JqGridParam();
-            IList<TEntityWorkItemOpinion> queryTEntityWorkItemOpinion = _ITEntityWorkItemOpinionBll.FindListByPropertyHql(ref jqgridparam_entityWorkItemOpinion, keyStr, keyIds, method);
+            IList<TEntityWorkItemOpinion> queryTEntityWorkItemOpinion = proceIntId == "" ? new List<TEntityWorkItemOpinion>() : _ITEntityWorkItemOpinionBll.FindListByPropertyHql(ref jqgridparam_entityWorkItemOpinion, keyStr, keyIds, method);
             string Backup6 ="";
             string DomainName ="";
             string OpinionLocation ="";
@@ -438,7 +442,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         {
             try
             {
-               PartyJoin03 entity=new PartyJoin03();
+               PartyJoin03 entity=_IPartyJoin03Bll.FindListById(KeyValue).FirstOrDefault() ?? new PartyJoin03();
                string resultMsg = KeyValue == "" ? "新增成功。" : "编辑成功。";
                 TUser tUser=new TUser();
                 tUser = _ITUserBll.FindEntityByGet(formT.UserID);
@@ -462,10 +466,13 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 entity.IsFinished= true;
                 entity.FinishTime = DateTime.Now;
                 entity.IDN = CurrentLoginUser.IDN;
-                entity.StartFlowFlag = false;
-                entity.IsFlowEnd = false;
-                entity.Sys_CreateTime = DateTime.Now;
-                entity.Sys_Creater = CurrentUserId;
+                if (entity.Sys_CreateTime == null)
+                {
+                    entity.StartFlowFlag = false;
+                    entity.IsFlowEnd = false;
+                    entity.Sys_CreateTime = DateTime.Now;
+                    entity.Sys_Creater = CurrentUserId;
+                }
                 entity.Backup1 = formT.Backup1;
                 entity.Backup2 = formT.Backup2;
                 entity.Backup3 = formT.Backup3;
@@ -529,18 +536,18 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
             tUser=_ITUserBll.FindEntityByGet(KeyValue.IsNullOrEmpty()? CurrentUserId : Guid.Parse(KeyValue));
 
             PartyJoin01 line =new PartyJoin01();
-            line = _IPartyJoin01Bll.FindPartyApplyByUserID(KeyValue).First();
+            line = _IPartyJoin01Bll.FindPartyApplyByUserID(KeyValue.IsNullOrEmpty() ? CurrentUserId.ToString() : KeyValue).FirstOrDefault();
 
             var JsonData = new
             {
               SEX=tUser.Gender,
               PEOPLES=tUser.Peoples.IsNullOrEmpty()?"":_ITDicCfgBll.getDicNamebyCode("ChinesePeoples",tUser.Peoples),//表中存有代号，内容显示汉语
               NATIVEPLACE=tUser.NativePlace,
-              CALENDARBIRTH=tUser.CalendarBirth.Value.ToString("yyyy-MM-dd", DateTimeFormatInfo.InvariantInfo),
+              CALENDARBIRTH=!tUser.CalendarBirth.HasValue ? "" : tUser.CalendarBirth.Value.ToString("yyyy-MM-dd", DateTimeFormatInfo.InvariantInfo),
               ORGID=tUser.DeptID,
               POST=tUser.Post,
               ORGNAME =tUser.DeptName,
-              BranchDate =  line.Sys_CreateTime.Value.ToString("yyyy-MM-dd", DateTimeFormatInfo.InvariantInfo)
+              BranchDate =  line == null || !line.Sys_CreateTime.HasValue ? "" : line.Sys_CreateTime.Value.ToString("yyyy-MM-dd", DateTimeFormatInfo.InvariantInfo)
             };
              
             
