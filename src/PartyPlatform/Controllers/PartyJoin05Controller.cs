@@ -224,7 +224,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers {
             PartyJoin05 targetEntity = null;
 
             // 根据主键查询实体。
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 // 根据主键查询实体。
                 targetEntity = _IPartyJoin05Bll.LoadFromId(Guid.Parse(KeyValue));
@@ -305,7 +305,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers {
             PartyJoin05 targetEntity = null;
 
             //根据主键查询实体。
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 //根据主键查询实体。
                 targetEntity = _IPartyJoin05Bll.LoadFromId(Guid.Parse(KeyValue));
@@ -316,14 +316,15 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers {
                 //新增加的实体。
                 targetEntity = new PartyJoin05();
             }
-            string flowInstId = _ITEntityWorkItemBll.GetProcessInstByObjInstance(KeyValue).Tables[0].Rows[0]["FlowInstanceId"].ToString();
+            DataTable flowTable = _ITEntityWorkItemBll.GetProcessInstByObjInstance(KeyValue).Tables[0];
+            string flowInstId = flowTable.Rows.Count > 0 ? flowTable.Rows[0]["FlowInstanceId"].ToString() : "";
 
             string[] fieldName1 = { "proceIntId" };
             string[] fieldValue1 = { flowInstId };
             string[] option1 = { "=" };
             JqGridParam jqgridpara = new JqGridParam();
 
-            var opinionList = _ITEntityWorkItemOpinionBll.FindListByPropertyHql(ref jqgridpara, fieldName1, fieldValue1, option1);
+            var opinionList = flowInstId == "" ? new List<TEntityWorkItemOpinion>() : _ITEntityWorkItemOpinionBll.FindListByPropertyHql(ref jqgridpara, fieldName1, fieldValue1, option1);
 
             string partyBranchOpinion = "";
             string partyBranchOpinionPersonName = "";
@@ -495,10 +496,13 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers {
                 targetEntity.FinishTime = DateTime.Now;
                 targetEntity.Status = formT.Status;
                 targetEntity.IDN = CurrentLoginUser.IDN;
-                targetEntity.StartFlowFlag = false;
-                targetEntity.IsFlowEnd = false;
-                targetEntity.Sys_CreateTime = DateTime.Now;
-                targetEntity.Sys_Creater = CurrentUserId;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    targetEntity.StartFlowFlag = false;
+                    targetEntity.IsFlowEnd = false;
+                    targetEntity.Sys_CreateTime = DateTime.Now;
+                    targetEntity.Sys_Creater = CurrentUserId;
+                }
                 targetEntity.IsValid = true;
                 targetEntity.Backup1 = formT.Backup1;
                 targetEntity.Backup2 = formT.Backup2;
@@ -686,7 +690,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers {
 
             developInDeptChargeUser = _ITUserBll.FindEntityByGet(KeyValue.IsNullOrEmpty() ? CurrentUserId : Guid.Parse(KeyValue));
             PartyJoin01 partyApply = new PartyJoin01();
-            partyApply = _IPartyJoin01Bll.FindPartyApplyByUserID(KeyValue).First();
+            partyApply = _IPartyJoin01Bll.FindPartyApplyByUserID(KeyValue.IsNullOrEmpty() ? CurrentUserId.ToString() : KeyValue).FirstOrDefault();
 
             var json = new
             {
@@ -701,7 +705,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers {
                 deptId = developInDeptChargeUser.DeptID.IsEmptyGuid()?default(Guid):developInDeptChargeUser.DeptID,
                 deptName = developInDeptChargeUser.DeptName.IsNullOrEmpty()?"":developInDeptChargeUser.DeptName,
                 eduBackground = developInDeptChargeUser.EduBackground.IsNullOrEmpty()?"":developInDeptChargeUser.EduBackground,
-                applyPartyTime = partyApply.Sys_CreateTime.Value.ToString("yyyy-MM-dd", DateTimeFormatInfo.InvariantInfo)
+                applyPartyTime = partyApply == null || !partyApply.Sys_CreateTime.HasValue ? "" : partyApply.Sys_CreateTime.Value.ToString("yyyy-MM-dd", DateTimeFormatInfo.InvariantInfo)
             };
             return Content(JsonHelper.ToJson(json));
         }
@@ -726,11 +730,11 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers {
                 totalTable[j, 1] = entites[j].UserName;
                 totalTable[j, 2] = entites[j].Gender == true ? "男" : "女";
                 totalTable[j, 3] = entites[j].Peoples;
-                totalTable[j, 4] = entites[j].CalendarBirth.Value.ToString("yyyy-MM-dd", DateTimeFormatInfo.InvariantInfo);
+                totalTable[j, 4] = !entites[j].CalendarBirth.HasValue ? "" : entites[j].CalendarBirth.Value.ToString("yyyy-MM-dd", DateTimeFormatInfo.InvariantInfo);
                 totalTable[j, 5] = entites[j].Edication;
                 totalTable[j, 6] = entites[j].Post;
-                totalTable[j, 7] = entites[j].ApplyJoinPartyTime.Value.ToString("yyyy-MM-dd", DateTimeFormatInfo.InvariantInfo);
-                totalTable[j, 8] = entites[j].FinishTime.Value.ToString("yyyy-MM-dd", DateTimeFormatInfo.InvariantInfo);
+                totalTable[j, 7] = !entites[j].ApplyJoinPartyTime.HasValue ? "" : entites[j].ApplyJoinPartyTime.Value.ToString("yyyy-MM-dd", DateTimeFormatInfo.InvariantInfo);
+                totalTable[j, 8] = !entites[j].FinishTime.HasValue ? "" : entites[j].FinishTime.Value.ToString("yyyy-MM-dd", DateTimeFormatInfo.InvariantInfo);
                 totalTable[j, 9] = "无";
 
             }
