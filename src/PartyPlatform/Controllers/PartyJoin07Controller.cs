@@ -176,7 +176,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         public ActionResult EntityJson(string KeyValue)
         {
             PartyJoin07 entityT = null;
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 entityT = _IPartyJoin07Bll.LoadFromId(Guid.Parse(KeyValue));
             }
@@ -245,7 +245,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         public ActionResult EntityJsonForPrint(string KeyValue)
         {
             PartyJoin07 entityT = null;
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 entityT = _IPartyJoin07Bll.LoadFromId(Guid.Parse(KeyValue));
             }
@@ -254,14 +254,15 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 entityT = new PartyJoin07();
             }
             //流程id
-            string proceIntId = _ITEntityWorkItemBll.GetProcessInstByObjInstance(KeyValue).Tables[0].Rows[0]["FlowInstanceId"].ToString();
+            var procTable = _ITEntityWorkItemBll.GetProcessInstByObjInstance(KeyValue).Tables[0];
+            string proceIntId = procTable.Rows.Count > 0 ? procTable.Rows[0]["FlowInstanceId"].ToString() : "";
             //根据流程Id查询申请书拼接审核意见， act2 act3
             string[] fieldNames = new string[] { "proceIntId" };
             string[] fieldValues = new string[] { proceIntId };
             string[] relation2 = new string[] { "=" };
             JqGridParam jqgridparam = new JqGridParam();
             IList<TEntityWorkItemOpinion> entityTList;
-            entityTList = _ITEntityWorkItemOpinionBll.FindListByPropertyHql(ref jqgridparam, fieldNames, fieldValues, relation2);
+            entityTList = proceIntId == "" ? new List<TEntityWorkItemOpinion>() : _ITEntityWorkItemOpinionBll.FindListByPropertyHql(ref jqgridparam, fieldNames, fieldValues, relation2);
             string actDefId2 = "";
             string domainName2 = "";
             string createTime2 = "";
@@ -392,10 +393,13 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 entityT.FinishTime = formT.FinishTime;
                 entityT.Status = formT.Status;
                 entityT.IDN = CurrentLoginUser.IDN;
-                entityT.StartFlowFlag = false;
-                entityT.IsFlowEnd = false;
-                entityT.Sys_CreateTime = DateTime.Now;
-                entityT.Sys_Creater = CurrentUserId;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    entityT.StartFlowFlag = false;
+                    entityT.IsFlowEnd = false;
+                    entityT.Sys_CreateTime = DateTime.Now;
+                    entityT.Sys_Creater = CurrentUserId;
+                }
                 entityT.Backup1 = formT.Backup1;
                 entityT.Backup2 = formT.Backup2;
                 entityT.Backup3 = formT.Backup3;
@@ -447,13 +451,15 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         public ActionResult GetDeveloperInfo(string KeyValue)
         {
             TUser entityT = new TUser();
+            string userKey = KeyValue.IsNullOrEmpty() ? CurrentUserId.ToString() : KeyValue;
             entityT = _ITUserBll.FindEntityByGet(KeyValue.IsNullOrEmpty() ? CurrentUserId : Guid.Parse(KeyValue));
 
             PartyJoin01 entityT2 = new PartyJoin01();
-            entityT2 = _IPartyJoin01Bll.FindPartyApplyByUserID(KeyValue).First();
+            entityT2 = _IPartyJoin01Bll.FindPartyApplyByUserID(userKey).FirstOrDefault();
 
             PartyJoin05 entityT5 = new PartyJoin05();
-            entityT5 = _IPartyJoin05Bll.FindEntityByGet(_IPartyJoin_UserMapBll.GetUserMapByOrderNo(KeyValue, 5).BusiEntityId);
+            var userMap5 = _IPartyJoin_UserMapBll.GetUserMapByOrderNo(userKey, 5);
+            entityT5 = userMap5 == null ? null : _IPartyJoin05Bll.FindEntityByGet(userMap5.BusiEntityId);
 
             var JsonData = new
             {
@@ -468,9 +474,9 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 DeptID = !entityT.DeptID.IsEmptyGuid() ? entityT.DeptID : new Guid(),
                 DeptName = entityT.DeptName.IsNullOrEmpty() ? "" : entityT.DeptName,
                 EduBackground = entityT.EduBackground.IsNullOrEmpty() ? "" : entityT.EduBackground,
-                JoinYouthLeagueTime = entityT5.JoinYouthLeagueTime.Value.ToString("yyyy-MM-dd", System.Globalization.DateTimeFormatInfo.InvariantInfo),
-                PartyActivistsTime = entityT5.Sys_CreateTime.Value.ToString("yyyy-MM-dd", System.Globalization.DateTimeFormatInfo.InvariantInfo),
-                ApplyJoinPartyTime = entityT2.Sys_CreateTime.Value.ToString("yyyy-MM-dd", System.Globalization.DateTimeFormatInfo.InvariantInfo)
+                JoinYouthLeagueTime = (entityT5 == null || entityT5.JoinYouthLeagueTime == null) ? "" : entityT5.JoinYouthLeagueTime.Value.ToString("yyyy-MM-dd", System.Globalization.DateTimeFormatInfo.InvariantInfo),
+                PartyActivistsTime = (entityT5 == null || entityT5.Sys_CreateTime == null) ? "" : entityT5.Sys_CreateTime.Value.ToString("yyyy-MM-dd", System.Globalization.DateTimeFormatInfo.InvariantInfo),
+                ApplyJoinPartyTime = (entityT2 == null || entityT2.Sys_CreateTime == null) ? "" : entityT2.Sys_CreateTime.Value.ToString("yyyy-MM-dd", System.Globalization.DateTimeFormatInfo.InvariantInfo)
             };
             string strJson = JsonHelper.ToJson(JsonData);
             return Content(strJson);
