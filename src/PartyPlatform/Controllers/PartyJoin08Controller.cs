@@ -288,8 +288,16 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 entity.StartFlowFlag= false;
                 entity.IsFlowEnd= false;
 				
-                entity.Sys_CreateTime = DateTime.Now;
-                entity.Sys_Creater = this.CurrentUserId;
+                if (String.IsNullOrEmpty(KeyValue) || entity.Sys_CreateTime == null)
+                {
+                    entity.Sys_CreateTime = DateTime.Now;
+                    entity.Sys_Creater = this.CurrentUserId;
+                }
+                else
+                {
+                    entity.EditDate = DateTime.Now;
+                    entity.EditUserId = this.CurrentUserId;
+                }
 				
                 entity.Backup1= formT.Backup1;
                 entity.Backup2= formT.Backup2;
