@@ -176,7 +176,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         public ActionResult EntityJson(string KeyValue)
         {
             ZalraRen.Data.PartyJoin13 entity = null;
-                      if (KeyValue != "")
+                      if (!string.IsNullOrEmpty(KeyValue))
             {
                 entity = this._IPartyJoin13Bll.LoadFromId(Guid.Parse(KeyValue));
             }
@@ -251,10 +251,13 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                         model.FinishTime = formT.FinishTime;
                         model.Status = formT.Status;
                         model.IDN =CurrentLoginUser.IDN;
-                        model.StartFlowFlag = false;
-                        model.IsFlowEnd = false;
-                        model.Sys_CreateTime = DateTime.Now;
-                        model.Sys_Creater = CurrentUserId;
+                        if (string.IsNullOrEmpty(KeyValue))
+                        {
+                            model.StartFlowFlag = false;
+                            model.IsFlowEnd = false;
+                            model.Sys_CreateTime = DateTime.Now;
+                            model.Sys_Creater = CurrentUserId;
+                        }
                         model.Backup1 = formT.Backup1;
                         model.Backup2 = formT.Backup2;
                         model.Backup3 = formT.Backup3;
