@@ -289,10 +289,13 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
 				entity.FinishTime  = formT.FinishTime;
 				entity.Status  = formT.Status;
 				entity.IDN = CurrentLoginUser.IDN;
-				entity.StartFlowFlag  = false;
-				entity.IsFlowEnd  = false;
-				entity.Sys_CreateTime  = DateTime.Now;
-				entity.Sys_Creater = CurrentUserId;
+				if (string.IsNullOrEmpty(KeyValue))
+				{
+					entity.StartFlowFlag = false;
+					entity.IsFlowEnd = false;
+					entity.Sys_CreateTime  = DateTime.Now;
+					entity.Sys_Creater = CurrentUserId;
+				}
 				entity.Backup1  = formT.Backup1;
 				entity.Backup2  = formT.Backup2;
 				entity.Backup3  = formT.Backup3;
