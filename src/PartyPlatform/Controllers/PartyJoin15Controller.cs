@@ -163,7 +163,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 }
 
                 entity.Title = formT.Title; entity.CheckMark = formT.CheckMark; entity.PartyJoin15Content = formT.PartyJoin15Content; entity.IsFinished = formT.IsFinished; entity.FinishTime = formT.FinishTime;
-                entity.IDN = CurrentLoginUser.IDN; entity.Sys_CreateTime = DateTime.Now; entity.Sys_Creater = CurrentUserId;
+                entity.IDN = CurrentLoginUser.IDN; if (string.IsNullOrEmpty(KeyValue)) { entity.Sys_CreateTime = DateTime.Now; entity.Sys_Creater = CurrentUserId; } else { entity.EditDate = DateTime.Now; entity.EditUserId = CurrentUserId; }
                 entity.Backup1 = formT.Backup1; entity.Backup2 = formT.Backup2; entity.Backup3 = formT.Backup3; entity.Backup4 = formT.Backup4; entity.Backup5 = formT.Backup5;
                 _IPartyJoin15Bll.SaveOrUpdate(entity);
 
