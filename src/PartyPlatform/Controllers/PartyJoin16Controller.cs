@@ -194,7 +194,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
             PartyJoin16 entity = null;
             if (!string.IsNullOrEmpty(PartyUserID))
             {
-                entity = _IPartyJoin16Bll.FindListByPropertyHql(new string[] { "UserID" }, new string[] { PartyUserID }, new string[] { "=" }, "Sys_CreateTime").ToList().FirstOrDefault();
+                entity = _IPartyJoin16Bll.FindListByPropertyHql(new string[] { "UserID" }, new string[] { PartyUserID }, new string[] { "=" }, "Sys_CreateTime").ToList().FirstOrDefault() ?? new PartyJoin16();
             }
             else
             {
@@ -389,8 +389,11 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 entity.IsFinished = formT.IsFinished;
                 entity.FinishTime = formT.FinishTime;
                 entity.IDN = CurrentLoginUser.IDN;
-                entity.Sys_CreateTime = DateTime.Now;
-                entity.Sys_Creater = CurrentUserId;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    entity.Sys_CreateTime = DateTime.Now;
+                    entity.Sys_Creater = CurrentUserId;
+                }
 
                 entity.Backup1 = formT.Backup1;
                 entity.Backup2 = formT.Backup2;
@@ -427,6 +430,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         /// </summary>
         /// <param name="KeyValues">以逗号分隔的主键</param>
         /// <returns></returns>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try
