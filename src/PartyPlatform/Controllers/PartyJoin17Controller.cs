@@ -237,7 +237,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                         new String[] { PartyUserID },
                         new String[] { "=" },
                         ""
-                    ).ToList().FirstOrDefault();
+                    ).ToList().FirstOrDefault() ?? new PartyJoin17 { PartyJoin17OID = Guid.NewGuid() };
                 }
                 else
                 {
@@ -252,8 +252,11 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 baseEntity.IsFinished = formT.IsFinished;
                 baseEntity.FinishTime = formT.FinishTime;
                 baseEntity.IDN = CurrentLoginUser.IDN;
-                baseEntity.Sys_CreateTime = DateTime.Now;
-                baseEntity.Sys_Creater = CurrentUserId;
+                if (baseEntity.Sys_CreateTime == null)
+                {
+                    baseEntity.Sys_CreateTime = DateTime.Now;
+                    baseEntity.Sys_Creater = CurrentUserId;
+                }
                 baseEntity.Backup1 = formT.Backup1;
                 baseEntity.Backup2 = formT.Backup2;
                 baseEntity.Backup3 = formT.Backup3;
