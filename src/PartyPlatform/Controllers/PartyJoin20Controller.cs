@@ -172,8 +172,8 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 Sys_CreaterName = (entity.Sys_Creater == Guid.Empty) ? "" : _ITUserBll.FindEntityByGet(entity.Sys_Creater).UserName,
                 PartyJoin17OID= (entity.PartyJoin17OID== Guid.Empty)? Guid.NewGuid(): entity.PartyJoin17OID,
                 InvestigateTime= (entity.InvestigateTime==null)? System.DateTime.Now.ToString(): entity.InvestigateTime.Value.ToString("yyyy-MM-dd HH:mm:ss", DateTimeFormatInfo.InvariantInfo),
-                UserID= (entity.UserID == Guid.Empty) ? new Guid(PartyUserID) : entity.UserID,
-                UserName = (entity.UserName == null) ? _ITUserBll.Get(new Guid(PartyUserID)).UserName: entity.UserName,
+                UserID= (entity.UserID == Guid.Empty && !string.IsNullOrEmpty(PartyUserID)) ? new Guid(PartyUserID) : entity.UserID,
+                UserName = (entity.UserName == null) ? (string.IsNullOrEmpty(PartyUserID) ? "" : _ITUserBll.Get(new Guid(PartyUserID)).UserName): entity.UserName,
                 Page= (entity.Page==null)? 0: entity.Page,
                 Versions= (entity.Versions==null)? 0: entity.Versions,
                 IsFinished= (entity.IsFinished==null)? true: entity.IsFinished,
@@ -214,7 +214,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 string infomationmsg = PartyUserID == "" ? "新增成功。" : "编辑成功。";
                 if (!string.IsNullOrEmpty(PartyUserID))
                 {
-                    entity = _IPartyJoin17Bll.FindListByPropertyHql(new string[] { "UserID" }, new string[] { PartyUserID }, new string[] { "=" }, "").ToList().FirstOrDefault();
+                    entity = _IPartyJoin17Bll.FindListByPropertyHql(new string[] { "UserID" }, new string[] { PartyUserID }, new string[] { "=" }, "").ToList().FirstOrDefault() ?? new PartyJoin17() { PartyJoin17OID = Guid.NewGuid() };
                 }
                 else
                 {
@@ -230,8 +230,16 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                        entity.IsFinished=formT.IsFinished;
                        entity.FinishTime=formT.FinishTime;
                        entity.IDN = CurrentLoginUser.IDN;
-                       entity.Sys_CreateTime=System.DateTime.Now;
-                       entity.Sys_Creater=CurrentUserId;
+                       if (entity.Sys_CreateTime == null)
+                       {
+                           entity.Sys_CreateTime=System.DateTime.Now;
+                           entity.Sys_Creater=CurrentUserId;
+                       }
+                       else
+                       {
+                           entity.EditDate=System.DateTime.Now;
+                           entity.EditUserId=CurrentUserId;
+                       }
                        entity.Backup1=formT.Backup1;
                        entity.Backup2=formT.Backup2;
                        entity.Backup3=formT.Backup3;
