@@ -144,7 +144,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
 		public ActionResult EntityJson(string KeyValue)
 		{
 			PartyJoin21 Entity;
-			if (!(KeyValue == ""))
+			if (!string.IsNullOrEmpty(KeyValue))
 			{
 				Entity = _IPartyJoin21Bll.LoadFromId(Guid.Parse(KeyValue));
 			}
@@ -238,8 +238,16 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
 				Entity.IsFinished=formT.IsFinished;
 				Entity.FinishTime=formT.FinishTime;
 				Entity.IDN=CurrentLoginUser.IDN;
-				Entity.Sys_CreateTime = DateTime.Now;
-				Entity.Sys_Creater = CurrentUserId;
+				if (string.IsNullOrEmpty(KeyValue))
+				{
+					Entity.Sys_CreateTime = DateTime.Now;
+					Entity.Sys_Creater = CurrentUserId;
+				}
+				else
+				{
+					Entity.EditDate = DateTime.Now;
+					Entity.EditUserId = CurrentUserId;
+				}
 				Entity.Backup1=formT.Backup1;
 				Entity.Backup2=formT.Backup2;
 				Entity.Backup3=formT.Backup3;
