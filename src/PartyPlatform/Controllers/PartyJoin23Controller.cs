@@ -205,11 +205,18 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
 				entity.FinishTime=formT.FinishTime;
 				entity.Status=formT.Status;
 				entity.IDN = CurrentLoginUser.IDN;
-				entity.StartFlowFlag=false;
-				entity.IsFlowEnd=false;
-				
-				entity.Sys_CreateTime = DateTime.Now;
-				entity.Sys_Creater = CurrentUserId;
+				if (string.IsNullOrEmpty(KeyValue))
+				{
+					entity.StartFlowFlag = false;
+					entity.IsFlowEnd = false;
+					entity.Sys_CreateTime = DateTime.Now;
+					entity.Sys_Creater = CurrentUserId;
+				}
+				else
+				{
+					entity.EditDate = DateTime.Now;
+					entity.EditUserId = CurrentUserId;
+				}
 				_IPartyJoin23Bll.SaveOrUpdate(entity);
 
                 JsonMessage jsonMessage = new JsonMessage();
@@ -236,6 +243,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         /// </summary>
         /// <param name="KeyValues"></param>
         /// <returns></returns>
+		[HttpPost]
 		public ActionResult Delete(string KeyValues)
 		{
 		    try
