@@ -294,8 +294,16 @@ F_Creater=(entity.Sys_Creater!=Guid.Empty?_ITUserBll.FindEntityByGet((Guid)entit
 				entity.IsFinished=	formT.IsFinished;
 				entity.FinishTime=	formT.FinishTime;
 				entity.IDN =CurrentLoginUser.IDN;
-				entity.Sys_CreateTime = DateTime.Now;
-				entity.Sys_Creater = CurrentUserId;
+				if (string.IsNullOrEmpty(KeyValue))
+				{
+					entity.Sys_CreateTime = DateTime.Now;
+					entity.Sys_Creater = CurrentUserId;
+				}
+				else
+				{
+					entity.EditDate = DateTime.Now;
+					entity.EditUserId = CurrentUserId;
+				}
 				entity.Backup1=	formT.Backup1;
 				entity.Backup2=	formT.Backup2;
 				entity.Backup3=	formT.Backup3;
@@ -317,6 +325,7 @@ F_Creater=(entity.Sys_Creater!=Guid.Empty?_ITUserBll.FindEntityByGet((Guid)entit
 
 		}
 
+		[HttpPost]
 		public ActionResult Delete(string KeyValues)
 		{
 
