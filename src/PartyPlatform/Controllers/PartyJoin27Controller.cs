@@ -309,8 +309,16 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                             data.IsFinished= formT.IsFinished;	//是否已办结1已办结0未办结
                             data.FinishTime= formT.FinishTime;
                             data.IDN= CurrentLoginUser.IDN;
-                            data.Sys_CreateTime= DateTime.Now;
-                            data.Sys_Creater= CurrentUserId;
+                            if (string.IsNullOrEmpty(KeyValue))
+                            {
+                                data.Sys_CreateTime= DateTime.Now;
+                                data.Sys_Creater= CurrentUserId;
+                            }
+                            else
+                            {
+                                data.EditDate= DateTime.Now;
+                                data.EditUserId= CurrentUserId;
+                            }
 
                             data.Backup1= formT.Backup1;	//备用字段1
                             data.Backup2= formT.Backup2;	//备用字段2
