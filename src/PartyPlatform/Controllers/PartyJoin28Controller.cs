@@ -234,8 +234,16 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                     partyJoin28.IsFinished=formT.IsFinished;
                     partyJoin28.FinishTime=formT.FinishTime;
                     partyJoin28.IDN=CurrentLoginUser.IDN;
-                    partyJoin28.Sys_CreateTime=DateTime.Now;
-                    partyJoin28.Sys_Creater=CurrentUserId;
+                    if (string.IsNullOrEmpty(KeyValue))
+                    {
+                        partyJoin28.Sys_CreateTime=DateTime.Now;
+                        partyJoin28.Sys_Creater=CurrentUserId;
+                    }
+                    else
+                    {
+                        partyJoin28.EditDate=DateTime.Now;
+                        partyJoin28.EditUserId=CurrentUserId;
+                    }
                     partyJoin28.Backup1=formT.Backup1;
                     partyJoin28.Backup2=formT.Backup2;
                     partyJoin28.Backup3=formT.Backup3;
