@@ -239,8 +239,16 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 pModel.IsFinished = formT.IsFinished;
                 pModel.FinishTime = formT.FinishTime;
                 pModel.IDN = CurrentLoginUser.IDN;
-                pModel.Sys_CreateTime = DateTime.Now;
-                pModel.Sys_Creater = CurrentUserId;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    pModel.Sys_CreateTime = DateTime.Now;
+                    pModel.Sys_Creater = CurrentUserId;
+                }
+                else
+                {
+                    pModel.EditDate = DateTime.Now;
+                    pModel.EditUserId = CurrentUserId;
+                }
                 pModel.Backup1 = formT.Backup1;
                 pModel.Backup2 = formT.Backup2;
                 pModel.Backup3 = formT.Backup3;
