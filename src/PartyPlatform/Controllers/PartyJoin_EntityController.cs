@@ -197,10 +197,14 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 if (!string.IsNullOrEmpty(KeyValue))
                 {
                     entity = _IPartyJoin_EntityBll.LoadFromId(Guid.Parse(KeyValue));
+                    entity.EditDate = DateTime.Now;
+                    entity.EditUserId = CurrentUserId;
                 }
                 else
                 {
                     entity.PJ_EntityId = Guid.NewGuid();
+                    entity.Sys_CreateTime = DateTime.Now;
+                    entity.Sys_Creater = CurrentUserId;
                 }
                 entity.PJ_ProcessNum = formT.PJ_ProcessNum;
                 entity.PJ_ProcessName = formT.PJ_ProcessName;
@@ -210,8 +214,6 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 entity.PJ_OrderNo = formT.PJ_OrderNo;
                 entity.PJ_ParentId = formT.PJ_ParentId;
                 entity.PJ_NodeSort = formT.PJ_NodeSort;
-                entity.Sys_CreateTime = DateTime.Now;
-                entity.Sys_Creater = CurrentUserId;
                 entity.Backup1 = formT.Backup1;
                 entity.Backup2 = formT.Backup2;
                 entity.Backup3 = formT.Backup3;
