@@ -227,8 +227,16 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 queryData.InformationNo = formT.InformationNo;
                 queryData.InformationNeedNum = formT.InformationNeedNum;
                 queryData.IDN = this.CurrentLoginUser.IDN;
-                queryData.Sys_CreateTime = DateTime.Now;
-                queryData.Sys_Creater = this.CurrentUserId;
+                if (String.IsNullOrEmpty(KeyValue))
+                {
+                    queryData.Sys_CreateTime = DateTime.Now;
+                    queryData.Sys_Creater = this.CurrentUserId;
+                }
+                else
+                {
+                    queryData.EditDate = DateTime.Now;
+                    queryData.EditUserId = this.CurrentUserId;
+                }
                 queryData.Backup1 = formT.Backup1;
                 queryData.Backup2 = formT.Backup2;
                 queryData.Backup3 = formT.Backup3;
