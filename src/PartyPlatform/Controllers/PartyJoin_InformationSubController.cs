@@ -300,15 +300,23 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                     entity.PJ_InformationSubOID = Guid.NewGuid();
                 }
 
-                entity.PJ_InformationSubOID = formT.PJ_InformationSubOID;
+                if (formT.PJ_InformationSubOID != default(Guid)) entity.PJ_InformationSubOID = formT.PJ_InformationSubOID;
                 entity.InformationName = formT.InformationName;
                 entity.Remark = formT.Remark;
                 entity.Num = formT.Num;
                 entity.IsFinished = formT.IsFinished;
                 entity.FinishTime = formT.FinishTime;
                 entity.IDN = CurrentLoginUser.IDN;
-                entity.Sys_CreateTime = DateTime.Now;
-                entity.Sys_Creater = CurrentUserId;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    entity.Sys_CreateTime = DateTime.Now;
+                    entity.Sys_Creater = CurrentUserId;
+                }
+                else
+                {
+                    entity.EditDate = DateTime.Now;
+                    entity.EditUserId = CurrentUserId;
+                }
                 entity.Backup1 = formT.Backup1;
                 entity.Backup2 = formT.Backup2;
                 entity.Backup3 = formT.Backup3;
