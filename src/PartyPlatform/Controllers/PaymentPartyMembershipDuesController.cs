@@ -485,7 +485,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         {
             #region
             PaymentPartyMembershipDues entity = null;
-            if (KeyValue != "")
+            if (!String.IsNullOrEmpty(KeyValue))
             {
                 entity = _IPaymentPartyMembershipDuesBll.LoadFromId(new Guid(KeyValue));
             }
@@ -558,20 +558,20 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         public decimal GetPayedTotal(PaymentPartyMembershipDues pay)
         {
             decimal payedTotal = 0;
-            if (!pay.FinishPay.Value)
+            if (pay.FinishPay != true)
             {
-                if (pay.JanPay.Value) payedTotal = payedTotal + pay.Jan;
-                if (pay.FebPay.Value) payedTotal = payedTotal + pay.Feb;
-                if (pay.MarPay.Value) payedTotal = payedTotal + pay.Mar;
-                if (pay.AprPay.Value) payedTotal = payedTotal + pay.Apr;
-                if (pay.MayPay.Value) payedTotal = payedTotal + pay.May;
-                if (pay.JunPay.Value) payedTotal = payedTotal + pay.Jun;
-                if (pay.JulPay.Value) payedTotal = payedTotal + pay.Jul;
-                if (pay.AugPay.Value) payedTotal = payedTotal + pay.Aug;
-                if (pay.SepPay.Value) payedTotal = payedTotal + pay.Sep;
-                if (pay.OctPay.Value) payedTotal = payedTotal + pay.Oct;
-                if (pay.NovPay.Value) payedTotal = payedTotal + pay.Nov;
-                if (pay.DecPay.Value) payedTotal = payedTotal + pay.Dec;
+                if (pay.JanPay == true) payedTotal = payedTotal + pay.Jan;
+                if (pay.FebPay == true) payedTotal = payedTotal + pay.Feb;
+                if (pay.MarPay == true) payedTotal = payedTotal + pay.Mar;
+                if (pay.AprPay == true) payedTotal = payedTotal + pay.Apr;
+                if (pay.MayPay == true) payedTotal = payedTotal + pay.May;
+                if (pay.JunPay == true) payedTotal = payedTotal + pay.Jun;
+                if (pay.JulPay == true) payedTotal = payedTotal + pay.Jul;
+                if (pay.AugPay == true) payedTotal = payedTotal + pay.Aug;
+                if (pay.SepPay == true) payedTotal = payedTotal + pay.Sep;
+                if (pay.OctPay == true) payedTotal = payedTotal + pay.Oct;
+                if (pay.NovPay == true) payedTotal = payedTotal + pay.Nov;
+                if (pay.DecPay == true) payedTotal = payedTotal + pay.Dec;
             }
             else payedTotal = pay.Total;
 
