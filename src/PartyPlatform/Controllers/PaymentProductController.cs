@@ -129,7 +129,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         public ActionResult EntityJson(string KeyValue)
         {
             PaymentProduct entity = null;
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 entity = _IPaymentProductBll.LoadFromId(Guid.Parse(KeyValue));
             }
@@ -182,8 +182,16 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 entity.ProductAbbr = formT.ProductAbbr;
                 entity.IDN = CurrentLoginUser.IDN;
 
-                entity.Sys_CreateTime = DateTime.Now;
-                entity.Sys_Creater = CurrentUserId;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    entity.Sys_CreateTime = DateTime.Now;
+                    entity.Sys_Creater = CurrentUserId;
+                }
+                else
+                {
+                    entity.EditDate = DateTime.Now;
+                    entity.EditUserId = CurrentUserId;
+                }
 
                 _IPaymentProductBll.SaveOrUpdate(entity);
                 return Content(new JsonMessage { Success = true, Code = "1", Message = strOpeMsg }.ToString());
