@@ -212,25 +212,25 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 switch (OutTradeNoSN.Substring(OutTradeNoSN.IndexOf("-") + 1, 1))
                 {
                     case "1":
-                        if (ppmd.JanPay.Value && ppmd.FebPay.Value && ppmd.MarPay.Value)
+                        if (ppmd.JanPay == true && ppmd.FebPay == true && ppmd.MarPay == true)
                             returnStr = "一季度完成";
                         else
                             returnStr = "一季度未完成";
                         break;
                     case "2":
-                        if (ppmd.AprPay.Value && ppmd.MayPay.Value && ppmd.JunPay.Value)
+                        if (ppmd.AprPay == true && ppmd.MayPay == true && ppmd.JunPay == true)
                             returnStr = "二季度完成";
                         else
                             returnStr = "二季度未完成";
                         break;
                     case "3":
-                        if (ppmd.JulPay.Value && ppmd.AugPay.Value && ppmd.SepPay.Value)
+                        if (ppmd.JulPay == true && ppmd.AugPay == true && ppmd.SepPay == true)
                             returnStr = "三季度完成";
                         else
                             returnStr = "三季度未完成";
                         break;
                     case "4":
-                        if (ppmd.OctPay.Value && ppmd.NovPay.Value && ppmd.DecPay.Value)
+                        if (ppmd.OctPay == true && ppmd.NovPay == true && ppmd.DecPay == true)
                             returnStr = "四季度完成";
                         else
                             returnStr = "四季度未完成";
@@ -559,6 +559,10 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         {
             PaymentRecords entity = null;
             entity = _IPaymentRecordsBll.FindListByPropertyHql(new string[] { PaymentRecords.PropertyNameToBusiness, PaymentRecords.PropertyNameOutTradeNoSN, PaymentRecords.PropertyNameResultCode }, new string[] { entityId, keyValue, "SUCCESS" }, new string[] { "=", "like", "=" }).FirstOrDefault();
+            if (entity == null)
+            {
+                return Content("{}");
+            }
             #region 序列化表单数据
             var jsonData = new
             {
