@@ -159,15 +159,17 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 model.IsUsed = formT.IsUsed;
                 model.ActMethod = formT.ActMethod;
 
-                model.CreateTime = DateTime.Now;
-                model.Sys_Creater = CurrentUserId;
-                model.Sys_CreateTime = DateTime.Now;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    model.CreateTime = DateTime.Now;
+                    model.Sys_Creater = CurrentUserId;
+                    model.Sys_CreateTime = DateTime.Now;
+                    model.CreateUserId = CurrentUserId;
+                }
                 model.TActModel_Flag = true;
 
                 model.TActModel_ActiveFlag = true;
                 model.EditDate = DateTime.Now;
-                model.CreateTime = DateTime.Now;
-                model.CreateUserId = CurrentUserId;
                 model.EditUserId = CurrentUserId;
                 model.IsTemp = false;
                 model.IsChecked = false;
@@ -241,6 +243,10 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 var GuidHelper1 = CommonHelper.GetGuid;
                 var fileSize = Filedata.ContentLength;
                 var extension = Path.GetExtension(Filedata.FileName);
+                if (CommonHelper.IsServerScript(extension))
+                {
+                    return Content(new { Status = "不允许上传该类型的文件。", Data = "" }.ToJson());
+                }
 
                 string datetime = DateTime.Now.ToString("yyyyMMdd");
                 //文件存放位置
