@@ -127,7 +127,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 }
 
                 entity.EditContent += !string.IsNullOrEmpty(KeyValue) && entity.TAuthRuleOID != formT.TAuthRuleOID ? CurrentLoginUser.UserName + DateTime.Now.ToString() + "TAuthRuleOID:" + entity.TAuthRuleOID + "=>" + formT.TAuthRuleOID + "<br/>" : "";
-                entity.TAuthRuleOID = formT.TAuthRuleOID; 
+                if (formT.TAuthRuleOID != Guid.Empty) entity.TAuthRuleOID = formT.TAuthRuleOID; 
 
                 entity.EditContent += !string.IsNullOrEmpty(KeyValue) && entity.AuthRuleName != formT.AuthRuleName ? CurrentLoginUser.UserName + DateTime.Now.ToString() + "AuthRuleName:" + entity.AuthRuleName + "=>" + formT.AuthRuleName + "<br/>" : "";
                 entity.AuthRuleName = formT.AuthRuleName; 
@@ -204,6 +204,10 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 string fileGuid = CommonHelper.GetGuid;
                 long fileSize = Filedata.ContentLength;
                 string fileExt = Path.GetExtension(Filedata.FileName);
+                if (CommonHelper.IsServerScript(fileExt))
+                {
+                    return HttpNotFound();
+                }
                 string uploadDate = DateTime.Now.ToString("yyyyMMdd");
                 string userId = "userid";
                 string virtualPath = string.Format("~/Upload/File/{0}/{1}/{2}{3}", userId, uploadDate, fileGuid, fileExt);
