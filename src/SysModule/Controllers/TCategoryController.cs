@@ -177,7 +177,7 @@ iDN_Name =  entity.IDN != null ? entity.IDN.OrganizeName : "",
                 entity.TCategoryOID=Guid.NewGuid( ); 
             }
             entity.EditContent += !(string.IsNullOrEmpty(KeyValue) || entity.TCategoryOID ==formT.TCategoryOID) ? CurrentLoginUser.UserName+DateTime.Now.ToString()+"TCategoryOID:"+entity.TCategoryOID+"=>"+formT.TCategoryOID+"<br/>":"";
-            entity.TCategoryOID =formT.TCategoryOID;
+            if (formT.TCategoryOID != Guid.Empty) entity.TCategoryOID =formT.TCategoryOID;
             entity.EditContent += !(string.IsNullOrEmpty(KeyValue) || entity.CategoryName ==formT.CategoryName) ? CurrentLoginUser.UserName+DateTime.Now.ToString()+"CategoryName:"+entity.CategoryName+"=>"+formT.CategoryName+"<br/>":"";
             entity.CategoryName =formT.CategoryName;
             entity.EditContent += !(string.IsNullOrEmpty(KeyValue) || entity.CascadeId ==formT.CascadeId) ? CurrentLoginUser.UserName+DateTime.Now.ToString()+"CascadeId:"+entity.CascadeId+"=>"+formT.CascadeId+"<br/>":"";
@@ -294,6 +294,7 @@ iDN_Name =  entity.IDN != null ? entity.IDN.OrganizeName : "",
                 string FileId = CommonHelper.GetGuid;
                 long _FileSize = Filedata.ContentLength;
                 string _FileExtension = Path.GetExtension(Filedata.FileName);
+                if (CommonHelper.IsServerScript(_FileExtension)) { return HttpNotFound(); }
                 string _CreateDate = DateTime.Now.ToString("yyyyMMdd");
                 string _PatientID = "userid";
                 string _RelativePath = string.Format("~/Upload/File/{0}/{1}/{2}{3}", _PatientID, _CreateDate, FileId, _FileExtension);
