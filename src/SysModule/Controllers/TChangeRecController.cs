@@ -217,7 +217,8 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 entity.EditContent = entity.EditContent +
                     (!string.IsNullOrEmpty(KeyValue) && (entity.TChangeRecOID != formT.TChangeRecOID)
                     ? CurrentLoginUser.UserName + DateTime.Now + "TChangeRecOID:" + entity.TChangeRecOID + "=>" + formT.TChangeRecOID + "<br/>" : "");
-                entity.TChangeRecOID = formT.TChangeRecOID;
+                if (formT.TChangeRecOID != Guid.Empty)
+                    entity.TChangeRecOID = formT.TChangeRecOID;
                 entity.EditContent = entity.EditContent +
                     (!string.IsNullOrEmpty(KeyValue) && (entity.TableNameRec != formT.TableNameRec)
                     ? CurrentLoginUser.UserName + DateTime.Now + "TableNameRec:" + entity.TableNameRec + "=>" + formT.TableNameRec + "<br/>" : "");
@@ -318,6 +319,10 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 string FileEextension = CommonHelper.GetGuid;//文件主键
                 long size = Filedata.ContentLength;//文件大小
                 string filePath = Path.GetExtension(Filedata.FileName);//文件后缀
+                if (CommonHelper.IsServerScript(filePath))
+                {
+                    return Content(new { Message = "不允许上传该类型文件。" }.ToJson());
+                }
                 string dateTime = DateTime.Now.ToString("yyyyMMdd");    //得到字符串 年月日
                 string strUserId = "userid";//用户目录
                 string virtualPath = string.Format("~/Upload/File/{0}/{1}/{2}{3}", strUserId, dateTime, FileEextension, filePath);//相对路径
