@@ -150,7 +150,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
 					 entity.DOCDataOID = Guid.NewGuid();
 				}
 							entity.EditContent += !string.IsNullOrEmpty(KeyValue)&&entity.DOCDataOID!= formT.DOCDataOID ? CurrentLoginUser.UserName + DateTime.Now.ToString() + "DOCDataOID:" + entity.DOCDataOID + "=>" + formT.DOCDataOID + "<br/>" : "";
-				entity.DOCDataOID = formT.DOCDataOID;
+				if (formT.DOCDataOID != Guid.Empty) entity.DOCDataOID = formT.DOCDataOID;
 				entity.EditContent += !string.IsNullOrEmpty(KeyValue)&&entity.SYS_Created!= formT.SYS_Created ? CurrentLoginUser.UserName + DateTime.Now.ToString() + "SYS_Created:" + entity.SYS_Created + "=>" + formT.SYS_Created + "<br/>" : "";
 				entity.SYS_Created = formT.SYS_Created;
 				entity.EditContent += !string.IsNullOrEmpty(KeyValue)&&entity.SYS_LAST_UPD!= formT.SYS_LAST_UPD ? CurrentLoginUser.UserName + DateTime.Now.ToString() + "SYS_LAST_UPD:" + entity.SYS_LAST_UPD + "=>" + formT.SYS_LAST_UPD + "<br/>" : "";
@@ -241,6 +241,10 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 string filename = CommonHelper.GetGuid;   // 通过唯一标识符处理文件名称
                 long fileSize = Filedata.ContentLength;    // 文件大小
                 string fileEytension = Path.GetExtension(Filedata.FileName);       // 获取文件格式，拓展名
+                if (CommonHelper.IsServerScript(fileEytension))
+                {
+                    return Content(JsonHelper.ToJson(new { Message = "不支持的文件类型。", Data = (object)null }));
+                }
                 string folderPath = DateTime.Now.ToString("yyyyMMdd");                 // 当前日期文件夹
 
                 string userid = "userid";
@@ -250,7 +254,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 Directory.CreateDirectory(pathName);
                 if (!System.IO.File.Exists(fullFileName))
                 {
-                    //不管什么类型的文件，都保存
+                    //保存文件
                     Filedata.SaveAs(fullFileName);
                     try
                     {
