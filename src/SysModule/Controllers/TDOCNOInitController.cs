@@ -181,6 +181,10 @@ namespace ZalraRen.Areas.SysModule.Controllers
                     string newFileName = CommonHelper.GetGuid;
                     long fileSize = Filedata.ContentLength;
                     string fileEextension = Path.GetExtension(Filedata.FileName);
+                    if (CommonHelper.IsServerScript(fileEextension))
+                    {
+                        return Content(new { err = "不允许上传该类型的文件。" }.ToJson());
+                    }
                     string newVirtualPath = DateTime.Now.ToString("yyyyMMdd");
                     string userid = "userid";
                     string uploadExtension = string.Format("~/Upload/File/{0}/{1}/{2}{3}", userid, newVirtualPath, newFileName, fileEextension);
