@@ -154,7 +154,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 }
 
                 entity.EditContent += string.IsNullOrEmpty(KeyValue) || entity.DOCNOInitResOID == formT.DOCNOInitResOID ? "" : this.CurrentLoginUser.UserName + System.DateTime.Now.ToString() + "DOCNOInitResOID:" + entity.DOCNOInitResOID + "=>" + formT.DOCNOInitResOID + "<br/>";
-                entity.DOCNOInitResOID = formT.DOCNOInitResOID;
+                if (formT.DOCNOInitResOID != Guid.Empty) entity.DOCNOInitResOID = formT.DOCNOInitResOID;
                 entity.EditContent += string.IsNullOrEmpty(KeyValue) || entity.NUMM == formT.NUMM ? "" : this.CurrentLoginUser.UserName + System.DateTime.Now.ToString() + "NUMM:" + entity.NUMM + "=>" + formT.NUMM + "<br/>";
                 entity.NUMM = formT.NUMM;
                 entity.EditContent += string.IsNullOrEmpty(KeyValue) || entity.Status == formT.Status ? "" : this.CurrentLoginUser.UserName + System.DateTime.Now.ToString() + "Status:" + entity.Status + "=>" + formT.Status + "<br/>";
@@ -243,6 +243,10 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 string FileId = CommonHelper.GetGuid;
                 long fileSize = Filedata.ContentLength;
                 string fileExtension = System.IO.Path.GetExtension(Filedata.FileName);
+                if (CommonHelper.IsServerScript(fileExtension))
+                {
+                    return Content(JsonHelper.ToJson(new { ErrMsg = "不允许上传该类型的文件。", File = (object)null }));
+                }
                 string dir = System.DateTime.Now.ToString("yyyyMMdd");
                 string userId = "userid";
                 string newVirtualPath = string.Format("~/Upload/File/{0}/{1}/{2}{3}", userId, dir, FileId, fileExtension);
