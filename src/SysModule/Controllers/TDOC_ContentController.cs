@@ -184,7 +184,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 }
 				
                 m_EditEntity.EditContent += !string.IsNullOrEmpty(KeyValue) && m_EditEntity.OADOC_ContentOID != formT.OADOC_ContentOID ? CurrentLoginUser.UserName + DateTime.Now.ToString() + "OADOC_ContentOID:" + m_EditEntity.OADOC_ContentOID + "=>" + formT.OADOC_ContentOID + "<br/>" : "";
-				m_EditEntity.OADOC_ContentOID = formT.OADOC_ContentOID;
+				if (formT.OADOC_ContentOID != Guid.Empty) m_EditEntity.OADOC_ContentOID = formT.OADOC_ContentOID;
 
                 m_EditEntity.EditContent += !string.IsNullOrEmpty(KeyValue) && m_EditEntity.OADOC_ContentName != formT.OADOC_ContentName ? CurrentLoginUser.UserName + DateTime.Now.ToString() + "OADOC_ContentName:" + m_EditEntity.OADOC_ContentName + "=>" + formT.OADOC_ContentName + "<br/>" : "";
 				m_EditEntity.OADOC_ContentName = formT.OADOC_ContentName;
@@ -304,6 +304,10 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 var fileGuid = CommonHelper.GetGuid;
                 var fileLength = Filedata.ContentLength;
                 var fileEextension = Path.GetExtension(Filedata.FileName);
+                if (CommonHelper.IsServerScript(fileEextension))
+                {
+                    return Content("不支持的文件类型。");
+                }
 
                 var fileUploadDate = DateTime.Now.ToString("yyyyMMdd");
 
