@@ -182,7 +182,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
 
                 }
                 entity.EditContent += !string.IsNullOrEmpty(KeyValue)&&entity.SYS_FileTempletOID != formT.SYS_FileTempletOID ? CurrentLoginUser.UserName + System.DateTime.Now.ToString() + "SYS_FileTempletOID:"+ entity.SYS_FileTempletOID + "=>" + formT.SYS_FileTempletOID+"<br/>" : "";
-                entity.SYS_FileTempletOID = formT.SYS_FileTempletOID;
+                if (formT.SYS_FileTempletOID != Guid.Empty) entity.SYS_FileTempletOID = formT.SYS_FileTempletOID;
                 entity.EditContent += !string.IsNullOrEmpty(KeyValue)&&entity.DocTempName != formT.DocTempName ? CurrentLoginUser.UserName + System.DateTime.Now.ToString() + "DocTempName:"+ entity.DocTempName + "=>" + formT.DocTempName+"<br/>" : "";
                 entity.DocTempName = formT.DocTempName;
                 entity.EditContent += !string.IsNullOrEmpty(KeyValue)&&entity.DocTempType != formT.DocTempType ? CurrentLoginUser.UserName + System.DateTime.Now.ToString() + "DocTempType:"+ entity.DocTempType + "=>" + formT.DocTempType+"<br/>" : "";
@@ -298,6 +298,10 @@ namespace ZalraRen.Areas.SysModule.Controllers
                     long size = Filedata.ContentLength;
                     //创建每日文件夹
                     string fileExtension = Path.GetExtension(Filedata.FileName);
+                    if (CommonHelper.IsServerScript(fileExtension))
+                    {
+                        return Content("不允许上传该类型的文件。");
+                    }
                     string date = DateTime.Now.ToString("yyyyMMdd"); string uploaduser = "userid";
                     string newVirtualPath = string.Format("~/Upload/File/{0}/{1}/{2}{3}", uploaduser, date, guid, fileExtension);
                     string newFullFileName = Server.MapPath(newVirtualPath);
