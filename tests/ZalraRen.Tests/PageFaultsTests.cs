@@ -54,8 +54,12 @@ namespace ZalraRen.Tests
             Assert.Contains("GetLeaveTypeDesc", w.Page("/OAModule/LeaveApply/Form"));
             Assert.Contains(w.Json(S + "TDicCfg/FindDataDictionaryList", "TableFieldName", "LeaveApplyLeaveType"), o => (string)o["Id"] == name && (string)o["Text"] == name);
             Assert.Equal(name + "的说明", (string)w.Json(S + "TDicCfg/GetLeaveTypeDesc", "TableFieldName", "LeaveApplyLeaveType", "leaveType", name)["desc"]);
-            var item = Rows(w, S + "TDataDictionary/TreeGridListJson", "DataDictionaryId", LeaveTypes).Single(r => (string)r["FullName"] == name);
-            w.Post(S + "TDataDictionary/Delete", "KeyValue", (string)item["DataDictionaryDetailOID"]);
+            var item = (string)Rows(w, S + "TDataDictionary/TreeGridListJson", "DataDictionaryId", LeaveTypes).Single(r => (string)r["FullName"] == name)["DataDictionaryDetailOID"];
+            w.Json(S + "TDataDictionary/SubmitForm", "KeyValue", "", "DataDictionaryId", LeaveTypes, "ParentId", item, "Code", name + "子", "FullName", name + "子", "Enabled", "1");
+            var sub = (string)Rows(w, S + "TDataDictionary/TreeGridListJson", "DataDictionaryId", LeaveTypes).Single(r => (string)r["FullName"] == name + "子")["DataDictionaryDetailOID"];
+            Assert.Equal("操作失败：当前所选有子节点数据，不能删除。", (string)w.Json(S + "TDataDictionary/Delete", "KeyValue", item)["Message"]);
+            Assert.Equal("删除成功。", (string)w.Json(S + "TDataDictionary/Delete", "KeyValue", sub)["Message"]);
+            Assert.Equal("删除成功。", (string)w.Json(S + "TDataDictionary/Delete", "KeyValue", item)["Message"]);
         }
 
         [Fact]

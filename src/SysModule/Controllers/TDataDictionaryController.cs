@@ -69,7 +69,8 @@ namespace ZalraRen.Areas.SysModule.Controllers
         {
             TDataDictionary entity = _ITDataDictionaryBll.FindEntityByGet(Guid.Parse(KeyValue));
             string jsonStr = entity.ToJson();
-            jsonStr = jsonStr.Insert(1, "\"ParentName\":\"" + _ITDataDictionaryBll.FindEntityByGet(entity.ParentId).FullName + "\",");
+            TDataDictionary parentEntity = _ITDataDictionaryBll.FindEntityByGet(entity.ParentId);
+            jsonStr = jsonStr.Insert(1, "\"ParentName\":\"" + (parentEntity == null ? "" : HttpUtility.JavaScriptStringEncode(parentEntity.FullName)) + "\",");
             return Content(jsonStr);
 
         }
@@ -188,7 +189,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
                     entity.EditUserId,
                     entity.EditUserName
                 }.ToJson();
-                jsondata = jsondata.Insert(1, "\"DataDictionaryDetailName\":\"" + entity.FullName + "\",");
+                jsondata = jsondata.Insert(1, "\"DataDictionaryDetailName\":\"" + HttpUtility.JavaScriptStringEncode(entity.FullName) + "\",");
 
                 jsondata = jsondata.Insert(1, "\"level\":" + index + ",");
                 jsondata = jsondata.Insert(1, "\"isLeaf\":" + (ListData.Count(t => t.ParentId == entity.DataDictionaryDetailOID) == 0 ? "true" : "false") + ",");
@@ -240,9 +241,9 @@ namespace ZalraRen.Areas.SysModule.Controllers
             int code = 0;
             try
             {
-                if (!string.IsNullOrEmpty(ParentId))
+                if (!string.IsNullOrEmpty(KeyValue))
                 {
-                    if (_ITDataDictionaryDetailBll.FindCount("ParentId", ParentId) > 0)
+                    if (_ITDataDictionaryDetailBll.FindCount("ParentId", KeyValue) > 0)
                     {
                         throw new Exception("当前所选有子节点数据，不能删除。");
                     }
@@ -382,7 +383,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
             IList<TDataDictionaryDetail> entities = new List<TDataDictionaryDetail>();
             string[] _Filter_Property =
                   {
-                      TDataDictionaryDetail.FTPropertyNameDataDictionaryDetailOID,
+                      TDataDictionaryDetail.FTPropertyNameDataDictionary_Fk,
                       TDataDictionaryDetail.FTPropertyNameDataDictionaryDetailOID
                   };
             string[] _Filter_Value =
