@@ -185,15 +185,15 @@ namespace ZalraRen.Areas.SysModule.Controllers
 
                 baseEntity.TableFieldName = formT.TableFieldName;
                 baseEntity.TDicCfg_Flag = true;
-                // These are overwritten on every save, edits included. Creator and create time end
-                // up as the last editor and the last save time.
-                baseEntity.Sys_Creater = CurrentUserId;
-                baseEntity.Sys_CreateTime = DateTime.Now;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    baseEntity.Sys_Creater = CurrentUserId;
+                    baseEntity.Sys_CreateTime = DateTime.Now;
+                }
 
 
                 // An empty TDataDictionary_Fk clears the link. After that, FindDataDictionaryList
-                // fails for this field name because it reads TDataDictionary_Fk without a null
-                // check.
+                // returns the "no options" JSON for this field name.
                 if (!TDataDictionary_Fk.IsNullOrEmpty())
                 {
                     baseEntity.TDataDictionary_Fk = _ITDataDictionaryBll.LoadFromId(TDataDictionary_Fk);
@@ -283,8 +283,10 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 IList<TDataDictionaryDetail> listTDataDictionaryDetail = new List<TDataDictionaryDetail>();
                 string[] _filedNamesDataDictionaryDetail = { Data.TDataDictionaryDetail.PropertyNameDataDictionary_Fk, Data.TDataDictionaryDetail.PropertyNameEnabled };
                 // If no TDicCfg matched TableFieldName, resultTDicCfg is still a fresh TDicCfg
-                // whose TDataDictionary_Fk is not set here. The request then fails on this line
-                // and does not return the "no options" JSON.
+                // whose TDataDictionary_Fk is not set here. The request then returns the
+                // "no options" JSON.
+                if (resultTDicCfg.TDataDictionary_Fk == null)
+                    return Content(JsonHelper.ToJson(new { Text = "无数据字典项可用" }));
                 string[] _filedValuesDataDictionaryDetail = { resultTDicCfg.TDataDictionary_Fk.DataDictionaryOID.ToString(), "1" };
                 string[] _compareOptionsDataDictionaryDetail = { " = ", "=" };
                 // Only enabled options ("1") of the linked dictionary are returned, ordered by
@@ -323,8 +325,10 @@ namespace ZalraRen.Areas.SysModule.Controllers
 
                 IList<TDataDictionaryDetail> listTDataDictionaryDetail = new List<TDataDictionaryDetail>();
                 string[] _filedNamesDataDictionaryDetail = { Data.TDataDictionaryDetail.PropertyNameDataDictionary_Fk, Data.TDataDictionaryDetail.PropertyNameEnabled };
-                // Same lookup as FindDataDictionaryList, with the same failure when no entry
+                // Same lookup as FindDataDictionaryList, with the same "no options" JSON when no entry
                 // matches. Only Id and Text are sent, to keep the mobile payload small.
+                if (resultTDicCfg.TDataDictionary_Fk == null)
+                    return Content(JsonHelper.ToJson(new { Text = "无数据字典项可用" }));
                 string[] _filedValuesDataDictionaryDetail = { resultTDicCfg.TDataDictionary_Fk.DataDictionaryOID.ToString(), "1" };
                 string[] _compareOptionsDataDictionaryDetail = { " = ", "=" };
                 listTDataDictionaryDetail = _ITDataDictionaryDetailBll.FindListByPropertyHql(_filedNamesDataDictionaryDetail, _filedValuesDataDictionaryDetail, _compareOptionsDataDictionaryDetail, "SortCode");
@@ -381,14 +385,16 @@ namespace ZalraRen.Areas.SysModule.Controllers
 
             string[] _filedNames = { Data.TDataDictionaryDetail.PropertyNameDataDictionary_Fk, Data.TDataDictionaryDetail.PropertyNameCode };
             // listTDicCfg stays null when TableFieldName is empty, and it is empty when nothing
-            // matches. Either way the [0] here throws.
+            // matches. Either way an empty desc is returned.
+            if (listTDicCfg == null || listTDicCfg.Count == 0 || listTDicCfg[0].TDataDictionary_Fk == null)
+                return Content(JsonHelper.ToJson(new { desc = "" }));
             string[] _filedValues = { listTDicCfg[0].TDataDictionary_Fk.DataDictionaryOID.ToString(), leaveType };
             string[] _compareOptions = { "=", "=" };
             IList<TDataDictionaryDetail> listTDataDictionaryDetail = new List<TDataDictionaryDetail>();
             listTDataDictionaryDetail = _ITDataDictionaryDetailBll.FindListByPropertyHql(ref jqgridparam, _filedNames, _filedValues, _compareOptions);
             var testData = new
             {
-                desc = listTDataDictionaryDetail[0].Remark,
+                desc = listTDataDictionaryDetail.Count > 0 ? listTDataDictionaryDetail[0].Remark : "",
             };
             string ss = JsonHelper.ToJson(testData);
             return Content(ss);
