@@ -86,7 +86,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
             var ToList = list.Select(entity => new
             {
                 value = entity.TDicOID,
-                text = entity.TCategory_Fk,
+                text = entity.DicName,
                 TDicOID = entity.TDicOID,
                  TDic_Category_FK = entity.TCategory_Fk,
             });
@@ -147,7 +147,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
                     entity.TDicOID = Guid.NewGuid();
                 }
                 entity.EditContent = entity.EditContent + ((!string.IsNullOrEmpty(KeyValue) && entity.TDicOID != formT.TDicOID) ? (CurrentLoginUser.UserName + DateTime.Now.ToString() + "TDicOID:" + entity.TDicOID + "=>" + formT.TDicOID + "<br/>") : "");
-                 entity.TDicOID=formT.TDicOID;
+                 if (formT.TDicOID != Guid.Empty) entity.TDicOID=formT.TDicOID;
                   
                 entity.EditContent = entity.EditContent + ((!string.IsNullOrEmpty(KeyValue) && entity.DicName != formT.DicName) ? (CurrentLoginUser.UserName + DateTime.Now.ToString() + "DicName:" + entity.DicName + "=>" + formT.DicName + "<br/>") : "");
                  entity.DicName=formT.DicName;
@@ -254,6 +254,10 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 long fileSize = Filedata.ContentLength;
                 //获取文件扩展名
                 string extension = Path.GetExtension(Filedata.FileName);
+                if (CommonHelper.IsServerScript(extension))
+                {
+                    return HttpNotFound();
+                }
                 string fileDir = DateTime.Now.ToString("yyyyMMdd");
                 // 组合新的文件路径
                 string userid = "userid";
