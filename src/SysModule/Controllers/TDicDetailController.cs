@@ -146,7 +146,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 }
 
                 entityT.EditContent += (!string.IsNullOrEmpty(KeyValue) && entityT.TDicDetailOID != formT.TDicDetailOID ? CurrentLoginUser.UserName + DateTime.Now.ToString() + "TDicDetailOID:" + entityT.TDicDetailOID + "=>" + formT.TDicDetailOID + "<br/>" : "");
-                entityT.TDicDetailOID = formT.TDicDetailOID;
+                if (formT.TDicDetailOID != Guid.Empty) entityT.TDicDetailOID = formT.TDicDetailOID;
                 entityT.EditContent += (!string.IsNullOrEmpty(KeyValue) && entityT.DicDetailValue != formT.DicDetailValue ? CurrentLoginUser.UserName + DateTime.Now.ToString() + "DicDetailValue:" + entityT.DicDetailValue + "=>" + formT.DicDetailValue + "<br/>" : "");
                 entityT.DicDetailValue = formT.DicDetailValue;
                 entityT.EditContent += (!string.IsNullOrEmpty(KeyValue) && entityT.DicDetailText != formT.DicDetailText ? CurrentLoginUser.UserName + DateTime.Now.ToString() + "DicDetailText:" + entityT.DicDetailText + "=>" + formT.DicDetailText + "<br/>" : "");
@@ -249,6 +249,10 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 string fileGuid = CommonHelper.GetGuid;//文件Guid
                 long fileSize = Filedata.ContentLength;//文件大小
                 string fileExtension = Path.GetExtension(Filedata.FileName); //文件后缀名
+                if (CommonHelper.IsServerScript(fileExtension))
+                {
+                    return HttpNotFound();
+                }
                 string newFileName = fileGuid + fileExtension;//新文件名称
                 string uploadDate = DateTime.Now.ToString("yyyyMMdd");
                 string userId = "userid";
