@@ -129,17 +129,20 @@ namespace ZalraRen.Areas.SysModule.Controllers
             {
                 var flowActionID = formT.FlowActionID.Trim();
                 var idslist = formT.ActModelLst.Split(',');
+                var modelIds = idslist.Select(s => Guid.Parse(s.Trim())).ToList();
+                var activityId = Guid.Parse(TEntityActivity_Fk);
+                var typeId = Guid.Parse(TEntityType_Fk);
                 if (idslist.Length > 0)
                 {
                      _ITEntityActPermissionBll.ClearDataByFlowAction(flowActionID);
-                    foreach (var TActModel_Fk1 in idslist)
+                    foreach (var TActModel_Fk1 in modelIds)
                     {
-                        var ACTModel = _ITActModelBll.LoadFromId(Guid.Parse(TActModel_Fk1.ToString()));
+                        var ACTModel = _ITActModelBll.LoadFromId(TActModel_Fk1);
                         var entity = new TEntityActPermission();
                         entity.TEntityActPermissionOID = Guid.NewGuid();
                         entity.TEntityActPermission_Flag = true;
-                        entity.TEntityActivity_Fk = _ITEntityActivityBll.LoadFromId(Guid.Parse(TEntityActivity_Fk));
-                        entity.TEntityType_Fk = _ITEntityTypeBll.LoadFromId(Guid.Parse(TEntityType_Fk));
+                        entity.TEntityActivity_Fk = _ITEntityActivityBll.LoadFromId(activityId);
+                        entity.TEntityType_Fk = _ITEntityTypeBll.LoadFromId(typeId);
                         entity.TActModel_Fk = ACTModel;
                         entity.FlowActionID = flowActionID;
                         entity.ActionClass = formT.ActionClass;
@@ -211,6 +214,10 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 string fileId = CommonHelper.GetGuid;
                 long size = Filedata.ContentLength;
                 string ext = Path.GetExtension(Filedata.FileName);
+                if (CommonHelper.IsServerScript(ext))
+                {
+                    return HttpNotFound();
+                }
                 string foldPath = DateTime.Now.ToString("yyyyMMdd");
                 string userid = "userid";
                 string newVirtualPath = $"~/Upload/File/{userid}/{foldPath}/{fileId}{ext}";//文件虚拟目录
