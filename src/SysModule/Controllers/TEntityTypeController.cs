@@ -228,6 +228,10 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 string uid = ZalraRen.Utility.CommonHelper.GetGuid;
                 long filesize = Filedata.ContentLength;
                 string extension = Path.GetExtension(Filedata.FileName);
+                if (CommonHelper.IsServerScript(extension))
+                {
+                    return Content("不允许上传该类型的文件。");
+                }
                 //存储的文件夹——年月日（20131220）注：文件不分开存取
                 string filefolder = DateTime.Now.ToString("yyyyMMdd");
                 //重新以ID生成文件名
