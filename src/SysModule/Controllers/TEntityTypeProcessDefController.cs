@@ -164,8 +164,11 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 entity.RoleType = formT.RoleType;
                 entity.Speciality = formT.Speciality;
                 entity.TEntityTypeProcessDef_Flag = true;
-                entity.Sys_Creater = this.CurrentUserId;
-                entity.Sys_CreateTime = System.DateTime.Now;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    entity.Sys_Creater = this.CurrentUserId;
+                    entity.Sys_CreateTime = System.DateTime.Now;
+                }
                 entity.EditDate = System.DateTime.Now;
                 entity.EditUserId = this.CurrentUserId;
                 entity.DelFlag = false;
@@ -259,6 +262,10 @@ namespace ZalraRen.Areas.SysModule.Controllers
                     string newFileName = CommonHelper.GetGuid;
                     long i = Filedata.ContentLength;
                     string fileExt = Path.GetExtension(Filedata.FileName); //文件扩展名
+                    if (CommonHelper.IsServerScript(fileExt))
+                    {
+                        return Content(new { errorMsg = "不允许上传该类型的文件。", filelink = "" }.ToJson());
+                    }
                     string dateStr = System.DateTime.Now.ToString("yyyyMMdd");
                     string userId = "userid";
                     string uploadPath = string.Format("~/Upload/File/{0}/{1}/{2}{3}", userId, dateStr, newFileName, fileExt);
