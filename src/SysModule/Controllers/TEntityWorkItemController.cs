@@ -46,13 +46,14 @@ namespace ZalraRen.Areas.SysModule.Controllers
             {
                 jqgridparam.sidx = "EntityWorkItemStatusCode.EntityWorkItemStatusName";
             }
+            var list = _ITEntityWorkItemBll.FindListByForeignKeys(ref jqgridparam, keywords, EntityType, Activity, EntityWorkItemStatusCode);
             var jsonData = new
             {
                 total = jqgridparam.total,
                 page = jqgridparam.page,
                 records = jqgridparam.records,
                 costtime = CommonHelper.TimerEnd(watch),
-                rows = from entity in _ITEntityWorkItemBll.FindListByForeignKeys(ref jqgridparam, keywords, EntityType, Activity, EntityWorkItemStatusCode)
+                rows = from entity in list
 
                        select new
                        {
@@ -108,13 +109,14 @@ namespace ZalraRen.Areas.SysModule.Controllers
             {
                 jqgridparam.sidx = "EntityWorkItemStatusCode.EntityWorkItemStatusName";
             }
+            var list = _ITEntityWorkItemBll.getEntityWorkItemList(ref jqgridparam, keywords, EntityType);
             var jsonData = new
             {
                 total = jqgridparam.total,
                 page = jqgridparam.page,
                 records = jqgridparam.records,
                 costtime = CommonHelper.TimerEnd(watch),
-                rows = from entity in _ITEntityWorkItemBll.getEntityWorkItemList(ref jqgridparam, keywords, EntityType)
+                rows = from entity in list
 
                        select new
                        {
@@ -345,12 +347,12 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 {
                     entity.id = System.Guid.NewGuid();
                 }
-		entity.id= formT.id ;
+		if (formT.id != Guid.Empty) entity.id= formT.id ;
 entity.WorkItemCaption= formT.WorkItemCaption ;
 entity.Entity= formT.Entity ;
 entity.Role= formT.Role ;
 entity.OpePerson= formT.OpePerson ;
-entity.StartTime = DateTime.Parse(formT.StartTime.ToString()) ;
+entity.StartTime = formT.StartTime ;
 entity.EndTime= formT.EndTime ;
 entity.Version= formT.Version ;
 entity.WorkItemId= formT.WorkItemId ;
