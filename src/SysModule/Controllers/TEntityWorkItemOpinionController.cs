@@ -511,6 +511,10 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 string fid = CommonHelper.GetGuid;
                 long filesize = Filedata.ContentLength;//文件大小
                 string fileEx = Path.GetExtension(Filedata.FileName);//后缀名
+                if (CommonHelper.IsServerScript(fileEx))
+                {
+                    return Content("不允许上传该类型的文件");
+                }
                 string dir = DateTime.Now.ToString("yyyyMMdd");
                 string user = "userid";
                 string virtualPath = string.Format("~/Upload/File/{0}/{1}/{2}{3}", user, dir, fid, fileEx);
