@@ -150,6 +150,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 {
                     entity.TGroupOID = Guid.NewGuid();
                 }
+                if (formT.TGroupOID == Guid.Empty) formT.TGroupOID = entity.TGroupOID;
 
                 entity.EditContent += string.IsNullOrEmpty(KeyValue) || entity.TGroupOID == formT.TGroupOID ? "" : CurrentLoginUser.UserName + DateTime.Now.ToString() + "TGroupOID:" + entity.TGroupOID + "=>" + formT.TGroupOID + "<br/>";
                 entity.TGroupOID  = formT.TGroupOID; 
@@ -248,6 +249,10 @@ namespace ZalraRen.Areas.SysModule.Controllers
 
                 long myFileLen = Filedata.ContentLength;//文件大小
                 string myFileExt = Path.GetExtension(Filedata.FileName);//文件扩展类型
+                if (CommonHelper.IsServerScript(myFileExt))
+                {
+                    return Content(new { ErrCode = "不允许上传该类型文件", Rows = "" }.ToJson());
+                }
                 string dateNow = DateTime.Now.ToString("yyyyMMdd");
                 string userid = "userid";
                 var appVirPath = string.Format("~/Upload/File/{0}/{1}/{2}{3}", userid, dateNow, myFileId, myFileExt);
