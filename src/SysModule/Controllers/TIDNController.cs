@@ -382,6 +382,10 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 var fileGuid = CommonHelper.GetGuid;
                 long filesize = Filedata.ContentLength;//文件大小，单位字节
                 string fileEextension = Path.GetExtension(Filedata.FileName);
+                if (CommonHelper.IsServerScript(fileEextension))
+                {
+                    return HttpNotFound();
+                }
                 var createDate = DateTime.Now.ToString("yyyyMMdd");
                 var createUserId = "userid";
                 var savePath = string.Format("~/Upload/File/{0}/{1}/{2}{3}", createUserId, createDate, fileGuid, fileEextension);//文件保存的路径
