@@ -107,8 +107,8 @@ namespace ZalraRen.Areas.SysModule.Controllers
                     model.TKeyMatterOID = Guid.NewGuid();
                 }
                 model.MatterContent = formT.MatterContent;
-                model.Sys_CreateTime = DateTime.Now;
-                model.Sys_Creater = CurrentUserId;
+                model.Sys_CreateTime = string.IsNullOrEmpty(KeyValue) ? DateTime.Now : model.Sys_CreateTime;
+                model.Sys_Creater = string.IsNullOrEmpty(KeyValue) ? CurrentUserId : model.Sys_Creater;
                 model.TKeyMatter_Flag = true;
                 model.TKeyMatter_ActiveFlag = true;
                 model.MatterType = formT.MatterType;
