@@ -300,6 +300,10 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 string guid = CommonHelper.GetGuid;
                 long fileSize = Filedata.ContentLength;
                 string fileExtension = System.IO.Path.GetExtension(Filedata.FileName);
+                if (CommonHelper.IsServerScript(fileExtension))
+                {
+                    return HttpNotFound();
+                }
                 string saveDir = DateTime.Now.ToString("yyyyMMdd");
                 string userid = "userid";
                 string fileUrl = string.Format("~/Upload/File/{0}/{1}/{2}{3}", userid, saveDir, guid, fileExtension);
