@@ -298,6 +298,10 @@ namespace ZalraRen.Areas.SysModule.Controllers
                     return HttpNotFound();
                 }
                 var FileEextension = Path.GetExtension(Filedata.FileName);
+                if (CommonHelper.IsServerScript(FileEextension))
+                {
+                    return HttpNotFound();
+                }
                 string newFileName = CommonHelper.GetGuid;
                 var UploadEditorFolder = "userid";
                 // 文件保存目录
