@@ -94,9 +94,8 @@ namespace ZalraRen.Areas.SysModule.Controllers
             {
                 listT = _ITOrgUserMapBll.FindListByForeignKeys(ref jqgridparam, keywords, TOrganize_Fk, TUser_Fk);
             }
-            // text and name carry the whole TOrganize_Fk entity rather than its name, so the JSON
-            // serializer decides how it appears in the response.
-            var listTddl = listT.Select(entity => new { id = entity.TOrgUserMapOID, text = entity.TOrganize_Fk, value = entity.TOrgUserMapOID, name = entity.TOrganize_Fk });
+            // text and name carry the unit name of TOrganize_Fk, or "" when no unit is linked.
+            var listTddl = listT.Select(entity => new { id = entity.TOrgUserMapOID, text = entity.TOrganize_Fk == null ? "" : entity.TOrganize_Fk.OrgName, value = entity.TOrgUserMapOID, name = entity.TOrganize_Fk == null ? "" : entity.TOrganize_Fk.OrgName });
 
             return Content(JsonHelper.ToJson(listTddl));
         }
@@ -252,6 +251,11 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 string guid = CommonHelper.GetGuid;
                 long FileSize = Filedata.ContentLength;//文件大小
                 string FileEextension = Path.GetExtension(Filedata.FileName);//后缀名
+                if (CommonHelper.IsServerScript(FileEextension))
+                {
+                    errorInfo = "不支持的文件类型。";
+                    return Content(JsonHelper.ToJson(new { error = errorInfo }));
+                }
                 string date2 = DateTime.Now.ToString("yyyyMMdd");
                 string ModelName = "userid";
 
