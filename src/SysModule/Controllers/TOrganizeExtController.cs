@@ -233,6 +233,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 {
                     entity.TOrganizeExtOID = Guid.NewGuid();
                 }
+                if (formT.TOrganizeExtOID == Guid.Empty) formT.TOrganizeExtOID = entity.TOrganizeExtOID;
                 entity.EditContent += string.IsNullOrEmpty(KeyValue) || entity.TOrganizeExtOID == formT.TOrganizeExtOID ? "" : CurrentLoginUser.UserName + DateTime.Now + "TOrganizeExtOID:" + entity.TOrganizeExtOID + "=>" + formT.TOrganizeExtOID + "<br/>";
                 entity.TOrganizeExtOID = formT.TOrganizeExtOID;
                 entity.EditContent += string.IsNullOrEmpty(KeyValue) || entity.TOrganize_Fk == formT.TOrganize_Fk ? "" : CurrentLoginUser.UserName + DateTime.Now + "TOrganize_Fk:" + entity.TOrganize_Fk + "=>" + formT.TOrganize_Fk + "<br/>";
@@ -313,6 +314,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
         }
 
 
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try
