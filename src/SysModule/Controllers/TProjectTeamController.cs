@@ -81,7 +81,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 {
                     model.PTId = Guid.NewGuid();
                 }
-                model.PTId = formT.PTId;
+                if (formT.PTId != Guid.Empty) model.PTId = formT.PTId;
                 model.Entity = formT.Entity;
                 model.EntityType = formT.EntityType;
                 model.Role = formT.Role;
