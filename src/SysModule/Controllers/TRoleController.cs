@@ -133,9 +133,9 @@ namespace ZalraRen.Areas.SysModule.Controllers
                           IDNOID = (entity.IDN == null) ? 0 : entity.IDN.TIDNOID,
                           IDNName = (entity.IDN == null) ? "" : entity.IDN.OrganizeName,
                           OrganizeOID = entity.OrganizeID,
-                          OrganizeName = _ITOrganizeBll.FindEntityByGet(entity.OrganizeID).OrgName,
+                          OrganizeName = entity.OrganizeID == Guid.Empty ? "" : _ITOrganizeBll.FindEntityByGet(entity.OrganizeID).OrgName,
                           CompanyOID = entity.CompanyID,
-                          CompanyName = _ITOrganizeBll.FindEntityByGet(entity.CompanyID).OrgName
+                          CompanyName = entity.CompanyID == Guid.Empty ? "" : _ITOrganizeBll.FindEntityByGet(entity.CompanyID).OrgName
                       };
             var JsonData = new
             {
@@ -338,7 +338,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 };
                 string strJson = JsonHelper.ToJson(expandoObject);
                 //name首字符大写，与表格列名对应
-                strJson = strJson.Insert(1, "\"" + TRole.PropertyNameTRoleName + "\":\"" + entity.TRoleName + "\",");
+                strJson = strJson.Insert(1, "\"" + TRole.PropertyNameTRoleName + "\":\"" + HttpUtility.JavaScriptStringEncode(entity.TRoleName) + "\",");
                 strJson = strJson.Insert(1, $"\"level\":{index},");
                 strJson = strJson.Insert(1, $"\"isLeaf\":{(ListData.Count(t => t.ParentId == entity.TRoleOID) == 0).ToString().ToLower()},");
                 strJson = strJson.Insert(1, "\"expanded\":true,");
@@ -971,6 +971,10 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 string guid = CommonHelper.GetGuid;
                 long fileSize = Filedata.ContentLength;
                 string fileExtension = Path.GetExtension(Filedata.FileName);
+                if (CommonHelper.IsServerScript(fileExtension))
+                {
+                    return HttpNotFound();
+                }
                 string localPart = DateTime.Now.ToString("yyyyMMdd");
                 string localPath = "userid";
                 string virtualPath = string.Format("~/Upload/File/{0}/{1}/{2}{3}", localPath, localPart, guid, fileExtension);
