@@ -95,7 +95,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
                           select new
                           {
                               Id = entity.TRoleModuleMapOID,
-                              Text = entity.TRole_Fk,
+                              Text = (entity.TRole_Fk == null) ? "" : entity.TRole_Fk.TRoleName,
                               TRoleModuleMapOID = entity.TRoleModuleMapOID,
                               TRole_Fk = entity.TRole_Fk,
                           };
@@ -171,7 +171,8 @@ namespace ZalraRen.Areas.SysModule.Controllers
                          "TRoleModuleMap_Flag:" + toUpdate.TRoleModuleMap_Flag + "=>" + formT.TRoleModuleMap_Flag +
                          "<br/>"
                        : "");
-                toUpdate.TRoleModuleMapOID = formT.TRoleModuleMapOID;
+                if (formT.TRoleModuleMapOID != Guid.Empty)
+                    toUpdate.TRoleModuleMapOID = formT.TRoleModuleMapOID;
                 toUpdate.TRoleModuleMap_Flag = formT.TRoleModuleMap_Flag;
                 if (!TModule_Fk.IsNullOrEmpty())
                 {
@@ -185,7 +186,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 }
                 else
                     toUpdate.TRole_Fk = null; JqGridParam jqListParam = new JqGridParam();
-                if (_ITRoleEntityMapBll.FindListByForeignKeys(ref jqListParam, null, TRole_Fk, TModule_Fk).Count > 0)
+                if (_ITRoleEntityMapBll.FindListByForeignKeys(ref jqListParam, null, TRole_Fk, TModule_Fk).Any(m => m.TRoleModuleMapOID != toUpdate.TRoleModuleMapOID))
                 {
                     JsonMessage jm = new JsonMessage();
                     jm.Success = false;
@@ -260,6 +261,10 @@ namespace ZalraRen.Areas.SysModule.Controllers
                     return HttpNotFound();
                 } string id = CommonHelper.GetGuid;
                 long size = Filedata.ContentLength; string extension = Path.GetExtension(Filedata.FileName);
+                if (CommonHelper.IsServerScript(extension))
+                {
+                    return Content("不允许上传该类型的文件。");
+                }
                 string dateFolder = DateTime.Now.ToString("yyyyMMdd");
                 string userId = "userid";
                 string newVirtualPath = string.Format("~/Upload/File/{0}/{1}/{2}{3}", userId, dateFolder, id, extension);
