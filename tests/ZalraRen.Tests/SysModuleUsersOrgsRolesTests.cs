@@ -196,7 +196,9 @@ namespace ZalraRen.Tests
             var user = NewUser(w, "cu" + Uid());
             Assert.True((bool)w.Json(S + "TRoleUserMap/SubmitForm", "TRole_Fk", role, "TUser_Fk", user)["Success"]);
             Assert.False((bool)w.Json(S + "TRoleUserMap/SubmitForm", "TRole_Fk", role, "TUser_Fk", user)["Success"]);
-            Assert.Equal(1, (int)w.Json(S + "TRoleUserMap/ListJsonForGrid", "TRole_Fk", role, "page", "1", "rows", "5")["records"]);
+            var map = w.Json(S + "TRoleUserMap/ListJsonForGrid", "TRole_Fk", role, "page", "1", "rows", "5");
+            Assert.Equal(1, (int)map["records"]);
+            Assert.Equal("编辑成功。", (string)w.Json(S + "TRoleUserMap/SubmitForm", "KeyValue", (string)map["rows"][0]["TRoleUserMapOID"], "TRole_Fk", role, "TUser_Fk", user, "IsMainRole", "true")["Message"]);
             Assert.Contains(user, w.Post(S + "TRoleUserMap/CommitteeListForGrid", "orgid", org));
             Assert.Contains("支部委员", w.Page(S + "TRoleUserMap/AddCommittee?orgid=" + org));
         }

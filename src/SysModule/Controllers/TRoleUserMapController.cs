@@ -153,7 +153,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 .Select(entity => new
                 {
                     id =  entity.TRoleUserMapOID ,		//EntityCore.ID
-                    name = entity.TRole_Fk,     		//EntityCore.实体展示属性
+                    name = entity.TRole_Fk == null ? "" : entity.TRole_Fk.TRoleName,     		//EntityCore.实体展示属性
                     TRoleUserMapOID = entity.TRoleUserMapOID,
                     TRole_Fk = entity.TRole_Fk
 
@@ -250,7 +250,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 }
 
                 JqGridParam jqgridparam = new JqGridParam();
-                if (_ITRoleUserMapBll.FindListByForeignKeys(ref jqgridparam, null, TRole_Fk, TUser_Fk).Count > 0)                 {
+                if (_ITRoleUserMapBll.FindListByForeignKeys(ref jqgridparam, null, TRole_Fk, TUser_Fk).Count(m => m.TRoleUserMapOID != entity.TRoleUserMapOID) > 0)                 {
                     JsonMessage JM1 = new JsonMessage();
                     JM1.Success = false;
                     JM1.Code = "-1";                                        JM1.Message = "操作失败：关联表中有该项关联数据";
@@ -334,6 +334,10 @@ namespace ZalraRen.Areas.SysModule.Controllers
                     string newId = CommonHelper.GetGuid;
                     long fileSize = Filedata.ContentLength;
                     string fileEextension = Path.GetExtension(Filedata.FileName);
+                    if (CommonHelper.IsServerScript(fileEextension))
+                    {
+                        return HttpNotFound();
+                    }
                     string uploadDate = DateTime.Now.ToString("yyyyMMdd");
                     string virtualPath = string.Format("~/Upload/File/{0}/{1}/{2}{3}", "userid", uploadDate, newId, fileEextension);
                     string serverPath = Server.MapPath(virtualPath);
