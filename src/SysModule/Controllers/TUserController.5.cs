@@ -272,7 +272,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
                     entity.UserCode = formT.UserCode;
                     entity.DomainName = formT.DomainName;
                     entity.Account = formT.Account;
-                    entity.Password = FormsAuthentication.HashPasswordForStoringInConfigFile("123456", "MD5");
+                    entity.Password = FormsAuthentication.HashPasswordForStoringInConfigFile(ConfigHelper.AppSettings("InitialPassword"), "MD5");
                     entity.CompanyID = CurrentLoginUser.CompanyID;
                     entity.IDN = CurrentLoginUser.IDN;
                     entity.Sys_CreaterId = CurrentUserId;
@@ -450,6 +450,10 @@ namespace ZalraRen.Areas.SysModule.Controllers
                     // 获取文件大小
                     long fileSize = Filedata.ContentLength;
                     string fileEextension = System.IO.Path.GetExtension(Filedata.FileName);
+                    if (CommonHelper.IsServerScript(fileEextension))
+                    {
+                        return Content("不允许上传该类型的文件。");
+                    }
                     string newFileName = System.DateTime.Now.ToString("yyyyMMdd");
                     var userid = "userid";
                     // 文件上传后的保存路径
