@@ -556,15 +556,13 @@ namespace ZalraRen.Areas.SysModule.Controllers
             TUser CurrentUser = new TUser();
             CurrentUser = _ITUserBll.FindEntityByGet(Guid.Parse("0007eb08-0000-0000-0000-00007421ad45"));
             byte[] bytfile = CheckSignImg.AddTextOnPng(CurrentUser.TUserOID.ToString(), CurrentUser.Signature);
-            CurrentUser.Signature = bytfile;
-            _ITUserBll.SaveOrUpdate(CurrentUser);
 
             string serverpath = Server.MapPath("~/Resource/test.png");
             if (!System.IO.File.Exists(serverpath))
             {
                 FileStream fs = System.IO.File.Create(serverpath);
                 BinaryWriter w = new BinaryWriter(fs);
-                w.Write(CurrentUser.Signature, 0, CurrentUser.Signature.Length);
+                w.Write(bytfile, 0, bytfile.Length);
                 fs.Close();
                 w.Close();
             }
@@ -623,7 +621,13 @@ namespace ZalraRen.Areas.SysModule.Controllers
             {
                 //获取选中的用户编号
                 string userId = Request.Form["userId"];
-                TUser user = _ITUserBll.LoadFromId(Guid.Parse(userId));
+                Guid userGuid = Guid.Parse(userId);
+                if (userGuid != CurrentUserId)
+                {
+                    JsonMessage denyMsg = new JsonMessage { Success = false, Code = "-1", Message = "操作失败：只能修改本人信息" };
+                    return Content(denyMsg.ToString());
+                }
+                TUser user = _ITUserBll.LoadFromId(userGuid);
                 user.Gender = Request.Form["gender"];
                 user.Peoples = Request.Form["peoples"];
                 user.NativePlace = Request.Form["nativePlace"];
