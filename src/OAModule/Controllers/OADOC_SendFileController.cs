@@ -104,7 +104,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
         public ActionResult EntityJson(string KeyValue)
         {
             OADOC_SendFile OADOC_SendFileEntity = new OADOC_SendFile();
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 OADOC_SendFileEntity = _IOADOC_SendFileBll.LoadFromId(Guid.Parse(KeyValue));
             }

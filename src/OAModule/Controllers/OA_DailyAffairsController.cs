@@ -262,7 +262,7 @@ public IOA_DailyAffairsBll _IOA_DailyAffairsBll { get; set; }
     {
 
         OA_DailyAffairs oEntity = null;
-        if (KeyValue != "")
+        if (!string.IsNullOrEmpty(KeyValue))
         {
             oEntity = _IOA_DailyAffairsBll.LoadFromId(Guid.Parse(KeyValue));
 
@@ -321,7 +321,7 @@ public IOA_DailyAffairsBll _IOA_DailyAffairsBll { get; set; }
     public ActionResult EntityJsonForCheck(string KeyValue)
     {
         OA_DailyAffairs oEntity = null;
-        if (KeyValue != "")
+        if (!string.IsNullOrEmpty(KeyValue))
         {
             oEntity = _IOA_DailyAffairsBll.LoadFromId(Guid.Parse(KeyValue));
 

@@ -313,7 +313,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
         {
             OA_OfficialReceptions entity = null;
             #region 构建json数据,适应easyui插件
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 entity = _IOA_OfficialReceptionsBll.LoadFromId(Guid.Parse(KeyValue));
             }
@@ -361,7 +361,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
         {
             OA_OfficialReceptions entity = null;
             #region 构建json数据,适应easyui插件
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 entity = _IOA_OfficialReceptionsBll.LoadFromId(Guid.Parse(KeyValue));
             }

@@ -95,7 +95,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
 		public ActionResult EntityJson(string KeyValue)
         {
             PAssessMentDetail entity = null;
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 entity = _IPAssessMentDetailBll.LoadFromId(Guid.Parse(KeyValue));
             }

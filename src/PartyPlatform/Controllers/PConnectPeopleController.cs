@@ -303,7 +303,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         public ActionResult EntityJson(string KeyValue)
         {
             PConnectPeople pConnectPeople = null;
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 pConnectPeople = _IPConnectPeopleBll.LoadFromId(Guid.Parse(KeyValue));
             }
@@ -358,7 +358,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         {
             PConnectPeople pConnectPeople = null;
             IList<PConnectPeopleContent> pConnectPeopleContentList = new List<PConnectPeopleContent>();
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 pConnectPeople = _IPConnectPeopleBll.LoadFromId(Guid.Parse(KeyValue));
                 string[] property = new string[] { PConnectPeopleContent.PropertyNamePConnectPeople_FK };

@@ -351,7 +351,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         public ActionResult EntityJsonForPrint(string KeyValue)
         {
             PConversation formT = null;
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 formT = _IPConversationBll.LoadFromId(Guid.Parse(KeyValue));
             }

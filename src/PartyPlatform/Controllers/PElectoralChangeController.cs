@@ -178,7 +178,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         {
             var entity = new PElectoralChange();
 
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 entity = _IPElectoralChangeBll.LoadFromId(Guid.Parse(KeyValue));
             }

@@ -176,7 +176,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         public ActionResult EntityJson(string KeyValue)
         {
             PInnovationStudio obj = null;
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 obj = _IPInnovationStudioBll.LoadFromId(Guid.Parse(KeyValue));
             }

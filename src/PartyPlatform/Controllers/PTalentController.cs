@@ -245,7 +245,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         {
            
             PTalent entity = null;
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 entity = _IPTalentBll.LoadFromId(Guid.Parse(KeyValue));
             }

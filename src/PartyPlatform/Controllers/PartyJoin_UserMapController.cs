@@ -211,7 +211,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
 		public ActionResult EntityJson(string KeyValue)
         {
             PartyJoin_UserMap entity = null;
-            if (KeyValue != "")
+            if (!string.IsNullOrEmpty(KeyValue))
             {
                 entity = _IPartyJoin_UserMapBll.LoadFromId(Guid.Parse(KeyValue));
             }
