@@ -105,6 +105,8 @@ namespace ZalraRen.Tests
             Assert.Equal("删除成功。", (string)admin.Json("/OAModule/LeaveApply/Delete", "KeyValues", other)["Message"]);
 
             string title = "请假" + id, proc = Start(admin, id, Leave, title, "LeaveApply_Wor1");
+            Assert.Equal("编辑成功。", (string)admin.Json("/OAModule/LeaveApply/SubmitForm", "KeyValue", id, "ApplyOrgID", Root, "PersonType", "1", "LeaveType", "1",
+                "PlanStartDate", "2030-03-04", "PlanFinishDate", "2030-03-05", "ApplyReason", reason)["Message"]);
             Assert.Equal(2, (int)admin.Json("/SysModule/WorkFlow/CalcuLeaveDaytime", "procInstId", proc, "entityId", id)["days"]);
             Assert.Equal("success", (string)admin.Json("/OAModule/LeaveApply/SaveLeaveDaytime", "KeyValue", id, "RealDaytime", "2")["Message"]);
             var dept = As("wfdept");

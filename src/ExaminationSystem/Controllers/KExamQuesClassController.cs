@@ -274,7 +274,7 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
                             entity.OrderNo
                 };
                 string strJson = JsonHelper.ToJson(item);
-                strJson = strJson.Insert(1, "\"" + KExamQuesClass.PropertyNameQuesClassName + "\":\"" + entity.QuesClassName + "\",");
+                strJson = strJson.Insert(1, "\"" + KExamQuesClass.PropertyNameQuesClassName + "\":\"" + HttpUtility.JavaScriptStringEncode(entity.QuesClassName) + "\",");
                 strJson = strJson.Insert(1, "\"level\":" + index + ",");
                 strJson = strJson.Insert(1, "\"isLeaf\":" + (ListData.Count(t => t.ParentId == entity.QuesClassId) == 0).ToString().ToLower() + ",");
                 strJson = strJson.Insert(1, "\"expanded\":true,");

@@ -540,11 +540,19 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
 
                 _Entity.CompanyID = formT.CompanyID;
                 _Entity.Status = formT.Status;
-                _Entity.IDN = this.CurrentLoginUser.IDN;
-                _Entity.StartFlowFlag = false;
-                _Entity.IsFlowEnd = false;
-                _Entity.Sys_CreateTime = System.DateTime.Now;
-                _Entity.Sys_Creater = this.CurrentUserId;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    _Entity.IDN = this.CurrentLoginUser.IDN;
+                    _Entity.StartFlowFlag = false;
+                    _Entity.IsFlowEnd = false;
+                    _Entity.Sys_CreateTime = System.DateTime.Now;
+                    _Entity.Sys_Creater = this.CurrentUserId;
+                }
+                else
+                {
+                    _Entity.EditDate = System.DateTime.Now;
+                    _Entity.EditUserId = this.CurrentUserId;
+                }
                 _Entity.Backup1 = formT.Backup1;
                 _Entity.Backup2 = formT.Backup2;
                 _Entity.Backup3 = formT.Backup3;
@@ -633,11 +641,19 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
 
                 _Entity.CompanyID = formT.CompanyID;
                 _Entity.Status = formT.Status;
-                _Entity.IDN = this.CurrentLoginUser.IDN;
-                _Entity.StartFlowFlag = false;
-                _Entity.IsFlowEnd = false;
-                _Entity.Sys_CreateTime = System.DateTime.Now;
-                _Entity.Sys_Creater = this.CurrentUserId;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    _Entity.IDN = this.CurrentLoginUser.IDN;
+                    _Entity.StartFlowFlag = false;
+                    _Entity.IsFlowEnd = false;
+                    _Entity.Sys_CreateTime = System.DateTime.Now;
+                    _Entity.Sys_Creater = this.CurrentUserId;
+                }
+                else
+                {
+                    _Entity.EditDate = System.DateTime.Now;
+                    _Entity.EditUserId = this.CurrentUserId;
+                }
                 _Entity.Backup1 = formT.Backup1;
                 _Entity.Backup2 = formT.Backup2;
                 _Entity.Backup3 = formT.Backup3;

@@ -685,11 +685,13 @@ namespace ZalraRen.Areas.OAModule.Controllers
                 info.LeaveOrgID = formT.ApplyOrgID;
                 info.LeaveOrgName = info.ApplyOrgName;
 
-                info.IDN = CurrentLoginUser.IDN;
-                info.StartFlowFlag = false;
-                info.IsFlowEnd = false;
-                info.Sys_CreateTime = DateTime.Now;
-                info.Sys_Creater = CurrentUserId;
+                //编辑时(已存的请假单)保留原申请人单位、流程状态与创建人、创建时间
+                LeaveApply stored = _ILeaveApplyBll.LoadFromId(info.LeaveApplyOID);
+                info.IDN = stored == null ? CurrentLoginUser.IDN : stored.IDN;
+                info.StartFlowFlag = stored == null ? false : stored.StartFlowFlag;
+                info.IsFlowEnd = stored == null ? false : stored.IsFlowEnd;
+                info.Sys_CreateTime = stored == null ? DateTime.Now : stored.Sys_CreateTime;
+                info.Sys_Creater = stored == null ? CurrentUserId : stored.Sys_Creater;
                 info.LeaveApply_Flag = true;
                 info.LeaveApply_ActiveFlag = true;
                 info.IsTemp = false;
@@ -746,11 +748,13 @@ namespace ZalraRen.Areas.OAModule.Controllers
                 info.LeaveOrgID = formT.ApplyOrgID;
                 info.ApplyOrgName = _ITOrganizeBll.FindEntityByGet(formT.ApplyOrgID).OrgName;
                 info.LeaveOrgName = info.ApplyOrgName;
-                info.IDN = CurrentLoginUser.IDN;   
-                info.StartFlowFlag = false;
-                info.IsFlowEnd = false;
-                info.Sys_CreateTime =DateTime.Now;
-                info.Sys_Creater = CurrentUserId;
+                //编辑时(已存的请假单)保留原申请人单位、流程状态与创建人、创建时间
+                LeaveApply stored = _ILeaveApplyBll.LoadFromId(info.LeaveApplyOID);
+                info.IDN = stored == null ? CurrentLoginUser.IDN : stored.IDN;
+                info.StartFlowFlag = stored == null ? false : stored.StartFlowFlag;
+                info.IsFlowEnd = stored == null ? false : stored.IsFlowEnd;
+                info.Sys_CreateTime = stored == null ? DateTime.Now : stored.Sys_CreateTime;
+                info.Sys_Creater = stored == null ? CurrentUserId : stored.Sys_Creater;
                 info.LeaveApply_Flag = true;
                 info.LeaveApply_ActiveFlag = true;
                 info.IsTemp = false;

@@ -220,11 +220,14 @@ namespace ZalraRen.Areas.OAModule.Controllers
 
 
 
-                model.IDN = CurrentLoginUser.IDN;
                 model.OARecUnit_Flag = true;
                 model.OARecUnit_ActiveFlag = true;
-                model.Sys_Creater = CurrentUserId;
-                model.Sys_CreateTime = DateTime.Now;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    model.IDN = CurrentLoginUser.IDN;
+                    model.Sys_Creater = CurrentUserId;
+                    model.Sys_CreateTime = DateTime.Now;
+                }
 
 
                 _IOARecUnitBll.SaveOrUpdate(model);

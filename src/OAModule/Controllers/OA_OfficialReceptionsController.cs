@@ -475,13 +475,16 @@ namespace ZalraRen.Areas.OAModule.Controllers
                 entity.ReceptionStandard = formT.ReceptionStandard;
                 entity.EstimatedCost = formT.EstimatedCost;
                 entity.ActualCost = formT.ActualCost;
-                entity.IDN = this.CurrentLoginUser.IDN;
                 entity.Status = formT.Status;
-                entity.StartFlowFlag = false;
                 entity.IsHandled = formT.IsHandled;
-                entity.Sys_CreateTime = System.DateTime.Now;
-                entity.Sys_Creater = this.CurrentUserId;
-                entity.IsFlowEnd = false;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    entity.IDN = this.CurrentLoginUser.IDN;
+                    entity.StartFlowFlag = false;
+                    entity.Sys_CreateTime = System.DateTime.Now;
+                    entity.Sys_Creater = this.CurrentUserId;
+                    entity.IsFlowEnd = false;
+                }
                 entity.OA_OfficialReceptions_Flag = true;
                 entity.OA_OfficialReceptions_ActiveFlag = true;
                 #endregion

@@ -176,11 +176,19 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 entity.AssComment = formT.AssComment;
                 entity.RequireComment = formT.RequireComment;
                 entity.Status = formT.Status;
-                entity.IDN =CurrentLoginUser.IDN;
-                entity.StartFlowFlag = false;
-                entity.IsFlowEnd = false;
-                entity.Sys_CreateTime =DateTime.Now;
-                entity.Sys_Creater = CurrentUserId;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    entity.IDN =CurrentLoginUser.IDN;
+                    entity.StartFlowFlag = false;
+                    entity.IsFlowEnd = false;
+                    entity.Sys_CreateTime =DateTime.Now;
+                    entity.Sys_Creater = CurrentUserId;
+                }
+                else
+                {
+                    entity.EditDate = DateTime.Now;
+                    entity.EditUserId = CurrentUserId;
+                }
                 if (!AssGroup_FK.IsNullOrEmpty())
                 {
                     entity.AssGroup_FK = _IPAssessGroupBll.LoadFromId(AssGroup_FK);
@@ -233,9 +241,17 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 entity.AssScore = formT.AssScore;
                 entity.AssComment = formT.AssComment;
                 entity.RequireComment = formT.RequireComment;
-                entity.IDN = CurrentLoginUser.IDN;
-                entity.Sys_CreateTime = DateTime.Now;
-                entity.Sys_Creater = CurrentUserId;
+                if (IEntity.Count == 0)
+                {
+                    entity.IDN = CurrentLoginUser.IDN;
+                    entity.Sys_CreateTime = DateTime.Now;
+                    entity.Sys_Creater = CurrentUserId;
+                }
+                else
+                {
+                    entity.EditDate = DateTime.Now;
+                    entity.EditUserId = CurrentUserId;
+                }
                 if (!AssGroup_FK.IsNullOrEmpty())
                 {
                     entity.AssGroup_FK = _IPAssessGroupBll.LoadFromId(Guid.Parse(AssGroup_FK));

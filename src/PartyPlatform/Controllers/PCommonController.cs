@@ -271,7 +271,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                             else
                             {
                                 syn = list.First();
-                                if (!syn.IsPassed.Value)
+                                if (syn.IsPassed != true)
                                 {
                                     syn = list.First();
                                     syn.ArticleCategoryID = string.IsNullOrEmpty(ArticleCategoryID) ? Guid.Empty : Guid.Parse(ArticleCategoryID);
@@ -352,7 +352,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                         foreach (string k in keyValueS)
                         {
                             syn = _IPSyncWebSiteArticleTempBll.LoadFromId(Guid.Parse(k));
-                            if (!syn.IsPassed.Value)
+                            if (syn.IsPassed != true)
                             {
                                 string filePath = _djWebFilePath;
                                 string serverRoot = Server.MapPath("~/");

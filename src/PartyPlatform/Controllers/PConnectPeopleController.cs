@@ -444,16 +444,18 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 pConnectPeopleEntity.Score = formT.Score;
                 pConnectPeopleEntity.RealScore = formT.RealScore;
                 pConnectPeopleEntity.Status = formT.Status;
-                pConnectPeopleEntity.IDN = CurrentLoginUser.IDN;
-                pConnectPeopleEntity.StartFlowFlag = false;
-                pConnectPeopleEntity.IsFlowEnd = false;
+                //编辑已存的记录时保留原单位、流程状态与创建人、创建时间
+                PConnectPeople stored = _IPConnectPeopleBll.LoadFromId(pConnectPeopleEntity.PConnectPeopleOID);
+                pConnectPeopleEntity.IDN = stored == null ? CurrentLoginUser.IDN : stored.IDN;
+                pConnectPeopleEntity.StartFlowFlag = stored == null ? false : stored.StartFlowFlag;
+                pConnectPeopleEntity.IsFlowEnd = stored == null ? false : stored.IsFlowEnd;
                 pConnectPeopleEntity.Backup1 = formT.Backup1;
                 pConnectPeopleEntity.Backup2 = formT.Backup2;
                 pConnectPeopleEntity.Backup3 = formT.Backup3;
                 pConnectPeopleEntity.Backup4 = formT.Backup4;
                 pConnectPeopleEntity.Backup5 = formT.Backup5;
-                pConnectPeopleEntity.Sys_CreateTime = DateTime.Now;
-                pConnectPeopleEntity.Sys_Creater = CurrentUserId;
+                pConnectPeopleEntity.Sys_CreateTime = stored == null ? DateTime.Now : stored.Sys_CreateTime;
+                pConnectPeopleEntity.Sys_Creater = stored == null ? CurrentUserId : stored.Sys_Creater;
                 _IPConnectPeopleBll.SaveOrUpdate(pConnectPeopleEntity);
                 JsonMessage jmsg = new JsonMessage { Success = true, Code = "1", Message = msg };
                 return Content(jmsg.ToString());
@@ -473,8 +475,10 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 PConnectPeople pConnectPeopleEntity = new PConnectPeople();
                 string msg = KeyValue == "" ? "新增成功。" : "编辑成功。";
                 pConnectPeopleEntity.PConnectPeopleOID = Guid.Parse(KeyValue);
-                pConnectPeopleEntity.Sys_CreateTime = DateTime.Now;
-                pConnectPeopleEntity.Sys_Creater = CurrentUserId;
+                //编辑已存的记录时保留原单位、流程状态与创建人、创建时间
+                PConnectPeople stored = _IPConnectPeopleBll.LoadFromId(pConnectPeopleEntity.PConnectPeopleOID);
+                pConnectPeopleEntity.Sys_CreateTime = stored == null ? DateTime.Now : stored.Sys_CreateTime;
+                pConnectPeopleEntity.Sys_Creater = stored == null ? CurrentUserId : stored.Sys_Creater;
                 pConnectPeopleEntity.PConnectPeopleTheme = formT.PConnectPeopleTheme;
                 pConnectPeopleEntity.ConnectUserName = formT.ConnecUserID != Guid.Empty ? _ITUserBll.FindEntityByGet(formT.ConnecUserID).UserName : "";
                 pConnectPeopleEntity.ConnecUserID = formT.ConnecUserID;
@@ -492,9 +496,9 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 pConnectPeopleEntity.Score = formT.Score;
                 pConnectPeopleEntity.RealScore = formT.RealScore;
                 pConnectPeopleEntity.Status = formT.Status;
-                pConnectPeopleEntity.IDN = CurrentLoginUser.IDN;
-                pConnectPeopleEntity.StartFlowFlag = false;
-                pConnectPeopleEntity.IsFlowEnd = false;
+                pConnectPeopleEntity.IDN = stored == null ? CurrentLoginUser.IDN : stored.IDN;
+                pConnectPeopleEntity.StartFlowFlag = stored == null ? false : stored.StartFlowFlag;
+                pConnectPeopleEntity.IsFlowEnd = stored == null ? false : stored.IsFlowEnd;
                 pConnectPeopleEntity.Backup1 = formT.Backup1;
                 pConnectPeopleEntity.Backup2 = formT.Backup2;
                 pConnectPeopleEntity.Backup3 = formT.Backup3;

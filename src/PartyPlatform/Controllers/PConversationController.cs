@@ -488,8 +488,10 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
             {
                 PConversation ct = new PConversation();
                 ct.PConversationOID = formT.PConversationOID;
-                ct.Sys_CreateTime = DateTime.Now;
-                ct.Sys_Creater = CurrentUserId;
+                //编辑已存的记录时保留原单位、流程状态与创建人、创建时间
+                PConversation stored = _IPConversationBll.LoadFromId(ct.PConversationOID);
+                ct.Sys_CreateTime = stored == null ? DateTime.Now : stored.Sys_CreateTime;
+                ct.Sys_Creater = stored == null ? CurrentUserId : stored.Sys_Creater;
                 ct.TalkerUserName = formT.TalkerUserID == Guid.Empty ? "" : _ITUserBll.FindEntityByGet(formT.TalkerUserID).UserName;
                 ct.TalkerUserID = formT.TalkerUserID;
                 ct.TalkedUserName = formT.TalkedUserID == Guid.Empty ? "" : _ITUserBll.FindEntityByGet(formT.TalkedUserID).UserName;
@@ -505,9 +507,9 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 ct.PartyBranchName = CurrentLoginUser.PartyBranchName;//党支部名称
                 ct.CompanyID = CurrentLoginUser.CompanyID;
                 ct.Status = formT.Status;
-                ct.IDN = CurrentLoginUser.IDN;
-                ct.StartFlowFlag = false;
-                ct.IsFlowEnd = false;
+                ct.IDN = stored == null ? CurrentLoginUser.IDN : stored.IDN;
+                ct.StartFlowFlag = stored == null ? false : stored.StartFlowFlag;
+                ct.IsFlowEnd = stored == null ? false : stored.IsFlowEnd;
                 ct.Backup1 = formT.Backup1;
                 ct.Backup2 = formT.Backup2;
                 ct.Backup3 = formT.Backup3;
@@ -630,11 +632,13 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 formNewT.PartyBranchID = CurrentLoginUser.PartyBranch_FK;//党支部ID
                 formNewT.PartyBranchName = CurrentLoginUser.PartyBranchName;//党支部名称
                 formNewT.Status = formT.Status;
-                formNewT.IDN = CurrentLoginUser.IDN;
-                formNewT.StartFlowFlag = false;
-                formNewT.IsFlowEnd = false;
-                formNewT.Sys_CreateTime = DateTime.Now;
-                formNewT.Sys_Creater = CurrentUserId;
+                //编辑已存的记录时保留原单位、流程状态与创建人、创建时间
+                PConversation stored = _IPConversationBll.LoadFromId(formNewT.PConversationOID);
+                formNewT.IDN = stored == null ? CurrentLoginUser.IDN : stored.IDN;
+                formNewT.StartFlowFlag = stored == null ? false : stored.StartFlowFlag;
+                formNewT.IsFlowEnd = stored == null ? false : stored.IsFlowEnd;
+                formNewT.Sys_CreateTime = stored == null ? DateTime.Now : stored.Sys_CreateTime;
+                formNewT.Sys_Creater = stored == null ? CurrentUserId : stored.Sys_Creater;
 
                 formNewT.Backup1 = formT.Backup1;
                 formNewT.Backup2 = formT.Backup2;

@@ -261,14 +261,22 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                     entity.Status = formT.Status;
                     
                 
-                entity.IDN = CurrentLoginUser.IDN;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    entity.IDN = CurrentLoginUser.IDN;
 
-                entity.StartFlowFlag = false;
+                    entity.StartFlowFlag = false;
 
-                entity.IsFlowEnd = false;
+                    entity.IsFlowEnd = false;
 
-                entity.Sys_CreateTime = DateTime.Now;
-                entity.Sys_Creater = CurrentUserId;
+                    entity.Sys_CreateTime = DateTime.Now;
+                    entity.Sys_Creater = CurrentUserId;
+                }
+                else
+                {
+                    entity.EditDate = DateTime.Now;
+                    entity.EditUserId = CurrentUserId;
+                }
                     entity.Backup1 = formT.Backup1;
                     
                     entity.Backup2 = formT.Backup2;

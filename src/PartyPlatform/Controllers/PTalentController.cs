@@ -336,11 +336,19 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
 				entity.JobStatus = formT.JobStatus; 
 				entity.CompanyID = formT.CompanyID;
 				entity.Status = formT.Status;
-				entity.IDN = CurrentLoginUser.IDN ;
-				entity.StartFlowFlag = false;
-				entity.IsFlowEnd = false;
-				entity.Sys_CreateTime = DateTime.Now;
-				entity.Sys_Creater = CurrentUserId;
+				if (string.IsNullOrEmpty(KeyValue))
+				{
+					entity.IDN = CurrentLoginUser.IDN ;
+					entity.StartFlowFlag = false;
+					entity.IsFlowEnd = false;
+					entity.Sys_CreateTime = DateTime.Now;
+					entity.Sys_Creater = CurrentUserId;
+				}
+				else
+				{
+					entity.EditDate = DateTime.Now;
+					entity.EditUserId = CurrentUserId;
+				}
 				entity.Backup1 = formT.Backup1; 
 				entity.Backup2 = formT.Backup2; 
 				entity.Backup3 = formT.Backup3; 

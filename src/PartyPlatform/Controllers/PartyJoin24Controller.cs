@@ -219,9 +219,17 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 entity.DeveloperName = formT.DeveloperName;
                 entity.IsFinished = formT.IsFinished;
                 entity.FinishTime = formT.FinishTime;
-                entity.IDN = CurrentLoginUser.IDN; 
-                entity.Sys_CreateTime = DateTime.Now;
-                entity.Sys_Creater = CurrentUserId;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    entity.IDN = CurrentLoginUser.IDN; 
+                    entity.Sys_CreateTime = DateTime.Now;
+                    entity.Sys_Creater = CurrentUserId;
+                }
+                else
+                {
+                    entity.EditDate = DateTime.Now;
+                    entity.EditUserId = CurrentUserId;
+                }
                 entity.Backup1 = formT.Backup1;
                 entity.Backup2 = formT.Backup2;
                 entity.Backup3 = formT.Backup3;

@@ -287,9 +287,17 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 entity.PartyJoin25Content = formT.PartyJoin25Content;
                 entity.IsFinished = formT.IsFinished;
                 entity.FinishTime = formT.FinishTime;
-                entity.IDN = CurrentLoginUser.IDN;
-                entity.Sys_CreateTime = DateTime.Now;
-                entity.Sys_Creater = this.CurrentUserId;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    entity.IDN = CurrentLoginUser.IDN;
+                    entity.Sys_CreateTime = DateTime.Now;
+                    entity.Sys_Creater = this.CurrentUserId;
+                }
+                else
+                {
+                    entity.EditDate = DateTime.Now;
+                    entity.EditUserId = this.CurrentUserId;
+                }
                 entity.Backup1 = formT.Backup1;
                 entity.Backup2 = formT.Backup2;
                 entity.Backup3 = formT.Backup3;

@@ -272,12 +272,20 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                     
 
                 }
-                entity. PJ_UserMapId=formT.PJ_UserMapId; 
+                if (formT.PJ_UserMapId != Guid.Empty) entity. PJ_UserMapId=formT.PJ_UserMapId; 
                 entity. UserId=formT.UserId; 
                 entity. Status=formT.Status; 
                 entity. FinishTime=formT.FinishTime; 
-                entity.Sys_CreateTime=DateTime.Now;
-                entity.Sys_Creater=CurrentUserId;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    entity.Sys_CreateTime=DateTime.Now;
+                    entity.Sys_Creater=CurrentUserId;
+                }
+                else
+                {
+                    entity.EditDate=DateTime.Now;
+                    entity.EditUserId=CurrentUserId;
+                }
                 entity.Backup1=formT.Backup1; 
                 entity.Backup2=formT.Backup2; 
                 entity.Backup3=formT.Backup3; 

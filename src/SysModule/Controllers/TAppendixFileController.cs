@@ -181,7 +181,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 {
                     entity.TAppendixFileOID = Guid.NewGuid();
                 }
-                entity.TAppendixFileOID = formT.TAppendixFileOID;
+                if (formT.TAppendixFileOID != Guid.Empty) entity.TAppendixFileOID = formT.TAppendixFileOID;
                 entity.AppendixFileName = formT.AppendixFileName;
                 entity.Entity = formT.Entity;
                 entity.EntityType = formT.EntityType;

@@ -298,8 +298,16 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 TOrganize.CompanyID = formT.CompanyID;
                 TOrganize.TOrganize_Flag = true;
                 TOrganize.TOrganize_ActiveFlag = true;
-                TOrganize.CreateTime = DateTime.Now;
-                TOrganize.CreateUserId = CurrentUserId;
+                if (string.IsNullOrEmpty(KeyValue))
+                {
+                    TOrganize.CreateTime = DateTime.Now;
+                    TOrganize.CreateUserId = CurrentUserId;
+                }
+                else
+                {
+                    TOrganize.EditDate = DateTime.Now;
+                    TOrganize.EditUserId = CurrentUserId;
+                }
                 TOrganize.IsTemp = false;
                 TOrganize.IsValid = true;
                 TOrganize.Enable = true;
@@ -378,10 +386,8 @@ namespace ZalraRen.Areas.SysModule.Controllers
                     TOrganizeExt.SubjectNO = string.IsNullOrEmpty(formT2.SubjectNO) ? "" : formT2.SubjectNO;
                     TOrganizeExt.CreditClass = string.IsNullOrEmpty(formT2.CreditClass) ? "" : formT2.CreditClass;
                     TOrganizeExt.CreditMax = string.IsNullOrEmpty(formT2.BankAccountNO) ? 0M : formT2.BankAccountNO.ToDecimal();
-                    TOrganizeExt.Sys_Creater = CurrentUserId;
-                    TOrganizeExt.Sys_CreateTime = DateTime.Now;
-                    TOrganizeExt.CreateTime = DateTime.Now;
-                    TOrganizeExt.CreateUserId = CurrentUserId;
+                    TOrganizeExt.EditDate = DateTime.Now;
+                    TOrganizeExt.EditUserId = CurrentUserId;
                     TOrganizeExt.IsTemp = false;
                     TOrganizeExt.IsValid = true;
                     _ITOrganizeExtBll.SaveOrUpdate(TOrganizeExt);
@@ -774,7 +780,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
                     IDNName = entity.IDN != null ? entity.IDN.OrganizeName : ""
                 };
                 var strJson = JsonHelper.ToJson(JsonData);
-                strJson = strJson.Insert(1, "\"" + TOrganize.PropertyNameOrgName + "\":\"" + entity.OrgName + "\",");
+                strJson = strJson.Insert(1, "\"" + TOrganize.PropertyNameOrgName + "\":\"" + HttpUtility.JavaScriptStringEncode(entity.OrgName) + "\",");
                 strJson = strJson.Insert(1, "\"level\":" + index + ",");
                 strJson = strJson.Insert(1, "\"isLeaf\":" + (ListData.Count(t => t.ParentId == entity.TOrganizeOID)==0).ToString().ToLower() + ",");
                 strJson = strJson.Insert(1, "\"expanded\":true,");

@@ -114,7 +114,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
 
 
                 entity.EditContent += (!string.IsNullOrEmpty(KeyValue) && entity.TUserExtOID != formT.TUserExtOID ? CurrentLoginUser.UserName + DateTime.Now.ToString() + "TUserExtOID:" + entity.TUserExtOID + "=>" + formT.TUserExtOID + "<br/>" : "");
-entity.TUserExtOID = formT.TUserExtOID;entity.EditContent += (!string.IsNullOrEmpty(KeyValue) && entity.Welraro_User_Fk != formT.Welraro_User_Fk ? CurrentLoginUser.UserName + DateTime.Now.ToString() + "Welraro_User_Fk:" + entity.Welraro_User_Fk + "=>" + formT.Welraro_User_Fk + "<br/>" : "");
+if (formT.TUserExtOID != Guid.Empty) entity.TUserExtOID = formT.TUserExtOID;entity.EditContent += (!string.IsNullOrEmpty(KeyValue) && entity.Welraro_User_Fk != formT.Welraro_User_Fk ? CurrentLoginUser.UserName + DateTime.Now.ToString() + "Welraro_User_Fk:" + entity.Welraro_User_Fk + "=>" + formT.Welraro_User_Fk + "<br/>" : "");
 entity.Welraro_User_Fk = formT.Welraro_User_Fk;entity.EditContent += (!string.IsNullOrEmpty(KeyValue) && entity.Telephone != formT.Telephone ? CurrentLoginUser.UserName + DateTime.Now.ToString() + "Telephone:" + entity.Telephone + "=>" + formT.Telephone + "<br/>" : "");
 entity.Telephone = formT.Telephone;
 
