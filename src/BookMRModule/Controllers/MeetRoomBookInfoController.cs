@@ -471,6 +471,7 @@ namespace ZalraRen.Areas.BookMRModule.Controllers
         /// </summary>
         /// <param name="KeyValues">MeetRoomBookInfo实体对象的id</param>
         /// <returns>返回删除状态Json结果</returns>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {   
             try

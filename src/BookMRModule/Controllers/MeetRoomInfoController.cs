@@ -244,6 +244,7 @@ namespace ZalraRen.Areas.BookMRModule.Controllers
             }
         }
 
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

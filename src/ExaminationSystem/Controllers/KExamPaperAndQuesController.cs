@@ -167,6 +167,7 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
         #endregion
 
         #region 删除记录
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

@@ -325,6 +325,7 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
             return Content(JsonConvert.SerializeObject(new { title, department, avgs, min, max, count }));
         }
 
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
 			try {

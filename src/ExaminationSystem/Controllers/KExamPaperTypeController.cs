@@ -143,6 +143,7 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
             }
         }
 
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

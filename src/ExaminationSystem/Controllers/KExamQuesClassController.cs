@@ -105,6 +105,7 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
         /// 删除方法
         /// </summary>
         /// <param name="KeyValues">主键数组</param>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

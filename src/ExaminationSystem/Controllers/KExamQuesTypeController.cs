@@ -164,6 +164,7 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
             }
         }
 
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

@@ -341,6 +341,7 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
         /// 删除实体
         /// </summary>
         /// <param name="KeyValues">键值</param>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

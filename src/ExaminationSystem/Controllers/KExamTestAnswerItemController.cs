@@ -157,6 +157,7 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
         /// </summary>
         /// <param name="KeyValues">主键</param>
         /// <returns></returns>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

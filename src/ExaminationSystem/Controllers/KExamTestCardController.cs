@@ -347,6 +347,7 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
                 return Content(jsonMsg.ToString());
             }
         }
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

@@ -310,6 +310,7 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
         #region 删除数据
 
 
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

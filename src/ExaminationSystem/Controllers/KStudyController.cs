@@ -883,6 +883,7 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
         /// </summary>
         /// <param name="KeyValues"></param>
         /// <returns></returns>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

@@ -253,6 +253,7 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
             }
         }
 
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         { 
             try

@@ -796,6 +796,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
         /// </summary>
         /// <param name="KeyValues">主键</param>
         /// <returns>返回操作结果</returns>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
 
         {

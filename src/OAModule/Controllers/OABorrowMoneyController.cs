@@ -492,6 +492,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
         /// 删除借款申请单数据
         /// </summary>
         /// <param name="KeyValues">多个用逗号分开</param>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

@@ -225,6 +225,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
         /// <summary>
         /// 删除数据(用于删除,可删除多个 Id 用,分割)
         /// </summary>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

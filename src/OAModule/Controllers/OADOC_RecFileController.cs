@@ -657,6 +657,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
         /// </summary>
         /// <param name="KeyValues">实体主键</param>
         /// <returns>返回删除结果</returns>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

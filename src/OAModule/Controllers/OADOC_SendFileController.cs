@@ -422,6 +422,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
         /// </summary>
         /// <param name="KeyValues">主键</param>
         /// <returns></returns>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

@@ -256,6 +256,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
         #endregion
 
         #region 删除使用中的数据
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

@@ -261,6 +261,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
         }
 
 
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

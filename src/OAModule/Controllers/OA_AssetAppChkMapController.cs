@@ -199,6 +199,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
                 return Content(msgFail.ToString());
             }
         }
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

@@ -727,6 +727,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
         /// <param name="jqGridParam">分页参数</param>
         /// <param name="KeyValues">OID的Guid字符串用逗号分割数组</param>
         /// <returns>返回成功或则失败的json的message</returns>
+        [HttpPost]
         public ActionResult Delete(JqGridParam jqGridParam, string KeyValues)
         {
             try

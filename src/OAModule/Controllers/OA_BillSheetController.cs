@@ -1980,6 +1980,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
         /// </summary>
         /// <param name="KeyValues"></param>
         /// <returns></returns>
+        [HttpPost]
         public ActionResult Delete(String KeyValues)
         {
             try

@@ -437,6 +437,7 @@ public IOA_DailyAffairsBll _IOA_DailyAffairsBll { get; set; }
     /// </summary>
     /// <param name="KeyValues"></param>
     /// <returns></returns>
+    [HttpPost]
     public ActionResult Delete(string KeyValues)
     {
         try

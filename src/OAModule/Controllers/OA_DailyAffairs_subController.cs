@@ -270,6 +270,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
         /// </summary>
         /// <param name="KeyValues">The key values.</param>
         /// <returns></returns>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

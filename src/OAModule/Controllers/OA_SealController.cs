@@ -363,6 +363,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
             }
         }
 
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

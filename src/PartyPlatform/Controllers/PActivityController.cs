@@ -1009,6 +1009,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         /// </summary>
         /// <param name="KeyValues">实体的Id</param>
         /// <returns>返回操作影响的行数</returns>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

@@ -387,6 +387,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
 		/// <summary>
 		/// 删除EntityForm
 		/// </summary>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
 			try

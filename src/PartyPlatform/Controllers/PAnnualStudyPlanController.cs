@@ -358,6 +358,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         /// </summary>
         /// <param name="KeyValues"> 主键值(Guid)，逗号分隔</param>
         /// <returns></returns>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

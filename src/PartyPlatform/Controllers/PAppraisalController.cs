@@ -575,6 +575,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         /// </summary>  
         /// <param name="KeyValues">参数</param>  
         /// <returns></returns>  
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

@@ -375,6 +375,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         /// </summary>
         /// <param name="KeyValues">实体id集合</param>
         /// <returns>返回删除结果</returns>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

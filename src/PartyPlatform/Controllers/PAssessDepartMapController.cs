@@ -159,6 +159,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         /// </summary>
         /// <param name="KeyValues"></param>
         /// <returns></returns>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

@@ -284,6 +284,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
             }
         }
 
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try {

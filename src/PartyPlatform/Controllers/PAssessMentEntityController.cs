@@ -242,6 +242,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         /// </summary>
         /// <param name="KeyValues">id字符串拼接 逗号隔开</param>
         /// <returns></returns>
+        [HttpPost]
         public ActionResult Delete(String KeyValues)
         {
             try

@@ -223,6 +223,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         #endregion
         #region 删除实体
 
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

@@ -422,6 +422,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         /// </summary>
         /// <param name="KeyValues"></param>
         /// <returns></returns>
+        [HttpPost]
         public ActionResult Delete(String KeyValues)
         {
             try

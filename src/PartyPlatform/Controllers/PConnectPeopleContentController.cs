@@ -276,6 +276,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 return Content(jsonMsg.ToString());
             }
         }
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

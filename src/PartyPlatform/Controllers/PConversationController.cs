@@ -664,6 +664,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         }
 
         #region Delete
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

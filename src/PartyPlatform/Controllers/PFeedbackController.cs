@@ -434,6 +434,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         /// </summary>
         /// <param name="KeyValues">主键</param>
         /// <returns>Json成功 或失败</returns>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

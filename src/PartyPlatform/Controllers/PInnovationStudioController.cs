@@ -299,6 +299,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         }
         #endregion
         #region 删除数据
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

@@ -484,6 +484,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         /// </summary>
         /// <param name="KeyValues">主键集合</param>
         /// <returns>Json（操作是否成功）</returns>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

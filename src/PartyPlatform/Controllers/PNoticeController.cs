@@ -721,6 +721,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         /// <param name="KeyValues">KeyValues</param>
         /// <returns>JsonResult(Message)</returns>
         /// </summary>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

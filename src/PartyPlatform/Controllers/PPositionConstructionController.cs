@@ -317,6 +317,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
 
         #region 删除操作
         #region Delete
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

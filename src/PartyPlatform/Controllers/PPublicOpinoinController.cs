@@ -287,6 +287,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         /// 删除数据
         /// </summary>
         /// <param name="KeyValues">主键，以逗号分开</param>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

@@ -215,6 +215,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
             }
         }
 
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

@@ -720,6 +720,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         }
         #endregion
         #region 删除记录
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

@@ -367,6 +367,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         }
         #endregion
         #region 删除记录1
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

@@ -383,6 +383,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         /// <summary>
         /// 删除表单
         /// </summary>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

@@ -448,6 +448,7 @@ PTask_FK_Name = eneity.PTask_FK == null ? "" : eneity.PTask_FK.TaskName,
         #endregion
 
         #region 删除数据
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

@@ -500,6 +500,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         /// 删除 记录
         /// </summary>
         // Delete
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

@@ -628,6 +628,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers {
         /// </summary>
         /// <param name="KeyValues">实体Key值的ID字符，以逗号隔开。</param>
         /// <returns>返回消息字符串。</returns>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

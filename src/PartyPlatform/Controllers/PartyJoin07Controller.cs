@@ -417,6 +417,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
             }
         }
 
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

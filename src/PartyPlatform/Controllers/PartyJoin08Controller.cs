@@ -321,6 +321,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         /// 删除
         /// </summary>
         /// <returns></returns>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

@@ -310,6 +310,7 @@ OrderNo = entity.OrderNo == null ? 0 : entity.OrderNo,
 		
 		#region 删除数据
 
+		[HttpPost]
 		public ActionResult Delete(string KeyValues)//删除
         {
 			try

@@ -282,6 +282,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         /// </summary>
         /// <param name="KeyValues">主键,多个用逗号分隔</param>
         /// <returns>返回删除结果</returns>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

@@ -320,6 +320,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         /// </summary>
         /// <param name="KeyValues">实体标识</param>
         /// <returns>json</returns>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

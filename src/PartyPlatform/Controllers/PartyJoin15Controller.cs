@@ -185,6 +185,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         /// </summary>
         /// <param name="KeyValues">传入的PartyJoin15主键Id</param>
         /// <returns>返回提示成功或者失败的Json对象</returns>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

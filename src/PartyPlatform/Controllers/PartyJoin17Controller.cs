@@ -281,6 +281,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         /// 删除记录
         /// </summary>
         /// <returns></returns>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

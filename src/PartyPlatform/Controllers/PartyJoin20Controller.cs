@@ -263,6 +263,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         /// 删除对象
         /// </summary>
         /// <returns></returns>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

@@ -275,6 +275,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
 		/// </summary>
 		/// <param name="KeyValues">ID</param>
 		/// <returns>json</returns>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

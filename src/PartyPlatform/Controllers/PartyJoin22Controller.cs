@@ -316,6 +316,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         /// </summary>
         /// <param name="KeyValues">主键数组，此处为PartyJoin22OID</param>
         /// <returns>返回成功标记，格式：成功/失败</returns>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

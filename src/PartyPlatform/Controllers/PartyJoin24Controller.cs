@@ -251,6 +251,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
 
         #region 删除数据
          
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

@@ -274,6 +274,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         /// 删除数据
         /// </summary>
         /// <returns></returns>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

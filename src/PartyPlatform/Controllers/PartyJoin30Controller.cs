@@ -266,6 +266,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         /// </summary>
         /// <param name="KeyValues">主键，以逗号分隔</param>
         /// <returns>返回标准Json</returns>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

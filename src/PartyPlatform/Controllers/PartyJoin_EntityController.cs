@@ -245,6 +245,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         /// <summary>
         /// 删除数据
         /// </summary>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

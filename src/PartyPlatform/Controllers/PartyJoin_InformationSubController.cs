@@ -351,6 +351,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         /// </summary>
         /// <param name="KeyValues">逗号分隔的主键</param>
         /// <returns>action result</returns>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

@@ -701,6 +701,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         /// 功能：删除PaymentPartyMembershipDues数据；
         /// </summary>
         /// <param name="KeyValues">_PaymentPartyMembershipDues的键值</param>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

@@ -202,6 +202,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
             }
         }
 
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

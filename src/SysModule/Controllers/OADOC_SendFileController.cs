@@ -370,6 +370,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
             }
 
         }
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

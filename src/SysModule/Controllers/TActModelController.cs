@@ -193,6 +193,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
         /// 删除数据
         /// </summary>
         /// <param name="KeyValues">主键，以逗号隔开</param>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

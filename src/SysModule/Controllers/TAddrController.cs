@@ -166,6 +166,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
         /// </summary>
         /// <param name="KeyValues"></param>
         /// <returns></returns>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

@@ -216,6 +216,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
         #endregion
 
         #region 删除
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

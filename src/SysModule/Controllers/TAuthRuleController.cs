@@ -154,6 +154,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
         #endregion
 
         #region 删除记录
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

@@ -235,6 +235,7 @@ iDN_Name =  entity.IDN != null ? entity.IDN.OrganizeName : "",
         /// </summary>
         /// <param name="KeyValues">实体标识，多个用逗号[,]分开</param>
         /// <returns></returns>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

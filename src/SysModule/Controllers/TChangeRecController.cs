@@ -269,6 +269,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
         /// <summary>
         /// 删除操作
         /// </summary>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

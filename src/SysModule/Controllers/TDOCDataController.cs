@@ -195,6 +195,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
 		/// </summary>
 		/// <param name="KeyValues">key主键ID，多个之间用半角逗号(,)分隔</param>
 		/// <returns></returns>
+		[HttpPost]
 		public ActionResult Delete(String KeyValues)
 		{
 			try

@@ -188,6 +188,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
         /// 删除数据
         /// </summary>
         /// <returns>返回JSON</returns>
+        [HttpPost]
         public ActionResult Delete(String KeyValues)
         {
             try

@@ -254,6 +254,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
         #endregion
 
         #region 删除操作
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

@@ -223,6 +223,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
 
         #region 删除
 
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

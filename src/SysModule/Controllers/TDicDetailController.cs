@@ -184,6 +184,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
 
         #region 删除数据
 
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

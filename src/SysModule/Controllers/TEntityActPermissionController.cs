@@ -175,6 +175,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
 
         #region 删除记录
 
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

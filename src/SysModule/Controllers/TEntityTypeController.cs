@@ -179,6 +179,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
         /// 删除表单数据
         /// </summary>
         /// <param name="KeyValues">逗号,分隔</param>
+        [HttpPost]
         public ActionResult Delete(string  KeyValues)
         {
             try

@@ -207,6 +207,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
         /// </summary>
         /// <param name="KeyValues">主键集合，以','隔开，如(1,2,3)</param>
         /// <returns>json字符串</returns>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

@@ -397,6 +397,7 @@ entity.ProcessInst= formT.ProcessInst ;
         /// 删除数据
         /// </summary>
         /// <returns></returns>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

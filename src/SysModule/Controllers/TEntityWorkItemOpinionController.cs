@@ -453,6 +453,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
         /// </summary>
         /// <param name="KeyValues">需要删除的主键值，多个以逗号分割</param>
         /// <returns></returns>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

@@ -340,6 +340,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
 
         #region 删除数据
 
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
 		{
 			try {

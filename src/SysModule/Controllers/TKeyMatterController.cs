@@ -135,6 +135,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
             }
         }
 
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

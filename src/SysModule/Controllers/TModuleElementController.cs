@@ -248,6 +248,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
         ///</summary>
         ///<param name="KeyValues">主键</param>
         ///<returns>Json(JsonMessage)</returns>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

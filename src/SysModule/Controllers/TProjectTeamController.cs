@@ -113,6 +113,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
             }
         }
 
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

@@ -898,6 +898,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
         /// </summary>
         /// <param name="KeyValues">主键值，逗号连接</param>
         /// <returns>删除实体Json</returns>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

@@ -213,6 +213,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
         /// <summary>
 		/// 删除
 		/// </summary>
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

@@ -396,6 +396,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 return Content(jsonMessage.ToString());
             }
         }
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try

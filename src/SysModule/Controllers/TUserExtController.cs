@@ -128,6 +128,7 @@ entity.Telephone = formT.Telephone;
                 return Content(jsonMessage.ToString());
             }
         }
+        [HttpPost]
         public ActionResult Delete(string KeyValues)
         {
             try
