@@ -295,7 +295,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
 
                 string theurl = strGetUrl[0];
 
-                string[] lstVals = strGetUrl[1].Split('&');
+                string[] lstVals = strGetUrl.Length > 1 ? strGetUrl[1].Split('&') : new string[0];
 
                 JObject jsobj = new JObject();
                 foreach (string strval in lstVals)
