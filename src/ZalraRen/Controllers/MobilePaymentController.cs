@@ -140,6 +140,11 @@ namespace ZalraRen.Controllers
                     catch (Exception ex)
                     {
                         LogSave("回调函数:" + ex.ToString());
+                        WxPayData failRes = new WxPayData();
+                        failRes.SetValue("return_code", "FAIL");
+                        failRes.SetValue("return_msg", "订单处理失败");
+                        response.Content = new StringContent(failRes.ToXml(), Encoding.UTF8, "text/xml");
+                        return response;
                     }
 
                     //订单处理完成后，给微信支付后台返回成功
