@@ -11,8 +11,8 @@ namespace ZalraRen.Support
         public static string urlBuilderForPaging(string className, Dictionary<string, Object> param)
         {
             StringBuilder url = new StringBuilder();
-            // The constant 1=1 lets every filter be appended with a leading "&". Each value is
-            // written as its ToString text.
+            // The constant 1=1 lets every filter be appended with a leading "&". Each key and value is
+            // written as its URL-encoded ToString text.
             url.Append("?1=1");
 
             if (param.Count != 0)
@@ -23,11 +23,11 @@ namespace ZalraRen.Support
                     // The CreateTime1 key is sent under the name CreateTime.
                     if (map.Key.Equals("CreateTime1"))
                     {
-                        url.Append("&CreateTime=" + map.Value);
+                        url.Append("&CreateTime=" + Uri.EscapeDataString(Convert.ToString(map.Value)));
                     }
                     else
                     {
-                        url.Append("&" + map.Key + "=" + map.Value);
+                        url.Append("&" + Uri.EscapeDataString(map.Key) + "=" + Uri.EscapeDataString(Convert.ToString(map.Value)));
                     }
 
                 }
