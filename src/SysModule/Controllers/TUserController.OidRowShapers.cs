@@ -18,7 +18,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
         /// here, and this is the only variant that adds the party-type label. Absent values become
         /// empty strings rather than null, so the client can show them directly.
         /// </summary>
-        private object ResultFunction(TUser entity) {
+        private object UserOidPartyTypeFullTimeRow(TUser entity) {
             // The name stays empty when no creator is set, because the lookup below is skipped for
             // Guid.Empty.
             var CreaterUserIdName = "";
@@ -118,12 +118,12 @@ namespace ZalraRen.Areas.SysModule.Controllers
         }
 
         /// <summary>
-        /// This is the same mapping as ResultFunction, except that birth, party-joining,
+        /// This is the same mapping as UserOidPartyTypeFullTimeRow, except that birth, party-joining,
         /// full-membership, work-start and company-joining dates use "yyyy-MM-dd", which drops the
         /// time of day. There is also no TUserPartyTypeName. The audit timestamps (Sys_CreateTime,
         /// EditDate, CreateTime) still include the time.
         /// </summary>
-        private object ResultFunction_2(TUser entity) {
+        private object UserOidShortDateRow(TUser entity) {
             // The creator name is left empty when no creator id is set.
             var CreaterUserIdName = "";
             // No lookup is made for Guid.Empty, so a record without a creator produces "" here.
@@ -203,16 +203,16 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 DelFlag = entity.DelFlag,
                 IsFlowEnd = entity.IsFlowEnd
             };
-            // The property set differs from ResultFunction by the missing TUserPartyTypeName, so a
+            // The property set differs from UserOidPartyTypeFullTimeRow by the missing TUserPartyTypeName, so a
             // client that switches between the two must not rely on that field.
             return results;
         }
         /// <summary>
-        /// This produces the same fields and formats as ResultFunction_2. The only difference is
+        /// This produces the same fields and formats as UserOidShortDateRow. The only difference is
         /// the parentheses around the null checks, which do not change the result. If the output of
         /// either method changes, keep the two in step.
         /// </summary>
-        private object ResultFunction_3(TUser entity) {
+        private object UserOidShortDateRowCopy(TUser entity) {
             // The creator name stays empty unless CreateUserId is set.
             var CreaterUserIdName = "";
             // Guid.Empty means no creator, so the lookup is skipped.

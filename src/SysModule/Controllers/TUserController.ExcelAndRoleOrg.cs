@@ -223,8 +223,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
             {
                 mapper = mapper.Map<T>(dict[key], key, importFunc);
             }
-            var newMapper = mapper.Ignore<T>("Sys_CreaterId", "Sys_CreateTime", "TUser_Flag", "TUser_ActiveFlag", "CompanyID", "EditDate", "CreateTime", "CreateUserId", "EditUserId", "EditContent", "IsTemp", "IsChecked", "IsValid", "OrderNo", "DelFlag", "IsFlowEnd", "IDN", "IsChanged", "IsDeleted");
-            return newMapper;
+            return mapper.Ignore<T>("Sys_CreaterId", "Sys_CreateTime", "TUser_Flag", "TUser_ActiveFlag", "CompanyID", "EditDate", "CreateTime", "CreateUserId", "EditUserId", "EditContent", "IsTemp", "IsChecked", "IsValid", "OrderNo", "DelFlag", "IsFlowEnd", "IDN", "IsChanged", "IsDeleted");
         }
         #endregion
         /// <summary>
@@ -257,7 +256,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
             var jgp = new JqGridParam();
             var data = _ITRoleUserMapBll.FindListByFKTUser_FkKeys(ref jgp, tUserOID);
 
-            IEnumerable<rw<Guid, string>> s = data.Select(entity => new rw<Guid, string>(entity.TRole_Fk.TRoleOID, entity.TRole_Fk.TRoleName));
+            IEnumerable<Tuple<Guid, string>> s = data.Select(entity => new Tuple<Guid, string>(entity.TRole_Fk.TRoleOID, entity.TRole_Fk.TRoleName));
             
             return Content(s.ToJson());
         }
@@ -272,7 +271,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
         {
             int totalRecords = 0;
             var data = _ITRoleBll.FindTRoleListByTUserNot(Guid.Parse(tUserOID), 0, -1, "TRoleName", ref totalRecords);
-            IEnumerable<rw<Guid, string>> s = data.Select(entity => new rw<Guid, string>(entity.TRoleOID, entity.TRoleName));
+            IEnumerable<Tuple<Guid, string>> s = data.Select(entity => new Tuple<Guid, string>(entity.TRoleOID, entity.TRoleName));
 
             return Content(s.ToJson());
         }
@@ -341,7 +340,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
             var jgp = new JqGridParam();
             var data = _ITOrgUserMapBll.FindListByFKTUser_FkKeys(ref jgp, tUserOID);
 
-            IEnumerable<uz<Guid, string>> s = data.Select(entity => new uz<Guid, string>(entity.TOrganize_Fk.TOrganizeOID, entity.TOrganize_Fk.OrgName));
+            IEnumerable<Tuple<Guid, string>> s = data.Select(entity => new Tuple<Guid, string>(entity.TOrganize_Fk.TOrganizeOID, entity.TOrganize_Fk.OrgName));
 
             return Content(s.ToJson());
         }
@@ -356,7 +355,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
         {
             int totalRecords = 0;
             var data = _ITOrganizeBll.FindTOrganizeListByTUserNot(Guid.Parse(tUserOID), 0, -1, "", ref totalRecords);
-            IEnumerable<uz<Guid, string>> s = data.Select(entity => new uz<Guid, string>(entity.TOrganizeOID, entity.OrgName));
+            IEnumerable<Tuple<Guid, string>> s = data.Select(entity => new Tuple<Guid, string>(entity.TOrganizeOID, entity.OrgName));
 
             return Content(s.ToJson());
         }

@@ -11,7 +11,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
     public partial class TUserController : PublicController
     {
 
-        #region Case1
+        #region 用户行数据
 
         /// <summary>
         /// Turns one TUser into an anonymous row for display. Creator, editor, party type, work
@@ -19,7 +19,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
         /// text with both date and time. The return type is dynamic, so callers reach members by
         /// name at run time, and a misspelt name fails only when it is read.
         /// </summary>
-        private dynamic okx(TUser entity)
+        private dynamic UserFullTimeRow(TUser entity)
         {
             // Each record can trigger up to six service lookups: creator, editor, party type, work
             // title, work status and company. Mapping a list therefore costs up to six calls per
@@ -101,19 +101,19 @@ namespace ZalraRen.Areas.SysModule.Controllers
         }
 
         /// <summary>
-        /// Produces exactly the same keys and the same formats as okx, so a change made to one row
+        /// Produces exactly the same keys and the same formats as UserFullTimeRow, so a change made to one row
         /// shape has to be repeated here for callers of either method to keep seeing identical
         /// output.
         /// </summary>
-        private dynamic oky(TUser entity)
+        private dynamic UserFullTimeRowCopy(TUser entity)
         {
-            // Same lookup rules as okx. Guid.Empty ids and a null or empty PartyType produce ""
+            // Same lookup rules as UserFullTimeRow. Guid.Empty ids and a null or empty PartyType produce ""
             // with no service call, and any other value costs one call each.
             string
                 CreateUserName = (entity.CreateUserId != Guid.Empty) ? _ITUserBll.FindEntityByGet(entity.CreateUserId).UserName : "",
                 EditUserName = (entity.EditUserId != Guid.Empty) ? _ITUserBll.FindEntityByGet(entity.EditUserId).UserName : "",
                 PartyTypeName = !string.IsNullOrEmpty(entity.PartyType) ? _ITDicCfgBll.getDicNamebyCode("TUserPartyType", entity.PartyType) : "";
-            // Key order and names match okx, so serialized output from this method lines up column
+            // Key order and names match UserFullTimeRow, so serialized output from this method lines up column
             // for column with it.
             return new
             {
@@ -182,7 +182,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
         }
 
         /// <summary>
-        /// Builds the same row shape as okx, oky and ola, but CalendarBirth, JoinPartyTime,
+        /// Builds the same row shape as UserFullTimeRow, UserFullTimeRowCopy and UserFullTimeRowSecondCopy, but CalendarBirth, JoinPartyTime,
         /// FormalPartyMemberTime, JoinWorkTime and JoinCompanyTime use "yyyy-MM-dd" and drop the
         /// time. Sys_CreateTime, EditDate and CreateTime still keep "yyyy-MM-dd HH:mm:ss". For
         /// example, a JoinPartyTime of 1 July 2015 14:30:00 becomes "2015-07-01" here and
@@ -190,9 +190,9 @@ namespace ZalraRen.Areas.SysModule.Controllers
         /// name see the same names in all four methods, so only the text of those five dates tells
         /// them apart.
         /// </summary>
-        private dynamic okz(TUser entity)
+        private dynamic UserShortDateRow(TUser entity)
         {
-            // Same lookup rules as okx. Only the output format of the five personal dates differs
+            // Same lookup rules as UserFullTimeRow. Only the output format of the five personal dates differs
             // in this method.
             string
                 CreateUserName = (entity.CreateUserId != Guid.Empty) ? _ITUserBll.FindEntityByGet(entity.CreateUserId).UserName : "",
@@ -268,18 +268,18 @@ namespace ZalraRen.Areas.SysModule.Controllers
         }
 
         /// <summary>
-        /// Produces exactly the same keys and the same formats as okx and oky, and all dates keep
+        /// Produces exactly the same keys and the same formats as UserFullTimeRow and UserFullTimeRowCopy, and all dates keep
         /// their time part. Keep it in step with those two when fields are added or renamed.
         /// </summary>
-        private dynamic ola(TUser entity)
+        private dynamic UserFullTimeRowSecondCopy(TUser entity)
         {
-            // Same lookup rules as okx. Guid.Empty ids and a null or empty PartyType produce ""
+            // Same lookup rules as UserFullTimeRow. Guid.Empty ids and a null or empty PartyType produce ""
             // with no service call.
             string
                 CreateUserName = (entity.CreateUserId != Guid.Empty) ? _ITUserBll.FindEntityByGet(entity.CreateUserId).UserName : "",
                 EditUserName = (entity.EditUserId != Guid.Empty) ? _ITUserBll.FindEntityByGet(entity.EditUserId).UserName : "",
                 PartyTypeName = !string.IsNullOrEmpty(entity.PartyType) ? _ITDicCfgBll.getDicNamebyCode("TUserPartyType", entity.PartyType) : "";
-            // Key order and names match okx and oky, so rows from any of the three can be mixed in
+            // Key order and names match UserFullTimeRow and UserFullTimeRowCopy, so rows from any of the three can be mixed in
             // one list or export.
             return new
             {
