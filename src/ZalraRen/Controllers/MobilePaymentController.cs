@@ -458,7 +458,7 @@ namespace ZalraRen.Controllers
             {
                 using (StreamWriter sw = new StreamWriter(s))
                 {
-                    sw.Write(JObject.FromObject(new sm<string>(_userId)));
+                    sw.Write(JObject.FromObject(new UserIdBody<string>(_userId)));
                 }
             }
 
@@ -497,12 +497,12 @@ namespace ZalraRen.Controllers
                 wxJsApiParam = pay.GetJsApiParameters();
                 LogSave("微信统一下单：wxJsApiParam("+paymentRecords.OutTradeNo+"-"+CurrentUser.TUserOID.ToString()+CurrentUser.UserName+":"+wxJsApiParam);
                 _IPaymentRecordsBll.SaveOrUpdate(paymentRecords);
-                return Json(new dt<bool, string, string>(true, "1", jjapiParam.ToJson()));
+                return Json(new Tuple<bool, string, string>(true, "1", jjapiParam.ToJson()));
             }
             catch (Exception ex)
             {
                 LogSave("异常:微信统一下单(WxJsApiParam)：" + ex);
-                return Json(new dt<bool, string, string>(false, "-1", "下单失败，请返回重试" + ex));
+                return Json(new Tuple<bool, string, string>(false, "-1", "下单失败，请返回重试" + ex));
             }
         }
         /// <summary>
