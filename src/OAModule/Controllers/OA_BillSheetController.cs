@@ -734,11 +734,11 @@ namespace ZalraRen.Areas.OAModule.Controllers
                 /// <summary>
                 /// 合同金额
                 /// </summary>
-                ContractAmount = entity.ContractAmount == (decimal)0 ? (decimal)0 : entity.ContractAmount,
+                ContractAmount = entity.ContractAmount == 0 ? 0 : entity.ContractAmount,
                 /// <summary>
                 /// 已付金额
                 /// </summary>
-                AlreadyPay = entity.AlreadyPay == (decimal)0 ? (decimal)0 : entity.AlreadyPay,
+                AlreadyPay = entity.AlreadyPay == 0 ? 0 : entity.AlreadyPay,
                 /// <summary>
                 /// 付款银行
                 /// </summary>
@@ -770,51 +770,51 @@ namespace ZalraRen.Areas.OAModule.Controllers
                 /// <summary>
                 /// 需要金额1
                 /// </summary>
-                NeedAmount1 = entity.NeedAmount1 == (decimal)0 ? (decimal)0 : entity.NeedAmount1,
+                NeedAmount1 = entity.NeedAmount1 == 0 ? 0 : entity.NeedAmount1,
                 /// <summary>
                 /// 需要金额2
                 /// </summary>
-                NeedAmount2 = entity.NeedAmount2 == (decimal)0 ? (decimal)0 : entity.NeedAmount2,
+                NeedAmount2 = entity.NeedAmount2 == 0 ? 0 : entity.NeedAmount2,
                 /// <summary>
                 /// 需要金额3
                 /// </summary>
-                NeedAmount3 = entity.NeedAmount3 == (decimal)0 ? (decimal)0 : entity.NeedAmount3,
+                NeedAmount3 = entity.NeedAmount3 == 0 ? 0 : entity.NeedAmount3,
                 /// <summary>
                 /// 需要金额4
                 /// </summary>
-                NeedAmount4 = entity.NeedAmount4 == (decimal)0 ? (decimal)0 : entity.NeedAmount4,
+                NeedAmount4 = entity.NeedAmount4 == 0 ? 0 : entity.NeedAmount4,
                 /// <summary>
                 /// 需要金额5
                 /// </summary>
-                NeedAmount5 = entity.NeedAmount5 == (decimal)0 ? (decimal)0 : entity.NeedAmount5,
+                NeedAmount5 = entity.NeedAmount5 == 0 ? 0 : entity.NeedAmount5,
                 /// <summary>
                 /// 同意金额1
                 /// </summary>
-                AgreeAmount1 = entity.AgreeAmount1 == (decimal)0 ? (decimal)0 : entity.AgreeAmount1,
+                AgreeAmount1 = entity.AgreeAmount1 == 0 ? 0 : entity.AgreeAmount1,
                 /// <summary>
                 /// 同意金额2
                 /// </summary>
-                AgreeAmount2 = entity.AgreeAmount2 == (decimal)0 ? (decimal)0 : entity.AgreeAmount2,
+                AgreeAmount2 = entity.AgreeAmount2 == 0 ? 0 : entity.AgreeAmount2,
                 /// <summary>
                 /// 同意金额3
                 /// </summary>
-                AgreeAmount3 = entity.AgreeAmount3 == (decimal)0 ? (decimal)0 : entity.AgreeAmount3,
+                AgreeAmount3 = entity.AgreeAmount3 == 0 ? 0 : entity.AgreeAmount3,
                 /// <summary>
                 /// 同意金额4
                 /// </summary>
-                AgreeAmount4 = entity.AgreeAmount4 == (decimal)0 ? (decimal)0 : entity.AgreeAmount4,
+                AgreeAmount4 = entity.AgreeAmount4 == 0 ? 0 : entity.AgreeAmount4,
                 /// <summary>
                 /// 同意金额5
                 /// </summary>
-                AgreeAmount5 = entity.AgreeAmount5 == (decimal)0 ? (decimal)0 : entity.AgreeAmount5,
+                AgreeAmount5 = entity.AgreeAmount5 == 0 ? 0 : entity.AgreeAmount5,
                 /// <summary>
                 /// 需要金额合计
                 /// </summary>
-                TolNeedAmount = entity.TolNeedAmount == (decimal)0 ? (decimal)0 : entity.TolNeedAmount,
+                TolNeedAmount = entity.TolNeedAmount == 0 ? 0 : entity.TolNeedAmount,
                 /// <summary>
                 /// 同意金额合计
                 /// </summary>
-                TolAgreeAmount = entity.TolAgreeAmount == (decimal)0 ? (decimal)0 : entity.TolAgreeAmount,
+                TolAgreeAmount = entity.TolAgreeAmount == 0 ? 0 : entity.TolAgreeAmount,
                 /// <summary>
                 /// 报销类型
                 /// </summary>
@@ -854,7 +854,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
                 /// <summary>
                 /// 借款金额
                 /// </summary>
-                BorrowAmount = entity.BorrowAmount == (decimal)0 ? (decimal)0 : entity.BorrowAmount,
+                BorrowAmount = entity.BorrowAmount == 0 ? 0 : entity.BorrowAmount,
                 /// <summary>
                 /// 借款金额外键
                 /// </summary>
@@ -1081,11 +1081,11 @@ namespace ZalraRen.Areas.OAModule.Controllers
                 /// <summary>
                 /// 合同金额
                 /// </summary>
-                ContractAmount = entity.ContractAmount == (decimal)0 ? (decimal)0 : entity.ContractAmount,
+                ContractAmount = entity.ContractAmount == 0 ? 0 : entity.ContractAmount,
                 /// <summary>
                 /// 已付金额
                 /// </summary>
-                AlreadyPay = entity.AlreadyPay == (decimal)0 ? (decimal)0 : entity.AlreadyPay,
+                AlreadyPay = entity.AlreadyPay == 0 ? 0 : entity.AlreadyPay,
                 /// <summary>
                 /// 付款银行
                 /// </summary>
@@ -1117,51 +1117,51 @@ namespace ZalraRen.Areas.OAModule.Controllers
                 /// <summary>
                 /// 需要金额1
                 /// </summary>
-                NeedAmount1 = entity.NeedAmount1 == (decimal)0 ? (decimal)0 : entity.NeedAmount1,
+                NeedAmount1 = entity.NeedAmount1 == 0 ? 0 : entity.NeedAmount1,
                 /// <summary>
                 /// 需要金额2
                 /// </summary>
-                NeedAmount2 = entity.NeedAmount2 == (decimal)0 ? (decimal)0 : entity.NeedAmount2,
+                NeedAmount2 = entity.NeedAmount2 == 0 ? 0 : entity.NeedAmount2,
                 /// <summary>
                 /// 需要金额3
                 /// </summary>
-                NeedAmount3 = entity.NeedAmount3 == (decimal)0 ? (decimal)0 : entity.NeedAmount3,
+                NeedAmount3 = entity.NeedAmount3 == 0 ? 0 : entity.NeedAmount3,
                 /// <summary>
                 /// 需要金额4
                 /// </summary>
-                NeedAmount4 = entity.NeedAmount4 == (decimal)0 ? (decimal)0 : entity.NeedAmount4,
+                NeedAmount4 = entity.NeedAmount4 == 0 ? 0 : entity.NeedAmount4,
                 /// <summary>
                 /// 需要金额5
                 /// </summary>
-                NeedAmount5 = entity.NeedAmount5 == (decimal)0 ? (decimal)0 : entity.NeedAmount5,
+                NeedAmount5 = entity.NeedAmount5 == 0 ? 0 : entity.NeedAmount5,
                 /// <summary>
                 /// 同意金额1
                 /// </summary>
-                AgreeAmount1 = entity.AgreeAmount1 == (decimal)0 ? (decimal)0 : entity.AgreeAmount1,
+                AgreeAmount1 = entity.AgreeAmount1 == 0 ? 0 : entity.AgreeAmount1,
                 /// <summary>
                 /// 同意金额2
                 /// </summary>
-                AgreeAmount2 = entity.AgreeAmount2 == (decimal)0 ? (decimal)0 : entity.AgreeAmount2,
+                AgreeAmount2 = entity.AgreeAmount2 == 0 ? 0 : entity.AgreeAmount2,
                 /// <summary>
                 /// 同意金额3
                 /// </summary>
-                AgreeAmount3 = entity.AgreeAmount3 == (decimal)0 ? (decimal)0 : entity.AgreeAmount3,
+                AgreeAmount3 = entity.AgreeAmount3 == 0 ? 0 : entity.AgreeAmount3,
                 /// <summary>
                 /// 同意金额4
                 /// </summary>
-                AgreeAmount4 = entity.AgreeAmount4 == (decimal)0 ? (decimal)0 : entity.AgreeAmount4,
+                AgreeAmount4 = entity.AgreeAmount4 == 0 ? 0 : entity.AgreeAmount4,
                 /// <summary>
                 /// 同意金额5
                 /// </summary>
-                AgreeAmount5 = entity.AgreeAmount5 == (decimal)0 ? (decimal)0 : entity.AgreeAmount5,
+                AgreeAmount5 = entity.AgreeAmount5 == 0 ? 0 : entity.AgreeAmount5,
                 /// <summary>
                 /// 需要金额合计
                 /// </summary>
-                TolNeedAmount = entity.TolNeedAmount == (decimal)0 ? (decimal)0 : entity.TolNeedAmount,
+                TolNeedAmount = entity.TolNeedAmount == 0 ? 0 : entity.TolNeedAmount,
                 /// <summary>
                 /// 同意金额合计
                 /// </summary>
-                TolAgreeAmount = entity.TolAgreeAmount == (decimal)0 ? (decimal)0 : entity.TolAgreeAmount,
+                TolAgreeAmount = entity.TolAgreeAmount == 0 ? 0 : entity.TolAgreeAmount,
                 /// <summary>
                 /// 报销类型
                 /// </summary>
@@ -1201,7 +1201,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
                 /// <summary>
                 /// 借款金额
                 /// </summary>
-                BorrowAmount = entity.BorrowAmount == (decimal)0 ? (decimal)0 : entity.BorrowAmount,
+                BorrowAmount = entity.BorrowAmount == 0 ? 0 : entity.BorrowAmount,
                 /// <summary>
                 /// 借款金额外键
                 /// </summary>
@@ -1314,11 +1314,11 @@ namespace ZalraRen.Areas.OAModule.Controllers
                 /// <summary>
                 /// 合同金额
                 /// </summary>
-                ContractAmount = entity.ContractAmount == (decimal)0 ? (decimal)0 : entity.ContractAmount,
+                ContractAmount = entity.ContractAmount == 0 ? 0 : entity.ContractAmount,
                 /// <summary>
                 /// 已付金额
                 /// </summary>
-                AlreadyPay = entity.AlreadyPay == (decimal)0 ? (decimal)0 : entity.AlreadyPay,
+                AlreadyPay = entity.AlreadyPay == 0 ? 0 : entity.AlreadyPay,
                 /// <summary>
                 /// 付款银行
                 /// </summary>
@@ -1350,51 +1350,51 @@ namespace ZalraRen.Areas.OAModule.Controllers
                 /// <summary>
                 /// 需要金额1
                 /// </summary>
-                NeedAmount1 = entity.NeedAmount1 == (decimal)0 ? (decimal)0 : entity.NeedAmount1,
+                NeedAmount1 = entity.NeedAmount1 == 0 ? 0 : entity.NeedAmount1,
                 /// <summary>
                 /// 需要金额2
                 /// </summary>
-                NeedAmount2 = entity.NeedAmount2 == (decimal)0 ? (decimal)0 : entity.NeedAmount2,
+                NeedAmount2 = entity.NeedAmount2 == 0 ? 0 : entity.NeedAmount2,
                 /// <summary>
                 /// 需要金额3
                 /// </summary>
-                NeedAmount3 = entity.NeedAmount3 == (decimal)0 ? (decimal)0 : entity.NeedAmount3,
+                NeedAmount3 = entity.NeedAmount3 == 0 ? 0 : entity.NeedAmount3,
                 /// <summary>
                 /// 需要金额4
                 /// </summary>
-                NeedAmount4 = entity.NeedAmount4 == (decimal)0 ? (decimal)0 : entity.NeedAmount4,
+                NeedAmount4 = entity.NeedAmount4 == 0 ? 0 : entity.NeedAmount4,
                 /// <summary>
                 /// 需要金额5
                 /// </summary>
-                NeedAmount5 = entity.NeedAmount5 == (decimal)0 ? (decimal)0 : entity.NeedAmount5,
+                NeedAmount5 = entity.NeedAmount5 == 0 ? 0 : entity.NeedAmount5,
                 /// <summary>
                 /// 同意金额1
                 /// </summary>
-                AgreeAmount1 = entity.AgreeAmount1 == (decimal)0 ? (decimal)0 : entity.AgreeAmount1,
+                AgreeAmount1 = entity.AgreeAmount1 == 0 ? 0 : entity.AgreeAmount1,
                 /// <summary>
                 /// 同意金额2
                 /// </summary>
-                AgreeAmount2 = entity.AgreeAmount2 == (decimal)0 ? (decimal)0 : entity.AgreeAmount2,
+                AgreeAmount2 = entity.AgreeAmount2 == 0 ? 0 : entity.AgreeAmount2,
                 /// <summary>
                 /// 同意金额3
                 /// </summary>
-                AgreeAmount3 = entity.AgreeAmount3 == (decimal)0 ? (decimal)0 : entity.AgreeAmount3,
+                AgreeAmount3 = entity.AgreeAmount3 == 0 ? 0 : entity.AgreeAmount3,
                 /// <summary>
                 /// 同意金额4
                 /// </summary>
-                AgreeAmount4 = entity.AgreeAmount4 == (decimal)0 ? (decimal)0 : entity.AgreeAmount4,
+                AgreeAmount4 = entity.AgreeAmount4 == 0 ? 0 : entity.AgreeAmount4,
                 /// <summary>
                 /// 同意金额5
                 /// </summary>
-                AgreeAmount5 = entity.AgreeAmount5 == (decimal)0 ? (decimal)0 : entity.AgreeAmount5,
+                AgreeAmount5 = entity.AgreeAmount5 == 0 ? 0 : entity.AgreeAmount5,
                 /// <summary>
                 /// 需要金额合计
                 /// </summary>
-                TolNeedAmount = entity.TolNeedAmount == (decimal)0 ? (decimal)0 : entity.TolNeedAmount,
+                TolNeedAmount = entity.TolNeedAmount == 0 ? 0 : entity.TolNeedAmount,
                 /// <summary>
                 /// 同意金额合计
                 /// </summary>
-                TolAgreeAmount = entity.TolAgreeAmount == (decimal)0 ? (decimal)0 : entity.TolAgreeAmount,
+                TolAgreeAmount = entity.TolAgreeAmount == 0 ? 0 : entity.TolAgreeAmount,
                 /// <summary>
                 /// 报销类型
                 /// </summary>
@@ -1438,7 +1438,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
                 /// <summary>
                 /// 借款金额
                 /// </summary>
-                BorrowAmount = entity.BorrowAmount == (decimal)0 ? (decimal)0 : entity.BorrowAmount,
+                BorrowAmount = entity.BorrowAmount == 0 ? 0 : entity.BorrowAmount,
                 /// <summary>
                 /// 借款金额外键
                 /// </summary>
@@ -2030,8 +2030,8 @@ namespace ZalraRen.Areas.OAModule.Controllers
             {
                 OA_BillSheet entity = new OA_BillSheet();
                 entity = _IOA_BillSheetBll.FindEntityByGet(new Guid(KeyValue));
-                entity.AgreeAmount1 = AgreeAmount1 == "" ? (decimal)0 :Convert.ToDecimal(AgreeAmount1);
-                entity.TolAgreeAmount = AgreeAmount1 == "" ? (decimal)0 : Convert.ToDecimal(AgreeAmount1);
+                entity.AgreeAmount1 = AgreeAmount1 == "" ? 0 :Convert.ToDecimal(AgreeAmount1);
+                entity.TolAgreeAmount = AgreeAmount1 == "" ? 0 : Convert.ToDecimal(AgreeAmount1);
                 _IOA_BillSheetBll.SaveOrUpdate(entity);
                 var JsonData = new JsonMessage
                 {

@@ -46,7 +46,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                     from entity in list
                     select new
                     {
-                        Sys_CreaterName = entity.Sys_Creater == default(Guid) ? "" : ((TUser)_ITUserBll.FindEntityByGet(entity.Sys_Creater)).UserName,
+                        Sys_CreaterName = entity.Sys_Creater == default(Guid) ? "" : _ITUserBll.FindEntityByGet(entity.Sys_Creater).UserName,
                         AssGroupUserMap = entity.AssGroupUserMap,
                         AssessGroup_FK = entity.AssessGroup_FK,
                         UserId_FK = entity.UserId_FK,
@@ -88,7 +88,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                     from entity in list
                     select new
                     {
-                        Sys_CreaterName = entity.Sys_Creater == default(Guid) ? "" : ((TUser)_ITUserBll.FindEntityByGet(entity.Sys_Creater)).UserName,
+                        Sys_CreaterName = entity.Sys_Creater == default(Guid) ? "" : _ITUserBll.FindEntityByGet(entity.Sys_Creater).UserName,
                         AssGroupUserMap = entity.AssGroupUserMap,
                         AssessGroup_FK = entity.AssessGroup_FK,
                         UserId_FK = entity.UserId_FK,
@@ -127,7 +127,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                     from entity in list
                     select new
                     {
-                        Sys_CreaterName = entity.Sys_Creater == default(Guid) ? "" : ((TUser)_ITUserBll.FindEntityByGet(entity.Sys_Creater)).UserName,
+                        Sys_CreaterName = entity.Sys_Creater == default(Guid) ? "" : _ITUserBll.FindEntityByGet(entity.Sys_Creater).UserName,
                         AssGroupUserMap = entity.AssGroupUserMap,
                         AssessGroup_FK = entity.AssessGroup_FK,
                         UserId_FK = entity.UserId_FK,
@@ -186,7 +186,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
             }
             var JsonData = new
             {
-                Sys_CreaterName = entry.Sys_Creater == default(Guid) ? "" : ((TUser)_ITUserBll.FindEntityByGet(entry.Sys_Creater)).UserName,
+                Sys_CreaterName = entry.Sys_Creater == default(Guid) ? "" : _ITUserBll.FindEntityByGet(entry.Sys_Creater).UserName,
                 AssGroupUserMap = entry.AssGroupUserMap == default(Guid) ? default(Guid) : entry.AssGroupUserMap,
                 AssessGroup_FK = entry.AssessGroup_FK == default(Guid) ? default(Guid) : entry.AssessGroup_FK,
                 UserId_FK = entry.UserId_FK == default(Guid) ? default(Guid) : entry.UserId_FK,
@@ -304,7 +304,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                     PAssessGroupUserMap.AssessGroup_FK = Guid.Parse(GroupOid);
                     PAssessGroupUserMap.IsInCharge = false;
                     PAssessGroupUserMap.UserId_FK = Guid.Parse(userId);
-                    PAssessGroupUserMap.UserName = ((TUser)_ITUserBll.FindEntityByGet(Guid.Parse(userId))).UserName;
+                    PAssessGroupUserMap.UserName = _ITUserBll.FindEntityByGet(Guid.Parse(userId)).UserName;
                     PAssessGroupUserMap.Sys_CreateTime = DateTime.Now;
                     PAssessGroupUserMap.Sys_Creater = CurrentUserId;
                     PAssessGroupUserMap.IDN = CurrentLoginUser.IDN;

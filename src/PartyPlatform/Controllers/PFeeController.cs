@@ -433,7 +433,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                         PaymentPM.TUserOID = _ITUserBll.FindEntityByGet(new Guid(row.GetCell(cell3).ToString()));
                         PaymentPM.PartyBranchName = row.GetCell(cell4).ToString();
                         IList<TOrganize> Orglist = _ITOrganizeBll.FindListByPropertyHql(new string[] { TOrganize.PropertyNameOrgName }, new string[] { row.GetCell(cell4).ToString() }, new string[] { "=" }, "");
-                        PaymentPM.PartyBranch_FK = Orglist.Count != 0 ? (Orglist.First().TOrganizeOID) : (Guid)new Guid();
+                        PaymentPM.PartyBranch_FK = Orglist.Count != 0 ? (Orglist.First().TOrganizeOID) : new Guid();
                         PaymentPM.Sys_CreateTime = DateTime.Now;
                         PaymentPM.Sys_Creater = CurrentLoginUser.TUserOID;
                         PaymentPM.YearPay = Int32.Parse(row.GetCell(cell5).ToString());

@@ -349,7 +349,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
             var entityCreater = entity.Sys_Creater;
             var jsondata = new
             {
-                Sys_Creater = (entity.Sys_Creater != Guid.Empty) ? ((ITUserBll)_ITUserBll).FindEntityByGet(entity.Sys_Creater).UserName : "",
+                Sys_Creater = (entity.Sys_Creater != Guid.Empty) ? _ITUserBll.FindEntityByGet(entity.Sys_Creater).UserName : "",
                 PLittleWishesOID = entity.PLittleWishesOID == Guid.Empty ? Guid.NewGuid() : entity.PLittleWishesOID,
                 Title = entity.Title == null ? "" : entity.Title,
                 PLittleWishesContent = entity.PLittleWishesContent == null ? "" : entity.PLittleWishesContent,
@@ -368,7 +368,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 IsFlowEnd = entity.IsFlowEnd == null ? true : entity.IsFlowEnd,
                 Sys_CreateTime = entity.Sys_CreateTime != null ? entity.Sys_CreateTime.Value.ToString("yyyy-MM-dd HH:mm:ss", DateTimeFormatInfo.InvariantInfo) : System.DateTime.Now.ToString(),
                 AddUserOID = entity.Sys_Creater != Guid.Empty ? entity.Sys_Creater : Guid.Empty,
-                AddUserName = ((ITUserBll)_ITUserBll).FindEntityByGet(entity.Sys_Creater).UserName,
+                AddUserName = _ITUserBll.FindEntityByGet(entity.Sys_Creater).UserName,
                 EditDate = entity.EditDate != null ? entity.EditDate.Value.ToString("yyyy-MM-dd HH:mm:ss", DateTimeFormatInfo.InvariantInfo) : System.DateTime.Now.ToString(),
                 EditUserOID = entity.EditUserId != Guid.Empty ? entity.EditUserId : Guid.Empty,
                 IsTemp = entity.IsTemp == null ? true : entity.IsTemp,

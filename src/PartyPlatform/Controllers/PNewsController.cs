@@ -1102,7 +1102,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
 
             for (int j = 0; j < ListTime.Length; j++)
             {
-                ListTime[j] = (ListTime[j] as string).ToDateTime().Year + "-" + (ListTime[j] as string).ToDateTime().Month;
+                ListTime[j] = ListTime[j].ToDateTime().Year + "-" + ListTime[j].ToDateTime().Month;
             }
 
             var cclistByIDN = new

@@ -329,7 +329,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 foreach (string value in KeyValue)
                 {
                     message = "有被引用的地方，不能删除。";
-                    PPositionConstruction owned = _IPPositionConstructionBll.FindEntityByGet(Guid.Parse(value)) as PPositionConstruction;
+                    PPositionConstruction owned = _IPPositionConstructionBll.FindEntityByGet(Guid.Parse(value));
                     if (owned != null && owned.CompanyID != CurrentLoginUser.CompanyID)
                     {
                         delflag = false;
@@ -369,7 +369,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         public ActionResult SetTop(string KeyValue)
         {
 
-            PPositionConstruction entity = _IPPositionConstructionBll.FindEntityByGet(Guid.Parse(KeyValue)) as PPositionConstruction;
+            PPositionConstruction entity = _IPPositionConstructionBll.FindEntityByGet(Guid.Parse(KeyValue));
             if (entity.IsTop == true)
             {
                 JsonMessage jmsg=new JsonMessage();
@@ -403,7 +403,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         public ActionResult CancelTop(string KeyValue)
         {
 
-            PPositionConstruction entity = _IPPositionConstructionBll.FindEntityByGet(Guid.Parse(KeyValue)) as PPositionConstruction;
+            PPositionConstruction entity = _IPPositionConstructionBll.FindEntityByGet(Guid.Parse(KeyValue));
             if (entity.IsTop == false)
             {
                 JsonMessage jmsg = new JsonMessage();
@@ -436,7 +436,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         /// <returns></returns>
         public ActionResult AddRead(string KeyValue)
         {
-            PPositionConstruction entity = _IPPositionConstructionBll.FindEntityByGet(Guid.Parse(KeyValue)) as PPositionConstruction;
+            PPositionConstruction entity = _IPPositionConstructionBll.FindEntityByGet(Guid.Parse(KeyValue));
             entity.PV = entity.PV + 1;
             _IPPositionConstructionBll.SaveOrUpdate(entity);
 

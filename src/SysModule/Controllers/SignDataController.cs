@@ -42,7 +42,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
                     {
                         using (StreamReader sr = new StreamReader(stream))
                         {
-                            JObject jo = (JObject)JObject.Parse(sr.ReadToEnd());
+                            JObject jo = JObject.Parse(sr.ReadToEnd());
                             byte[] byteData = null;
                             string success = (string)jo["success"];
                             string msg = (string)jo["msg"];
