@@ -32,7 +32,7 @@ INSERT INTO TEntityActivity (TEntityActivityOID, Name, FuncPage, ParentId, Order
 INSERT INTO TRoleEntityMap (TRoleModuleMapOID, TRole_Fk, TModule_Fk, TRoleModuleMap_Flag, IsTemp, IsValid, CreateUserId, EditUserId)
 SELECT UUID(), '00000000-0000-0000-0000-000000000001', TEntityActivityOID, 1, 0, 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000' FROM TEntityActivity;
 
--- issue 8: meeting rooms: the menu rows of room maintenance, booking, booking search/approval and the booking home.
+-- meeting rooms: the menu rows of room maintenance, booking, booking search/approval and the booking home.
 INSERT INTO TEntityActivity (TEntityActivityOID, Name, FuncPage, ParentId, OrderNo, IsToplevel, TEntityActivity_Flag, TEntityActivity_ActiveFlag) VALUES
 ('08000000-0000-0000-0000-000000000001', '会议室管理', '/BookMRModule/MeetRoomInfo/Index', '00000000-0000-0000-0000-000000000000', 801, 1, 1, 1),
 ('08000000-0000-0000-0000-000000000002', '会议室预订', '/BookMRModule/MeetRoomBookInfo/BookMRHome', '00000000-0000-0000-0000-000000000000', 802, 1, 1, 1),
@@ -44,7 +44,7 @@ INSERT INTO TRoleEntityMap (TRoleModuleMapOID, TRole_Fk, TModule_Fk, TRoleModule
 ('08000000-0000-0000-0000-000000000102', '00000000-0000-0000-0000-000000000001', '08000000-0000-0000-0000-000000000002', 1, 0, 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000'),
 ('08000000-0000-0000-0000-000000000103', '00000000-0000-0000-0000-000000000001', '08000000-0000-0000-0000-000000000003', 1, 0, 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000'),
 ('08000000-0000-0000-0000-000000000104', '00000000-0000-0000-0000-000000000001', '08000000-0000-0000-0000-000000000004', 1, 0, 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000');
--- issue 12: meetings, activities, rules and intranet search
+-- meetings, activities, rules and intranet search
 -- Entity types of the feedback rows (PFeedback.EntityType): code 1 meetings, 2 activities.
 INSERT INTO TEntityType (TEntityTypeOID, EntityTypeCode, EntityTypeName, EntitiyTable, IsTemp, IsValid, CreateTime, CreateUserId, EditUserId) VALUES
 ('58976d1e-54f5-44dd-819d-f08f1c524192', '1', '会议', 'PMeeting', 0, 1, NOW(), '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000'),
@@ -80,7 +80,7 @@ INSERT INTO TEntityActivity (TEntityActivityOID, Name, FuncPage, ParentId, Order
 ('12000000-0000-0000-0000-000000000011', '内网检索', '/PartyPlatform/Intranet/Index', '00000000-0000-0000-0000-000000000000', 1211, 1, 1, 1);
 INSERT INTO TRoleEntityMap (TRoleModuleMapOID, TRole_Fk, TModule_Fk, TRoleModuleMap_Flag, IsTemp, IsValid, CreateUserId, EditUserId)
 SELECT UUID(), '00000000-0000-0000-0000-000000000001', TEntityActivityOID, 1, 0, 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000' FROM TEntityActivity WHERE TEntityActivityOID LIKE '12000000-%';
--- issue 15: democratic appraisal and organization assessment: a party branch with two members (sign in as i15a / admin, i15b / admin), the menu.
+-- democratic appraisal and organization assessment: a party branch with two members (sign in as i15a / admin, i15b / admin), the menu.
 INSERT INTO TOrganize (TOrganizeOID, OrgName, OrganizeCode, OrganizeType, ParentId, RootOrgOID, IDN, TOrganize_Flag, TOrganize_ActiveFlag, Enable, IsTemp, IsValid, OrderNo, CreateTime, CreateUserId, EditUserId, CompanyID)
 VALUES ('15000000-0000-0000-0015-000000000001', '评议测试支部', '1501', '3', '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000001', 1, 1, 1, 1, 0, 1, 15, NOW(), '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000001');
 INSERT INTO TUser (TUserOID, UserName, DomainName, Account, UserCode, Password, IDN, CompanyID, DeptID, DeptName, PartyBranch_FK, Gender, TUser_Flag, TUser_ActiveFlag, IsTemp, IsValid, DelFlag, OrderNo, CreateTime, CreateUserId, EditUserId, Sys_CreaterId) VALUES
@@ -111,7 +111,7 @@ INSERT INTO TDicCfg (TDicCfgOID, TableFieldName, TDataDictionary_Fk, EditUserId,
 VALUES ('15000000-0000-0000-0015-000000000321', 'PAppraisalerType', '15000000-0000-0000-0015-000000000301', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000001');
 INSERT INTO PAssessmentItem (AssessmentItemOid, Title, ParentId, OldItemId, Enabel, OrderNo, IDN, Sys_CreateTime, Sys_Creater, EditUserId)
 VALUES ('15000000-0000-0000-0015-000000000401', '考核指标', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000000', 1, 1, 1, NOW(), '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000');
--- issue 14: tasks, wishes, talks, elections and member records.
+-- tasks, wishes, talks, elections and member records.
 -- A department whose main role (held by admin) makes admin its person in charge, so tasks sent to it get a handler.
 INSERT INTO TOrganize (TOrganizeOID, OrgName, OrganizeCode, OrganizeType, OrganizeLevel, ParentId, RootOrgOID, IDN, TOrganize_Flag, TOrganize_ActiveFlag, Enable, IsTemp, IsValid, OrderNo, CreateTime, CreateUserId, EditUserId, CompanyID)
 VALUES ('14000000-0000-0000-0000-000000000001', '第一工委', '14', '1', '1', '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000001', 1, 1, 1, 1, 0, 1, 14, NOW(), '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000001');
@@ -159,7 +159,7 @@ INSERT INTO TEntityActivity (TEntityActivityOID, Name, FuncPage, ParentId, Order
 ('14000000-0000-0000-0000-000000000119', '参与人员', '/PartyPlatform/PParticipant/Index', '00000000-0000-0000-0000-000000000000', 1419, 1, 1, 1);
 INSERT INTO TRoleEntityMap (TRoleModuleMapOID, TRole_Fk, TModule_Fk, TRoleModuleMap_Flag, IsTemp, IsValid, CreateUserId, EditUserId)
 SELECT UUID(), '00000000-0000-0000-0000-000000000001', TEntityActivityOID, 1, 0, 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000' FROM TEntityActivity WHERE TEntityActivityOID LIKE '14000000-0000-0000-0000-000000000%';
--- issue 9: ExaminationSystem (question bank, papers, online exams, marking, study materials).
+-- ExaminationSystem (question bank, papers, online exams, marking, study materials).
 -- Question classes: 1 is the root; the exam scores 2 (判断), 3 (单选) and 4 (多选) from their answers, 5 (简答) is marked.
 INSERT INTO KExamQuesClass (QuesClassId, QuesClassName, QuesClassCode, ParentId, Enable, OrderNo, IsTemp, IsChecked, IsValid, DelFlag, IsFlowEnd, CreateUserId) VALUES
 (1, '全部题型', 'ALL', 0, 1, 1, 0, 1, 1, 0, 0, '00000000-0000-0000-0000-000000000001'),
@@ -218,7 +218,7 @@ INSERT INTO TEntityActivity (TEntityActivityOID, Name, FuncPage, ParentId, Order
 INSERT INTO TRoleEntityMap (TRoleModuleMapOID, TRole_Fk, TModule_Fk, TRoleModuleMap_Flag, IsTemp, IsValid, CreateUserId, EditUserId)
 SELECT CONCAT('09000000-0000-0000-0001-', SUBSTRING(TEntityActivityOID, 25)), '00000000-0000-0000-0000-000000000001', TEntityActivityOID, 1, 0, 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000'
 FROM TEntityActivity WHERE TEntityActivityOID LIKE '09000000-0000-0000-0000-%';
--- issue 5: workflow engine: roles and users who act on the processes (password admin), entity types and the
+-- workflow engine: roles and users who act on the processes (password admin), entity types and the
 -- process definitions bound to them (App_Data/Workflow/<ProcessDefCode>.xml), the menu of the workflow pages.
 INSERT INTO TRole (TRoleOID, TRoleName, RoleDesc, ParentId, OrganizeID, IDN, CompanyID, RolePost, RoleTypeCode, TRole_Flag, TRole_ActiveFlag, Enable, IsTemp, IsValid, IsMainRole, OrderNo, CreateTime, CreateUserId, EditUserId, Sys_Creater) VALUES
 ('05000000-0000-0000-0000-000000000101', '部门负责人', '流程角色', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000001', 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000', 2, 1, 1, 1, 0, 1, 0, 10, NOW(), '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000001'),
@@ -290,7 +290,7 @@ INSERT INTO TEntityActivity (TEntityActivityOID, Name, FuncPage, ParentId, Order
 ('05000000-0000-0000-0000-000000000705', '审批意见', '/SysModule/TEntityWorkItemOpinion/Index', '00000000-0000-0000-0000-000000000000', 55, 1, 1, 1);
 INSERT INTO TRoleEntityMap (TRoleModuleMapOID, TRole_Fk, TModule_Fk, TRoleModuleMap_Flag, IsTemp, IsValid, CreateUserId, EditUserId)
 SELECT UUID(), '00000000-0000-0000-0000-000000000001', TEntityActivityOID, 1, 0, 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000' FROM TEntityActivity WHERE TEntityActivityOID LIKE '05000000-0000-0000-0000-0000000007%';
--- issue 4: dictionaries, attachments, document numbering and templates
+-- dictionaries, attachments, document numbering and templates
 INSERT INTO TEntityActivity (TEntityActivityOID, Name, FuncPage, ParentId, OrderNo, IsToplevel, TEntityActivity_Flag, TEntityActivity_ActiveFlag) VALUES
 ('04000000-0000-0000-0001-000000000001', '数据字典', '/SysModule/TDataDictionary/SortManage', '00000000-0000-0000-0000-000000000000', 401, 1, 1, 1),
 ('04000000-0000-0000-0001-000000000002', '字段字典配置', '/SysModule/TDicCfg/Index', '00000000-0000-0000-0000-000000000000', 402, 1, 1, 1),
@@ -324,7 +324,7 @@ INSERT INTO TDataDictionaryDetail (DataDictionaryDetailOID, DataDictionary_Fk, P
 INSERT INTO TDicCfg (TDicCfgOID, TableFieldName, TDataDictionary_Fk, TDicCfg_Flag, Sys_Creater, Sys_CreateTime, EditUserId) VALUES
 ('04000000-0000-0000-0000-000000000021', 'OADOC_SendFileSecretLev', '04000000-0000-0000-0000-000000000002', 1, '00000000-0000-0000-0000-000000000001', NOW(), '00000000-0000-0000-0000-000000000000');
 
--- issue 21: the education levels (TUser.EduBackground, read through TDicCfg EduBackground), which the education statistics count.
+-- the education levels (TUser.EduBackground, read through TDicCfg EduBackground), which the education statistics count.
 INSERT INTO TDataDictionary (DataDictionaryOID, ParentId, FullName, Code, Enabled, IsTree, SortCode, CreateDate) VALUES
 ('c756622e-1482-45db-88a5-fc4770d1a47a', '04000000-0000-0000-0000-000000000001', '学历', 'EduBackground', '1', 0, '0003', NOW());
 INSERT INTO TDataDictionaryDetail (DataDictionaryDetailOID, DataDictionary_Fk, ParentId, Code, FullName, Enabled, SortCode, CreateDate, CreateUserId, EditUserId) VALUES
@@ -345,7 +345,7 @@ INSERT INTO TDOCNOInit (DOCNOInitOID, Title, ADFileType, Prefix, CurrentNum, SYS
 INSERT INTO PSudyNote (PSudyNoteOID, NoteTitle, MonthStudyContent_FK, AnnualStudyPlan_FK, MonthlyStudyPlan_FK, CompanyID, OrgID, UserID, EditUserId, ValidFinishTime) VALUES
 ('04000000-0000-0000-0000-000000000041', '学习笔记示例', '04000000-0000-0000-0000-000000000042', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000', '2099-12-31');
 
--- issue 13: party news, notices, study, propaganda, files and the party portal: the menu rows of their main pages,
+-- party news, notices, study, propaganda, files and the party portal: the menu rows of their main pages,
 -- a party committee and branch with one member (dy13 / admin), the notice entity type (code 3, as PNotice's feedback rows
 -- name it), and the dictionaries the pages read (news types, notice urgency, file business types, labour-right types).
 INSERT INTO TEntityActivity (TEntityActivityOID, Name, FuncPage, ParentId, OrderNo, IsToplevel, TEntityActivity_Flag, TEntityActivity_ActiveFlag) VALUES
@@ -412,12 +412,12 @@ INSERT INTO TDataDictionaryDetail (DataDictionaryDetailOID, DataDictionary_Fk, C
 ('13000000-0000-0000-0000-000000000331', '13000000-0000-0000-0000-000000000204', '1', '劳动合同', '00000000-0000-0000-0000-000000000000', '1', '1', NOW(), '00000000-0000-0000-0000-000000000001', NOW(), '00000000-0000-0000-0000-000000000000'),
 ('13000000-0000-0000-0000-000000000332', '13000000-0000-0000-0000-000000000204', '2', '集体协商', '00000000-0000-0000-0000-000000000000', '1', '2', NOW(), '00000000-0000-0000-0000-000000000001', NOW(), '00000000-0000-0000-0000-000000000000');
 
--- issue 13: one signed approval opinion (a 1x1 PNG signature) whose signature image PCommon/ShowSignImg writes.
+-- one signed approval opinion (a 1x1 PNG signature) whose signature image PCommon/ShowSignImg writes.
 INSERT INTO TEntityWorkItemOpinion (TEntityWorkItemOpinionOID, Entity, EntityType, DomainName, ActDefId, Opinion, CharacteristicValue, Signature, OpePerson, CreateUserId, EditUserId)
 VALUES ('13000000-0000-0000-0000-000000000401', '13000000-0000-0000-0000-000000000402', '00000000-0000-0000-0000-000000000000', 'admin', 'PAdvice_Wor1_Act2', '同意', 'sign-13-admin',
 X'89504E470D0A1A0A0000000D49484452000000010000000108000000003A7E9B550000000A49444154789C636000000002000148AFA4710000000049454E44AE426082',
 '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000');
--- issue 3: SysModule users, organizations, roles and permissions: the menu and the organization structure types a new tenant gets.
+-- SysModule users, organizations, roles and permissions: the menu and the organization structure types a new tenant gets.
 INSERT INTO TEntityActivity (TEntityActivityOID, Name, FuncPage, ParentId, OrderNo, IsToplevel, TEntityActivity_Flag, TEntityActivity_ActiveFlag) VALUES
 ('03000000-0000-0000-0000-000000000001', '系统管理', '', '00000000-0000-0000-0000-000000000000', 30, 1, 1, 1),
 ('03000000-0000-0000-0000-000000000002', '用户管理', '/SysModule/TUser/Export', '03000000-0000-0000-0000-000000000001', 1, 0, 1, 1),
@@ -454,7 +454,7 @@ INSERT INTO TDataDictionaryDetail (DataDictionaryDetailOID, DataDictionary_Fk, C
 -- the seeded members of party branches are party members (TUser.IsRPCPartyMem, the party-member register)
 UPDATE TUser SET IsRPCPartyMem = 1 WHERE PartyBranch_FK IS NOT NULL AND PartyBranch_FK <> '00000000-0000-0000-0000-000000000000';
 
--- issue 6: OAModule leave, loans, trips, bills, receptions and assets: the menu, the leave and asset type dictionaries.
+-- OAModule leave, loans, trips, bills, receptions and assets: the menu, the leave and asset type dictionaries.
 INSERT INTO TEntityActivity (TEntityActivityOID, Name, FuncPage, ParentId, OrderNo, IsToplevel, TEntityActivity_Flag, TEntityActivity_ActiveFlag) VALUES
 ('06000000-0000-0000-0000-000000000001', '请假管理', '/OAModule/LeaveApply/LeavePage', '00000000-0000-0000-0000-000000000000', 601, 1, 1, 1),
 ('06000000-0000-0000-0000-000000000002', '借款管理', '/OAModule/OABorrowMoney/LoanPage', '00000000-0000-0000-0000-000000000000', 602, 1, 1, 1),
@@ -487,7 +487,7 @@ INSERT INTO TDicCfg (TDicCfgOID, TableFieldName, TDataDictionary_Fk, TDicCfg_Fla
 INSERT INTO OA_AssetApply (OA_AssetApplyOID, ApplyOrgID, ApplyOrgName, ApplyUserName, IsInspected) VALUES
 ('06000000-0000-0000-0000-000000000201', '00000000-0000-0000-0000-000000000001', '总公司', '管理员', 0);
 
--- issue 10: the party-admission pipeline: its 30 steps (PartyJoin_Entity, ids 10000000-0000-0000-0010-0000000000NN for step NN;
+-- the party-admission pipeline: its 30 steps (PartyJoin_Entity, ids 10000000-0000-0000-0010-0000000000NN for step NN;
 -- EntityTableName is the step's business table, EntityPage its page), three applicants (sign in as i10a / i10b / i10c, password admin), the menu.
 INSERT INTO PartyJoin_Entity (PJ_EntityId, PJ_ProcessNum, PJ_ProcessName, PJ_ProcessDescriptio, PJ_OrderNo, PJ_ParentId, PJ_NodeSort, EntityTableName, EntityPage, IsTemp, IsChecked, IsValid, DelFlag, EditDate, EditUserId, Sys_Creater, Sys_CreateTime) VALUES
 ('10000000-0000-0000-0010-000000000001', 1, '递交入党申请书', '第1步：递交入党申请书', 1, '00000000-0000-0000-0000-000000000000', '01', 'PartyJoin01', '/PartyPlatform/PartyJoin01/Index', 0, 1, 1, 0, NOW(), '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000001', NOW()),
@@ -544,12 +544,12 @@ INSERT INTO TEntityActivity (TEntityActivityOID, Name, FuncPage, ParentId, Order
 INSERT INTO TRoleEntityMap (TRoleModuleMapOID, TRole_Fk, TModule_Fk, TRoleModuleMap_Flag, IsTemp, IsValid, CreateUserId, EditUserId)
 SELECT UUID(), '00000000-0000-0000-0000-000000000001', TEntityActivityOID, 1, 0, 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000' FROM TEntityActivity WHERE TEntityActivityOID LIKE '10000000-0000-0000-0010-0000000002%';
 
--- issue 13, job 8: the menu row of the suggestions (submit, approve through PAdvice_Wor1, list and print).
+-- the menu row of the suggestions (submit, approve through PAdvice_Wor1, list and print).
 INSERT INTO TEntityActivity (TEntityActivityOID, Name, FuncPage, ParentId, OrderNo, IsToplevel, TEntityActivity_Flag, TEntityActivity_ActiveFlag) VALUES
 ('13000000-0000-0000-0000-000000000801', '合理化建议', '/PartyPlatform/PAdvice/QueryListForAll', '00000000-0000-0000-0000-000000000000', 1319, 1, 1, 1);
 INSERT INTO TRoleEntityMap (TRoleModuleMapOID, TRole_Fk, TModule_Fk, TRoleModuleMap_Flag, IsTemp, IsValid, CreateUserId, EditUserId) VALUES
 ('13000000-0000-0000-0000-000000000802', '00000000-0000-0000-0000-000000000001', '13000000-0000-0000-0000-000000000801', 1, 0, 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000');
--- issue 11: the party-admission pipeline, steps 15 to 30: the menu of the step pages, the material that step 16 asks for,
+-- the party-admission pipeline, steps 15 to 30: the menu of the step pages, the material that step 16 asks for,
 -- two applicants (i11a, i11b, password admin) taken through steps 15 to 30 by the tests.
 INSERT INTO TEntityActivity (TEntityActivityOID, Name, FuncPage, ParentId, OrderNo, IsToplevel, TEntityActivity_Flag, TEntityActivity_ActiveFlag) VALUES
 ('11000000-0000-0000-0011-000000000201', '支部委员会审查台账', '/PartyPlatform/PartyJoin15/Index', '00000000-0000-0000-0000-000000000000', 1101, 1, 1, 1),
@@ -576,7 +576,7 @@ INSERT INTO PartyJoin_Information (PJ_InformationOID, InformationName, Informati
 INSERT INTO TUser (TUserOID, UserName, DomainName, Account, UserCode, Password, IDN, CompanyID, DeptID, DeptName, PartyBranch_FK, Gender, Peoples, NativePlace, CalendarBirth, Post, EduBackground, JoinWorkTime, TUser_Flag, TUser_ActiveFlag, IsTemp, IsValid, DelFlag, OrderNo, CreateTime, CreateUserId, EditUserId, Sys_CreaterId) VALUES
 ('11000000-0000-0000-0011-000000000101', '入党申请人丁', 'i11a', 'i11a', 'i11a', '21232F297A57A5A743894A0E4A801FC3', 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000001', '总公司', '00000000-0000-0000-0000-000000000000', '1', '01', '北京', '1996-06-15', '职员', '本科', '2019-07-01', 1, 1, 0, 1, 0, 1, NOW(), '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000001'),
 ('11000000-0000-0000-0011-000000000102', '入党申请人戊', 'i11b', 'i11b', 'i11b', '21232F297A57A5A743894A0E4A801FC3', 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000001', '总公司', '00000000-0000-0000-0000-000000000000', '0', '01', '北京', '1997-07-15', '职员', '本科', '2019-07-01', 1, 1, 0, 1, 0, 2, NOW(), '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000001');
--- issue 7: incoming and outgoing documents, daily affairs, seals: the menu rows of their main pages, the entity types of
+-- incoming and outgoing documents, daily affairs, seals: the menu rows of their main pages, the entity types of
 -- daily affairs (the id its controller names) and seal requests with the seal's approval process, and the dictionaries the pages read.
 INSERT INTO TEntityActivity (TEntityActivityOID, Name, FuncPage, ParentId, OrderNo, IsToplevel, TEntityActivity_Flag, TEntityActivity_ActiveFlag) VALUES
 ('07000000-0000-0000-0001-000000000001', '收文管理', '/OAModule/OADOC_RecFile/RecFilePage', '00000000-0000-0000-0000-000000000000', 701, 1, 1, 1),
@@ -627,7 +627,7 @@ INSERT INTO TDataDictionaryDetail (DataDictionaryDetailOID, DataDictionary_Fk, P
 ('07000000-0000-0000-0005-000000000061', '07000000-0000-0000-0003-000000000006', '00000000-0000-0000-0000-000000000000', '1', '合同', '1', '1', NOW(), '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000'),
 ('07000000-0000-0000-0005-000000000062', '07000000-0000-0000-0003-000000000006', '00000000-0000-0000-0000-000000000000', '2', '证明', '1', '2', NOW(), '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000'),
 ('07000000-0000-0000-0005-000000000063', '07000000-0000-0000-0003-000000000006', '00000000-0000-0000-0000-000000000000', '3', '公文', '1', '3', NOW(), '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000');
--- issue 16: party dues, online payment and the mobile Web API: a party branch with two members (dy16 is also a WeChat Work
+-- party dues, online payment and the mobile Web API: a party branch with two members (dy16 is also a WeChat Work
 -- user of the stand-in server; sign in as dy16 / admin), the dues product the orders name, the menu.
 INSERT INTO TOrganize (TOrganizeOID, OrgName, OrganizeCode, OrganizeType, OrganizeLevel, ParentId, RootOrgOID, IDN, TOrganize_Flag, TOrganize_ActiveFlag, Enable, IsTemp, IsValid, OrderNo, CreateTime, CreateUserId, EditUserId, CompanyID)
 VALUES ('16000000-0000-0000-0000-000000000001', '第十六党支部', '3', '3', '3', '13000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000001', 1, 1, 1, 1, 0, 1, 1601, NOW(), '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000001');
@@ -648,11 +648,11 @@ INSERT INTO TRoleEntityMap (TRoleModuleMapOID, TRole_Fk, TModule_Fk, TRoleModule
 SELECT CONCAT('16000000-0000-0000-0000-000000000', SUBSTRING(TEntityActivityOID, 34, 3) + 100), '00000000-0000-0000-0000-000000000001', TEntityActivityOID, 1, 0, 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000'
 FROM TEntityActivity WHERE TEntityActivityOID LIKE '16000000-0000-0000-0000-000000000%';
 
--- issue 20: a business-trip application (its own pages are not in the program) that trip sheets, trip bills and trip persons refer to.
+-- a business-trip application (its own pages are not in the program) that trip sheets, trip bills and trip persons refer to.
 INSERT INTO OABusiTripApply (OABusiTripApplyOID, BusiTripTitle, TripAddr, TripType, SubPjtName, BorrowMoney, ConnectPhone, ApplyReason) VALUES
 ('20000000-0000-0000-0000-000000000201', '上海出差', '上海', 'ptcc', '总公司', '0', '010-12345678', '业务洽谈');
 
--- issue 30: the home pages (主页) of the system, the meeting-room booking and the party platform: their menu rows.
+-- the home pages (主页) of the system, the meeting-room booking and the party platform: their menu rows.
 INSERT INTO TEntityActivity (TEntityActivityOID, Name, FuncPage, ParentId, OrderNo, IsToplevel, TEntityActivity_Flag, TEntityActivity_ActiveFlag) VALUES
 ('30c00000-0000-0000-0000-000000000001', '系统主页', '/HomeSysModule/Index', '00000000-0000-0000-0000-000000000000', 4, 1, 1, 1),
 ('30c00000-0000-0000-0000-000000000002', '会议室预定主页', '/HomeBookMeetRoom/Index', '00000000-0000-0000-0000-000000000000', 805, 1, 1, 1),
@@ -662,7 +662,7 @@ INSERT INTO TRoleEntityMap (TRoleModuleMapOID, TRole_Fk, TModule_Fk, TRoleModule
 ('30c00000-0000-0000-0000-000000000101', '00000000-0000-0000-0000-000000000001', '30c00000-0000-0000-0000-000000000001', 1, 0, 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000'),
 ('30c00000-0000-0000-0000-000000000102', '00000000-0000-0000-0000-000000000001', '30c00000-0000-0000-0000-000000000002', 1, 0, 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000'),
 ('30c00000-0000-0000-0000-000000000103', '00000000-0000-0000-0000-000000000001', '30c00000-0000-0000-0000-000000000003', 1, 0, 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000');
--- issue 27: the bill sub-types (OA_BillSheet.BillSubType, read through TDicCfg OA_BillSheetbxlm): 4 is a reception bill, the others are the other bills' kinds.
+-- the bill sub-types (OA_BillSheet.BillSubType, read through TDicCfg OA_BillSheetbxlm): 4 is a reception bill, the others are the other bills' kinds.
 INSERT INTO TDataDictionary (DataDictionaryOID, Code, FullName, ParentId, CreateDate, EditDate, Enabled) VALUES
 ('27000000-0000-0000-0000-000000000101', 'OA_BillSheetbxlm', '报销类目', '00000000-0000-0000-0000-000000000000', NOW(), NOW(), '1');
 INSERT INTO TDataDictionaryDetail (DataDictionaryDetailOID, DataDictionary_Fk, Code, FullName, SortCode, ParentId, CreateDate, CreateUserId, EditDate, EditUserId, Enabled) VALUES
@@ -672,7 +672,7 @@ INSERT INTO TDataDictionaryDetail (DataDictionaryDetailOID, DataDictionary_Fk, C
 ('27000000-0000-0000-0000-000000000114', '27000000-0000-0000-0000-000000000101', '4', '接待费', '4', '00000000-0000-0000-0000-000000000000', NOW(), '00000000-0000-0000-0000-000000000001', NOW(), '00000000-0000-0000-0000-000000000000', '1');
 INSERT INTO TDicCfg (TDicCfgOID, TableFieldName, TDataDictionary_Fk, TDicCfg_Flag, IsTemp, IsValid, Sys_Creater, Sys_CreateTime, EditUserId) VALUES
 ('27000000-0000-0000-0000-000000000141', 'OA_BillSheetbxlm', '27000000-0000-0000-0000-000000000101', 1, 0, 1, '00000000-0000-0000-0000-000000000001', NOW(), '00000000-0000-0000-0000-000000000000');
--- issue 29: the menu rows of the work-development hub (PBusinessOpen/Index) and the company lists of contacting the people and of talks.
+-- the menu rows of the work-development hub (PBusinessOpen/Index) and the company lists of contacting the people and of talks.
 INSERT INTO TEntityActivity (TEntityActivityOID, Name, FuncPage, ParentId, OrderNo, IsToplevel, TEntityActivity_Flag, TEntityActivity_ActiveFlag) VALUES
 ('29b00000-0000-0000-0000-000000000101', '工作开展', '/PartyPlatform/PBusinessOpen/Index', '00000000-0000-0000-0000-000000000000', 2901, 1, 1, 1),
 ('29b00000-0000-0000-0000-000000000102', '单位联系群众', '/PartyPlatform/PConnectPeople/QueryListForCompany', '00000000-0000-0000-0000-000000000000', 2902, 1, 1, 1),
@@ -681,7 +681,7 @@ INSERT INTO TRoleEntityMap (TRoleModuleMapOID, TRole_Fk, TModule_Fk, TRoleModule
 ('29b00000-0000-0000-0000-000000000201', '00000000-0000-0000-0000-000000000001', '29b00000-0000-0000-0000-000000000101', 1, 0, 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000'),
 ('29b00000-0000-0000-0000-000000000202', '00000000-0000-0000-0000-000000000001', '29b00000-0000-0000-0000-000000000102', 1, 0, 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000'),
 ('29b00000-0000-0000-0000-000000000203', '00000000-0000-0000-0000-000000000001', '29b00000-0000-0000-0000-000000000103', 1, 0, 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000');
--- issue 29: one record on each list whose rows link the news, notice, activity, meeting, wish, study-experience and study-plan pages
+-- one record on each list whose rows link the news, notice, activity, meeting, wish, study-experience and study-plan pages
 -- (a published news item, a notice sent to admin, a published activity, a branch meeting, admin's wish and experience, a 2027 plan with its January).
 INSERT INTO PNews (PNewsOID, Title, SubTitle, NewsType, NewsContent, NewsTime, IsPublic, IsTop, PV, CompanyID, OrgID, Entity, EntityType, IDN, StartFlowFlag, IsFlowEnd, Sys_Creater, Sys_CreateTime, EditUserId) VALUES
 ('29a00000-0000-0000-0000-000000000001', '党建新闻示例', '示例', '2', '<p>示例新闻</p>', NOW(), 1, 0, 0, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000000', 1, 0, 0, '00000000-0000-0000-0000-000000000001', NOW(), '00000000-0000-0000-0000-000000000000');
@@ -701,7 +701,7 @@ INSERT INTO PAnnualStudyPlan (PAnnualStudyPlanOID, PlanName, Backup1, PartyBranc
 ('29a00000-0000-0000-0000-000000000007', '学习计划示例', '2027', '第一党支部', '13000000-0000-0000-0000-000000000002', '', '00000000-0000-0000-0000-000000000000', '管理员', '00000000-0000-0000-0000-000000000001', '集中学习', '2027-01-01', '2027-12-31', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000001', 1, 0, 0, '00000000-0000-0000-0000-000000000001', NOW(), '00000000-0000-0000-0000-000000000000');
 INSERT INTO PMonthlyStudyPlan (PMonthlyStudyPlanOID, MonthlyStudyTitle, AnnualStudyPlan_FK, AnnualStudyPlanName, PartyBranch, PartyBranchID, GeneralPartyBranch, GeneralPartyBranchID, PersonInCharge, PersonInChargeID, StudyStyle, PlanContent, Year, Month, PlanStartDate, PlanEndDate, PlanType, PMeeting_FK, EntityType, CompanyID, IsValid, IDN, Sys_Creater, Sys_CreateTime, EditUserId) VALUES
 ('29a00000-0000-0000-0000-000000000008', '2027年度1月份学习计划', '29a00000-0000-0000-0000-000000000007', '学习计划示例', '第一党支部', '13000000-0000-0000-0000-000000000002', '', '00000000-0000-0000-0000-000000000000', '管理员', '00000000-0000-0000-0000-000000000001', '集中学习', '', '2027', '1', '2027-01-01', '2027-01-31', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000001', 1, 1, '00000000-0000-0000-0000-000000000001', NOW(), '00000000-0000-0000-0000-000000000000');
--- issue 30: the SysModule registers, organization, committee, statistics and platform role pages that had no menu row.
+-- the SysModule registers, organization, committee, statistics and platform role pages that had no menu row.
 INSERT INTO TEntityActivity (TEntityActivityOID, Name, FuncPage, ParentId, OrderNo, IsToplevel, TEntityActivity_Flag, TEntityActivity_ActiveFlag) VALUES
 ('30a00000-0000-0000-0000-000000000001', '民主党派名册', '/SysModule/TUser/OtherPartyUserList', '03000000-0000-0000-0000-000000000001', 31, 0, 1, 1),
 ('30a00000-0000-0000-0000-000000000002', '青年突击队名册', '/SysModule/TUser/YouthShookBrigadeUserList', '03000000-0000-0000-0000-000000000001', 32, 0, 1, 1),
@@ -722,7 +722,7 @@ FROM TEntityActivity WHERE TEntityActivityOID LIKE '30a00000-%';
 -- one member of the other-party, youth commando, reserve and union registers (sign in as i30a / admin)
 INSERT INTO TUser (TUserOID, UserName, DomainName, Account, UserCode, Password, IDN, CompanyID, DeptID, DeptName, PartyBranch_FK, Gender, PartyType, IsRPCPartyMem, IsYouthCommandos, IsReserve, IsUnionMem, TUser_Flag, TUser_ActiveFlag, IsTemp, IsValid, DelFlag, OrderNo, CreateTime, CreateUserId, EditUserId, Sys_CreaterId) VALUES
 ('30a00000-0000-0000-0000-000000000101', '名册成员', 'i30a', 'i30a', 'i30a', '21232F297A57A5A743894A0E4A801FC3', 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000001', '总公司', '00000000-0000-0000-0000-000000000000', '2', '2', 0, 1, 1, 1, 1, 1, 0, 1, 0, 300, NOW(), '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000001');
--- issue 30 (i30b): the menu rows of the exam lists of their own (the user's own scores, the branch's answered papers), and two study records of admin's whose rows lead to the attachment pages.
+-- the menu rows of the exam lists of their own (the user's own scores, the branch's answered papers), and two study records of admin's whose rows lead to the attachment pages.
 INSERT INTO TEntityActivity (TEntityActivityOID, Name, FuncPage, ParentId, OrderNo, IsToplevel, TEntityActivity_Flag, TEntityActivity_ActiveFlag) VALUES
 ('30b00000-0000-0000-0000-000000000001', '个人成绩', '/ExaminationSystem/KExamTestCard/PersonalScoreList', '09000000-0000-0000-0000-000000000300', 19, 0, 1, 1),
 ('30b00000-0000-0000-0000-000000000002', '部门答卷', '/ExaminationSystem/KExamTestCard/AllAnsweredTCList', '09000000-0000-0000-0000-000000000300', 20, 0, 1, 1);
@@ -733,14 +733,14 @@ FROM TEntityActivity WHERE TEntityActivityOID LIKE '30b00000-0000-0000-0000-%';
 INSERT INTO PSudyNote (PSudyNoteOID, NoteTitle, StudyType, MonthStudyContent_FK, AnnualStudyPlan_FK, MonthlyStudyPlan_FK, CompanyID, OrgID, UserID, UserName, EditUserId, Sys_Creater, Sys_CreateTime, SubmitTime, ValidStartTime, ValidFinishTime) VALUES
 ('30b00000-0000-0000-0000-000000000101', '学习笔记(附件示例)', '学习笔记', '04000000-0000-0000-0000-000000000042', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000001', '管理员', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000001', NOW(), NOW(), '2020-01-01', '2099-12-31'),
 ('30b00000-0000-0000-0000-000000000102', '学习心得(附件示例)', '学习心得', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000001', '管理员', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000001', NOW(), NOW(), NULL, NULL);
--- issue 28: one integrity material (廉洁专栏), so that the column's list has a row that opens its detail and edit pages.
+-- one integrity material (廉洁专栏), so that the column's list has a row that opens its detail and edit pages.
 INSERT INTO KStudy (KStudyOID, StudyName, Description, BusiniessType, StudyType, FileType, PV, CV, IDN, CompanyID, EditUserId, Sys_Creater, Sys_CreateTime, StartFlowFlag, IsFlowEnd, IsValid) VALUES
 ('28000000-0000-0000-0000-000000000001', '廉洁专栏示例', '廉洁从业的一则案例。', 2, 1, 0, 0, 0, 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000001', NOW(), 0, 0, 1);
--- issue 26: an applicant (sign in as i26a, password admin) taken through the 30 steps of the party-admission pipeline from its pages.
+-- an applicant (sign in as i26a, password admin) taken through the 30 steps of the party-admission pipeline from its pages.
 INSERT INTO TUser (TUserOID, UserName, DomainName, Account, UserCode, Password, IDN, CompanyID, DeptID, DeptName, PartyBranch_FK, Gender, Peoples, NativePlace, CalendarBirth, Post, EduBackground, JoinWorkTime, TUser_Flag, TUser_ActiveFlag, IsTemp, IsValid, DelFlag, OrderNo, CreateTime, CreateUserId, EditUserId, Sys_CreaterId) VALUES
 ('26000000-0000-0000-0000-000000000101', '入党申请人己', 'i26a', 'i26a', 'i26a', '21232F297A57A5A743894A0E4A801FC3', 1, '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000001', '总公司', '00000000-0000-0000-0000-000000000000', '1', '01', '北京', '1996-08-15', '职员', '本科', '2019-07-01', 1, 1, 0, 1, 0, 1, NOW(), '00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000000', '00000000-0000-0000-0000-000000000001');
 
--- issues 26-30: one draft bill of each kind of admin's (trip on the seeded business-trip application, asset on the seeded purchase
+-- one draft bill of each kind of admin's (trip on the seeded business-trip application, asset on the seeded purchase
 -- application, reception, other), so that each kind's list shows a draft whose 编辑 opens its edit page.
 INSERT INTO OA_BillSheet (OA_BillSheetOID, BillSheetTitle, BillType, BillSubType, StartFlowFlag, IsFlowEnd, Sys_Creater, Sys_EditUserId, DeptID,
   OABusiTripApply_FK, OATripSheet_FK, OA_AssetApply_FK, OA_OfficialReceptions_FK,

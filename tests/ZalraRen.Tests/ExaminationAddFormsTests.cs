@@ -7,7 +7,7 @@ using static ZalraRen.Tests.Web;
 
 namespace ZalraRen.Tests
 {
-    /// <summary>Issues 33 and 34: the exam pages' 新增 forms, and a manual paper's parts (大题) made from its page.</summary>
+    /// <summary>The exam pages' 新增 forms, and a manual paper's parts (大题) made from its page.</summary>
     public class ExaminationAddFormsTests
     {
         const string E = "/ExaminationSystem/", Admin = "00000000-0000-0000-0000-000000000001", QuesTypeDzdg = "09000000-0000-0000-0000-000000000002";

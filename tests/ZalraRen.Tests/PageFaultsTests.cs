@@ -11,7 +11,7 @@ using static ZalraRen.Tests.Web;
 
 namespace ZalraRen.Tests
 {
-    /// <summary>Issue 28: jobs that the pages gave a wrong result for, run as the pages run them.</summary>
+    /// <summary>Jobs that the pages gave a wrong result for, run as the pages run them.</summary>
     public class PageFaultsTests
     {
         const string S = "/SysModule/", E = "/ExaminationSystem/", LeaveTypes = "06000000-0000-0000-0000-000000000101";

@@ -10,7 +10,7 @@ using static ZalraRen.Tests.Web;
 
 namespace ZalraRen.Tests
 {
-    /// <summary>Issue 34: searches that found nothing (or one leave type), signing up from the sign-in pages, a signed-up applicant on 入党人员.</summary>
+    /// <summary>Searches that found nothing (or one leave type), signing up from the sign-in pages, a signed-up applicant on 入党人员.</summary>
     public class PageSearchesSignupTests
     {
         const string S = "/SysModule/", P = "/PartyPlatform/", Root = "00000000-0000-0000-0000-000000000001";

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace ZalraRen.Tests
 {
-    /// <summary>Issue 33: a grid's 新增 opens a form with the fields its SubmitForm reads; a page with its own add link, or none, draws no 新增.</summary>
+    /// <summary>A grid's 新增 opens a form with the fields its SubmitForm reads; a page with its own add link, or none, draws no 新增.</summary>
     public class PartyPlatformAddFormsTests
     {
         const string P = "/PartyPlatform/", Admin = "00000000-0000-0000-0000-000000000001";

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace ZalraRen.Tests
 {
-    /// <summary>Democratic appraisal and organization assessment (issue 15), on the seeded branch and its members i15a, i15b.</summary>
+    /// <summary>Democratic appraisal and organization assessment, on the seeded branch and its members i15a, i15b.</summary>
     public class PartyPlatformAppraisalTests
     {
         const string Branch = "15000000-0000-0000-0015-000000000001", MemberA = "15000000-0000-0000-0015-000000000011", MemberB = "15000000-0000-0000-0015-000000000012";

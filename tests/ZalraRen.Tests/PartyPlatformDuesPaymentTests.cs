@@ -272,7 +272,7 @@ namespace ZalraRen.Tests
         {
             var w = new Web();
             string address = Encoding.UTF8.GetString(Convert.FromBase64String(JToken.Parse(w.Page(Api + "MobileVerify/WeixinAddress?urlLeading=http://m16")).ToString()));
-            Assert.StartsWith(StandIn + "/wxopen/connect/oauth2/authorize?appid=wwstandin16", address);
+            Assert.StartsWith(StandIn + "/wxopen/connect/oauth2/authorize?appid=wwstandin", address);
             string code;
             using (var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
                 code = http.GetAsync(address.Split('#')[0] + "&userid=dy16").Result.Headers.Location.Query.Split('=', '&')[1];
@@ -285,7 +285,7 @@ namespace ZalraRen.Tests
             Assert.StartsWith("grp-", (string)js["groupId"]);
             Assert.Equal(40, ((string)js["signature"]).Length);
             string ts = "16", nonce = "zz" + Tag(), sign;
-            using (var sha1 = SHA1.Create()) { var parts = new[] { "standinServerToken23", ts, nonce }; Array.Sort(parts); sign = Hex(sha1, string.Concat(parts)).ToLower(); }
+            using (var sha1 = SHA1.Create()) { var parts = new[] { "standinServerToken", ts, nonce }; Array.Sort(parts); sign = Hex(sha1, string.Concat(parts)).ToLower(); }
             Assert.Equal("echo16", w.Page(Api + "MobileVerify/FWMsgSign?signature=" + sign + "&timestamp=" + ts + "&nonce=" + nonce + "&echostr=echo16"));
             Assert.Equal(HttpStatusCode.Unauthorized, w.Get(Api + "MobileVerify/FWMsgSign?signature=0&timestamp=" + ts + "&nonce=" + nonce + "&echostr=echo16").StatusCode);
 
@@ -299,13 +299,13 @@ namespace ZalraRen.Tests
         {
             // the echo string as WeChat Work sends it: 16 random bytes, the length (4 bytes, big-endian), the message, the corp id, PKCS#7 to 32, AES-CBC with the configured key
             string echo = "echo-" + Tag(), ts = "23", nonce = Tag(), encrypted, sign;
-            byte[] key = Convert.FromBase64String("AGvAEUd8sFmpLiW23Gg7bhSymmlpsMx4MTKzUtKNSOI="), msg = Encoding.UTF8.GetBytes(echo), corp = Encoding.UTF8.GetBytes("wwstandin16");
+            byte[] key = Convert.FromBase64String("AGvAEUd8sFmpLiW23Gg7bhSymmlpsMx4MTKzUtKNSOI="), msg = Encoding.UTF8.GetBytes(echo), corp = Encoding.UTF8.GetBytes("wwstandin");
             var plain = Guid.NewGuid().ToByteArray().Concat(BitConverter.GetBytes(IPAddress.HostToNetworkOrder(msg.Length))).Concat(msg).Concat(corp).ToList();
             int pad = 32 - plain.Count % 32;
             plain.AddRange(Enumerable.Repeat((byte)pad, pad));
             using (var aes = new RijndaelManaged { Mode = CipherMode.CBC, Padding = PaddingMode.None, Key = key, IV = key.Take(16).ToArray() })
                 encrypted = Convert.ToBase64String(aes.CreateEncryptor().TransformFinalBlock(plain.ToArray(), 0, plain.Count));
-            using (var sha1 = SHA1.Create()) { var parts = new[] { "standinMsgToken23", ts, nonce, encrypted }; Array.Sort(parts, StringComparer.Ordinal); sign = Hex(sha1, string.Concat(parts)).ToLower(); }
+            using (var sha1 = SHA1.Create()) { var parts = new[] { "standinMsgToken", ts, nonce, encrypted }; Array.Sort(parts, StringComparer.Ordinal); sign = Hex(sha1, string.Concat(parts)).ToLower(); }
             var w = new Web();
             string query = "&timestamp=" + ts + "&nonce=" + nonce + "&echostr=" + Uri.EscapeDataString(encrypted);
             Assert.Equal(echo, w.Page(Api + "MobileVerify/MsgSign?msg_signature=" + sign + query));
@@ -345,7 +345,7 @@ namespace ZalraRen.Tests
             Assert.Contains("location.search", w.Page(landing));
             Assert.Equal(HttpStatusCode.MovedPermanently, w.Get(Api + "MobilePayment/GetUserInfo").StatusCode);
             Assert.Equal(60111, (int)w.Json(Api + "MobilePayment/GetOpenid?code=" + code)["errcode"]);
-            Assert.Equal("wxstandin16", (string)JObject.Parse(w.Page(Api + "MobilePayment/JsSign?url=http://m16"))["appId"]);
+            Assert.Equal("wxstandin", (string)JObject.Parse(w.Page(Api + "MobilePayment/JsSign?url=http://m16"))["appId"]);
             Assert.Equal("127.0.0.1", JToken.Parse(Mobile("dy16").Page(Api + "MobilePayment/GetLocalAdds")).ToString());
         }
     }

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace ZalraRen.Tests
 {
-    /// <summary>Issue 29 (second half): files, talks, appraisal and assessment, record and dues pages reached from their rows, lists and menu.</summary>
+    /// <summary>Files, talks, appraisal and assessment, record and dues pages reached from their rows, lists and menu.</summary>
     public class PartyPlatformFilesAppraisalPagesTests
     {
         const string P = "/PartyPlatform/", Admin = "00000000-0000-0000-0000-000000000001";

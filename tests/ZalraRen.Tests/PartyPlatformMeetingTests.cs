@@ -4,7 +4,7 @@ using Xunit;
 
 namespace ZalraRen.Tests
 {
-    /// <summary>Issue 12: meetings, activities, rules and intranet search (PartyPlatform).</summary>
+    /// <summary>Meetings, activities, rules and intranet search (PartyPlatform).</summary>
     public class PartyPlatformMeetingTests
     {
         const string Admin = "00000000-0000-0000-0000-000000000001";

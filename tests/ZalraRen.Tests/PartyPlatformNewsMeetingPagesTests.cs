@@ -4,7 +4,7 @@ using Xunit;
 
 namespace ZalraRen.Tests
 {
-    /// <summary>Issue 29: the news, notice, activity, meeting, wish and study pages offer their records' pages and actions.</summary>
+    /// <summary>The news, notice, activity, meeting, wish and study pages offer their records' pages and actions.</summary>
     public class PartyPlatformNewsMeetingPagesTests
     {
         const string P = "/PartyPlatform/", Admin = "00000000-0000-0000-0000-000000000001", Branch = "13000000-0000-0000-0000-000000000002",

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace ZalraRen.Tests
 {
-    /// <summary>Issue 11: the party-admission pipeline, steps 15 to 30 (PartyPlatform).</summary>
+    /// <summary>The party-admission pipeline, steps 15 to 30 (PartyPlatform).</summary>
     public class PartyPlatformPartyJoinLaterTests
     {
         const string P = "/PartyPlatform/", M = "/PartyPlatform/PartyJoin_UserMap/";

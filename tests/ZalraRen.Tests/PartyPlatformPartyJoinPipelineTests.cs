@@ -7,7 +7,7 @@ using Xunit;
 
 namespace ZalraRen.Tests
 {
-    /// <summary>Issue 26: the party-admission pipeline page leads into each step's page, with its checks and closes.</summary>
+    /// <summary>The party-admission pipeline page leads into each step's page, with its checks and closes.</summary>
     public class PartyPlatformPartyJoinPipelineTests
     {
         const string P = "/PartyPlatform/", M = "/PartyPlatform/PartyJoin_UserMap/", Files = "/SysModule/TAppendixFile/";

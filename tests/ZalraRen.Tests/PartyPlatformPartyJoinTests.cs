@@ -5,7 +5,7 @@ using Xunit;
 
 namespace ZalraRen.Tests
 {
-    /// <summary>Issue 10: the party-admission pipeline, steps 1 to 14 (PartyPlatform).</summary>
+    /// <summary>The party-admission pipeline, steps 1 to 14 (PartyPlatform).</summary>
     public class PartyPlatformPartyJoinTests
     {
         const string P = "/PartyPlatform/", M = "/PartyPlatform/PartyJoin_UserMap/";

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace ZalraRen.Tests
 {
-    /// <summary>Issue 14: tasks, wishes, talks, elections and member records (PartyPlatform).</summary>
+    /// <summary>Tasks, wishes, talks, elections and member records (PartyPlatform).</summary>
     public class PartyPlatformTasksRecordsTests
     {
         const string Admin = "00000000-0000-0000-0000-000000000001";

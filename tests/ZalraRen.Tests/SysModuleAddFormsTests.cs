@@ -9,7 +9,7 @@ using static ZalraRen.Tests.Web;
 
 namespace ZalraRen.Tests
 {
-    /// <summary>Issue 33: the 新增 link of SysModule's lists opens a form with the fields its SubmitForm reads, and what it saves is listed.</summary>
+    /// <summary>The 新增 link of SysModule's lists opens a form with the fields its SubmitForm reads, and what it saves is listed.</summary>
     public class SysModuleAddFormsTests
     {
         const string S = "/SysModule/", Root = "00000000-0000-0000-0000-000000000001";

@@ -8,7 +8,7 @@ using static ZalraRen.Tests.Web;
 
 namespace ZalraRen.Tests
 {
-    /// <summary>Issue 4: dictionaries, attachments, document numbering and templates (SysModule).</summary>
+    /// <summary>Dictionaries, attachments, document numbering and templates (SysModule).</summary>
     public class SysModuleDictionaryTests
     {
         const string Sys = "/SysModule/";

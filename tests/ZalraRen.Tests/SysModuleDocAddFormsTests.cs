@@ -5,7 +5,7 @@ using Xunit;
 
 namespace ZalraRen.Tests
 {
-    /// <summary>Issue 33: the 新增 of the dictionary, change-log, entity-type and document pages opens a form with the fields its SubmitForm reads.</summary>
+    /// <summary>The 新增 of the dictionary, change-log, entity-type and document pages opens a form with the fields its SubmitForm reads.</summary>
     public class SysModuleDocAddFormsTests
     {
         [Fact]

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace ZalraRen.Tests
 {
-    /// <summary>Issue 30 (SysModule part): the member registers, merging organizations, giving a role menus and users,
+    /// <summary>The member registers, merging organizations, giving a role menus and users,
     /// the personal pages and the person picker, through the actions their pages call.</summary>
     public class SysModuleRegistersPagesTests
     {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace ZalraRen.Tests
 {
-    /// <summary>Issue 3: users, organizations, roles and permissions (SysModule).</summary>
+    /// <summary>Users, organizations, roles and permissions (SysModule).</summary>
     public class SysModuleUsersOrgsRolesTests
     {
         const string Root = "00000000-0000-0000-0000-000000000001";
