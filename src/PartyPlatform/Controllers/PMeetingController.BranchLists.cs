@@ -29,12 +29,12 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
             string[] _value = { keywords, meetingType, CurrentLoginUser.PartyBranch_FK.ToString(), CurrentLoginUser.CompanyID.ToString(), presenterID };
             // The keyword is matched with " like " while the other columns need exact equality.
             // The padding spaces are part of the operator text as passed on to the query builder.
-            string[] _Linq = { " like ", "=", "=", "=", "=" };
+            string[] _operators = { " like ", "=", "=", "=", "=" };
 
             // jqgridparam is passed by ref because the query fills in total, page and records.
             // Those are read back below, so the call must come before the response object is
             // built.
-            IList<PMeeting> obj = _IPMeetingBll.FindListByPropertyHql(ref jqgridparam, _columnName, _value, _Linq);
+            IList<PMeeting> obj = _IPMeetingBll.FindListByPropertyHql(ref jqgridparam, _columnName, _value, _operators);
 
             // costtime is taken while building the response. The rows are a deferred query, so the
             // per-row lookups run later during serialisation and are not counted in it.
@@ -115,11 +115,11 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
             // request. Only the company stays tied to the logged-in user, which keeps a chosen
             // organisation inside that company.
             string[] _value = { keywords, meetingType, orgid,CurrentLoginUser.CompanyID.ToString(), presenterID };
-            string[] _Linq = { " like ", "=", "=", "=", "=" };
+            string[] _operators = { " like ", "=", "=", "=", "=" };
 
             // The query sets the paging totals on jqgridparam, which the response reads
             // afterwards.
-            IList<PMeeting> obj = _IPMeetingBll.FindListByPropertyHql(ref jqgridparam, _columnName, _value, _Linq);
+            IList<PMeeting> obj = _IPMeetingBll.FindListByPropertyHql(ref jqgridparam, _columnName, _value, _operators);
 
             var JsonData = new
             {

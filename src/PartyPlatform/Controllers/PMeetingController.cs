@@ -178,11 +178,11 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
 
             var watch = CommonHelper.TimerStart();
 
-            string[] _PropertyValues = { PMeeting.PropertyNameMeetingName, PMeeting.PropertyNameMeetingType, PMeeting.PropertyNameOrgID, PMeeting.PropertyNameCompanyID, PMeeting.PropertyNamePresenterID};
-            string[] _PropertyOperators = { keywords, meetingType, orgID, CurrentLoginUser.CompanyID.ToString(), presenterID };
-            string[] _PropertyOperator = { " like ", "=", "=", "=", "=" };
+            string[] _PropertyNames = { PMeeting.PropertyNameMeetingName, PMeeting.PropertyNameMeetingType, PMeeting.PropertyNameOrgID, PMeeting.PropertyNameCompanyID, PMeeting.PropertyNamePresenterID};
+            string[] _PropertyValues = { keywords, meetingType, orgID, CurrentLoginUser.CompanyID.ToString(), presenterID };
+            string[] _PropertyOperators = { " like ", "=", "=", "=", "=" };
 
-            IList<PMeeting> dataList = _IPMeetingBll.FindListByPropertyHql(ref jqgridparam, _PropertyValues, _PropertyOperators, _PropertyOperator);
+            IList<PMeeting> dataList = _IPMeetingBll.FindListByPropertyHql(ref jqgridparam, _PropertyNames, _PropertyValues, _PropertyOperators);
             var resultResult = dataList.Select(entity =>
             {
                 var createrName = entity.Sys_Creater == null ? "" : _ITUserBll.FindEntityByGet(entity.Sys_Creater).UserName;
@@ -249,11 +249,11 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
 
             var watch = CommonHelper.TimerStart();
 
-            string[] _PropertyValues = { PMeeting.PropertyNameMeetingName, PMeeting.PropertyNameMeetingType, PMeeting.PropertyNameOrgID, PMeeting.PropertyNameCompanyID,PMeeting.PropertyNameIsPublic };
-            string[] _PropertyOperators = { keywords, meetingType, orgID, CurrentLoginUser.CompanyID.ToString(),isPublic};
-            string[] _PropertyOperator = { " like ", "=", "=", "=", "=" };
+            string[] _PropertyNames = { PMeeting.PropertyNameMeetingName, PMeeting.PropertyNameMeetingType, PMeeting.PropertyNameOrgID, PMeeting.PropertyNameCompanyID,PMeeting.PropertyNameIsPublic };
+            string[] _PropertyValues = { keywords, meetingType, orgID, CurrentLoginUser.CompanyID.ToString(),isPublic};
+            string[] _PropertyOperators = { " like ", "=", "=", "=", "=" };
 
-            IList<PMeeting> dataList = _IPMeetingBll.FindListByPropertyHql(ref jqgridparam, _PropertyValues, _PropertyOperators, _PropertyOperator);
+            IList<PMeeting> dataList = _IPMeetingBll.FindListByPropertyHql(ref jqgridparam, _PropertyNames, _PropertyValues, _PropertyOperators);
             var resultResult = dataList.Select(entity =>
             {
                 var createrName = entity.Sys_Creater == null ? "" : _ITUserBll.FindEntityByGet(entity.Sys_Creater).UserName;
