@@ -134,7 +134,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
             var data = new
             { 
 				            Sys_Creater =  entity.Sys_Creater != Guid.Empty ? _ITUserBll.FindEntityByGet(entity.Sys_Creater).UserName : "",
-				            PRewardOID = ((entity.PRewardOID==Guid.Parse("00000000-0000-0000-0000-000000000000")) ? (Guid?)Guid.NewGuid() : entity.PRewardOID), 
+				            PRewardOID = ((entity.PRewardOID==Guid.Empty) ? (Guid?)Guid.NewGuid() : entity.PRewardOID), 
                             RewardName = (entity.RewardName==null? "" : entity.RewardName), 
                             UserID = entity.UserID, 
                             UserName = (entity.UserName==null? "" : entity.UserName), 

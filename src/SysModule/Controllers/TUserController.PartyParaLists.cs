@@ -91,7 +91,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
                                 entity.TUser_ActiveFlag,
                                 entity.CompanyID,
 
-                                CompanyName = entity.CompanyID == Guid.Parse("00000000-0000-0000-0000-000000000000") ? "" : _ITOrganizeBll.FindEntityByGet(entity.CompanyID).OrgName,
+                                CompanyName = entity.CompanyID == Guid.Empty ? "" : _ITOrganizeBll.FindEntityByGet(entity.CompanyID).OrgName,
 
                                 EditDate = entity.EditDate == null ? "" : ((DateTime)entity.EditDate).ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.DateTimeFormatInfo.InvariantInfo),
                                 CreateTime = entity.CreateTime == null ? "" : ((DateTime)entity.CreateTime).ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.DateTimeFormatInfo.InvariantInfo),
@@ -198,7 +198,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
                                 entity.TUser_ActiveFlag,
                                 entity.CompanyID,
 
-                                CompanyName = entity.CompanyID == Guid.Parse("00000000-0000-0000-0000-000000000000") ? "" : _ITOrganizeBll.FindEntityByGet(entity.CompanyID).OrgName,
+                                CompanyName = entity.CompanyID == Guid.Empty ? "" : _ITOrganizeBll.FindEntityByGet(entity.CompanyID).OrgName,
 
                                 EditDate = entity.EditDate == null ? "" : ((DateTime)entity.EditDate).ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.DateTimeFormatInfo.InvariantInfo),
                                 CreateTime = entity.CreateTime == null ? "" : ((DateTime)entity.CreateTime).ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.DateTimeFormatInfo.InvariantInfo),

@@ -47,8 +47,8 @@ namespace ZalraRen.Areas.SysModule.Controllers
                             // name instead of a lookup. Each non-empty id costs one lookup per
                             // row, so a page of 20 rows can make over 100 calls across the name
                             // and dictionary columns.
-                            CreateUserName = r.CreateUserId == new Guid("00000000-0000-0000-0000-000000000000") ? "" : _ITUserBll.FindEntityByGet(r.CreateUserId).UserName,
-                            EditUserName = r.EditUserId == new Guid("00000000-0000-0000-0000-000000000000") ? "" : _ITUserBll.FindEntityByGet(r.EditUserId).UserName,
+                            CreateUserName = r.CreateUserId == Guid.Empty ? "" : _ITUserBll.FindEntityByGet(r.CreateUserId).UserName,
+                            EditUserName = r.EditUserId == Guid.Empty ? "" : _ITUserBll.FindEntityByGet(r.EditUserId).UserName,
                             PartyTypeName = string.IsNullOrEmpty(r.PartyType) ? "" : _ITDicCfgBll.getDicNamebyCode("TUserPartyType", r.PartyType),
                             r.TUserOID,
                             r.UserName,
@@ -96,7 +96,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
                             r.TUser_Flag,
                             r.TUser_ActiveFlag,
                             r.CompanyID,
-                            CompanyName = (r.CompanyID == new Guid("00000000-0000-0000-0000-000000000000")) ? "" : _ITOrganizeBll.FindEntityByGet(r.CompanyID).OrgName,
+                            CompanyName = (r.CompanyID == Guid.Empty) ? "" : _ITOrganizeBll.FindEntityByGet(r.CompanyID).OrgName,
                             EditDate = r.EditDate == null ? "" : r.EditDate.Value.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.DateTimeFormatInfo.InvariantInfo),
                             CreateTime = r.CreateTime == null ? "" : r.CreateTime.Value.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.DateTimeFormatInfo.InvariantInfo),
                             r.CreateUserId,
@@ -152,8 +152,8 @@ namespace ZalraRen.Areas.SysModule.Controllers
                             // yyyy-MM-dd HH:mm:ss in both lists. For example a birth date of 3 May
                             // 1990 gives "1990-05-03" here and "1990-05-03 00:00:00" in the full
                             // list.
-                            CreateUserName = r.CreateUserId == new Guid("00000000-0000-0000-0000-000000000000") ? "" : _ITUserBll.FindEntityByGet(r.CreateUserId).UserName,
-                            EditUserName = r.EditUserId == new Guid("00000000-0000-0000-0000-000000000000") ? "" : _ITUserBll.FindEntityByGet(r.EditUserId).UserName,
+                            CreateUserName = r.CreateUserId == Guid.Empty ? "" : _ITUserBll.FindEntityByGet(r.CreateUserId).UserName,
+                            EditUserName = r.EditUserId == Guid.Empty ? "" : _ITUserBll.FindEntityByGet(r.EditUserId).UserName,
                             PartyTypeName = string.IsNullOrEmpty(r.PartyType) ? "" : _ITDicCfgBll.getDicNamebyCode("TUserPartyType", r.PartyType),
                             r.TUserOID,
                             r.UserName,
@@ -201,7 +201,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
                             r.TUser_Flag,
                             r.TUser_ActiveFlag,
                             r.CompanyID,
-                            CompanyName = (r.CompanyID == new Guid("00000000-0000-0000-0000-000000000000")) ? "" : _ITOrganizeBll.FindEntityByGet(r.CompanyID).OrgName,
+                            CompanyName = (r.CompanyID == Guid.Empty) ? "" : _ITOrganizeBll.FindEntityByGet(r.CompanyID).OrgName,
                             EditDate = r.EditDate == null ? "" : r.EditDate.Value.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.DateTimeFormatInfo.InvariantInfo),
                             CreateTime = r.CreateTime == null ? "" : r.CreateTime.Value.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.DateTimeFormatInfo.InvariantInfo),
                             r.CreateUserId,

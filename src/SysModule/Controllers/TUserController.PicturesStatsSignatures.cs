@@ -744,7 +744,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
             bool? TUser_Flag = entity.TUser_Flag;
             bool? TUser_ActiveFlag = entity.TUser_ActiveFlag;
             Guid CompanyID = entity.CompanyID;
-            string CompanyName = entity.CompanyID != new Guid("00000000-0000-0000-0000-000000000000") ? _ITOrganizeBll.FindEntityByGet(entity.CompanyID).OrgName : "";
+            string CompanyName = entity.CompanyID != Guid.Empty ? _ITOrganizeBll.FindEntityByGet(entity.CompanyID).OrgName : "";
             string EditDate = entity.EditDate == null ? "" : entity.EditDate.Value.ToString("yyyy-MM-dd HH:mm:ss", DateTimeFormatInfo.InvariantInfo);
             string CreateTime = entity.CreateTime == null ? "" : entity.CreateTime.Value.ToString("yyyy-MM-dd HH:mm:ss", DateTimeFormatInfo.InvariantInfo);
             Guid CreateUserId = entity.CreateUserId;

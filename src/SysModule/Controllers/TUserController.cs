@@ -167,7 +167,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
                     Sys_CreateTime = entity.Sys_CreateTime.HasValue ? entity.Sys_CreateTime.Value.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.DateTimeFormatInfo.InvariantInfo) : "", TUser_Flag = entity.TUser_Flag,
                     TUser_ActiveFlag = entity.TUser_ActiveFlag,
                     CompanyID = entity.CompanyID,
-                    CompanyDesc = (entity.CompanyID == new Guid("00000000-0000-0000-0000-000000000000")) ? "" : _ITOrganizeBll.FindEntityByGet(entity.CompanyID).OrgName,
+                    CompanyDesc = (entity.CompanyID == Guid.Empty) ? "" : _ITOrganizeBll.FindEntityByGet(entity.CompanyID).OrgName,
                     EditDate = entity.EditDate == null ? "" : entity.EditDate.Value.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.DateTimeFormatInfo.InvariantInfo),
                     CreateTime = entity.CreateTime == null ? "" : entity.CreateTime.Value.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.DateTimeFormatInfo.InvariantInfo),
 
@@ -268,7 +268,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
                     Sys_CreateTime = entity.Sys_CreateTime.HasValue ? entity.Sys_CreateTime.Value.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.DateTimeFormatInfo.InvariantInfo) : "", TUser_Flag = entity.TUser_Flag,
                     TUser_ActiveFlag = entity.TUser_ActiveFlag,
                     CompanyID = entity.CompanyID,
-                    CompanyDesc = (entity.CompanyID == new Guid("00000000-0000-0000-0000-000000000000")) ? "" : _ITOrganizeBll.FindEntityByGet(entity.CompanyID).OrgName,
+                    CompanyDesc = (entity.CompanyID == Guid.Empty) ? "" : _ITOrganizeBll.FindEntityByGet(entity.CompanyID).OrgName,
                     EditDate = entity.EditDate == null ? "" : entity.EditDate.Value.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.DateTimeFormatInfo.InvariantInfo),
                     CreateTime = entity.CreateTime == null ? "" : entity.CreateTime.Value.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.DateTimeFormatInfo.InvariantInfo),
 
