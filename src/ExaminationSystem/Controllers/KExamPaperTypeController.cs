@@ -255,8 +255,7 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
                 setting.parentId = entity.ParentId.ToString();
                 jsontreelist.Add(setting);
             }
-            ActionResult jdata = Content(ZalraRen.Utility.TreeJson.TreeToJson(jsontreelist));
-            return jdata; 
+            return Content(ZalraRen.Utility.TreeJson.TreeToJson(jsontreelist)); 
         }
 
         //列表界面的数据源树

@@ -217,8 +217,7 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
                 tree.parentId = item.ParentId.ToString();
                 Json.Add(tree);
             }
-            var treeJson = Content(ZalraRen.Utility.TreeJson.TreeToJson(Json));
-            return treeJson;
+            return Content(ZalraRen.Utility.TreeJson.TreeToJson(Json));
         }
 
         /// <summary>

@@ -273,8 +273,7 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
                 dataEntity.parentId = item.ParentId.ToString();
                 treeList.Add(dataEntity);
             }
-            var ActionResult = Content(ZalraRen.Utility.TreeJson.TreeToJson(treeList));
-            return ActionResult;
+            return Content(ZalraRen.Utility.TreeJson.TreeToJson(treeList));
         }
         public ActionResult TreeGridListJson(string quesTypeId)
         {
@@ -337,8 +336,7 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
                 sbJson.Append(strJson);
                 sbJson.Append(TreeGridJson(ListData, index, entity.QuesTypeId.ToString(), first));
             }
-            string sbJsToString = sbJson.ToString().Replace("}{", "},{");
-            return sbJsToString;
+            return sbJson.ToString().Replace("}{", "},{");
         }
 
 

@@ -342,8 +342,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                                      process=process[ulist.IndexOf(e)],
                                      UserName="匿名人员评议"                                     
                                  };
-            ActionResult resultpart = Content(JsonHelper.ToJson(oergentcallout));
-            return resultpart;
+            return Content(JsonHelper.ToJson(oergentcallout));
         }
 
         /// <summary>
@@ -496,8 +495,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                                      PassNo = passno[ulist.IndexOf(e)],
                                      UnPassNo = unpassno[ulist.IndexOf(e)]
                                  };
-            ActionResult resultpart = Content(JsonHelper.ToJson(oergentcallout));
-            return resultpart;
+            return Content(JsonHelper.ToJson(oergentcallout));
         }
 
         /// <summary>

@@ -175,8 +175,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                         text = e.Name,
                         value = e.AssessGroupOid
                     };
-            ActionResult result = Content(JsonHelper.ToJson(pageData));
-            return result;
+            return Content(JsonHelper.ToJson(pageData));
         }
 
         #endregion

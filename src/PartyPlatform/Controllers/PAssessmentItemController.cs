@@ -648,8 +648,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 tree1.parentId = item.ParentId.ToString();
                 tree.Add(tree1);
             }
-            ActionResult actionResult = Content(ZalraRen.Utility.TreeJson.TreeToJson(tree));
-            return actionResult;
+            return Content(ZalraRen.Utility.TreeJson.TreeToJson(tree));
         }
         #endregion
         #region 绘制树形表格JSON

@@ -487,8 +487,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
             var newsName = news.Select(n => new { n.Title });
             var actName = activities.Select(a => new { a.ActivityName });
             var meetingS = new { meetingName,newsName,actName};
-            ActionResult actionResult = Content(JsonHelper.ToJson(meetingS));
-            return actionResult;
+            return Content(JsonHelper.ToJson(meetingS));
         }
     }
 }

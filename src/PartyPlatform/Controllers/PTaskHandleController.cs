@@ -99,8 +99,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 costtime = CommonHelper.TimerEnd(timer),
                 rows = jsonData
             };
-            var content = Content(JsonHelper.ToJson(jsonData1));
-            return content;
+            return Content(JsonHelper.ToJson(jsonData1));
 
         }
         #endregion
@@ -169,8 +168,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 costtime = CommonHelper.TimerEnd(timer),
                 rows = jsonData
             };
-            var content = Content(JsonHelper.ToJson(jsonData1));
-            return content;
+            return Content(JsonHelper.ToJson(jsonData1));
 
         }
         #endregion
@@ -231,8 +229,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 costtime = CommonHelper.TimerEnd(timer),
                 rows = jsonData
             };
-            var content = Content(JsonHelper.ToJson(jsonData1));
-            return content;
+            return Content(JsonHelper.ToJson(jsonData1));
 
         }
         #endregion
@@ -261,8 +258,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
 
                 });
 
-            var content = Content(JsonHelper.ToJson(jsonData));
-            return content;
+            return Content(JsonHelper.ToJson(jsonData));
         }
         #endregion
 
@@ -508,8 +504,7 @@ PTask_FK_Name = eneity.PTask_FK == null ? "" : eneity.PTask_FK.TaskName,
                 value = entity.PTaskOID,
                 text = entity.TaskName
             });
-            var content = Content(JsonHelper.ToJson(jsonData));
-            return content;
+            return Content(JsonHelper.ToJson(jsonData));
         }
         #endregion
 
@@ -556,8 +551,7 @@ PTask_FK_Name = eneity.PTask_FK == null ? "" : eneity.PTask_FK.TaskName,
                 cont = MonthlyTaskInProcessNumber
 
             };
-            var content = Content(JsonHelper.ToJson(jsonData));
-            return content;
+            return Content(JsonHelper.ToJson(jsonData));
 
         }
         #endregion

@@ -470,8 +470,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
             }
 
             var data = ListInit.Select(entity => new { DOCNOInitOID = entity.DOCNOInitOID, Orgname = entity.Title });
-            ActionResult ss = Content(JsonHelper.ToJson(data));
-            return ss;
+            return Content(JsonHelper.ToJson(data));
         }
         
 

@@ -367,8 +367,7 @@ iDN_Name =  entity.IDN != null ? entity.IDN.OrganizeName : "",
                 treeNew.parentId = entity.ParentId.ToString();
                 tree.Add(treeNew);
             }
-            var ContentResult = Content(tree.TreeToJson());
-            return ContentResult;
+            return Content(tree.TreeToJson());
         }
 
         public ActionResult TreeGridListJson(string tCategoryOID)

@@ -143,8 +143,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 #endregion
 
             }
-            ActionResult o = Content(ZalraRen.Utility.TreeJson.TreeToJson(tree));
-            return o;
+            return Content(ZalraRen.Utility.TreeJson.TreeToJson(tree));
         }
         public ActionResult TreeGridListJson(string DataDictionaryId)
         {

@@ -412,8 +412,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 rows = retjsonstr                                                            ///行数据
             };
 
-            var retContent = Content(JsonHelper.ToJson(obj));
-            return retContent;
+            return Content(JsonHelper.ToJson(obj));
         }
 
         /// <summary>
@@ -426,8 +425,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
             string[] strPropertyNames = new string[] { TUser.PropertyNamePartyBranch_FK };
             string[] strMysqlOp = new string[] { "=" };
             string[] ids = new string[] { branchid };
-            var list = _ITUserBll.FindListByPropertyHql(strPropertyNames, ids, strMysqlOp, "").ToList();
-            return list;
+            return _ITUserBll.FindListByPropertyHql(strPropertyNames, ids, strMysqlOp, "").ToList();
         }
 
         #endregion 
@@ -460,8 +458,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
             }
 
             var retjsonstr = retUsers.Select(entity => new { id = entity.UserName, text = entity.UserName, value = entity.TUserOID, name = entity.UserName });
-            var retContent = Content(JsonHelper.ToJson(retjsonstr));
-            return retContent;
+            return Content(JsonHelper.ToJson(retjsonstr));
         }
 
         /// <summary>

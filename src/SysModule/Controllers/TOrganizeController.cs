@@ -607,8 +607,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 tree.parentId = item.ParentId.ToString();
                 treeList.Add(tree);
             }
-            var result = Content(ZalraRen.Utility.TreeJson.TreeToJson(treeList));
-            return result;
+            return Content(ZalraRen.Utility.TreeJson.TreeToJson(treeList));
         }
 
         //该方法送给Json方法唯一的参数一般都是当前用户的CompanyID或者是ID ，具体与业务相关。
@@ -675,8 +674,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 tree.parentId = item.ParentId.ToString();
                 treeList.Add(tree);
             }
-            var result = Content(ZalraRen.Utility.TreeJson.TreeToJson(treeList));
-            return result;
+            return Content(ZalraRen.Utility.TreeJson.TreeToJson(treeList));
         }
         /// <summary>
         /// 描述：获取树数据
@@ -707,8 +705,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 tree.parentId = item.ParentId.ToString();
                 treeList.Add(tree);
             }
-            var result = Content(ZalraRen.Utility.TreeJson.TreeToJson(treeList));
-            return result;
+            return Content(ZalraRen.Utility.TreeJson.TreeToJson(treeList));
         }
         /// <summary>
         /// 描述：获取TreeGrid的List

@@ -252,8 +252,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 tree1.parentId = entity.ParentId.ToString();
                 tree.Add(tree1);
             }
-            ActionResult JsonData = Content(ZalraRen.Utility.TreeJson.TreeToJson(tree));
-            return JsonData;
+            return Content(ZalraRen.Utility.TreeJson.TreeToJson(tree));
         }
         /// <summary>
         /// 树表格角色表格

@@ -98,8 +98,7 @@ namespace ZalraRen.Controllers
                 menuList1.Add(ndpanel);
             }
 
-            ActionResult JsonView = Json(menuList1);
-            return JsonView;
+            return Json(menuList1);
         }
 
 

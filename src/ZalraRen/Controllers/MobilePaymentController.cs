@@ -519,8 +519,7 @@ namespace ZalraRen.Controllers
             wxPayData.SetValue("package", "prepay_id=" + prepay);
             wxPayData.SetValue("signType", "MD5");
             wxPayData.SetValue("paySign", wxPayData.MakeSign());
-            string value = wxPayData.ToJson();
-            return value;
+            return wxPayData.ToJson();
         }
 
 
@@ -630,8 +629,7 @@ namespace ZalraRen.Controllers
         public static long GetUnixTime()
         {
             DateTime dtStart = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
-            long s1 = (long)(DateTime.Now - dtStart).TotalSeconds;
-            return s1;
+            return (long)(DateTime.Now - dtStart).TotalSeconds;
         }
 
         #endregion

@@ -290,8 +290,7 @@ namespace ZalraRen.Controllers
             string param = "jsapi_ticket=" + jsapi_ticket + "&noncestr=" + nonceStr + "&timestamp=" + timestamp
                            + "&url=" + url;
 
-            string encryptString = EncryptToSHA1(param);
-            return encryptString;
+            return EncryptToSHA1(param);
         }
 
 
@@ -308,8 +307,7 @@ namespace ZalraRen.Controllers
             string param = "group_ticket=" + group_ticket + "&noncestr=" + nonceStr + "&timestamp=" + timestamp
                            + "&url=" + url;
 
-            string encryptString = EncryptToSHA1(param);
-            return encryptString;
+            return EncryptToSHA1(param);
         }
 
 

@@ -164,8 +164,7 @@ namespace ZalraRen.Support
                 endIndex = 0;
             }
             // 4.封装Page
-            Pagination page = new Pagination(pageNum, pageCount, totalSize, startIndex, endIndex);
-            return page;
+            return new Pagination(pageNum, pageCount, totalSize, startIndex, endIndex);
         }
 
         /// <summary>
