@@ -30,7 +30,7 @@ namespace ZalraRen.Tests
             }
             Assert.Contains("/HomeSysModule/getAdminRole", w.Page("/HomeSysModule/PersonalPage"));
             var member = new Web();
-            Assert.True((bool)member.Json("/HomeSysModule/SubmitSignin", "UserName", "dy13", "PassWord", "admin")["Success"]);
+            Assert.True((bool)member.Json("/HomeSysModule/SubmitSignin", "UserName", "branchmember", "PassWord", "admin")["Success"]);
             var notAdmin = member.Json("/HomeSysModule/getAdminRole", "userId", (string)member.Json("/HomeSysModule/getPersoninfo")["UserOID"]);
             Assert.False((bool)notAdmin["Success"]);
             Assert.Equal("操作成功", (string)notAdmin["Message"]);
@@ -46,7 +46,7 @@ namespace ZalraRen.Tests
             var rows = w.Json("/SysModule/TKeyMatter/GetKeyMatterInfoForHome", "page", "1", "rows", "100", "sidx", "", "sord", "desc")["rows"];
             Assert.Contains(rows, r => (string)r["MatterContent"] == text);
             var other = new Web();
-            other.Json("/HomeSysModule/SubmitSignin", "UserName", "dy13", "PassWord", "admin");
+            other.Json("/HomeSysModule/SubmitSignin", "UserName", "branchmember", "PassWord", "admin");
             Assert.DoesNotContain(other.Json("/SysModule/TKeyMatter/GetKeyMatterInfoForHome", "page", "1", "rows", "100")["rows"], r => (string)r["MatterContent"] == text);
         }
 

@@ -144,7 +144,7 @@ namespace ZalraRen.Tests
                 string address = Encoding.UTF8.GetString(Convert.FromBase64String(JToken.Parse(w.Page("/SysModuleApi/" + p[0] + "/WeixinAddress?urlLeading=" + Web.BaseUrl)).ToString()));
                 using (var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
                 {
-                    var back = http.GetAsync(address.Split('#')[0] + "&userid=dy16").Result.Headers.Location;
+                    var back = http.GetAsync(address.Split('#')[0] + "&userid=duespayer").Result.Headers.Location;
                     Assert.Equal(Web.BaseUrl + "/nmdsapi/Controllers/" + p[0] + "/LoadWeixinUser", back.GetLeftPart(UriPartial.Path));
                     var landing = http.GetAsync(back).Result;
                     Assert.Equal(HttpStatusCode.MovedPermanently, landing.StatusCode);

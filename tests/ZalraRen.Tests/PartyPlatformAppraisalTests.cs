@@ -5,7 +5,7 @@ using Xunit;
 
 namespace ZalraRen.Tests
 {
-    /// <summary>Democratic appraisal and organization assessment, on the seeded branch and its members i15a, i15b.</summary>
+    /// <summary>Democratic appraisal and organization assessment, on the seeded branch and its members appraisee1, appraisee2.</summary>
     public class PartyPlatformAppraisalTests
     {
         const string Branch = "15000000-0000-0000-0015-000000000001", MemberA = "15000000-0000-0000-0015-000000000011", MemberB = "15000000-0000-0000-0015-000000000012";
@@ -75,7 +75,7 @@ namespace ZalraRen.Tests
             var w = Web.Admin();
             var a = NewAppraisal(w);
             w.Json(P + "PAppraisal/SetIsPublic", "KeyValue", a[0]);
-            var m = SignIn("i15a");
+            var m = SignIn("appraisee1");
             Assert.Contains(m.Json(P + "PAppraisal/GetMyOrgAppraisalList", "page", "1", "rows", "100")["rows"], r => (string)r["PAppraisalOID"] == a[0]);
             var mine = m.Json(P + "PAppraisalDetail/MyAppraisalDetailList", "PAppraisal_FK", a[0], "page", "1", "rows", "10")["rows"];
             Assert.Equal(new[] { MemberA, MemberB }, mine.Select(d => (string)d["UserID"]).OrderBy(x => x).ToArray());
@@ -114,7 +114,7 @@ namespace ZalraRen.Tests
             return new[] { s, k, i1, i2, title };
         }
 
-        /// <summary>A team led by i15a, connected to the assessment.</summary>
+        /// <summary>A team led by appraisee1, connected to the assessment.</summary>
         static string NewGroup(Web w, string assessment)
         {
             var name = Unique("小组");
@@ -143,7 +143,7 @@ namespace ZalraRen.Tests
             Assert.Equal("修改成功", (string)w.Json(P + "PAssessment/SetPublic", "KeyValue", a[0])["Message"]);
             Assert.Equal("1", (string)w.Json(P + "PAssessment/EntityJson", "KeyValue", a[0])["Status"]);
             string creator = (string)w.Json(P + "PAssessment/EntityJson", "KeyValue", a[0])["CreateUserName"];
-            SignIn("i15a").Json(P + "PAssessment/SubmitForm", "KeyValue", a[0], "Title", a[4]);
+            SignIn("appraisee1").Json(P + "PAssessment/SubmitForm", "KeyValue", a[0], "Title", a[4]);
             Assert.Equal(creator, (string)w.Json(P + "PAssessment/EntityJson", "KeyValue", a[0])["CreateUserName"]);
 
             w.Json(P + "PAssessmentItem/SubmitForm", "KeyValue", a[2], "Title", a[4] + "改", "Socre", "15", "ParentId", a[1]);
@@ -167,9 +167,9 @@ namespace ZalraRen.Tests
             Assert.Equal("重复成员未添加，其余成员已经添加！", (string)w.Json(P + "PAssessGroupUserMap/SubmitGroupUser", "GroupOid", g, "AssGroupUser", MemberA + "," + MemberB)["Message"]);
             var members = w.Json(P + "PAssessGroupUserMap/GetMemberList", "KeyValue", g);
             Assert.Equal(new[] { "评议党员乙:False", "评议党员甲:True" }, members.Select(u => u["UserName"] + ":" + u["IsInCharge"]).OrderBy(x => x).ToArray());
-            Assert.Contains(SignIn("i15a").Json(P + "PAssessGroup/GetMyGroupList"), x => (string)x["value"] == g);
+            Assert.Contains(SignIn("appraisee1").Json(P + "PAssessGroup/GetMyGroupList"), x => (string)x["value"] == g);
             w.Json(P + "PAssessment/SetPublic", "KeyValue", a[0]);
-            var listed = SignIn("i15b").Json(P + "PAssessment/PublicedAssessmentList", "AssessmentGroupOid", g, "Department_FK", Branch, "page", "1", "rows", "5")["rows"];
+            var listed = SignIn("appraisee2").Json(P + "PAssessment/PublicedAssessmentList", "AssessmentGroupOid", g, "Department_FK", Branch, "page", "1", "rows", "5")["rows"];
             Assert.Equal(a[0], (string)listed.Single()["AssessmentOid"]);
             Assert.False((bool)listed[0]["isCheck"]);
             w.Page(P + "PAssessGroup/ConnectGroup");
@@ -186,7 +186,7 @@ namespace ZalraRen.Tests
             var a = NewAssessment(w);
             var g = NewGroup(w, a[0]);
             w.Json(P + "PAssessment/SetPublic", "KeyValue", a[0]);
-            var m = SignIn("i15a");
+            var m = SignIn("appraisee1");
             Assert.Equal("加载成功。", (string)m.Json(P + "PAssessment/SetDepartAssess", "KeyValue", a[0], "Department_FK", Branch, "AssessGroup_FK", g)["Message"]);
             m.Page(P + "PAssessMentDetail/SubmitAssessment");
             Func<string, string, string, JToken> score = (item, s, c) => m.Json(P + "PAssessMentDetail/SubmitComment", "DepartmentOid", Branch, "AssItem_FK", item,

@@ -100,7 +100,7 @@ namespace ZalraRen.Tests
             return w;
         }
 
-        /// <summary>A dues plan of dy16 for the year (10 a month, none paid) saved through the ledger's form.</summary>
+        /// <summary>A dues plan of duespayer for the year (10 a month, none paid) saved through the ledger's form.</summary>
         static string NewPlan(Web w, int year)
         {
             var form = new System.Collections.Generic.List<string> { "KeyValue", "", "TUserOID", Dy16, "PartyBranch_FK", Branch, "FinancialNo", "CW16011", "YearPay", year.ToString(), "Remark", "r" };
@@ -132,7 +132,7 @@ namespace ZalraRen.Tests
                 "PartyBranch_FK", "13000000-0000-0000-0000-000000000002", "YearPay", (year + 1).ToString())["Message"]);
             Assert.Equal(120m, (decimal)w.Json(P + "PaymentPartyMembershipDues/EntityJson", "KeyValue", plan)["Total"]);
 
-            var dy = SignIn("dy16");
+            var dy = SignIn("duespayer");
             var mine = dy.Json(P + "PaymentPartyMembershipDues/ListJsonForYearPay", "yearPay", year.ToString()).Single();
             Assert.Equal("缴费党员", (string)mine["TUserOIDName"]);
             Assert.False((bool)mine["FinishPay"]);
@@ -199,7 +199,7 @@ namespace ZalraRen.Tests
         static string Notify(string outTradeNo, string transactionId, bool rightSign = true)
         {
             var f = new System.Collections.Generic.SortedDictionary<string, string>(StringComparer.Ordinal) { { "appid", "YOUR_APPID" }, { "bank_type", "CFT" }, { "is_subscribe", "Y" },
-                { "mch_id", "YOUR_MCHID" }, { "nonce_str", Tag() }, { "openid", "oStandIn-dy16-0016" }, { "out_trade_no", outTradeNo }, { "result_code", "SUCCESS" },
+                { "mch_id", "YOUR_MCHID" }, { "nonce_str", Tag() }, { "openid", "oStandIn-duespayer-0002" }, { "out_trade_no", outTradeNo }, { "result_code", "SUCCESS" },
                 { "return_code", "SUCCESS" }, { "total_fee", "3000" }, { "transaction_id", transactionId } };
             f["sign"] = rightSign ? Hex(MD5.Create(), string.Join("&", f.Select(p => p.Key + "=" + p.Value)) + "&key=YOUR_PAY_KEY") : "0";
             string xml = "<xml>" + string.Concat(f.Select(p => "<" + p.Key + "><![CDATA[" + p.Value + "]]></" + p.Key + ">")) + "</xml>";
@@ -220,8 +220,8 @@ namespace ZalraRen.Tests
             var w = Web.Admin();
             int year = Year();
             string plan = NewPlan(w, year);
-            string order = (string)SignIn("dy16").Json(P + "PaymentRecords/SaveOrder", "entityId", plan, "project", year + "年党费", "money", "120", "phoneModel", "t16", "frequency", "year", "month", "0")["Message"];
-            Assert.True((bool)JToken.Parse(Mobile("dy16").Page(Api + "MobilePayment/WxJsApiParam?prId=" + order))["Item1"]);
+            string order = (string)SignIn("duespayer").Json(P + "PaymentRecords/SaveOrder", "entityId", plan, "project", year + "年党费", "money", "120", "phoneModel", "t16", "frequency", "year", "month", "0")["Message"];
+            Assert.True((bool)JToken.Parse(Mobile("duespayer").Page(Api + "MobilePayment/WxJsApiParam?prId=" + order))["Item1"]);
             string outTradeNo = (string)w.Json(P + "PaymentRecords/EntityJson", "KeyValue", order)["OutTradeNo"];
             Assert.Empty(w.Json(P + "PFee/ListMembershipDuesPlan", "page", "1", "rows", "50", "Years", year.ToString(), "PayFinished", "True")["rows"]);
             Assert.Contains("SUCCESS", Notify(outTradeNo, SetPaid(outTradeNo)));
@@ -237,8 +237,8 @@ namespace ZalraRen.Tests
             var w = Web.Admin();
             int year = Year();
             string plan = NewPlan(w, year);
-            string order = (string)SignIn("dy16").Json(P + "PaymentRecords/SaveOrder", "entityId", plan, "project", year + "年一季度党费", "money", "30", "phoneModel", "t16", "frequency", "season", "month", "1")["Message"];
-            var mobile = Mobile("dy16");
+            string order = (string)SignIn("duespayer").Json(P + "PaymentRecords/SaveOrder", "entityId", plan, "project", year + "年一季度党费", "money", "30", "phoneModel", "t16", "frequency", "season", "month", "1")["Message"];
+            var mobile = Mobile("duespayer");
             var placed = JToken.Parse(mobile.Page(Api + "MobilePayment/WxJsApiParam?prId=" + order));
             Assert.True((bool)placed["Item1"]);
             var record = w.Json(P + "PaymentRecords/EntityJson", "KeyValue", order);
@@ -258,7 +258,7 @@ namespace ZalraRen.Tests
             var dues = w.Json(P + "PaymentPartyMembershipDues/EntityJson", "KeyValue", plan);
             Assert.True((bool)dues["MarPay"] && !(bool)dues["AprPay"]);
             Assert.Equal(30m, (decimal)JObject.Parse(w.Page(P + "PaymentRecords/GetEntityJsonBy?keyValue=season-1&entityId=" + plan))["Money"]);
-            Assert.Contains(SignIn("dy16").Json(P + "PaymentRecords/ListSelfJsonForGridOnlyUser", "page", "1", "rows", "500")["rows"], r => (string)r["PaymentRecordsOID"] == order && decimal.Parse((string)r["PlanFee"]) == 30m);
+            Assert.Contains(SignIn("duespayer").Json(P + "PaymentRecords/ListSelfJsonForGridOnlyUser", "page", "1", "rows", "500")["rows"], r => (string)r["PaymentRecordsOID"] == order && decimal.Parse((string)r["PlanFee"]) == 30m);
             Assert.Contains(w.Json(P + "PaymentRecords/ListSelfJsonForGrid", "page", "1", "rows", "500", "org", "party", "OrgID", Branch, "Type", "1")["rows"], r => (string)r["PaymentRecordsOID"] == order);
             Assert.Contains(w.Json(P + "PaymentRecords/ListSelfJsonForGrid", "page", "1", "rows", "500", "org", "com")["rows"], r => (string)r["PaymentRecordsOID"] == order);
             foreach (var page in new[] { "Company", "Party", "Personal" }) Assert.Contains("党费缴纳记录", w.Page(P + "PaymentRecords/" + page + "PaymentRecordsList"));
@@ -272,10 +272,10 @@ namespace ZalraRen.Tests
         {
             var w = new Web();
             string address = Encoding.UTF8.GetString(Convert.FromBase64String(JToken.Parse(w.Page(Api + "MobileVerify/WeixinAddress?urlLeading=http://m16")).ToString()));
-            Assert.StartsWith(StandIn + "/wxopen/connect/oauth2/authorize?appid=wwstandin", address);
+            Assert.StartsWith(StandIn + "/wxopen/connect/oauth2/authorize?appid=wwstandin&", address);
             string code;
             using (var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
-                code = http.GetAsync(address.Split('#')[0] + "&userid=dy16").Result.Headers.Location.Query.Split('=', '&')[1];
+                code = http.GetAsync(address.Split('#')[0] + "&userid=duespayer").Result.Headers.Location.Query.Split('=', '&')[1];
             var signedIn = w.Get(Api + "MobileVerify/LoadWeixinUser?code=" + code);
             Assert.Equal(HttpStatusCode.MovedPermanently, signedIn.StatusCode);
             Assert.Contains("缴费党员", Encoding.UTF8.GetString(Convert.FromBase64String(signedIn.Headers.Location.Fragment.Substring("#user=".Length))));
@@ -290,7 +290,7 @@ namespace ZalraRen.Tests
             Assert.Equal(HttpStatusCode.Unauthorized, w.Get(Api + "MobileVerify/FWMsgSign?signature=0&timestamp=" + ts + "&nonce=" + nonce + "&echostr=echo16").StatusCode);
 
             string text = "msg-" + Tag();
-            Assert.Equal("true", w.Post(Api + "MobileVerify/MsgSend", "userid", "dy16", "msgtype", "text", "ct", text, "safe", "0"));
+            Assert.Equal("true", w.Post(Api + "MobileVerify/MsgSend", "userid", "duespayer", "msgtype", "text", "ct", text, "safe", "0"));
             using (var http = new HttpClient()) Assert.Contains(text, http.GetStringAsync(StandIn + "/qyapi/messages").Result);
         }
 
@@ -315,7 +315,7 @@ namespace ZalraRen.Tests
         [Fact]
         public void WeChatWorkMediaBecomeAttachmentsAndVoiceText()
         {
-            var m = Mobile("dy16");
+            var m = Mobile("duespayer");
             string entity = Guid.NewGuid().ToString();
             using (var http = new HttpClient { BaseAddress = new Uri(Web.BaseUrl) })
             {
@@ -339,14 +339,14 @@ namespace ZalraRen.Tests
             string address = Encoding.UTF8.GetString(Convert.FromBase64String(JToken.Parse(w.Page(Api + "MobilePayment/WeixinAddress?urlLeading=http://m16")).ToString()));
             string code;
             using (var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
-                code = http.GetAsync(address.Split('#')[0] + "&userid=dy16").Result.Headers.Location.Query.Split('=', '&')[1];
+                code = http.GetAsync(address.Split('#')[0] + "&userid=duespayer").Result.Headers.Location.Query.Split('=', '&')[1];
             string landing = w.Get(Api + "MobilePayment/LoadWeixinUser?code=" + code).Headers.Location.ToString();
-            Assert.EndsWith("_ProductPage.html?openid=oStandIn-dy16-0016", landing);
+            Assert.EndsWith("_ProductPage.html?openid=oStandIn-duespayer-0002", landing);
             Assert.Contains("location.search", w.Page(landing));
             Assert.Equal(HttpStatusCode.MovedPermanently, w.Get(Api + "MobilePayment/GetUserInfo").StatusCode);
             Assert.Equal(60111, (int)w.Json(Api + "MobilePayment/GetOpenid?code=" + code)["errcode"]);
             Assert.Equal("wxstandin", (string)JObject.Parse(w.Page(Api + "MobilePayment/JsSign?url=http://m16"))["appId"]);
-            Assert.Equal("127.0.0.1", JToken.Parse(Mobile("dy16").Page(Api + "MobilePayment/GetLocalAdds")).ToString());
+            Assert.Equal("127.0.0.1", JToken.Parse(Mobile("duespayer").Page(Api + "MobilePayment/GetLocalAdds")).ToString());
         }
     }
 }

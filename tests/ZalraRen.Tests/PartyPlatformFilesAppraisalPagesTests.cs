@@ -73,7 +73,7 @@ namespace ZalraRen.Tests
             Assert.Equal("评议已经发布，不能再次发布！", (string)w.Json(P + "PAppraisal/SetIsPublic", "KeyValue", a)["Message"]);
 
             var m = new Web();
-            m.Json("/HomeSysModule/SubmitSignin", "UserName", "i15a", "PassWord", "admin");
+            m.Json("/HomeSysModule/SubmitSignin", "UserName", "appraisee1", "PassWord", "admin");
             Assert.Contains("AppraisalItemPrice?PAppraisal_FK={PAppraisal_FK}&UserID={UserID}&AppraiserOid={AppraiserOid}", m.Page(P + "PAppraisalDetail/MyAppraisalList?PAppraisal_FK=" + a));
             m.Json(P + "PAppraisalDetail/SubmitSoneAppraisl", "UserID", MemberB, "AppraiserOid", MemberA, "PAppraisal_FK", a, "KeyValue", "x1=good");
             Assert.Contains("GetSoneAppraisalList", w.Page(P + "PAppraisal/AppraisalProcess?KeyValue=" + a + "&OrgId=" + Branch15 + "&AppraisalerOid=" + MemberA));

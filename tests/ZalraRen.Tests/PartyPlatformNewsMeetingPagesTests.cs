@@ -121,7 +121,7 @@ namespace ZalraRen.Tests
             Assert.Equal("C-" + tag, (string)w.Json(P + "PMonthStudyContent/ListStudyContentByMonthPlan", "page", "1", "rows", "50", "MonthPlanID", march)["rows"].Single()["ContentTitle"]);
 
             var dy = new Web();
-            dy.Json("/HomeSysModule/SubmitSignin", "UserName", "dy13", "PassWord", "admin");
+            dy.Json("/HomeSysModule/SubmitSignin", "UserName", "branchmember", "PassWord", "admin");
             string note = (string)dy.Json(P + "PSudyNote/ListStudyNoteForUser", "page", "1", "rows", "500", "NoteType", "学习笔记")["rows"]
                 .Single(n => (string)n["MonthStudyContentName"] == "Content-" + tag)["PSudyNoteOID"];
             Links(dy.Page(P + "PSudyNote/MyNoteList"), "CanUploadStudyNote", "ViewExprience", "BranchNoteList", "CompanyNoteList", "AnalysisNote");

@@ -16,7 +16,7 @@ namespace ZalraRen.Tests
         static Web Member13()
         {
             var w = new Web();
-            Assert.True((bool)w.Json("/HomeSysModule/SubmitSignin", "UserName", "dy13", "PassWord", "admin")["Success"]);
+            Assert.True((bool)w.Json("/HomeSysModule/SubmitSignin", "UserName", "branchmember", "PassWord", "admin")["Success"]);
             return w;
         }
 

@@ -9,7 +9,7 @@ namespace ZalraRen.Tests
     public class PartyPlatformPartyJoinLaterTests
     {
         const string P = "/PartyPlatform/", M = "/PartyPlatform/PartyJoin_UserMap/";
-        // seeded applicants i11a, i11b; the material step 16 asks for (2 copies); the seeded party branch
+        // seeded applicants applicant4, applicant5; the material step 16 asks for (2 copies); the seeded party branch
         const string A = "11000000-0000-0000-0011-000000000101", B = "11000000-0000-0000-0011-000000000102";
         const string Material16 = "11000000-0000-0000-0011-000000000301", Branch = "13000000-0000-0000-0000-000000000002";
 

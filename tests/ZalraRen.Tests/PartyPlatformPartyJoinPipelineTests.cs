@@ -11,7 +11,7 @@ namespace ZalraRen.Tests
     public class PartyPlatformPartyJoinPipelineTests
     {
         const string P = "/PartyPlatform/", M = "/PartyPlatform/PartyJoin_UserMap/", Files = "/SysModule/TAppendixFile/";
-        const string U = "26000000-0000-0000-0000-000000000101"; // seeded applicant i26a (password admin)
+        const string U = "26000000-0000-0000-0000-000000000101"; // seeded applicant applicant6 (password admin)
 
         /// <summary>A file posted as the upload pages post it (Filedata and their fields), the answer's text.</summary>
         static string Upload(Web w, string url, params string[] fields)
@@ -55,7 +55,7 @@ namespace ZalraRen.Tests
 
             // step 1 closed from its page by the applicant: the application letter, then the autobiography
             var app = new Web();
-            app.Json("/HomeSysModule/SubmitSignin", "UserName", "i26a", "PassWord", "admin");
+            app.Json("/HomeSysModule/SubmitSignin", "UserName", "applicant6", "PassWord", "admin");
             var letter = Guid.NewGuid().ToString();
             Assert.Contains("上传成功!", Upload(app, Files + "FileUploadForStep01", "Entity", letter, "EntityType", Guid.Empty.ToString(), "Type", "1"));
             Assert.Equal(1, Current(admin));

@@ -9,7 +9,7 @@ namespace ZalraRen.Tests
     public class PartyPlatformPartyJoinTests
     {
         const string P = "/PartyPlatform/", M = "/PartyPlatform/PartyJoin_UserMap/";
-        // seeded applicants i10a, i10b, i10c (password admin)
+        // seeded applicants applicant1, applicant2, applicant3 (password admin)
         const string A = "10000000-0000-0000-0010-000000000101", B = "10000000-0000-0000-0010-000000000102", C = "10000000-0000-0000-0010-000000000103";
         const string Office = "05000000-0000-0000-0000-000000000104";
 
@@ -82,7 +82,7 @@ namespace ZalraRen.Tests
         public void ApplicantIsDrivenThroughStepsOneToFourteen()
         {
             var admin = Web.Admin();
-            var app = Fresh("i10a", A, admin);
+            var app = Fresh("applicant1", A, admin);
             Assert.Equal("-2", Code(admin.Json(M + "PartyJoin03_ConfirmDeveloper", "KeyValue", A)));
             Assert.Equal("入党流程未到此步，您不能确定拟发展党员。", (string)admin.Json(M + "ConfirmIsDeveloper", "UserId", A)["Message"]);
             Apply(app, admin, A, "入党申请人甲");
@@ -159,7 +159,7 @@ namespace ZalraRen.Tests
         public void ApplicationRecommendationAndActivistMeetingAreApproved()
         {
             var admin = Web.Admin();
-            var app = Fresh("i10b", B, admin);
+            var app = Fresh("applicant2", B, admin);
             Apply(app, admin, B, "入党申请人乙");
             Assert.Equal("-2", Code(app.Json(P + "PartyJoin01/CanUploadPartyApply", "KeyValue", B))); // a second letter is refused
             Assert.Equal("1", Code(app.Json(P + "PartyJoin01/CanUploadPersonalIntro", "KeyValue", B)));
@@ -197,7 +197,7 @@ namespace ZalraRen.Tests
         public void TrainingAndInvestigationAreRecorded()
         {
             var admin = Web.Admin();
-            var app = Fresh("i10c", C, admin);
+            var app = Fresh("applicant3", C, admin);
             Apply(app, admin, C, "入党申请人丙");
             string r5 = Guid.NewGuid().ToString();
             admin.Json(P + "PartyJoin05/SubmitFormForPartyJoin", "KeyValue", r5, "UserID", C, "Gender1", "1", "JoinYouthLeagueTime", "2010-05-04");
@@ -230,7 +230,7 @@ namespace ZalraRen.Tests
         public void DevelopmentObjectIsFiledAndTheDecisionMarked()
         {
             var admin = Web.Admin();
-            Fresh("i10c", C, admin);
+            Fresh("applicant3", C, admin);
             var title = Name("备案");
             Assert.True((bool)admin.Json(P + "PartyJoin11/SubmitForm", "KeyValue", "", "UserOID", C, "UserName", "入党申请人丙", "Title", title, "PartySuggestion", "同意")["Success"]);
             var id11 = (string)admin.Json(M + "GetConfirmDevelopTableOid", "UserId", C)["Message"];
@@ -253,7 +253,7 @@ namespace ZalraRen.Tests
         {
             var admin = Web.Admin();
             Assert.Equal(0, (int)Current(admin, Guid.NewGuid().ToString())["Status"]); // no pipeline yet
-            var app = Fresh("i10c", C, admin);
+            var app = Fresh("applicant3", C, admin);
             admin.Json(M + "StepFinish", "userid", C, "step", "1");
             Assert.Equal(2, (int)admin.Json(M + "EntityJsonByOrderNo", "UserId", C, "OrderNo", "1")["Status"]);
             Assert.Equal(1, (int)admin.Json(M + "EntityJsonByOrderNo", "UserId", C, "OrderNo", "2")["Status"]);
