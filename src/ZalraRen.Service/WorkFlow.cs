@@ -141,7 +141,7 @@ namespace ZalraRen.Service
             if (meta == null || !meta.PropertyNames.Contains(property)) return;
             var idType = meta.IdentifierType.ReturnedClass;
             object id;
-            try { id = idType == typeof(Guid) ? (object)Guid.Parse(entityId) : Convert.ChangeType(entityId, idType); }
+            try { id = idType == typeof(Guid) ? Guid.Parse(entityId) : Convert.ChangeType(entityId, idType); }
             catch (FormatException) { return; }
             session.CreateQuery("update " + meta.EntityName + " set " + property + " = :v where " + meta.IdentifierPropertyName + " = :id")
                 .SetParameter("v", value).SetParameter("id", id).ExecuteUpdate();

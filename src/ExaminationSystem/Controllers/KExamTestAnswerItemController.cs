@@ -339,7 +339,7 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
             if (UserId != null && UserId != "")
                 queryData = _ITUserBll.FindListById(int.Parse(UserId));
             else
-                queryData = _ITUserBll.FindListByKeyWords(ref jqgridparam, keywords, (string)null);
+                queryData = _ITUserBll.FindListByKeyWords(ref jqgridparam, keywords, null);
 
             var jsonData = from entity in queryData
                            select new

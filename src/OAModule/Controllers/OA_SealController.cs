@@ -333,7 +333,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
                     entity.SealUserOID = CurrentUserId;
 
                     entity.Year = DateTime.Now.Year.ToString();
-                    entity.IDN = CurrentLoginUser == null ? (int?)null : CurrentLoginUser.IDN;
+                    entity.IDN = CurrentLoginUser == null ? null : CurrentLoginUser.IDN;
                     entity.Sys_CreateTime = DateTime.Now;
                     entity.Sys_Creater = CurrentUserId;
                     //登录人

@@ -174,7 +174,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 DeveloperName = entity.DeveloperName == null ? "" : entity.DeveloperName,
                 IsFinished = entity.IsFinished == null ? true : entity.IsFinished,
                 FinishTime = entity.FinishTime == null ? DateTime.Now.ToString() : entity.FinishTime.Value.ToString("yyyy-MM-dd HH:mm:ss", DateTimeFormatInfo.InvariantInfo),
-                IDN = entity.IDN == null ?(int?) CurrentLoginUser.IDN : entity.IDN,
+                IDN = entity.IDN == null ?CurrentLoginUser.IDN : entity.IDN,
                 Sys_CreateTime = entity.Sys_CreateTime == null ? DateTime.Now.ToString() : entity.Sys_CreateTime.Value.ToString("yyyy-MM-dd HH:mm:ss", DateTimeFormatInfo.InvariantInfo),
                 Sys_Creater = entity.Sys_Creater == null ? Guid.Empty : entity.Sys_Creater,
                 EditDate = entity.EditDate == null ? DateTime.Now.ToString() : entity.EditDate.Value.ToString("yyyy-MM-dd HH:mm:ss", DateTimeFormatInfo.InvariantInfo),

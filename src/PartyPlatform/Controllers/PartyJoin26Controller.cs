@@ -247,7 +247,7 @@ F_Creater=(entity.Sys_Creater!=Guid.Empty?_ITUserBll.FindEntityByGet((Guid)entit
 				
 				FinishTime=(entity.FinishTime==null?DateTime.Now.ToString():entity.FinishTime.Value.ToString("yyyy-MM-dd HH:mm:ss", DateTimeFormatInfo.InvariantInfo)),
 				
-				IDN=(entity.IDN==null?(int?)CurrentLoginUser.IDN:entity.IDN),
+				IDN=(entity.IDN==null?CurrentLoginUser.IDN:entity.IDN),
 				F_CreateDate	= (entity.Sys_CreateTime==null?DateTime.Now.ToString():entity.Sys_CreateTime.Value.ToString("yyyy-MM-dd HH:mm:ss", DateTimeFormatInfo.InvariantInfo)),
 				F_CreateUserId	= (entity.Sys_Creater==null?Guid.Empty:(Guid)entity.Sys_Creater),
 				F_ModifyDate	= (entity.EditDate==null?DateTime.Now.ToString():entity.EditDate.Value.ToString("yyyy-MM-dd HH:mm:ss", DateTimeFormatInfo.InvariantInfo)),

@@ -94,7 +94,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
 		public ActionResult EntityJson(string KeyValue)
 		{
 
-			var entity = _ITDOCDataBll.LoadFromId((object)Guid.Parse(KeyValue));
+			var entity = _ITDOCDataBll.LoadFromId(Guid.Parse(KeyValue));
 			var jsonData = new
 			{
 				CreateUserId = entity.CreateUserId != Guid.Empty ? _ITUserBll.FindEntityByGet(entity.CreateUserId).UserName : "",
@@ -145,7 +145,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
 				var strMes = string.IsNullOrEmpty(KeyValue)?"新增成功。":"编辑成功。";
 				if (!string.IsNullOrEmpty(KeyValue))
 				{
-					entity = _ITDOCDataBll.LoadFromId((object)Guid.Parse(KeyValue));
+					entity = _ITDOCDataBll.LoadFromId(Guid.Parse(KeyValue));
 				}else{
 					 entity.DOCDataOID = Guid.NewGuid();
 				}
