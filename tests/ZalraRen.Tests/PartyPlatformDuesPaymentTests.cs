@@ -16,7 +16,7 @@ namespace ZalraRen.Tests
     public class PartyPlatformDuesPaymentTests
     {
         const string P = "/PartyPlatform/", Api = "/SysModuleApi/", Branch = "16000000-0000-0000-0000-000000000001",
-            Dy16 = "16000000-0000-0000-0000-000000000011", Dy16b = "16000000-0000-0000-0000-000000000012";
+            DuesPayer = "16000000-0000-0000-0000-000000000011", DuesPlanned = "16000000-0000-0000-0000-000000000012";
         static readonly string StandIn = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("STANDIN_PORT") ?? "8199");
         static readonly string[] Heads = { "人员标识", "财务编码", "姓名", "支部名称", "年份", "1月", "2月", "3月", "4月", "5月", "6月", "7月", "8月", "9月", "10月", "11月", "12月", "合计", "备注" };
 
@@ -72,7 +72,7 @@ namespace ZalraRen.Tests
             var w = Web.Admin();
             int year = Year();
             Assert.Contains("党费计划管理", w.Page(P + "PFee/ManageFeePlan"));
-            var bad = JObject.Parse(Upload(w, P + "PFee/GetExcel", "fileExcel", "plan.xls", PlanSheet(PlanRow(Dy16, "缴费党员", year, 10, 120), PlanRow(Dy16b, "计划党员", year, 20, 999))));
+            var bad = JObject.Parse(Upload(w, P + "PFee/GetExcel", "fileExcel", "plan.xls", PlanSheet(PlanRow(DuesPayer, "缴费党员", year, 10, 120), PlanRow(DuesPlanned, "计划党员", year, 20, 999))));
             Assert.Equal("xls文件内容有问题！", (string)bad["msg"]);
             var marked = Marked(bad);
             Assert.Equal("导出失败", marked.GetRow(3).GetCell(Heads.Length + 1).StringCellValue);
@@ -81,13 +81,13 @@ namespace ZalraRen.Tests
             Assert.Null(marked.GetRow(2).GetCell(Heads.Length + 1));
             Assert.Empty(Plans(w, year));
 
-            Assert.Equal("上传成功！", (string)JObject.Parse(Upload(w, P + "PFee/GetExcel", "fileExcel", "plan.xls", PlanSheet(PlanRow(Dy16, "缴费党员", year, 10, 120), PlanRow(Dy16b, "计划党员", year, 20, 240))))["msg"]);
+            Assert.Equal("上传成功！", (string)JObject.Parse(Upload(w, P + "PFee/GetExcel", "fileExcel", "plan.xls", PlanSheet(PlanRow(DuesPayer, "缴费党员", year, 10, 120), PlanRow(DuesPlanned, "计划党员", year, 20, 240))))["msg"]);
             var plans = Plans(w, year);
             Assert.Equal(2, plans.Count());
             var p = plans.Single(r => (string)r["PersonName"] == "计划党员");
             Assert.Equal("第十六党支部", (string)p["PartyBranchName"]);
             Assert.Equal(240m, (decimal)p["HasPayTotal"]);
-            Assert.Contains("年度党费计划已存在", Marked(JObject.Parse(Upload(w, P + "PFee/GetExcel", "fileExcel", "plan.xls", PlanSheet(PlanRow(Dy16, "缴费党员", year, 10, 120))))).GetRow(2).GetCell(Heads.Length + 2).StringCellValue);
+            Assert.Contains("年度党费计划已存在", Marked(JObject.Parse(Upload(w, P + "PFee/GetExcel", "fileExcel", "plan.xls", PlanSheet(PlanRow(DuesPayer, "缴费党员", year, 10, 120))))).GetRow(2).GetCell(Heads.Length + 2).StringCellValue);
             Assert.Equal("failed", (string)JObject.Parse(Upload(w, P + "PFee/GetExcel", "fileExcel", "plan.txt", new byte[] { 1 }))["status"]);
             w.Post(P + "PaymentPartyMembershipDues/Delete", "KeyValues", string.Join(",", plans.Select(r => (string)r["id"])));
             Assert.Empty(Plans(w, year));
@@ -103,10 +103,10 @@ namespace ZalraRen.Tests
         /// <summary>A dues plan of duespayer for the year (10 a month, none paid) saved through the ledger's form.</summary>
         static string NewPlan(Web w, int year)
         {
-            var form = new System.Collections.Generic.List<string> { "KeyValue", "", "TUserOID", Dy16, "PartyBranch_FK", Branch, "FinancialNo", "CW16011", "YearPay", year.ToString(), "Remark", "r" };
+            var form = new System.Collections.Generic.List<string> { "KeyValue", "", "TUserOID", DuesPayer, "PartyBranch_FK", Branch, "FinancialNo", "CW16011", "YearPay", year.ToString(), "Remark", "r" };
             foreach (var m in new[] { "Jan", "Feb", "Mar", "Apr", "May", "Jun", "Jul", "Aug", "Sep", "Oct", "Nov", "Dec" }) form.AddRange(new[] { m, "10", m + "Pay", "false" });
             Assert.Equal("新增成功。", (string)w.Json(P + "PaymentPartyMembershipDues/SubmitForm", form.ToArray())["Message"]);
-            return (string)w.Json(P + "PaymentPartyMembershipDues/ListJsonForGrid", "page", "1", "rows", "500", "TUserOID", Dy16)["rows"].Single(r => (int)r["YearPay"] == year)["PPmdOID"];
+            return (string)w.Json(P + "PaymentPartyMembershipDues/ListJsonForGrid", "page", "1", "rows", "500", "TUserOID", DuesPayer)["rows"].Single(r => (int)r["YearPay"] == year)["PPmdOID"];
         }
 
         static byte[] UserSheet(string id, string name)
@@ -127,8 +127,8 @@ namespace ZalraRen.Tests
             var w = Web.Admin();
             int year = Year();
             string plan = NewPlan(w, year), tag = Tag();
-            Assert.Contains("已存在", (string)w.Json(P + "PaymentPartyMembershipDues/SubmitForm", "KeyValue", "", "TUserOID", Dy16, "PartyBranch_FK", Branch, "YearPay", year.ToString())["Message"]);
-            Assert.Equal("该名同志不在第一党支部，实际在第十六党支部！", (string)w.Json(P + "PaymentPartyMembershipDues/SubmitForm", "KeyValue", "", "TUserOID", Dy16,
+            Assert.Contains("已存在", (string)w.Json(P + "PaymentPartyMembershipDues/SubmitForm", "KeyValue", "", "TUserOID", DuesPayer, "PartyBranch_FK", Branch, "YearPay", year.ToString())["Message"]);
+            Assert.Equal("该名同志不在第一党支部，实际在第十六党支部！", (string)w.Json(P + "PaymentPartyMembershipDues/SubmitForm", "KeyValue", "", "TUserOID", DuesPayer,
                 "PartyBranch_FK", "13000000-0000-0000-0000-000000000002", "YearPay", (year + 1).ToString())["Message"]);
             Assert.Equal(120m, (decimal)w.Json(P + "PaymentPartyMembershipDues/EntityJson", "KeyValue", plan)["Total"]);
 
@@ -142,15 +142,15 @@ namespace ZalraRen.Tests
             {
                 var sheet = new HSSFWorkbook(xls).GetSheetAt(0);
                 Assert.Equal("人员标识", sheet.GetRow(1).GetCell(0).StringCellValue);
-                var row = Enumerable.Range(2, sheet.LastRowNum - 1).Select(sheet.GetRow).Single(r => r.GetCell(0).StringCellValue == Dy16);
+                var row = Enumerable.Range(2, sheet.LastRowNum - 1).Select(sheet.GetRow).Single(r => r.GetCell(0).StringCellValue == DuesPayer);
                 Assert.Equal("第十六党支部", row.GetCell(3).StringCellValue);
             }
 
-            Assert.Contains("导入成功", Upload(w, P + "PaymentPartyMembershipDues/ImportXlsx", "file", "users.xlsx", UserSheet(Guid.NewGuid().ToString(), "u16" + tag)));
-            var imported = JObject.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(new Web().Json(Api + "MobileVerify/CheckUser", "uid", "u16" + tag, "pwd", "x").ToString())));
+            Assert.Contains("导入成功", Upload(w, P + "PaymentPartyMembershipDues/ImportXlsx", "file", "users.xlsx", UserSheet(Guid.NewGuid().ToString(), "imported" + tag)));
+            var imported = JObject.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(new Web().Json(Api + "MobileVerify/CheckUser", "uid", "imported" + tag, "pwd", "x").ToString())));
             Assert.Equal(Branch, (string)imported["PartyBranch_FK"]);
-            Assert.Contains("导入失败", Upload(w, P + "PaymentPartyMembershipDues/ImportXlsx", "file", "users.xlsx", UserSheet("not-a-guid", "v16" + tag)));
-            Assert.Equal(JTokenType.Null, new Web().Json(Api + "MobileVerify/CheckUser", "uid", "v16" + tag, "pwd", "x").Type);
+            Assert.Contains("导入失败", Upload(w, P + "PaymentPartyMembershipDues/ImportXlsx", "file", "users.xlsx", UserSheet("not-a-guid", "refused" + tag)));
+            Assert.Equal(JTokenType.Null, new Web().Json(Api + "MobileVerify/CheckUser", "uid", "refused" + tag, "pwd", "x").Type);
 
             Assert.Equal("删除成功。", (string)w.Json(P + "PaymentPartyMembershipDues/Delete", "KeyValues", plan)["Message"]);
             Assert.Empty(dy.Json(P + "PaymentPartyMembershipDues/ListJsonForYearPay", "yearPay", year.ToString()));
@@ -220,7 +220,7 @@ namespace ZalraRen.Tests
             var w = Web.Admin();
             int year = Year();
             string plan = NewPlan(w, year);
-            string order = (string)SignIn("duespayer").Json(P + "PaymentRecords/SaveOrder", "entityId", plan, "project", year + "年党费", "money", "120", "phoneModel", "t16", "frequency", "year", "month", "0")["Message"];
+            string order = (string)SignIn("duespayer").Json(P + "PaymentRecords/SaveOrder", "entityId", plan, "project", year + "年党费", "money", "120", "phoneModel", "mobileupload", "frequency", "year", "month", "0")["Message"];
             Assert.True((bool)JToken.Parse(Mobile("duespayer").Page(Api + "MobilePayment/WxJsApiParam?prId=" + order))["Item1"]);
             string outTradeNo = (string)w.Json(P + "PaymentRecords/EntityJson", "KeyValue", order)["OutTradeNo"];
             Assert.Empty(w.Json(P + "PFee/ListMembershipDuesPlan", "page", "1", "rows", "50", "Years", year.ToString(), "PayFinished", "True")["rows"]);
@@ -237,7 +237,7 @@ namespace ZalraRen.Tests
             var w = Web.Admin();
             int year = Year();
             string plan = NewPlan(w, year);
-            string order = (string)SignIn("duespayer").Json(P + "PaymentRecords/SaveOrder", "entityId", plan, "project", year + "年一季度党费", "money", "30", "phoneModel", "t16", "frequency", "season", "month", "1")["Message"];
+            string order = (string)SignIn("duespayer").Json(P + "PaymentRecords/SaveOrder", "entityId", plan, "project", year + "年一季度党费", "money", "30", "phoneModel", "mobileupload", "frequency", "season", "month", "1")["Message"];
             var mobile = Mobile("duespayer");
             var placed = JToken.Parse(mobile.Page(Api + "MobilePayment/WxJsApiParam?prId=" + order));
             Assert.True((bool)placed["Item1"]);
@@ -263,7 +263,7 @@ namespace ZalraRen.Tests
             Assert.Contains(w.Json(P + "PaymentRecords/ListSelfJsonForGrid", "page", "1", "rows", "500", "org", "com")["rows"], r => (string)r["PaymentRecordsOID"] == order);
             foreach (var page in new[] { "Company", "Party", "Personal" }) Assert.Contains("党费缴纳记录", w.Page(P + "PaymentRecords/" + page + "PaymentRecordsList"));
             Assert.False((bool)JToken.Parse(mobile.Page(Api + "MobilePayment/WxJsApiParam?prId=" + order))["Item1"]);
-            Assert.Equal("prepay_id=wx16", (string)JObject.Parse(JToken.Parse(mobile.Page(Api + "MobilePayment/JsPaySignature?prepay=wx16")).ToString())["package"]);
+            Assert.Equal("prepay_id=wxprepay", (string)JObject.Parse(JToken.Parse(mobile.Page(Api + "MobilePayment/JsPaySignature?prepay=wxprepay")).ToString())["package"]);
             w.Post(P + "PaymentPartyMembershipDues/Delete", "KeyValues", plan);
         }
 
@@ -271,7 +271,7 @@ namespace ZalraRen.Tests
         public void WeChatWorkSignsInSignsPagesAndSendsMessages()
         {
             var w = new Web();
-            string address = Encoding.UTF8.GetString(Convert.FromBase64String(JToken.Parse(w.Page(Api + "MobileVerify/WeixinAddress?urlLeading=http://m16")).ToString()));
+            string address = Encoding.UTF8.GetString(Convert.FromBase64String(JToken.Parse(w.Page(Api + "MobileVerify/WeixinAddress?urlLeading=http://mobile")).ToString()));
             Assert.StartsWith(StandIn + "/wxopen/connect/oauth2/authorize?appid=wwstandin&", address);
             string code;
             using (var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
@@ -281,13 +281,13 @@ namespace ZalraRen.Tests
             Assert.Contains("缴费党员", Encoding.UTF8.GetString(Convert.FromBase64String(signedIn.Headers.Location.Fragment.Substring("#user=".Length))));
             Assert.Contains("u.UserName", w.Page(signedIn.Headers.Location.ToString()));
 
-            var js = JObject.Parse(w.Page(Api + "MobileVerify/GroupJsSign?url=http://m16/a"));
+            var js = JObject.Parse(w.Page(Api + "MobileVerify/GroupJsSign?url=http://mobile/a"));
             Assert.StartsWith("grp-", (string)js["groupId"]);
             Assert.Equal(40, ((string)js["signature"]).Length);
             string ts = "16", nonce = "zz" + Tag(), sign;
             using (var sha1 = SHA1.Create()) { var parts = new[] { "standinServerToken", ts, nonce }; Array.Sort(parts); sign = Hex(sha1, string.Concat(parts)).ToLower(); }
-            Assert.Equal("echo16", w.Page(Api + "MobileVerify/FWMsgSign?signature=" + sign + "&timestamp=" + ts + "&nonce=" + nonce + "&echostr=echo16"));
-            Assert.Equal(HttpStatusCode.Unauthorized, w.Get(Api + "MobileVerify/FWMsgSign?signature=0&timestamp=" + ts + "&nonce=" + nonce + "&echostr=echo16").StatusCode);
+            Assert.Equal("echostring", w.Page(Api + "MobileVerify/FWMsgSign?signature=" + sign + "&timestamp=" + ts + "&nonce=" + nonce + "&echostr=echostring"));
+            Assert.Equal(HttpStatusCode.Unauthorized, w.Get(Api + "MobileVerify/FWMsgSign?signature=0&timestamp=" + ts + "&nonce=" + nonce + "&echostr=echostring").StatusCode);
 
             string text = "msg-" + Tag();
             Assert.Equal("true", w.Post(Api + "MobileVerify/MsgSend", "userid", "duespayer", "msgtype", "text", "ct", text, "safe", "0"));
@@ -320,23 +320,23 @@ namespace ZalraRen.Tests
             using (var http = new HttpClient { BaseAddress = new Uri(Web.BaseUrl) })
             {
                 http.DefaultRequestHeaders.Add("Cookie", m.Cookies.GetCookieHeader(new Uri(Web.BaseUrl)));
-                var images = JObject.Parse(http.PostAsync(Api + "MobileVerify/MediaImageUpload", new StringContent(new JObject { ["mediaId"] = new JArray("img16", "none16"), ["Entity"] = entity,
-                    ["EntityType"] = entity, ["uploadFilePath"] = "t16" }.ToString(), Encoding.UTF8, "application/json")).Result.Content.ReadAsStringAsync().Result);
+                var images = JObject.Parse(http.PostAsync(Api + "MobileVerify/MediaImageUpload", new StringContent(new JObject { ["mediaId"] = new JArray("image1", "nomedia"), ["Entity"] = entity,
+                    ["EntityType"] = entity, ["uploadFilePath"] = "mobileupload" }.ToString(), Encoding.UTF8, "application/json")).Result.Content.ReadAsStringAsync().Result);
                 string path = (string)images["JArray"].Single();
                 Assert.Equal(136, m.Get(path.Substring(1)).Content.ReadAsByteArrayAsync().Result.Length);
-                Assert.Equal("图片上传成功", (string)JObject.Parse(http.PostAsync(Api + "MobileVerify/UserImageUpload", new StringContent(new JObject { ["MediaId"] = "img16", ["UserId"] = Dy16b }.ToString(),
+                Assert.Equal("图片上传成功", (string)JObject.Parse(http.PostAsync(Api + "MobileVerify/UserImageUpload", new StringContent(new JObject { ["MediaId"] = "image1", ["UserId"] = DuesPlanned }.ToString(),
                     Encoding.UTF8, "application/json")).Result.Content.ReadAsStringAsync().Result)["msg"]);
             }
-            Assert.Equal("党费已缴纳", (string)m.Json(Api + "MobileVerify/AudioResourceToString", "mediaId", "voice16", "entity", entity, "entityType", entity)["data"]["result"]);
-            Assert.Equal("无法识别的音频", (string)m.Json(Api + "MobileVerify/AudioResourceToString", "mediaId", "img16", "entity", entity, "entityType", entity)["data"]["errmsg"]);
-            Assert.Equal(HttpStatusCode.BadRequest, m.Send(Api + "MobileVerify/AudioResourceToString", "mediaId", "none16", "entity", entity, "entityType", entity).StatusCode);
+            Assert.Equal("党费已缴纳", (string)m.Json(Api + "MobileVerify/AudioResourceToString", "mediaId", "voice1", "entity", entity, "entityType", entity)["data"]["result"]);
+            Assert.Equal("无法识别的音频", (string)m.Json(Api + "MobileVerify/AudioResourceToString", "mediaId", "image1", "entity", entity, "entityType", entity)["data"]["errmsg"]);
+            Assert.Equal(HttpStatusCode.BadRequest, m.Send(Api + "MobileVerify/AudioResourceToString", "mediaId", "nomedia", "entity", entity, "entityType", entity).StatusCode);
         }
 
         [Fact]
         public void WeChatSignInGivesTheOpenidOfTheUser()
         {
             var w = new Web();
-            string address = Encoding.UTF8.GetString(Convert.FromBase64String(JToken.Parse(w.Page(Api + "MobilePayment/WeixinAddress?urlLeading=http://m16")).ToString()));
+            string address = Encoding.UTF8.GetString(Convert.FromBase64String(JToken.Parse(w.Page(Api + "MobilePayment/WeixinAddress?urlLeading=http://mobile")).ToString()));
             string code;
             using (var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
                 code = http.GetAsync(address.Split('#')[0] + "&userid=duespayer").Result.Headers.Location.Query.Split('=', '&')[1];
@@ -345,7 +345,7 @@ namespace ZalraRen.Tests
             Assert.Contains("location.search", w.Page(landing));
             Assert.Equal(HttpStatusCode.MovedPermanently, w.Get(Api + "MobilePayment/GetUserInfo").StatusCode);
             Assert.Equal(60111, (int)w.Json(Api + "MobilePayment/GetOpenid?code=" + code)["errcode"]);
-            Assert.Equal("wxstandin", (string)JObject.Parse(w.Page(Api + "MobilePayment/JsSign?url=http://m16"))["appId"]);
+            Assert.Equal("wxstandin", (string)JObject.Parse(w.Page(Api + "MobilePayment/JsSign?url=http://mobile"))["appId"]);
             Assert.Equal("127.0.0.1", JToken.Parse(Mobile("duespayer").Page(Api + "MobilePayment/GetLocalAdds")).ToString());
         }
     }

@@ -8,7 +8,7 @@ namespace ZalraRen.Tests
     public class PartyPlatformFilesAppraisalPagesTests
     {
         const string P = "/PartyPlatform/", Admin = "00000000-0000-0000-0000-000000000001";
-        const string Branch15 = "15000000-0000-0000-0015-000000000001", MemberA = "15000000-0000-0000-0015-000000000011", MemberB = "15000000-0000-0000-0015-000000000012";
+        const string AppraisalBranch = "15000000-0000-0000-0015-000000000001", MemberA = "15000000-0000-0000-0015-000000000011", MemberB = "15000000-0000-0000-0015-000000000012";
 
         static string Tag() { return Guid.NewGuid().ToString("N").Substring(0, 8); }
 
@@ -66,7 +66,7 @@ namespace ZalraRen.Tests
             w.Json(P + "PAppraisalItem/SubmitForm", "KeyValue", "", "Title", root, "ParentId", Guid.Empty.ToString());
             var r = (string)w.Json(P + "PAppraisalItem/ListJsonForGrid", "keywords", root, "page", "1", "rows", "5")["rows"][0]["PAppraislItemOID"];
             w.Json(P + "PAppraisalItem/SubmitForm", "KeyValue", "", "Title", root + "甲", "ParentId", r);
-            w.Json(P + "PAppraisal/SubmitForm", "KeyValue", "", "Title", title, "Org_Fk", Branch15, "PersonnelType", "1", "PAppraisalDate", "2024-06-01", "PAppraisalItem_FK", r);
+            w.Json(P + "PAppraisal/SubmitForm", "KeyValue", "", "Title", title, "Org_Fk", AppraisalBranch, "PersonnelType", "1", "PAppraisalDate", "2024-06-01", "PAppraisalItem_FK", r);
             var a = (string)w.Json(P + "PAppraisal/ListJsonForGrid", "keywords", title, "page", "1", "rows", "5")["rows"][0]["PAppraisalOID"];
             Assert.Contains("\"进度\": \"AppraisalProcess?KeyValue={}&OrgId={Org_Fk}\"", w.Page(P + "PAppraisal/ReviewAppraisal"));
             Assert.Equal("评议已发布！", (string)w.Json(P + "PAppraisal/SetIsPublic", "KeyValue", a)["Message"]);
@@ -76,7 +76,7 @@ namespace ZalraRen.Tests
             m.Json("/HomeSysModule/SubmitSignin", "UserName", "appraisee1", "PassWord", "admin");
             Assert.Contains("AppraisalItemPrice?PAppraisal_FK={PAppraisal_FK}&UserID={UserID}&AppraiserOid={AppraiserOid}", m.Page(P + "PAppraisalDetail/MyAppraisalList?PAppraisal_FK=" + a));
             m.Json(P + "PAppraisalDetail/SubmitSoneAppraisl", "UserID", MemberB, "AppraiserOid", MemberA, "PAppraisal_FK", a, "KeyValue", "x1=good");
-            Assert.Contains("GetSoneAppraisalList", w.Page(P + "PAppraisal/AppraisalProcess?KeyValue=" + a + "&OrgId=" + Branch15 + "&AppraisalerOid=" + MemberA));
+            Assert.Contains("GetSoneAppraisalList", w.Page(P + "PAppraisal/AppraisalProcess?KeyValue=" + a + "&OrgId=" + AppraisalBranch + "&AppraisalerOid=" + MemberA));
             var records = w.Json(P + "PAppraisal/GetSoneAppraisalList", "PAppraisal_FK", a, "AppraisalerOid", MemberA);
             Assert.Equal("x1=good", (string)records.Single(x => (string)x["UserOid"] == MemberB)["PAppraisalItemPrice"]);
             Assert.Equal(2, records.Count());

@@ -13,7 +13,7 @@ namespace ZalraRen.Tests
 
         static string Tag() { return Guid.NewGuid().ToString("N").Substring(0, 8); }
 
-        static Web Member13()
+        static Web BranchMember()
         {
             var w = new Web();
             Assert.True((bool)w.Json("/HomeSysModule/SubmitSignin", "UserName", "branchmember", "PassWord", "admin")["Success"]);
@@ -56,7 +56,7 @@ namespace ZalraRen.Tests
             string tag = Tag();
             Assert.Equal("新增成功。", (string)w.Json(P + "PNotice/SubmitForm", "KeyValue", "", "Title", "Notice-" + tag, "NoticeContent", "c", "Urgency", "2",
                 "SendTime", "2031-01-01", "selectedNoticePeople", "支部党员", "selectedNoticePeopleOID", Member)["message"]);
-            var m = Member13();
+            var m = BranchMember();
             var mine = m.Json(P + "PNotice/MyNoticeList", "page", "1", "rows", "500")["rows"].Single(n => (string)n["Title"] == "Notice-" + tag);
             Assert.Equal("紧急", (string)mine["UrgencyName"]);
             string k = (string)mine["PNoticeOID"];
@@ -143,15 +143,15 @@ namespace ZalraRen.Tests
             Assert.EndsWith("/Upload/QRCode/" + march + ".png", (string)print["QR"]);
             Assert.Contains("导出", w.Page(P + "PMonthStudyContent/ExportStudyContent?MonthStudyPlanID=" + march));
 
-            var note = Member13().Json(P + "PSudyNote/ListStudyNoteForUser", "page", "1", "rows", "500", "NoteType", "学习笔记")["rows"].Single(n => (string)n["MonthStudyContentName"] == "Content-" + tag);
+            var note = BranchMember().Json(P + "PSudyNote/ListStudyNoteForUser", "page", "1", "rows", "500", "NoteType", "学习笔记")["rows"].Single(n => (string)n["MonthStudyContentName"] == "Content-" + tag);
             Assert.Equal("Plan-" + tag, (string)note["AnnualStudyPlanName"]);
-            Assert.Equal("还没有开始学习，不能上传学习笔记", (string)Member13().Json(P + "PSudyNote/CanUploadStudyNote", "KeyValue", (string)note["PSudyNoteOID"])["Message"]);
+            Assert.Equal("还没有开始学习，不能上传学习笔记", (string)BranchMember().Json(P + "PSudyNote/CanUploadStudyNote", "KeyValue", (string)note["PSudyNoteOID"])["Message"]);
         }
 
         [Fact]
         public void StudyExperienceIsWrittenListedAndCountedForTheBranch()
         {
-            var m = Member13();
+            var m = BranchMember();
             string tag = Tag();
             Assert.True((bool)m.Json(P + "PSudyNote/SubmitFormForExprience", "KeyValue", "", "NoteTitle", "Exp-" + tag)["Success"]);
             var exp = m.Json(P + "PSudyNote/ListStudyNoteForUser", "page", "1", "rows", "500", "NoteType", "学习心得")["rows"].Single(n => (string)n["NoteTitle"] == "Exp-" + tag);

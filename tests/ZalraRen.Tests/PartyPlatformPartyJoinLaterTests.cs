@@ -58,8 +58,8 @@ namespace ZalraRen.Tests
             Assert.Equal("入党志愿书。", (string)admin.Json(M + "PartyJoin17Handler", "UserId", A)["Message"]);
             Assert.Equal("1", Code(admin.Json(P + "PartyJoin17/PartyJoin17Finish", "PartyUserID", A, "UserID", A, "Page", "1", "PartyJoin17Content", "/Upload/p1.jpg")));
             admin.Json(M + "StepFinish", "userid", A, "step", "18");
-            admin.Json(P + "PartyJoin19/PartyJoin19Finish", "PartyUserID", A, "UserID", A, "Title", Name("支部大会"), "Meeting_FK", "m11");
-            Assert.EndsWith("##&##m11", (string)admin.Json(M + "PartyJoin19_ConfirmDeveloper", "KeyValue", A)["Message"]);
+            admin.Json(P + "PartyJoin19/PartyJoin19Finish", "PartyUserID", A, "UserID", A, "Title", Name("支部大会"), "Meeting_FK", "meeting1");
+            Assert.EndsWith("##&##meeting1", (string)admin.Json(M + "PartyJoin19_ConfirmDeveloper", "KeyValue", A)["Message"]);
             Assert.Equal("1", Code(admin.Json(P + "PartyJoin20/PartyJoin20Finish", "PartyUserID", A, "UserID", A, "Page", "1", "PartyJoin17Content", "/Upload/talk.jpg")));
             Assert.Equal("标记已完成。", (string)admin.Json(M + "PartyJoin21Handler", "UserId", A)["Message"]);
             admin.Json(P + "PartyJoin22/SubmitFormPartyJoin22", "UserID", A, "UserName", "入党申请人丁", "Gender", "true", "Opinion", "同意");

@@ -101,9 +101,9 @@ namespace ZalraRen.Tests
             Assert.Equal("操作成功", (string)me.Json(S + "TUser/SubmitFormPersonalInfo", "NativePlace", "江苏", "Telephone", "13900000030")["Message"]);
             Assert.Equal("江苏", (string)me.Json(S + "TUser/GetCurrentUserEntityJson")["NativePlace"]);
             Assert.Equal(name, (string)me.Json(S + "TUser/GetUserBasicInfo")["userName"]);
-            Assert.Equal("旧密码不一致，请核对", (string)me.Json(S + "TUser/ChangeUserPassword", "OldPassword", "wrong", "NewPassword1", "n30")["Message"]);
-            Assert.Equal("密码重置成功", (string)me.Json(S + "TUser/ChangeUserPassword", "OldPassword", "123456", "NewPassword1", "n30")["Message"]);
-            Assert.True((bool)new Web().Json("/HomeSysModule/SubmitSignin", "UserName", name, "PassWord", "n30")["Success"]);
+            Assert.Equal("旧密码不一致，请核对", (string)me.Json(S + "TUser/ChangeUserPassword", "OldPassword", "wrong", "NewPassword1", "newpass")["Message"]);
+            Assert.Equal("密码重置成功", (string)me.Json(S + "TUser/ChangeUserPassword", "OldPassword", "123456", "NewPassword1", "newpass")["Message"]);
+            Assert.True((bool)new Web().Json("/HomeSysModule/SubmitSignin", "UserName", name, "PassWord", "newpass")["Success"]);
         }
 
         [Fact]
