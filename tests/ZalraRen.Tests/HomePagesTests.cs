@@ -27,6 +27,7 @@ namespace ZalraRen.Tests
                     Assert.Contains("<h2>", w.Page("/" + home + "/" + page));
                 }
                 Assert.Equal("密码错误", (string)new Web().Json("/" + home + "/SubmitSignin", "UserName", "admin", "PassWord", "wrong")["Message"]);
+                Assert.Equal("域账户验证失败", (string)new Web().Json("/" + home + "/DomainLogin", "UserName", "admin")["Message"]);
             }
             Assert.Contains("/HomeSysModule/getAdminRole", w.Page("/HomeSysModule/PersonalPage"));
             var member = new Web();

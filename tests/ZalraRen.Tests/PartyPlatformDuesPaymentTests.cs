@@ -147,10 +147,14 @@ namespace ZalraRen.Tests
             }
 
             Assert.Contains("导入成功", Upload(w, P + "PaymentPartyMembershipDues/ImportXlsx", "file", "users.xlsx", UserSheet(Guid.NewGuid().ToString(), "imported" + tag)));
-            var imported = JObject.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(new Web().Json(Api + "MobileVerify/CheckUser", "uid", "imported" + tag, "pwd", "x").ToString())));
-            Assert.Equal(Branch, (string)imported["PartyBranch_FK"]);
             Assert.Contains("导入失败", Upload(w, P + "PaymentPartyMembershipDues/ImportXlsx", "file", "users.xlsx", UserSheet("not-a-guid", "refused" + tag)));
-            Assert.Equal(JTokenType.Null, new Web().Json(Api + "MobileVerify/CheckUser", "uid", "refused" + tag, "pwd", "x").Type);
+            using (var xls = new MemoryStream(w.Get(P + "PaymentPartyMembershipDues/PaymentPartyExportXlsx").Content.ReadAsByteArrayAsync().Result))
+            {
+                var sheet = new HSSFWorkbook(xls).GetSheetAt(0);
+                var rows = Enumerable.Range(2, sheet.LastRowNum - 1).Select(sheet.GetRow).ToList();
+                Assert.Equal("第十六党支部", rows.Single(r => r.Cells.Any(c => c.ToString() == "imported" + tag)).GetCell(3).StringCellValue);
+                Assert.DoesNotContain(rows, r => r.Cells.Any(c => c.ToString() == "refused" + tag));
+            }
 
             Assert.Equal("删除成功。", (string)w.Json(P + "PaymentPartyMembershipDues/Delete", "KeyValues", plan)["Message"]);
             Assert.Empty(dy.Json(P + "PaymentPartyMembershipDues/ListJsonForYearPay", "yearPay", year.ToString()));
@@ -188,7 +192,7 @@ namespace ZalraRen.Tests
         static Web Mobile(string user)
         {
             var w = new Web();
-            string json = Encoding.UTF8.GetString(Convert.FromBase64String((string)w.Json(Api + "MobileVerify/CheckUser", "uid", user, "pwd", "x")));
+            string json = Encoding.UTF8.GetString(Convert.FromBase64String((string)w.Json(Api + "MobileVerify/CheckUser", "uid", user, "pwd", "admin")));
             w.Cookies.Add(new Uri(Web.BaseUrl), new Cookie("LoginUserKey", Uri.EscapeDataString(json)));
             return w;
         }
@@ -324,8 +328,13 @@ namespace ZalraRen.Tests
                     ["EntityType"] = entity, ["uploadFilePath"] = "mobileupload" }.ToString(), Encoding.UTF8, "application/json")).Result.Content.ReadAsStringAsync().Result);
                 string path = (string)images["JArray"].Single();
                 Assert.Equal(136, m.Get(path.Substring(1)).Content.ReadAsByteArrayAsync().Result.Length);
-                Assert.Equal("图片上传成功", (string)JObject.Parse(http.PostAsync(Api + "MobileVerify/UserImageUpload", new StringContent(new JObject { ["MediaId"] = "image1", ["UserId"] = DuesPlanned }.ToString(),
+                var escaped = JObject.Parse(http.PostAsync(Api + "MobileVerify/MediaImageUpload", new StringContent(new JObject { ["mediaId"] = new JArray("image1"), ["Entity"] = entity,
+                    ["EntityType"] = entity, ["uploadFilePath"] = "../../escaped" }.ToString(), Encoding.UTF8, "application/json")).Result.Content.ReadAsStringAsync().Result);
+                Assert.Equal("uploadFilePath", (string)escaped["message"]);
+                Assert.Equal("图片上传成功", (string)JObject.Parse(http.PostAsync(Api + "MobileVerify/UserImageUpload", new StringContent(new JObject { ["MediaId"] = "image1", ["UserId"] = DuesPayer }.ToString(),
                     Encoding.UTF8, "application/json")).Result.Content.ReadAsStringAsync().Result)["msg"]);
+                Assert.Equal("只能上传本人头像", (string)JObject.Parse(http.PostAsync(Api + "MobileVerify/UserImageUpload", new StringContent(new JObject { ["MediaId"] = "image1", ["UserId"] = DuesPlanned }.ToString(),
+                    Encoding.UTF8, "application/json")).Result.Content.ReadAsStringAsync().Result)["message"]);
             }
             Assert.Equal("党费已缴纳", (string)m.Json(Api + "MobileVerify/AudioResourceToString", "mediaId", "voice1", "entity", entity, "entityType", entity)["data"]["result"]);
             Assert.Equal("无法识别的音频", (string)m.Json(Api + "MobileVerify/AudioResourceToString", "mediaId", "image1", "entity", entity, "entityType", entity)["data"]["errmsg"]);
@@ -347,6 +356,11 @@ namespace ZalraRen.Tests
             Assert.Equal(60111, (int)w.Json(Api + "MobilePayment/GetOpenid?code=" + code)["errcode"]);
             Assert.Equal("wxstandin", (string)JObject.Parse(w.Page(Api + "MobilePayment/JsSign?url=http://mobile"))["appId"]);
             Assert.Equal("127.0.0.1", JToken.Parse(Mobile("duespayer").Page(Api + "MobilePayment/GetLocalAdds")).ToString());
+            Assert.Equal(JTokenType.Null, new Web().Json(Api + "MobileVerify/CheckUser", "uid", "duespayer", "pwd", "x").Type);
+            var forged = new Web();
+            forged.Cookies.Add(new Uri(Web.BaseUrl), new Cookie("LoginUserKey", Uri.EscapeDataString(new JObject { ["TUserOID"] = DuesPayer, ["UserName"] = "x" }.ToString())));
+            Assert.NotEqual(HttpStatusCode.OK, forged.Get(Api + "MobilePayment/GetLocalAdds").StatusCode);
+            Assert.NotEqual(HttpStatusCode.NoContent, new Web().Send(Api + "MobileVerify/AddCurrentMobile?userId=" + DuesPayer).StatusCode);
         }
     }
 }

@@ -80,6 +80,7 @@ namespace ZalraRen.Tests
             var m = NewMeeting(w, "打印会" + Guid.NewGuid().ToString("N"), "1", DateTime.Now.AddMinutes(-5).ToString("yyyy-MM-dd HH:mm"));
             w.Json(P + "PFeedback/CreateAttendeeList", "EntityType", MeetingType, "Entity", m, "AttendeeList", Admin + ",05000000-0000-0000-0000-000000000301");
             w.Json(P + "PMeeting/ValidateCheckInMeeting", "MeetingID", m, "DomainName", "admin");
+            Assert.Equal("只能为本人签到", (string)w.Json(P + "PMeeting/ValidateCheckInMeeting", "MeetingID", m, "DomainName", "wfdept")["Message"]);
             var print = w.Json(P + "PMeeting/EntityJsonForPrint", "KeyValue", m);
             Assert.Equal("管理员 ", (string)print["joinUserStr"]);
             Assert.Equal("部门负责人甲 ", (string)print["noJoinUserStr"]);
@@ -91,8 +92,9 @@ namespace ZalraRen.Tests
             var w = Web.Admin();
             var m = NewMeeting(w, "将开会" + Guid.NewGuid().ToString("N"), "3", DateTime.Now.AddDays(2).ToString("yyyy-MM-dd HH:mm"));
             Assert.Equal("您不在参会人员列表中！", (string)w.Json(P + "PFeedback/CanAskForLeave", "Entity", m)["Message"]);
-            w.Json(P + "PFeedback/CreateAttendeeList", "EntityType", MeetingType, "Entity", m, "AttendeeList", Admin);
+            w.Json(P + "PFeedback/CreateAttendeeList", "EntityType", MeetingType, "Entity", m, "AttendeeList", Admin + ",05000000-0000-0000-0000-000000000301");
             Assert.Equal("会议还未开始", (string)w.Json(P + "PMeeting/ValidateCheckInMeeting", "MeetingID", m, "DomainName", "admin")["Message"]);
+            Assert.Equal("只能为本人请假！", (string)w.Json(P + "PFeedback/AskForMeetingLeave", "Entity", m, "UserId", "05000000-0000-0000-0000-000000000301", "Reason", "代请")["Message"]);
             Assert.Equal("可以请假", (string)w.Json(P + "PFeedback/CanAskForLeave", "Entity", m)["Message"]);
             Assert.Equal("成功请假！", (string)w.Json(P + "PFeedback/AskForMeetingLeave", "Entity", m, "Reason", "出差")["Message"]);
             Assert.Equal("您已请假，无需重复请假！", (string)w.Json(P + "PFeedback/CanAskForLeave", "Entity", m)["Message"]);

@@ -156,6 +156,9 @@ namespace ZalraRen.Tests
             Assert.True((bool)m.Json(P + "PSudyNote/SubmitFormForExprience", "KeyValue", "", "NoteTitle", "Exp-" + tag)["Success"]);
             var exp = m.Json(P + "PSudyNote/ListStudyNoteForUser", "page", "1", "rows", "500", "NoteType", "学习心得")["rows"].Single(n => (string)n["NoteTitle"] == "Exp-" + tag);
             Assert.Equal("第一党支部", (string)exp["OrgName"]);
+            Assert.True((bool)m.Json(P + "PSudyNote/SubmitFormExprienceFromMobile", "KeyValue", "", "NoteTitle", "Mobile-" + tag, "StudyType", "学习心得", "UserID", "00000000-0000-0000-0000-000000000001")["Success"]);
+            Assert.Contains(m.Json(P + "PSudyNote/ListStudyNoteForUser", "page", "1", "rows", "500", "NoteType", "学习心得")["rows"], n => (string)n["NoteTitle"] == "Mobile-" + tag);
+            Assert.Equal("操作失败：只能修改本人的学习心得", (string)Web.Admin().Json(P + "PSudyNote/SubmitFormExprienceFromMobile", "KeyValue", (string)exp["PSudyNoteOID"], "NoteTitle", "x")["Message"]);
             var counts = m.Json(P + "PSudyNote/AnalysisBranchNote");
             int i = counts["AllPartyBranchName"].Select(t => (string)t).ToList().IndexOf("第一党支部");
             Assert.True((int)counts["AllCount"][i] >= 1);

@@ -123,6 +123,12 @@ namespace ZalraRen.Tests
                 Assert.Equal("上传成功", http.PostAsync(c + "FileUpload", up).Result.Content.ReadAsStringAsync().Result);
             }
             Assert.Equal(2, Rows(w, c + "ListJsonForGrid", "Entity", note).Count);
+            foreach (var script in new[] { "/SysModule/TOrganizeExt/SubmitUploadify", "/SysModule/TEntityWorkItem/SubmitUploadify" })
+                Assert.Equal(System.Net.HttpStatusCode.NotFound, http.PostAsync(script, new MultipartFormDataContent { { new ByteArrayContent(System.Text.Encoding.UTF8.GetBytes("<%= 6*7 %>")), "Filedata", "x.aspx" } }).Result.StatusCode);
+            var other = new Web();
+            other.Json("/HomeSysModule/SubmitSignin", "UserName", "applicant1", "PassWord", "admin");
+            other.Post(c + "DeleteFile", "FileName", "b.txt", "EntityId", note);
+            Assert.Equal(2, Rows(w, c + "ListJsonForGrid", "Entity", note).Count);
             Assert.Equal("成功删除", w.Post(c + "DeleteFile", "FileName", "b.txt", "EntityId", note));
             Assert.Equal("a.txt", (string)Rows(w, c + "ListJsonForGrid", "Entity", note).Single()["AppendixFileName"]);
             Assert.Contains("DownloadFileByEntity?entity=" + note, w.Page(c + "UploadFileViewer?Entity=" + note));

@@ -783,6 +783,12 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                 
                 #region 进行请假操作
 
+                if (!string.IsNullOrEmpty(UserId) && new Guid(UserId) != CurrentUserId)
+                {
+                    JsonMessage res3 = new JsonMessage { Success = false, Code = "-1", Message = "只能为本人请假！" };
+                    return Content(res3.ToString());
+                }
+
                 string[] propertyNames = { PFeedback.PropertyNameUserID, PFeedback.PropertyNameEntity };
                 string[] values = {string.IsNullOrEmpty(UserId)? CurrentUserId.ToString():UserId, Entity };
                 string[] compares = { "=", "=" };

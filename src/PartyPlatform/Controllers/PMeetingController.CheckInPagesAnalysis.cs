@@ -33,6 +33,14 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
             {
                 if (!string.IsNullOrEmpty(MeetingID) && !string.IsNullOrEmpty(DomainName))
                 {
+                    if (CurrentLoginUser == null || !string.Equals(CurrentLoginUser.DomainName, DomainName, StringComparison.OrdinalIgnoreCase))
+                    {
+                        JsonMessage JM = new JsonMessage();
+                        JM.Success = false;
+                        JM.Code = "-1";
+                        JM.Message = "只能为本人签到";
+                        return Content(JsonHelper.ToJson(JM));
+                    }
                     PMeeting meetingEntity = new PMeeting();
                     meetingEntity = _IPMeetingBll.FindEntityByGet(Guid.Parse(MeetingID));
 

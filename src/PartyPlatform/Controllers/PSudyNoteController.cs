@@ -527,6 +527,9 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         {
             try
             {
+                //心得属于当前登录人，已有的心得只能由本人修改
+                formT.UserID = CurrentUserId;
+                if (!KeyValue.IsNullOrEmpty() && (_IPSudyNoteBll.FindEntityByGet(Guid.Parse(KeyValue))?.UserID ?? CurrentUserId) != CurrentUserId) throw new Exception("只能修改本人的学习心得");
                 PSudyNote entity = new PSudyNote();
                 string Message = KeyValue == "" ? "新增成功。" : "编辑成功。";
                 if (!KeyValue.IsNullOrEmpty())

@@ -261,7 +261,10 @@ namespace ZalraRen.Areas.SysModule.Controllers
             IList<TAppendixFile> list = _ITAppendixFileBll.FindListByPropertyHql(_filterPropertyNameList, _filterPropertyVauleList, _filterOperList, "");
             foreach (TAppendixFile t in list)
             {
-                _ITAppendixFileBll.Delete(t);
+                if (t.UploadUser == CurrentUserId)
+                {
+                    _ITAppendixFileBll.Delete(t);
+                }
             }
             return Content("成功删除");
         }

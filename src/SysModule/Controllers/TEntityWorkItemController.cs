@@ -457,6 +457,7 @@ entity.ProcessInst= formT.ProcessInst ;
                 string fileGuid = CommonHelper.GetGuid;
                 long fileSize = Filedata.ContentLength;
                 string fileExtension = Path.GetExtension(Filedata.FileName);
+                if (CommonHelper.IsServerScript(fileExtension)) return HttpNotFound();
                 string datetime = DateTime.Now.ToString("yyyyMMdd");
                 string userId = "userid";
 

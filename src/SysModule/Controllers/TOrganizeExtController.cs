@@ -368,6 +368,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
                 var UploadFileId = CommonHelper.GetGuid;
                 long fileSize = Filedata.ContentLength;
                 string fileEextension = System.IO.Path.GetExtension(Filedata.FileName);
+                if (CommonHelper.IsServerScript(fileEextension)) return HttpNotFound();
                 string fileViewUrl = string.Format("~/Upload/File/{0}/{1}/{2}{3}", "userid", DateTime.Now.ToString("yyyyMMdd"), UploadFileId, fileEextension);
                 // 归档到服务器路径
                 string fileFullName = Server.MapPath(fileViewUrl);

@@ -550,6 +550,11 @@ namespace ZalraRen.Controllers
 
             if (UserName.Trim() != "")
             {
+                if (!(User.Identity is System.Security.Principal.WindowsIdentity) || !string.Equals(User.Identity.Name.Split('\\').Last(), UserName.Trim(), StringComparison.OrdinalIgnoreCase))
+                {
+                    var jsonm2 = new JsonMessage { Success = false, Code = "-3", Message = "域账户验证失败" };
+                    return Content(jsonm2.ToString());
+                }
                 TUser user = _ITUserBll.GetUserByLoginId(UserName);
                 AddCurrent(user.TUserOID.ToString());
                 if (CurrentUserId.ToString() != null)

@@ -195,6 +195,11 @@ namespace ZalraRen.Controllers
 
             if (UserName.Trim() != "")
             {
+                if (!(User.Identity is System.Security.Principal.WindowsIdentity) || !string.Equals(User.Identity.Name.Split('\\').Last(), UserName.Trim(), StringComparison.OrdinalIgnoreCase))
+                {
+                    var alertDomainData = new JsonMessage { Success = false, Code = "-3", Message = "域账户验证失败", }.ToString();
+                    return Content(alertDomainData);
+                }
                 TUser user = this._ITUserBll.GetUserByLoginId(UserName);
                 this.AddCurrent(user.TUserOID.ToString());
 

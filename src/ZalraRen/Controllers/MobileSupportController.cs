@@ -53,6 +53,8 @@ namespace ZalraRen.Controllers
                     {
                         json = HttpContext.Current.Request.Cookies["LoginUserKey"].Value;
                         user = JsonHelper.DeserializeJsonToObject<TUser>(HttpUtility.UrlDecode(json));
+                        //用户须与服务端签发的登录票据一致
+                        if (user != null && user.TUserOID.ToString() != DESEncrypt.Decrypt(System.Web.Security.FormsAuthentication.Decrypt(HttpContext.Current.Request.Cookies[System.Web.Security.FormsAuthentication.FormsCookieName].Value).Name)) user = null;
                     }
                     else
                     {
@@ -86,6 +88,8 @@ namespace ZalraRen.Controllers
                     {
                         json = HttpContext.Current.Request.Cookies["LoginUserKey"].Value;
                         user = JsonHelper.DeserializeJsonToObject<TUser>(HttpUtility.UrlDecode(json));
+                        //用户须与服务端签发的登录票据一致
+                        if (user != null && user.TUserOID.ToString() != DESEncrypt.Decrypt(System.Web.Security.FormsAuthentication.Decrypt(HttpContext.Current.Request.Cookies[System.Web.Security.FormsAuthentication.FormsCookieName].Value).Name)) user = null;
                     }
                     else
                     {

@@ -351,7 +351,7 @@ namespace ZalraRen.Controllers
             string uid = request["uid"].ToString();
             string pwd = request["pwd"].ToString();
             TUser model = _ITUserBll.UserValidateByDomainName(uid);
-            if (model != null)
+            if (model != null && model.Password == System.Web.Security.FormsAuthentication.HashPasswordForStoringInConfigFile(pwd, "MD5"))
             {
                 model.Pic = null;
                 model.Signature = null;
@@ -364,6 +364,7 @@ namespace ZalraRen.Controllers
         /// <summary>
         /// 添加登录状态到Cookie
         /// </summary>
+        [NonAction]
         public virtual void AddCurrentMobile(string userId)
         {
             try
@@ -470,6 +471,7 @@ namespace ZalraRen.Controllers
                             {
                                 stream.CopyTo(memoryStream);
                             }
+                            if (!Path.GetFullPath(Path.Combine(mapFilePath, _basePath, model.uploadFilePath) + "/").StartsWith(Path.GetFullPath(Path.Combine(mapFilePath, _basePath) + "/"))) throw new ArgumentException("uploadFilePath");
                             if (!Directory.Exists(Path.Combine(mapFilePath, _basePath, model.uploadFilePath)))
                             {
                                 Directory.CreateDirectory(Path.Combine(mapFilePath, _basePath, model.uploadFilePath));
@@ -551,6 +553,7 @@ namespace ZalraRen.Controllers
                             }
                             memoryStream.Seek(0, SeekOrigin.Begin);
                           
+                            if (new Guid(model.UserId) != CurrentUserId) throw new ArgumentException("只能上传本人头像");
                             TUser entity = _ITUserBll.Get(new Guid(model.UserId));
                             entity.Pic = memoryStream.ToArray();
                             entity.EditDate = DateTime.Now;
