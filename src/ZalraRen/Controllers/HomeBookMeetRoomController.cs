@@ -203,7 +203,7 @@ namespace ZalraRen.Controllers
                     JsonMessages = new JsonMessage() { Success = false, Code = "-2", Message = "没有这个用户" };
                     return Content(JsonMessages.ToString());
                 }
-                if (!(User.Identity is System.Security.Principal.WindowsIdentity) || !string.Equals(User.Identity.Name.Split('\\').Last(), UserName.Trim(), StringComparison.OrdinalIgnoreCase))
+                if (!IsDomainUser(UserName))
                 {
                     JsonMessages = new JsonMessage() { Success = false, Code = "-3", Message = "域账户验证失败" };
                     return Content(JsonMessages.ToString());

@@ -550,7 +550,7 @@ namespace ZalraRen.Controllers
 
             if (UserName.Trim() != "")
             {
-                if (!(User.Identity is System.Security.Principal.WindowsIdentity) || !string.Equals(User.Identity.Name.Split('\\').Last(), UserName.Trim(), StringComparison.OrdinalIgnoreCase))
+                if (!IsDomainUser(UserName))
                 {
                     var jsonm2 = new JsonMessage { Success = false, Code = "-3", Message = "域账户验证失败" };
                     return Content(jsonm2.ToString());

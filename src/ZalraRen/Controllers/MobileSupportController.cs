@@ -38,6 +38,14 @@ namespace ZalraRen.Controllers
         string IsMobileSys = "IsMobileSys";
         string LoginProvider = ConfigHelper.AppSettings("LoginProvider");
         /// <summary>
+        /// 服务端签发的登录票据(AddCurrentMobile)中的用户ID
+        /// </summary>
+        string TicketUserId
+        {
+            get { return DESEncrypt.Decrypt(System.Web.Security.FormsAuthentication.Decrypt(HttpContext.Current.Request.Cookies[System.Web.Security.FormsAuthentication.FormsCookieName].Value).Name); }
+        }
+
+        /// <summary>
         /// 获取当前登录用户
         /// </summary>
         public TUser CurrentUser
@@ -54,7 +62,7 @@ namespace ZalraRen.Controllers
                         json = HttpContext.Current.Request.Cookies["LoginUserKey"].Value;
                         user = JsonHelper.DeserializeJsonToObject<TUser>(HttpUtility.UrlDecode(json));
                         //用户须与服务端签发的登录票据一致
-                        if (user != null && user.TUserOID.ToString() != DESEncrypt.Decrypt(System.Web.Security.FormsAuthentication.Decrypt(HttpContext.Current.Request.Cookies[System.Web.Security.FormsAuthentication.FormsCookieName].Value).Name)) user = null;
+                        if (user != null && user.TUserOID.ToString() != TicketUserId) user = null;
                     }
                     else
                     {
@@ -89,7 +97,7 @@ namespace ZalraRen.Controllers
                         json = HttpContext.Current.Request.Cookies["LoginUserKey"].Value;
                         user = JsonHelper.DeserializeJsonToObject<TUser>(HttpUtility.UrlDecode(json));
                         //用户须与服务端签发的登录票据一致
-                        if (user != null && user.TUserOID.ToString() != DESEncrypt.Decrypt(System.Web.Security.FormsAuthentication.Decrypt(HttpContext.Current.Request.Cookies[System.Web.Security.FormsAuthentication.FormsCookieName].Value).Name)) user = null;
+                        if (user != null && user.TUserOID.ToString() != TicketUserId) user = null;
                     }
                     else
                     {

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Web;
 using System.Web.Mvc;
 using ZalraRen.Data;
@@ -90,6 +91,12 @@ namespace ZalraRen
             {
                 SessionHelper.Remove(LoginUserKey);
             }
+        }
+
+        /// <summary>Whether the request carries the Windows (domain) identity of this account name, as a domain login needs.</summary>
+        protected bool IsDomainUser(string userName)
+        {
+            return User.Identity is System.Security.Principal.WindowsIdentity && string.Equals(User.Identity.Name.Split('\\').Last(), userName.Trim(), StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>The signed-in user (LoginUserKey) is the request's user, so that [Authorize] lets it pass.</summary>
