@@ -28,13 +28,15 @@ namespace ZalraRen.Service
             return Find(ref jqgridparam, true, ByPaper(new Filter(), paperId));
         }
 
-        /// <summary>The answer cards of a paper (of all papers for ""), lowest score first.</summary>
+        /// <summary>The answer cards of a paper (of all papers for "", of one user for a user id), lowest score first.</summary>
         public IList<KExamTestCard> FindListByPaperIdSortByScore(string paperId)
         {
             var jq = new JqGridParam { sidx = "Score", sord = "asc" };
             int id;
+            Guid user;
             var f = new Filter();
-            if (!string.IsNullOrEmpty(paperId)) f.And("x.PaperId = :paper", "paper", int.TryParse(paperId, out id) ? id : -1);
+            if (Guid.TryParse(paperId, out user)) f.And("x.UserId = :user", "user", user);
+            else if (!string.IsNullOrEmpty(paperId)) f.And("x.PaperId = :paper", "paper", int.TryParse(paperId, out id) ? id : -1);
             return Find(ref jq, false, f);
         }
 

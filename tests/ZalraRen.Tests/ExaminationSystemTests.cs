@@ -16,6 +16,7 @@ namespace ZalraRen.Tests
     {
         const string E = "/ExaminationSystem/";
         const string Admin = "00000000-0000-0000-0000-000000000001";
+        const string Dept = "05000000-0000-0000-0000-000000000301"; // wfdept
         const string QuesTypeRoot = "09000000-0000-0000-0000-000000000001";
         const string QuesTypeDzdg = "09000000-0000-0000-0000-000000000002";
         const string SampleStudy = "09000000-0000-0000-0000-000000000201";
@@ -208,6 +209,7 @@ namespace ZalraRen.Tests
             Assert.Equal(5, (int)saved["scoreForQ"]);
             var m = w.Json(E + "KExamTestCard/SubmitAnswers", "AnswerJson", "{\"" + p[2] + "-2\":\"对\",\"" + p[3] + "-3\":\"B\"}", "PaperId", p[0], "TestCardID", card);
             Assert.Contains("您客观题总分约为：5，", (string)m["Message"]);
+            Assert.False((bool)w.Json(E + "KExamTestCard/SubmitAnswers", "AnswerJson", "{\"" + p[2] + "-2\":\"错\",\"" + p[3] + "-3\":\"B\"}", "PaperId", p[0], "TestCardID", card)["Success"]);
             Assert.Equal(5.0, (double)Rows(w, E + "KExamTestCard/ListJsonForGrid", "isSubmit", "true", "sidx", "TestCardID", "sord", "desc").Single(r => (string)r["TestCardID"] == card)["Score"]);
             Assert.Equal(2, Rows(w, E + "KExamTestAnswerItem/ListJsonForGrid", "TestCardID", card).Count);
             Assert.Contains("我的考试", w.Page(E + "KExamTestCard/AnsweredTCList"));
@@ -263,6 +265,18 @@ namespace ZalraRen.Tests
             Assert.InRange(ratio, 1, 99);
             Assert.InRange((double)w.Json(E + "KExamTestCard/AverageScoreAnalysis"), 0.1, 1000);
             Assert.Equal(6, w.Json(E + "KExamTestCard/GetPersonalAnalysisIndex")["stulist1"].Count());
+
+            // wfdept's card leaves the single choice unanswered and is marked 99: admin's own analysis keeps admin's best
+            w.Json(E + "KExamTestCard/AddStudentIdsToTestCard", "KeyValue", p[0], "StudentIds", Dept);
+            var dept = new Web();
+            dept.Json("/HomeSysModule/SubmitSignin", "UserName", "wfdept", "PassWord", "admin");
+            var other = (string)Rows(dept, E + "KExamTestCard/ListJsonForGrid", "isSubmit", "false").First(r => (string)r["PaperId"] == p[0])["TestCardID"];
+            dept.Json(E + "KExamTestCard/SubmitAnswers", "AnswerJson", "{\"" + p[2] + "-2\":\"对\"}", "PaperId", p[0], "TestCardID", other);
+            var left = w.Json(E + "KExamTestCard/GetMarkExamAllInfo", "PaperId", p[0], "TestCardID", other)["paperAndQuestions"][0]["allquestions"];
+            Assert.Equal(JTokenType.Null, left.Single(q => (string)q["quizid"] == p[3])["studentanswer"].Type);
+            w.Json(E + "KExamTestCard/ChangeMarkScore", "TestAnswerItemId", (string)left.Single(q => (string)q["quizid"] == p[2])["itemid"], "getScore", "99");
+            var best = Rows(w, E + "KExamTestCard/ListJsonForGrid", "isSubmit", "true").Max(r => (double)r["Score"]);
+            Assert.Equal(best, double.Parse((string)w.Json(E + "KExamTestCard/GetPersonalAnalysisIndex")["stulist1"][2]));
             foreach (var page in new[] { "MarkList", "MarkExam", "ScoreList", "PersonalScoreList", "PersonalAnalyze", "ViewExam", "ViewAnsweredPaper", "AllAnsweredTCList" })
                 w.Page(E + "KExamTestCard/" + page);
         }

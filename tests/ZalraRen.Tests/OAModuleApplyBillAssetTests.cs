@@ -248,6 +248,7 @@ namespace ZalraRen.Tests
             var leader = As("wfleader");
             Approve(dept, id, Bill, title);
             Approve(office, id, Bill, title);
+            Assert.False((bool)office.Json("/OAModule/OA_BillSheet/SaveAgreeAmount", "KeyValue", id, "AgreeAmount1", "二百五")["Success"]);
             Assert.Equal("已保存核定金额", (string)office.Json("/OAModule/OA_BillSheet/SaveAgreeAmount", "KeyValue", id, "AgreeAmount1", "250")["Message"]);
             foreach (var w in new[] { leader, leader, office, dept, office }) Approve(w, id, Bill, title);
             var print = admin.Json("/OAModule/OA_BillSheet/EntityJsonForPrint", "KeyValue", id, "billSheetType", "3", "BillSheetSbuType", "1");

@@ -152,6 +152,7 @@ namespace ZalraRen.Tests
             Assert.Equal("同意OA_SendFile_Proc1_Act5", (string)sheet["ChairIssue"]);
             Assert.Equal("同意OA_SendFile_Proc1_Act10", (string)sheet["AdministrationIssue"]);
             Assert.Equal("ZR〔2030〕1号", (string)sheet["DocNum"]);
+            Assert.Equal(DateTime.Now.ToString("yy"), (string)sheet["DocYear"]);
             Assert.Equal("6", (string)sheet["PrintNum"]);
             Assert.True((bool)admin.Json(c + "EntityJson", "KeyValue", id)["IsFlowEnd"]);
             Assert.Equal("成功了", (string)admin.Json(c + "SendFileWorkFlowEnd", "SendFileOid", id)["Message"]);

@@ -189,6 +189,7 @@ namespace ZalraRen.Tests
             var m = SignIn("appraisee1");
             Assert.Equal("加载成功。", (string)m.Json(P + "PAssessment/SetDepartAssess", "KeyValue", a[0], "Department_FK", Branch, "AssessGroup_FK", g)["Message"]);
             m.Page(P + "PAssessMentDetail/SubmitAssessment");
+            Assert.Equal("", (string)m.Json(P + "PAssessMentDetail/EntityJson", "KeyValue", "")["AssItem_FKName"]);
             Func<string, string, string, JToken> score = (item, s, c) => m.Json(P + "PAssessMentDetail/SubmitComment", "DepartmentOid", Branch, "AssItem_FK", item,
                 "AssGroup_FK", g, "AssessMent_FK", a[0], "AssScore", s, "AssComment", c);
             Assert.Equal("添加成功！", (string)score(a[2], "8", "较好")["Message"]);

@@ -48,6 +48,7 @@ namespace ZalraRen.Tests
             var admin = Web.Admin();
             ToStep15(admin, A);
             Assert.Equal("-2", Code(admin.Json(M + "PartyJoin17Handler", "UserId", A)));
+            Assert.Equal("-2", Code(admin.Json(M + "PartyJoin16Handler", "UserId", A)));
             Assert.Equal("标记已完成。", (string)admin.Json(M + "PartyJoin15Handler", "UserId", A)["Message"]);
             var ledger = (string)admin.Json(M + "EntityJsonByOrderNo", "UserId", A, "OrderNo", "15")["BusiEntityId"];
             Assert.Equal("入党申请人丁", (string)admin.Json(P + "PartyJoin15/EntityJson", "KeyValue", ledger)["Title"]);
@@ -126,7 +127,9 @@ namespace ZalraRen.Tests
 
             Assert.Equal("1", Code(admin.Json(P + "PartyJoin20/PartyJoin20Finish", "PartyUserID", uid, "UserID", uid, "Page", "3", "Versions", "1", "PartyJoin17Content", "/talk.jpg")));
             Assert.Contains(admin.Json(P + "PartyJoin20/GetLatestVersion", "UserID", uid), r => (string)r["Imageurl"] == "/talk.jpg");
-            Assert.Equal("-1", Code(admin.Json(P + "PartyJoin20/PartyJoin20Finish", "PartyUserID", Guid.NewGuid().ToString(), "PartyJoin17Content", "/x.jpg"))); // no form to talk on
+            var talker = Guid.NewGuid().ToString(); // no form stored yet
+            Assert.Equal("1", Code(admin.Json(P + "PartyJoin20/PartyJoin20Finish", "PartyUserID", talker, "UserID", talker, "Page", "1", "PartyJoin17Content", "/x.jpg")));
+            Assert.Equal("/x.jpg", (string)admin.Json(P + "PartyJoin17/GetLatestVersion", "UserID", talker).Single()["PartyJoin17Content"]);
             var left = admin.Json(P + "PartyJoin17/GetLatestVersion", "UserID", uid);
             for (var i = 0; i < 3 && left.Any(); i++, left = admin.Json(P + "PartyJoin17/GetLatestVersion", "UserID", uid))
                 Assert.Equal("删除成功。", (string)admin.Json(P + "PartyJoin17/Delete", "KeyValues", string.Join(",", left.Select(r => (string)r["PartyJoin17OID"])))["Message"]);

@@ -190,6 +190,8 @@ namespace ZalraRen.Tests
             Assert.True((bool)w.Json(P + "PInnovationStudio/SubmitForm", "KeyValue", "", "InnovationStudioName", studio, "PersonInCharge", Admin, "Score", "5")["Success"]);
             var row = Row(w.Json(P + "PInnovationStudio/ListJsonForGrid", "page", "1", "rows", "50", "keywords", studio), "InnovationStudioName", studio);
             Assert.Equal("管理员", (string)row["PersonInCharge_Text"]);
+            Assert.True((bool)w.Json(P + "PInnovationStudio/SubmitForm", "KeyValue", (string)row["PInnovationStudioOID"], "InnovationStudioName", studio, "PersonInCharge", "张三")["Success"]);
+            Assert.Equal("张三", (string)w.Json(P + "PInnovationStudio/EntityJson", "KeyValue", (string)row["PInnovationStudioOID"])["PersonInCharge"]);
             var achieve = Name("patent");
             Assert.True((bool)w.Json(P + "PInnovationAchieve/SubmitForm", "KeyValue", "", "AchieveName", achieve, "PV", "3", "CanComment", "true")["Success"]);
             var a = Row(w.Json(P + "PInnovationAchieve/ListJsonForGrid", "page", "1", "rows", "50", "keywords", achieve), "AchieveName", achieve);

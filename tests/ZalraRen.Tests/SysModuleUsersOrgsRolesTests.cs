@@ -146,6 +146,7 @@ namespace ZalraRen.Tests
             Assert.Equal(1, (int)w.Json(S + "TRole/ListJsonForGrid", "IDN", idn, "page", "1", "rows", "10")["records"]);
             Assert.Equal(name + "管理员", (string)w.Json(S + "TUser/ListJsonForGridAll", "partyTypePara", "0", "keywords", "admin" + idn, "page", "1", "rows", "5")["rows"][0]["UserName"]);
             Assert.Equal("1", w.Post(S + "TIDN/SetValid", "TIDNOID", idn));
+            Assert.Equal("有被引用的地方，不能删除。", (string)w.Json(S + "TIDN/Delete", "KeyValues", idn)["Message"]);
             Assert.True((bool)new Web().Json("/HomeSysModule/SubmitSignin", "UserName", "admin" + idn, "PassWord", "admin")["Success"]);
         }
 

@@ -159,7 +159,7 @@ namespace ZalraRen.Tests
                 "ProcessDefName", name + "改", "RoleType", Office)["Message"]);
             Assert.Contains(w.Json("/SysModule/WorkFlow/ProcessList", "entityTypeId", Leave), p => (string)p["ProcessDefName"] == name + "改");
             Assert.Contains(w.Json("/SysModule/TEntityTypeProcessDef/TEntityTypeList"), t => (string)t["Value"] == Leave);
-            Assert.Contains(w.Json("/SysModule/TEntityTypeProcessDef/ListRole"), r => (string)r["Text"] == Office);
+            Assert.Contains(w.Json("/SysModule/TEntityTypeProcessDef/ListRole"), r => (string)r["Value"] == Office);
             Assert.Equal("1", (string)w.Json("/SysModule/TEntityTypeProcessDef/IsFieldValueExist", "fieldName", "ProcessDefName", "recValue", name + "改")["Code"]);
             Start(w);
             Assert.Equal("LeaveApply_Wor1,有被引用的地方，不能删除。", (string)w.Json("/SysModule/TEntityTypeProcessDef/Delete", "KeyValues", id)["Message"]);

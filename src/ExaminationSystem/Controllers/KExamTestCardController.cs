@@ -669,6 +669,8 @@ int? lasttime = (entity.ExamTimeLimit - hasusedtime)*60;
         /// <returns></returns>
         public ActionResult SubmitAnswers(string AnswerJson, string PaperId, string TestCardID)
         {
+            KExamTestCard ownCard = _IKExamTestCardBll.FindEntityByGet(int.Parse(TestCardID));
+            if (ownCard.UserId != CurrentUserId || ownCard.IsSubmit == true) return Content(new JsonMessage { Success = false, Code = "-1", Message = "只能作答本人未交的答卷" }.ToString());
             JObject o = JObject.Parse(AnswerJson);//解析出学员答案JSON
 
             StringBuilder normalanswerstr = new StringBuilder();//创建字符串变量，存放所有题目的答案
@@ -789,6 +791,8 @@ int? lasttime = (entity.ExamTimeLimit - hasusedtime)*60;
         /// <returns></returns>
         public ActionResult SubmitForTemp(string AnswerJson, string PaperId, string TestCardID, string usedTime)
         {
+            KExamTestCard ownCard = _IKExamTestCardBll.FindEntityByGet(int.Parse(TestCardID));
+            if (ownCard.UserId != CurrentUserId || ownCard.IsSubmit == true) return Content(new JsonMessage { Success = false, Code = "-1", Message = "只能作答本人未交的答卷" }.ToString());
             JObject o = JObject.Parse(AnswerJson);//解析出学员答案JSON
 
             StringBuilder normalanswerstr = new StringBuilder();//存放所有题目的答案
@@ -915,10 +919,10 @@ int? lasttime = (entity.ExamTimeLimit - hasusedtime)*60;
                         class_id = j.QuesClassId.QuesClassId,
                         orderid = j.OrderId,
                         rightanswer = j.Answer,
-                        stundentisright = ketailist.SingleOrDefault(k => k.QuestionId.QuestionId == j.QuestionId).IsRight,
-                        studentanswer = ketailist.SingleOrDefault(k => k.QuestionId.QuestionId == j.QuestionId).SubmitAnswer,
-                        itemid = ketailist.SingleOrDefault(k => k.QuestionId.QuestionId == j.QuestionId).TestAnswerItemId,
-                        statuinitscore = ketailist.SingleOrDefault(k => k.QuestionId.QuestionId == j.QuestionId).GetScore
+                        stundentisright = ketailist.SingleOrDefault(k => k.QuestionId.QuestionId == j.QuestionId)?.IsRight,
+                        studentanswer = ketailist.SingleOrDefault(k => k.QuestionId.QuestionId == j.QuestionId)?.SubmitAnswer,
+                        itemid = ketailist.SingleOrDefault(k => k.QuestionId.QuestionId == j.QuestionId)?.TestAnswerItemId,
+                        statuinitscore = ketailist.SingleOrDefault(k => k.QuestionId.QuestionId == j.QuestionId)?.GetScore
                     })
                 }),
             };
@@ -1036,8 +1040,8 @@ int? lasttime = (entity.ExamTimeLimit - hasusedtime)*60;
             
             List<KExamTestCard> cardlistbysort2 = _IKExamTestCardBll.FindListByPaperIdSortByScore(CurrentUserId.ToString()).ToList();
 
-            var maxscore2 = cardlistbysort.Count == 0 ? "0" : (cardlistbysort[cardlistbysort.Count - 1].Score.ToString());
-            var minscore2 = cardlistbysort.Count == 0 ? "0" : (cardlistbysort[0].Score.ToString());
+            var maxscore2 = cardlistbysort2.Count == 0 ? "0" : (cardlistbysort2[cardlistbysort2.Count - 1].Score.ToString());
+            var minscore2 = cardlistbysort2.Count == 0 ? "0" : (cardlistbysort2[0].Score.ToString());
             var quescounts = list3.Count;//个人答题总次数
             var papercounts = list4.Count;//个人考试总次数
 

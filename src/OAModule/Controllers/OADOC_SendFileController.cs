@@ -1104,7 +1104,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
                         break;
                 }
             }
-            result.DocYear = entity.CreateTime.ToString().Substring(2, 3);
+            result.DocYear = entity.CreateTime.DateFormat("yy");
             result.DocNum = entity.DocNO;
             result.SecretLev = _ITDicCfgBll.getDicNamebyCode("OADOC_RecFileSecretLev", entity.SecretLev);
             result.UrgentLev = _ITDicCfgBll.getDicNamebyCode("OADOC_RecFileUrgentLev", entity.UrgentLev);

@@ -2044,7 +2044,7 @@ namespace ZalraRen.Areas.OAModule.Controllers
             catch(Exception e){
                 var JsonData = new JsonMessage
                 {
-                    Success = true,
+                    Success = false,
                     Code = "0",
                     Message = "保存核定报销金额失败"
                 };

@@ -363,7 +363,8 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                     return Content(jsonMessage1.ToString());
                 }
 
-                PartyJoin17 entity = _IPartyJoin17Bll.FindListByPropertyHql(new string[] { "UserID" }, new string[] { PartyUserID } , new string[] { "="}, "").ToList().FirstOrDefault();
+                PartyJoin17 entity = _IPartyJoin17Bll.FindListByPropertyHql(new string[] { "UserID" }, new string[] { PartyUserID } , new string[] { "="}, "").ToList().FirstOrDefault()
+                    ?? new PartyJoin17 { PartyJoin17OID = Guid.NewGuid(), Sys_CreateTime = DateTime.Now, Sys_Creater = CurrentUserId };
                 string infomationmsg =  "新增成功。" ;
 
                 entity.PartyJoin17Content = formT.PartyJoin17Content;

@@ -1314,7 +1314,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
 
         public ActionResult PartyJoin16Handler(string UserId)
         {
-            var entity = _IPartyJoin_UserMapBll.GetUserMapByOrderNo(UserId, 15);
+            var entity = _IPartyJoin_UserMapBll.GetUserMapByOrderNo(UserId, 16);
             // 0：未进入此阶段，1：刚进入此阶段，2：已完成，返回Business实体Guid，3：正在查看
             switch (entity.Status)
             {
@@ -1329,7 +1329,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
                     return Content(JsonHelper.ToJson(JsonData1));
                 //刚进入此阶段
                 case 1:
-                    _IPartyJoin15Bll.PartyJoin15_Finish(UserId, CurrentUserId.ToString());
+                    _IPartyJoin16Bll.PartyJoin16_Finish(UserId, CurrentUserId.ToString());
                     var JsonData = new ZalraRen.Utility.JsonMessage
                     {
                         Success = true,

@@ -81,6 +81,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
                                     } 
                                 }
                             } 
+                            if (byteData == null) return HttpNotFound();
                             return File(byteData, "image/png");
                         }
                     }

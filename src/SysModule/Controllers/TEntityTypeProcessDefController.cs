@@ -302,8 +302,8 @@ namespace ZalraRen.Areas.SysModule.Controllers
             var result = _ITRoleBll.FindListByPropertyHql(queryPropertyNames, queryPropertyValues, queryRelations, orderBy);
             var jsonStr = result.Select(entity => new
             {
-                Value = entity.TRoleName,
-                Text = entity.TRoleOID,
+                Value = entity.TRoleOID,
+                Text = entity.TRoleName,
             });
             return Content(jsonStr.ToJson());
         }

@@ -349,6 +349,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
 
 				string[] ids = KeyValues.Split(',');
 				foreach (string id in ids) {
+                    if (_ITOrganizeBll.FindCount(TOrganize.PropertyNameIDN, id) + _ITRoleBll.FindCount(TRole.PropertyNameIDN, id) + _ITUserBll.FindCount(TUser.PropertyNameIDN, id) > 0) childExists = false;
                     msg = "有被引用的地方，不能删除。";
                 }
 

@@ -200,9 +200,9 @@ namespace ZalraRen._Extension
             }
             if (cookUserKey != null && cookUserKey.ToString() != "")
             {
-                return true;
+                return false;
             }
-            return false;
+            return true;
         }
 
         string LoginProvider = ConfigHelper.AppSettings("LoginProvider");
