@@ -260,7 +260,7 @@ namespace ZalraRen.Tests
             Assert.Equal("1", (string)a["Rank"]);
             var dep = w.Json(E + "KExamPaper/GetDepScoreAnalysisIndex", "PaperID", p[0]);
             Assert.Equal(new[] { "8" }, dep["avgs"].Select(v => (string)v));
-            Assert.Contains(Rows(w, E + "KExamTestCard/ListJsonForGridBykeywordSearch", "testtittle", name), r => (string)r["TestCardID"] == card);
+            Assert.Equal("2024/01/01 00:00:00", (string)Rows(w, E + "KExamTestCard/ListJsonForGridBykeywordSearch", "testtittle", name).Single(r => (string)r["TestCardID"] == card)["StartTime"]);
             double ratio = (double)w.Json(E + "KExamTestAnswerItem/CorrectAnswerRatioAnalysis");
             Assert.InRange(ratio, 1, 99);
             Assert.InRange((double)w.Json(E + "KExamTestCard/AverageScoreAnalysis"), 0.1, 1000);
@@ -358,8 +358,9 @@ namespace ZalraRen.Tests
         {
             var w = Web.Admin();
             string name = "领导" + U();
-            Assert.True((bool)w.Json(E + "KLeaderBirth/SubmitForm", "KeyValue", "", "Leader", name, "Birthday", "1900-01-02", "HeadImg", "<a href=\"/Upload/a.png\">a</a>")["Success"]);
+            Assert.True((bool)w.Json(E + "KLeaderBirth/SubmitForm", "KeyValue", "", "Leader", name, "Birthday", "1900-01-02", "DieDate", "1950-01-02", "HeadImg", "<a href=\"/Upload/a.png\">a</a>")["Success"]);
             var row = Rows(w, E + "KLeaderBirth/ListJsonForGrid", "keywords", name).Single();
+            Assert.Equal(50, (int)row["Age"]);
             Assert.Equal("1900-01-02", (string)row["Birthday"]);
             Assert.Equal("/Upload/a.png", (string)row["HeadImg"]);
             string id = (string)row["PLeaderBirthOID"];

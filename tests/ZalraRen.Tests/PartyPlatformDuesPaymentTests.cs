@@ -284,6 +284,11 @@ namespace ZalraRen.Tests
             Assert.Equal(HttpStatusCode.MovedPermanently, signedIn.StatusCode);
             Assert.Contains("缴费党员", Encoding.UTF8.GetString(Convert.FromBase64String(signedIn.Headers.Location.Fragment.Substring("#user=".Length))));
             Assert.Contains("u.UserName", w.Page(signedIn.Headers.Location.ToString()));
+            using (var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
+                code = http.GetAsync(address.Split('#')[0] + "&userid=wxvisitor").Result.Headers.Location.Query.Split('=', '&')[1];
+            var noAccount = w.Get(Api + "MobileVerify/LoadWeixinUser?code=" + code); // a WeChat Work member without an account here
+            Assert.Equal(HttpStatusCode.MovedPermanently, noAccount.StatusCode);
+            Assert.EndsWith("/Mobile_Index.html", noAccount.Headers.Location.ToString());
 
             var js = JObject.Parse(w.Page(Api + "MobileVerify/GroupJsSign?url=http://mobile/a"));
             Assert.StartsWith("grp-", (string)js["groupId"]);
@@ -324,10 +329,15 @@ namespace ZalraRen.Tests
             using (var http = new HttpClient { BaseAddress = new Uri(Web.BaseUrl) })
             {
                 http.DefaultRequestHeaders.Add("Cookie", m.Cookies.GetCookieHeader(new Uri(Web.BaseUrl)));
-                var images = JObject.Parse(http.PostAsync(Api + "MobileVerify/MediaImageUpload", new StringContent(new JObject { ["mediaId"] = new JArray("image1", "nomedia"), ["Entity"] = entity,
+                var images = JObject.Parse(http.PostAsync(Api + "MobileVerify/MediaImageUpload", new StringContent(new JObject { ["mediaId"] = new JArray("image1"), ["Entity"] = entity,
                     ["EntityType"] = entity, ["uploadFilePath"] = "mobileupload" }.ToString(), Encoding.UTF8, "application/json")).Result.Content.ReadAsStringAsync().Result);
                 string path = (string)images["JArray"].Single();
                 Assert.Equal(136, m.Get(path.Substring(1)).Content.ReadAsByteArrayAsync().Result.Length);
+                var expired = JObject.Parse(http.PostAsync(Api + "MobileVerify/MediaImageUpload", new StringContent(new JObject { ["mediaId"] = new JArray("nomedia"), ["Entity"] = entity,
+                    ["EntityType"] = entity, ["uploadFilePath"] = "mobileupload" }.ToString(), Encoding.UTF8, "application/json")).Result.Content.ReadAsStringAsync().Result);
+                Assert.Contains("40007", (string)expired["message"]);
+                Assert.Contains("40007", (string)JObject.Parse(http.PostAsync(Api + "MobileVerify/UserImageUpload", new StringContent(new JObject { ["MediaId"] = "nomedia", ["UserId"] = DuesPayer }.ToString(),
+                    Encoding.UTF8, "application/json")).Result.Content.ReadAsStringAsync().Result)["message"]);
                 var escaped = JObject.Parse(http.PostAsync(Api + "MobileVerify/MediaImageUpload", new StringContent(new JObject { ["mediaId"] = new JArray("image1"), ["Entity"] = entity,
                     ["EntityType"] = entity, ["uploadFilePath"] = "../../escaped" }.ToString(), Encoding.UTF8, "application/json")).Result.Content.ReadAsStringAsync().Result);
                 Assert.Equal("uploadFilePath", (string)escaped["message"]);

@@ -91,6 +91,7 @@ namespace ZalraRen.Tests
             Assert.Equal("1", Code(admin.Json(M + "PartyJoin03_ConfirmDeveloper", "KeyValue", A)));
             admin.Json(M + "PartyJoin03_Finish", "UserId", A);
             admin.Json(P + "PartyJoin05/SubmitFormForPartyJoin", "KeyValue", Guid.NewGuid().ToString(), "UserID", A, "Gender1", "1");
+            Assert.Equal("错误：没有实体ID", (string)admin.Json(M + "PartyJoin_GetConnectPeopleId", "UserId", A, "step", "4")["Message"]); // no talk is linked to step 4 yet
             foreach (var step in new[] { "4", "5", "6", "7", "8" })
                 Assert.True((bool)admin.Json(M + "StepFinish", "userid", A, "step", step)["Success"]);
             Assert.Equal("2", Code(admin.Json(M + "PartyJoin05_ConfirmDeveloper", "KeyValue", A)));
@@ -219,6 +220,8 @@ namespace ZalraRen.Tests
             var t14 = Name("培训");
             Assert.True((bool)admin.Json(P + "PartyJoin14/SubmitForm", "KeyValue", "", "UserID", C, "UserName", "入党申请人丙", "Title", t14, "TrainForm", "1")["Success"]);
             var id14 = (string)admin.Json(M + "GetPj14TableOid", "UserId", C)["Message"];
+            Assert.False((bool)admin.Json(M + "CanAddNewPartyJoin14", "UserId", C)["Success"]);
+            Assert.True((bool)admin.Json(M + "CanAddNewPartyJoin14", "UserId", Guid.NewGuid().ToString())["Success"]);
             Assert.Equal(t14, (string)admin.Json(P + "PartyJoin14/EntityJson", "KeyValue", id14)["Title"]);
             Assert.Equal("入党流程未到此步，您不能标记状态。", (string)admin.Json(M + "PartyJoin14Handler", "UserId", C)["Message"]);
             admin.Json(P + "PartyJoin14/Delete", "KeyValues", id14);
@@ -234,6 +237,8 @@ namespace ZalraRen.Tests
             var title = Name("备案");
             Assert.True((bool)admin.Json(P + "PartyJoin11/SubmitForm", "KeyValue", "", "UserOID", C, "UserName", "入党申请人丙", "Title", title, "PartySuggestion", "同意")["Success"]);
             var id11 = (string)admin.Json(M + "GetConfirmDevelopTableOid", "UserId", C)["Message"];
+            Assert.False((bool)admin.Json(M + "CanAddNewPartyJoin11", "UserId", C)["Success"]);
+            Assert.True((bool)admin.Json(M + "CanAddNewPartyJoin11", "UserId", Guid.NewGuid().ToString())["Success"]);
             Assert.Equal(title, (string)admin.Json(P + "PartyJoin11/EntityJson", "KeyValue", id11)["Title"]);
             Assert.Equal("-2", Code(admin.Json(M + "PartyJoin11Handler", "UserId", C)));
             Assert.Equal("0", Code(admin.Json(M + "PartyJoin13Handler", "UserId", C)));

@@ -73,7 +73,10 @@ namespace ZalraRen.Tests
             Assert.Equal("-2", (string)w.Json(P + "PLittleWishes/SetLittleWishesStatus", "KeyValue", id, "LittleWishesStatus", "0")["Code"]);
             Assert.True((bool)w.Json(P + "PLittleWishes/SetTop", "KeyValue", id)["Success"]);
             Assert.False((bool)w.Json(P + "PLittleWishes/SetTop", "KeyValue", id)["Success"]);
-            Row(w.Json(P + "PLittleWishes/LittleWishesComeTrue", "page", "1", "rows", "50", "keywords", title), "Title", title);
+            var comeTrue = w.Json(P + "PLittleWishes/LittleWishesComeTrue", "page", "1", "rows", "50", "keywords", title);
+            Row(comeTrue, "Title", title);
+            Assert.Equal(1, (int)comeTrue["records"]);
+            Assert.Empty(w.Json(P + "PLittleWishes/LittleWishesComeTrue", "page", "2", "rows", "50", "keywords", title)["rows"]); // the pinned wish stands on the first page only
             Assert.True((bool)w.Json(P + "PLittleWishes/SubmitAchieve", "KeyValue", id, "SolveContent", "bought")["Success"]);
             w.Json(P + "PLittleWishes/SolveLittleWishes", "KeyValue", id);
             var wish = w.Json(P + "PLittleWishes/EntityJson", "KeyValue", id);

@@ -43,6 +43,12 @@ namespace ZalraRen.Tests
             Assert.True((bool)w.Json(S + "TUser/SubmitForm", "KeyValue", id, "UserName", name + "e", "DomainName", name, "CompanyID", Root)["Success"]);
             Assert.Equal(name + "e", (string)w.Json(S + "TUser/EntityJson", "KeyValue", id)["UserName"]);
             Assert.Equal("1", (string)w.Json(S + "TUser/IsFieldValueExist", "fieldName", "DomainName", "recValue", name)["Code"]);
+            string company = NewOrg(w, "o" + Uid()), other = "u" + Uid();
+            Assert.True((bool)w.Json(S + "TUser/SubmitForm", "KeyValue", "", "UserName", other, "DomainName", other, "CompanyID", company)["Success"]);
+            string otherId = (string)w.Json(S + "TUser/ListJsonForGridAll", "partyTypePara", "0", "keywords", other, "page", "1", "rows", "10")["rows"][0]["TUserOID"];
+            Assert.Equal(company, (string)w.Json(S + "TUser/EntityJson", "KeyValue", otherId)["CompanyID"]);
+            Assert.Contains(w.Json(S + "TUser/GetTOrganizeJson", "tUserOID", otherId), o => (string)o["Item1"] == company);
+            w.Json(S + "TUser/Delete", "KeyValues", otherId);
 
             Assert.True((bool)w.Json(S + "TUser/TRoleSubmitForm", "tUserOID", id, "tRoleStr", Root)["Success"]);
             Assert.Contains(w.Json(S + "TUser/GetTRoleJson", "tUserOID", id), r => (string)r["Item1"] == Root);

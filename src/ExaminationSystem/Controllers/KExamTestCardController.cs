@@ -56,8 +56,8 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
                 UserName = entity.UserName,
                 Score = entity.Score,
                 IsSubmit = entity.IsSubmit,
-                StartTime = _IKExamPaperBll.FindEntityByGet(entity.PaperId).TimeLimitBegin.Value.ToString("yyyy/MM/dd hh:mm:ss"),
-                EndTime = _IKExamPaperBll.FindEntityByGet(entity.PaperId).TimeLimitEnd.Value.ToString("yyyy/MM/dd hh:mm:ss"),
+                StartTime = _IKExamPaperBll.FindEntityByGet(entity.PaperId).TimeLimitBegin.Value.ToString("yyyy/MM/dd HH:mm:ss"),
+                EndTime = _IKExamPaperBll.FindEntityByGet(entity.PaperId).TimeLimitEnd.Value.ToString("yyyy/MM/dd HH:mm:ss"),
                 totalScore = _IKExamPaperBll.FindEntityByGet(entity.PaperId).ExamScore
             });
 
@@ -99,8 +99,8 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
                 SubjectiveScore = entity.SubjectiveScore,
                 DeptName = entity.DeptName,
 
-                StartTime = _IKExamPaperBll.FindEntityByGet(entity.PaperId).TimeLimitBegin.Value.ToString("yyyy/MM/dd hh:mm:ss"),
-                EndTime = _IKExamPaperBll.FindEntityByGet(entity.PaperId).TimeLimitEnd.Value.ToString("yyyy/MM/dd hh:mm:ss"),
+                StartTime = _IKExamPaperBll.FindEntityByGet(entity.PaperId).TimeLimitBegin.Value.ToString("yyyy/MM/dd HH:mm:ss"),
+                EndTime = _IKExamPaperBll.FindEntityByGet(entity.PaperId).TimeLimitEnd.Value.ToString("yyyy/MM/dd HH:mm:ss"),
                 totalScore = _IKExamPaperBll.FindEntityByGet(entity.PaperId).ExamScore
             });
 
@@ -137,8 +137,8 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
                 Score = entity.Score,
                 IsSubmit = entity.IsSubmit,
                 SubjectiveScore = entity.SubjectiveScore,
-                StartTime = _IKExamPaperBll.FindEntityByGet(entity.PaperId).TimeLimitBegin.Value.ToString("yyyy/MM/dd hh:mm:ss"),
-                EndTime = _IKExamPaperBll.FindEntityByGet(entity.PaperId).TimeLimitEnd.Value.ToString("yyyy/MM/dd hh:mm:ss"),
+                StartTime = _IKExamPaperBll.FindEntityByGet(entity.PaperId).TimeLimitBegin.Value.ToString("yyyy/MM/dd HH:mm:ss"),
+                EndTime = _IKExamPaperBll.FindEntityByGet(entity.PaperId).TimeLimitEnd.Value.ToString("yyyy/MM/dd HH:mm:ss"),
                 totalScore = _IKExamPaperBll.FindEntityByGet(entity.PaperId).ExamScore
             });
 
@@ -873,8 +873,8 @@ int? lasttime = (entity.ExamTimeLimit - hasusedtime)*60;
                 Score = entity.Score,
                 SubjectiveScore = entity.SubjectiveScore,
 
-                StartTime = _IKExamPaperBll.FindEntityByGet(entity.PaperId).TimeLimitBegin.Value.ToString("yyyy/MM/dd hh:mm:ss"),
-                EndTime = _IKExamPaperBll.FindEntityByGet(entity.PaperId).TimeLimitEnd.Value.ToString("yyyy/MM/dd hh:mm:ss"),
+                StartTime = _IKExamPaperBll.FindEntityByGet(entity.PaperId).TimeLimitBegin.Value.ToString("yyyy/MM/dd HH:mm:ss"),
+                EndTime = _IKExamPaperBll.FindEntityByGet(entity.PaperId).TimeLimitEnd.Value.ToString("yyyy/MM/dd HH:mm:ss"),
                 totalScore = _IKExamPaperBll.FindEntityByGet(entity.PaperId).ExamScore
             });
 

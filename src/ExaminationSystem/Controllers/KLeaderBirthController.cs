@@ -39,7 +39,7 @@ namespace ZalraRen.Areas.ExaminationSystem.Controllers
                         entity.HeadImg,
                         Birthday = entity.Birthday == null ? "" : entity.Birthday.Value.ToString("yyyy-MM-dd", System.Globalization.DateTimeFormatInfo.InvariantInfo),
                         DieDate = entity.DieDate == null ? "" : entity.DieDate.Value.ToString("yyyy-MM-dd", System.Globalization.DateTimeFormatInfo.InvariantInfo),
-                        Age = entity.Birthday == null? 0 : (DateTime.Now - entity.Birthday.Value).Days / 365,
+                        Age = entity.Birthday == null? 0 : ((entity.DieDate ?? DateTime.Now) - entity.Birthday.Value).Days / 365,
                         entity.BriefIntro,
                         entity.LifeIntro,
                         entity.PV,

@@ -249,7 +249,8 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
             string[] _searchOper_NotTop = new string[] { "=", "=", "=", "=", "like" };
             jqgridparam.sidx = PLittleWishes.PropertyNameSys_CreateTime;
             IList<PLittleWishes> list_1 = _IPLittleWishesBll.FindListByPropertyHql(ref jqgridparam, SearchName_NotTop, SearchValue_NotTop, _searchOper_NotTop);
-            list = list.Concat(list_1).ToList();
+            int topCount = list.Count;
+            list = jqgridparam.page > 1 ? list_1 : list.Concat(list_1).ToList();//置顶信息只在第一页
 
             var q = from u in list
                     select new
@@ -289,7 +290,9 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
 
             var jsondata = new
             {
-                total = list.Count(),
+                total = jqgridparam.total,
+                page = jqgridparam.page,
+                records = jqgridparam.records + topCount,
                 rows = q
             };
             return Content(JsonHelper.ToJson(jsondata));

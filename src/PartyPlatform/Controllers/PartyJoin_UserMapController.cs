@@ -903,10 +903,10 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
              var Entity_UserMap = _IPBusinessRelationBll.FindListByPropertyHql(new string[] { PBusinessRelation.PropertyNameBusiEntity }, new string[] { entity.PJ_UserMapId.ToString() }, new string[] { "=" }, "").FirstOrDefault();
             var Entity_Meet = _IPBusinessRelationBll.FindListByPropertyHql(new string[] { PBusinessRelation.PropertyNameMeetActiEntity }, new string[] { entity.PJ_UserMapId.ToString() }, new string[] { "=" }, "").FirstOrDefault();
 
-            var msg = Entity_UserMap == null ? Entity_Meet.BusiEntity.ToString() : Entity_UserMap.MeetActiEntity.ToString();
+            var msg = Entity_UserMap != null ? Entity_UserMap.MeetActiEntity.ToString() : Entity_Meet != null ? Entity_Meet.BusiEntity.ToString() : "错误：没有实体ID";
             var JsonData = new ZalraRen.Utility.JsonMessage
             {
-                Success = true,
+                Success = Entity_UserMap != null || Entity_Meet != null,
                 Code = "1",
                 Message = msg
             };
@@ -992,7 +992,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         /// <returns></returns>
         public ActionResult CanAddNewPartyJoin11(string UserId)
         {
-            var pj11 = _IPartyJoin11Bll.FindListByPropertyHql(new string[] { }, new string[] { }, new string[] { }, "").FirstOrDefault();
+            var pj11 = _IPartyJoin11Bll.FindListByPropertyHql(new string[] { PartyJoin11.PropertyNameUserOID }, new string[] { UserId }, new string[] { "=" }, "").FirstOrDefault();
             bool result = pj11 == null ? true : false;
             var JsonData = new ZalraRen.Utility.JsonMessage
             {
@@ -1197,7 +1197,7 @@ namespace ZalraRen.Areas.PartyPlatform.Controllers
         /// <returns></returns>
         public ActionResult CanAddNewPartyJoin14(string UserId)
         {
-            var pj14 = _IPartyJoin14Bll.FindListByPropertyHql(new string[] { }, new string[] { }, new string[] { }, "").FirstOrDefault();
+            var pj14 = _IPartyJoin14Bll.FindListByPropertyHql(new string[] { PartyJoin14.PropertyNameUserID }, new string[] { UserId }, new string[] { "=" }, "").FirstOrDefault();
             bool result = pj14 == null ? true : false;
             var JsonData = new ZalraRen.Utility.JsonMessage
             {

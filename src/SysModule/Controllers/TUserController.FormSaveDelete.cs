@@ -273,7 +273,7 @@ namespace ZalraRen.Areas.SysModule.Controllers
                     entity.DomainName = formT.DomainName;
                     entity.Account = formT.Account;
                     entity.Password = FormsAuthentication.HashPasswordForStoringInConfigFile(ConfigHelper.AppSettings("InitialPassword"), "MD5");
-                    entity.CompanyID = CurrentLoginUser.CompanyID;
+                    entity.CompanyID = formT.CompanyID != Guid.Empty ? formT.CompanyID : CurrentLoginUser.CompanyID;
                     entity.IDN = CurrentLoginUser.IDN;
                     entity.Sys_CreaterId = CurrentUserId;
                     entity.Sys_CreateTime = DateTime.Now;

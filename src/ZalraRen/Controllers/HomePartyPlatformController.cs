@@ -556,6 +556,11 @@ namespace ZalraRen.Controllers
                     return Content(jsonm2.ToString());
                 }
                 TUser user = _ITUserBll.GetUserByLoginId(UserName);
+                if (user == null)
+                {
+                    var jsonm3 = new JsonMessage { Success = false, Code = "-2", Message = "没有这个用户" };
+                    return Content(jsonm3.ToString());
+                }
                 AddCurrent(user.TUserOID.ToString());
                 if (CurrentUserId.ToString() != null)
                 {

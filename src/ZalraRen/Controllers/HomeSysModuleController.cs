@@ -201,6 +201,11 @@ namespace ZalraRen.Controllers
                     return Content(alertDomainData);
                 }
                 TUser user = this._ITUserBll.GetUserByLoginId(UserName);
+                if (user == null)
+                {
+                    var alertNoUserData = new JsonMessage { Success = false, Code = "-2", Message = "没有这个用户", }.ToString();
+                    return Content(alertNoUserData);
+                }
                 this.AddCurrent(user.TUserOID.ToString());
 
                 if (CurrentUserId != Guid.Empty)

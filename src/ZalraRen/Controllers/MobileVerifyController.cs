@@ -420,6 +420,11 @@ namespace ZalraRen.Controllers
             }
             var response = Request.CreateResponse(HttpStatusCode.MovedPermanently);
             TUser model = _ITUserBll.UserValidateByDomainName(_userId);
+            if (model == null)
+            {
+                response.Headers.Location = new Uri(_redirect + "Mobile_Index.html");
+                return response;
+            }
             model.Pic = null;
             model.Signature = null;
             AddCurrentMobile(model.TUserOID.ToString());
@@ -457,6 +462,7 @@ namespace ZalraRen.Controllers
                             using (StreamReader reader = new StreamReader(stream))
                             {
                                 message.Content = new StringContent(reader.ReadToEnd());
+                                return Json(new { message = message.Content.ReadAsStringAsync().Result });
                             }
                         }
 
@@ -540,6 +546,7 @@ namespace ZalraRen.Controllers
                             {
                                 message.Content = new StringContent(reader.ReadToEnd());
                                 Common.Log.Log.WriteToLog("UserImageUpload,message.ERROR：", message.Content.ToString());
+                                return Json(new { message = message.Content.ReadAsStringAsync().Result });
                             }
                         }
                     }
