@@ -197,6 +197,13 @@ namespace ZalraRen.Tests
             return w;
         }
 
+        /// <summary>The code that the stand-in's sign-in page gives a user, for the address a WeixinAddress action answers.</summary>
+        static string SignInCode(string address, string user)
+        {
+            using (var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
+                return http.GetAsync(address.Split('#')[0] + "&userid=" + user).Result.Headers.Location.Query.Split('=', '&')[1];
+        }
+
         static string Hex(HashAlgorithm h, string text) { return string.Concat(h.ComputeHash(Encoding.UTF8.GetBytes(text)).Select(b => b.ToString("X2"))); }
 
         /// <summary>WeChat Pay's payment notice of an order, signed with the merchant key (or not), as ProcessNotify receives it.</summary>
@@ -277,15 +284,12 @@ namespace ZalraRen.Tests
             var w = new Web();
             string address = Encoding.UTF8.GetString(Convert.FromBase64String(JToken.Parse(w.Page(Api + "MobileVerify/WeixinAddress?urlLeading=http://mobile")).ToString()));
             Assert.StartsWith(StandIn + "/wxopen/connect/oauth2/authorize?appid=wwstandin&", address);
-            string code;
-            using (var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
-                code = http.GetAsync(address.Split('#')[0] + "&userid=duespayer").Result.Headers.Location.Query.Split('=', '&')[1];
+            string code = SignInCode(address, "duespayer");
             var signedIn = w.Get(Api + "MobileVerify/LoadWeixinUser?code=" + code);
             Assert.Equal(HttpStatusCode.MovedPermanently, signedIn.StatusCode);
             Assert.Contains("缴费党员", Encoding.UTF8.GetString(Convert.FromBase64String(signedIn.Headers.Location.Fragment.Substring("#user=".Length))));
             Assert.Contains("u.UserName", w.Page(signedIn.Headers.Location.ToString()));
-            using (var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
-                code = http.GetAsync(address.Split('#')[0] + "&userid=wxvisitor").Result.Headers.Location.Query.Split('=', '&')[1];
+            code = SignInCode(address, "wxvisitor");
             var noAccount = w.Get(Api + "MobileVerify/LoadWeixinUser?code=" + code); // a WeChat Work member without an account here
             Assert.Equal(HttpStatusCode.MovedPermanently, noAccount.StatusCode);
             Assert.EndsWith("/Mobile_Index.html", noAccount.Headers.Location.ToString());
@@ -356,9 +360,7 @@ namespace ZalraRen.Tests
         {
             var w = new Web();
             string address = Encoding.UTF8.GetString(Convert.FromBase64String(JToken.Parse(w.Page(Api + "MobilePayment/WeixinAddress?urlLeading=http://mobile")).ToString()));
-            string code;
-            using (var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
-                code = http.GetAsync(address.Split('#')[0] + "&userid=duespayer").Result.Headers.Location.Query.Split('=', '&')[1];
+            string code = SignInCode(address, "duespayer");
             string landing = w.Get(Api + "MobilePayment/LoadWeixinUser?code=" + code).Headers.Location.ToString();
             Assert.EndsWith("_ProductPage.html?openid=oStandIn-duespayer-0002", landing);
             Assert.Contains("location.search", w.Page(landing));
